@@ -1,0 +1,13 @@
+namespace SelveFen
+{
+    /// <summary>
+    /// Stored as one byte; In and Out take 1 and 2.
+    /// </summary>
+    public enum RevitConnectorFlowDirection : byte
+    {
+        Bidirectional = 0,
+
+        In,
+        Out,
+    }
+}

@@ -1,0 +1,3 @@
+namespace SelveFen.UI.Import
+{
+}
