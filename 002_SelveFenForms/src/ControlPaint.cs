@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using DotCAD.Math;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DotCAD.Math;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms;
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms
 {
@@ -32,7 +33,7 @@ namespace SelveFen.Forms
         foreach (string key1 in parameterValues.Keys)
         {
           ParameterValuesItem parameterValue = parameterValues[key1];
-          int index = this.propertyDataGridView.RowAdd((object) parameterValue.ParameterGroup);
+          int index = this.propertyDataGridView.RowAdd(parameterValue.ParameterGroup);
           this.propertyDataGridView[index] = (object) parameterValue;
           DataGridViewCustomComboBoxCell comboBoxCell = new DataGridViewCustomComboBoxCell();
           comboBoxCell.DrawItem += new DataGridViewCellPaintingEventHandler(this.NameCell_DrawItem);
@@ -104,7 +105,7 @@ namespace SelveFen.Forms
       this.propertyDataGridView.ColumnHeadersVisible = false;
       this.propertyDataGridView.Columns.AddRange((DataGridViewColumn) this.checkColumn, (DataGridViewColumn) this.nameColumn);
       this.propertyDataGridView.EditMode = DataGridViewEditMode.EditProgrammatically;
-      this.propertyDataGridView.GroupKeyOrder = (string[]) null;
+      this.propertyDataGridView.GroupKeyOrder = (List<string>) null;
       this.propertyDataGridView.GroupNamesOfKey = (Dictionary<string, string>) null;
       this.propertyDataGridView.MultiSelect = false;
       this.propertyDataGridView.Name = "propertyDataGridView";
@@ -112,8 +113,8 @@ namespace SelveFen.Forms
       this.propertyDataGridView.ReadOnly = true;
       this.propertyDataGridView.RowHeadersVisible = false;
       this.propertyDataGridView.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.DisableResizing;
-      this.propertyDataGridView.RowsDownButton = (Button) null;
-      this.propertyDataGridView.RowsUpButton = (Button) null;
+      this.propertyDataGridView.RowsDownButton = (FlatButton) null;
+      this.propertyDataGridView.RowsUpButton = (FlatButton) null;
       this.propertyDataGridView.RowTemplate.Height = 20;
       this.propertyDataGridView.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
       this.propertyDataGridView.CellMouseDown += new DataGridViewCellMouseEventHandler(this.PropertyDataGridView_CellMouseDown);

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using DotCAD.Math;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms
 {

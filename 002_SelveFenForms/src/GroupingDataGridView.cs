@@ -5,6 +5,8 @@ using System.Windows.Forms.VisualStyles;
 using System.ComponentModel;
 using System.Drawing;
 using DotCAD.Math;
+using Point = System.Drawing.Point;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms
 {

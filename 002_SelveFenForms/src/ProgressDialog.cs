@@ -487,6 +487,10 @@ namespace SelveFen.Forms
 				Disabled,
 				Enabled,
 				EnabledAndWarning,
+				// The names the callers use for the same three modes.
+				Disenable = Disabled, NoCancel = Disabled,
+				Enable = Enabled, CanCancel = Enabled, Process = Enabled,
+				Double = EnabledAndWarning, AfterResponse = EnabledAndWarning, AskRollback = EnabledAndWarning,
 			}
 
 			public string Message;

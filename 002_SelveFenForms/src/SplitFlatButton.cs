@@ -7,6 +7,8 @@ using System.Drawing.Drawing2D;
 using System.Resources;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
+using Point = System.Drawing.Point;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.Forms
 {

@@ -328,7 +328,7 @@ namespace SelveFen.Forms
         // 指定したノードのチェックマーク状態を取得する。
         public CheckBoxState GetCheckBoxState(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
 
             int num = node.StateImageIndex;
 
@@ -348,34 +348,34 @@ namespace SelveFen.Forms
         // 指定したノードがアンチェック状態かどうかを返す。
         public bool IsCheckBoxUnchecked(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
             return node.StateImageIndex == 0;
         }
 
         // 指定したノードがチェック状態かどうかを返す。
         public bool IsCheckBoxChecked(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
             return node.StateImageIndex == 1;
         }
 
         // 指定したノードが不明状態かどうかを返す。
         public bool IsCheckBoxIndeterminate(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
             return node.StateImageIndex == 2;
         }
 
         // 指定したノードがチェック状態か不明状態かどうかを返す。
         public bool IsCheckBoxCheckedOrIndeterminate(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
             return node.StateImageIndex == 1 || node.StateImageIndex == 2;
         }
 
         public bool IsCheckBoxNone(TreeNode node)
         {
-            TreeView treeview = node.TreeView;
+            System.Windows.Forms.TreeView treeview = node.TreeView;
             // Any StateImageIndex outside 0 to 2, including the -1 default, means the node has no
             // checkbox. Every update routine skips such nodes.
             return !(node.StateImageIndex >= 0 && node.StateImageIndex <= 2);

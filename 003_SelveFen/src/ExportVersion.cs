@@ -16,7 +16,7 @@ namespace SelveFen
     /// </remarks>
     [Regeneration(RegenerationOption.Manual)]
     [Transaction(TransactionMode.Manual)]
-    [Journaling(JournalingMode.Upon)]
+    [Journaling(JournalingMode.UsingCommandData)]
     public class ExportVersion : IExternalCommand
     {
         /// <summary>

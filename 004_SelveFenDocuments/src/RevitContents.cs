@@ -50,7 +50,7 @@ namespace SelveFen.Documents
 
 
         protected int contentsID;
-        protected SelveFen.BunruiGroupNameDictionary bunruiGroupNameDictionary;
+        protected BunruiGroupNameDictionary bunruiGroupNameDictionary;
 
         public RevitContents()
         {
@@ -119,6 +119,16 @@ namespace SelveFen.Documents
             }
         }
 
+        /// <summary>
+        /// The parts with this ID, or null when there is none (the indexer by another name).
+        /// </summary>
+        public RevitParts GetParts( int partsID )
+        {
+            RevitParts parts = partsCollection[partsID];
+            GC.KeepAlive( this );
+            return parts;
+        }
+
         public int PartsCollectionCount{
             get{
                 int count = this.partsCollection.Count;
@@ -146,7 +156,7 @@ namespace SelveFen.Documents
             }
 
             int id = ContentsID;
-            temporaryFolder = temporaryFolder + "\\Documents\\" + id.ToString();
+            temporaryFolder = Path.Combine( temporaryFolder, "Documents", id.ToString() );
             if( !Directory.Exists( temporaryFolder ) ){
                 if( Directory.CreateDirectory( temporaryFolder ) == null ){
                     GC.KeepAlive( this );

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Collections;
 using System.IO;
@@ -280,6 +281,22 @@ namespace SelveFen.Documents
         }
 
         /// <summary>
+        /// Contentsを読込み順の位置で取得
+        /// Get Contents by its position in load order
+        /// </summary>
+        /// <param name="index">位置(0から)</param>
+        /// <returns>Contentsのインスタンス(範囲外はnull)</returns>
+        public RevitContents GetContents(int index)
+        {
+            if (index < 0 || index >= contentsDictionary.Count)
+            {
+                return null;
+            }
+
+            return contentsDictionary.Values.ElementAt(index);
+        }
+
+        /// <summary>
         /// 進捗ハンドラが非nullの場合に進捗イベントを送信する
         /// Send progress event when progress handler is non-null
         /// </summary>
@@ -532,7 +549,7 @@ namespace SelveFen.Documents
             {
                 // The header is written as a fixed file name directly in the save folder. The zip
                 // reader expects this name at the archive root.
-                xmlData.Save( saveFolder + "\\" + "Header.xml" );
+                xmlData.Save( Path.Combine( saveFolder, "Header.xml" ) );
             }
             catch (Exception)
             {
@@ -551,7 +568,7 @@ namespace SelveFen.Documents
 		/// <param name="version">バージョン</param>
         private void Save_Over_4_ProjectInformation(string saveFolder, RevitFileType fileType, UInt32 version)
         {
-            FileStream fileStream = new FileStream(saveFolder + "\\" + "ProjectInformation.dat", FileMode.Create, FileAccess.Write);
+            FileStream fileStream = new FileStream(Path.Combine(saveFolder, "ProjectInformation.dat"), FileMode.Create, FileAccess.Write);
             BinaryWriter writer = new BinaryWriter(fileStream);
 
             writer.Write(builtInCategoryOfIDs.Count);
@@ -613,7 +630,7 @@ namespace SelveFen.Documents
                 // from that folder's name.
                 string documentFolder = contents.GetDocumentFolder(saveFolder);
 
-                FileStream fileStream = new FileStream(documentFolder + "\\" + "Document.dat", FileMode.Create, FileAccess.Write);
+                FileStream fileStream = new FileStream(Path.Combine(documentFolder, "Document.dat"), FileMode.Create, FileAccess.Write);
                 BinaryWriter writer = new BinaryWriter(fileStream);
 
                 // All contents share one progress scale. The offset is the count of parts and
@@ -888,7 +905,7 @@ namespace SelveFen.Documents
         /// <param name="fileType">ファイルタイプ</param>
         private RevitFileLoadErrorNo Load_Over_4_Header(string loadFolder, RevitFileType fileType)
         {
-            XmlDocument xmlData = Xml.OpenXmlDocument(loadFolder + "\\" + "Header.xml");
+            XmlDocument xmlData = Xml.OpenXmlDocument(Path.Combine(loadFolder, "Header.xml"));
             if( xmlData == null )
             {
                 return RevitFileLoadErrorNo.InvalidHeader;
@@ -985,7 +1002,7 @@ namespace SelveFen.Documents
             FileStream fileStream = null;
             try
             {
-                fileStream = new FileStream(loadFolder + "\\" + "ProjectInformation.dat", FileMode.Open, FileAccess.Read);
+                fileStream = new FileStream(Path.Combine(loadFolder, "ProjectInformation.dat"), FileMode.Open, FileAccess.Read);
                 BinaryReader reader = new BinaryReader(fileStream);
 
                 int numOfbuiltInCategory = reader.ReadInt32();
@@ -1107,7 +1124,7 @@ namespace SelveFen.Documents
             }
             // Each subfolder of "Documents" is one contents. Its folder name is parsed as the
             // contents ID, and it must hold a Document.dat.
-            IEnumerable<string> docFolderenum = System.IO.Directory.EnumerateDirectories(loadFolder + "\\" + "Documents", "*", System.IO.SearchOption.TopDirectoryOnly);
+            IEnumerable<string> docFolderenum = System.IO.Directory.EnumerateDirectories(Path.Combine(loadFolder, "Documents"), "*", System.IO.SearchOption.TopDirectoryOnly);
 
             // The folders are collected first so that folders.Count can serve as the progress
             // total for every contents.
@@ -1123,7 +1140,7 @@ namespace SelveFen.Documents
                 FileStream fileStream = null;
                 try
                 {
-                    fileStream = new FileStream(docFolder + "\\" + "Document.dat", FileMode.Open, FileAccess.Read);
+                    fileStream = new FileStream(Path.Combine(docFolder, "Document.dat"), FileMode.Open, FileAccess.Read);
                     BinaryReader reader = new BinaryReader(fileStream);
 
                     // The contents ID comes only from the folder name, not from Document.dat.

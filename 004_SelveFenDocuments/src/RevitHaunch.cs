@@ -37,7 +37,17 @@ namespace SelveFen.Documents
             /// <summary>
             /// ドロップ. 
             /// </summary>
-            Drop = 0x02
+            Drop = 0x02,
+            /// <summary>
+            /// X (梁のエッジ名が読めないとき).
+            /// X (a beam whose edge name cannot be read).
+            /// </summary>
+            X = 0x03,
+            /// <summary>
+            /// Y (柱の始点側).
+            /// Y (start side of a column).
+            /// </summary>
+            Y = 0x04
         }
         #endregion
         #region "始点側のエッジ"

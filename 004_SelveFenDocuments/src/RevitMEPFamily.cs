@@ -641,8 +641,9 @@ namespace SelveFen.Documents
         //========================================
         // 巡回用
         //========================================
-        public virtual System.Collections.IEnumerator GetEnumerator()
+        public virtual IEnumerator<RevitConnector> GetEnumerator()
         { var x = Values.GetEnumerator(); GC.KeepAlive(this); return x; }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         //========================================
         // 接続口の追加

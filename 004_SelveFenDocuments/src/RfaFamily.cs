@@ -504,7 +504,7 @@ namespace SelveFen.Documents
         {
             // DWG symbols sit in a per-family subfolder named after the unique ID, with the type
             // name as the file name.
-            string fileName = temporaryFolder + "\\DwgSymbol-" + familyUniqueId + "\\" + typeName + ".dwg";
+            string fileName = Path.Combine(temporaryFolder, "DwgSymbol-" + familyUniqueId, typeName + ".dwg");
             GC.KeepAlive(this);
             return fileName;
         }
@@ -552,7 +552,7 @@ namespace SelveFen.Documents
         private RevitFileLoadErrorNo ReadHeader(string loadFolder)
         {
             // A missing or unparsable header is reported as an invalid header.
-            XmlDocument xmlDocument = Xml.OpenXmlDocument(loadFolder + "\\Header.xml");
+            XmlDocument xmlDocument = Xml.OpenXmlDocument(Path.Combine(loadFolder, "Header.xml"));
             if (xmlDocument == null) return RevitFileLoadErrorNo.InvalidHeader;
             XmlElement xmlRootElement = xmlDocument.DocumentElement;
             if (xmlRootElement == null) return RevitFileLoadErrorNo.InvalidHeader;
@@ -642,7 +642,7 @@ namespace SelveFen.Documents
                 int countWork = count;
                 // Names use a four-digit counter starting at 1, e.g. "Family0001(id).dat", which
                 // sorts correctly up to 9999 families.
-                family.Write(temporaryFolder + "\\Family" + countWork.ToString("0000") + "(" + family.FamilyUniqueId + ").dat", version);
+                family.Write(Path.Combine(temporaryFolder, "Family" + countWork.ToString("0000") + "(" + family.FamilyUniqueId + ").dat"), version);
                 count++;
             }
             // Entry names are written in UTF-8, which the reader decodes with the default code
@@ -723,7 +723,7 @@ namespace SelveFen.Documents
             }
             try
             {
-                xmlDocument.Save(saveFolder + "\\Header.xml");
+                xmlDocument.Save(Path.Combine(saveFolder, "Header.xml"));
             }
             catch (Exception)
             {
@@ -745,7 +745,7 @@ namespace SelveFen.Documents
             {
                 int countWork = count;
                 // Unlike Write, the counter starts at 0 and a space precedes the parenthesis.
-                family.Write(saveFolder + "\\Family" + countWork.ToString("0000") + " (" + family.FamilyUniqueId + ").dat", version);
+                family.Write(Path.Combine(saveFolder, "Family" + countWork.ToString("0000") + " (" + family.FamilyUniqueId + ").dat"), version);
                 count += 1;
             }
             GC.KeepAlive(this);

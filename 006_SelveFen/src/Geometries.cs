@@ -7,7 +7,11 @@ namespace SelveFen
     {
         Purpose,
         SubSet,
-        Parts
+        Parts,
+        // The names the document and import code use for the same three groups.
+        Usage = Purpose,
+        Division = SubSet,
+        MEPParts = Parts
     }
 }
 
@@ -34,6 +38,8 @@ namespace SelveFen.Geometries
         ShapeOfHType = 0x24,   // H 形断面
         ShapeOfOType = 0x25,   // O 形断面
         Ellipse = 0x26,   // 楕円
+        RegularPolygon = 0x27,   // 正多角形
+        Square = 0x28,   // 正方形
 
         /// <summary>
         /// Values sit in bands by high bits: 0x0_ for curves, 0x10 for text, 0x2_ for closed

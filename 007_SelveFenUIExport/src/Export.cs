@@ -2020,7 +2020,7 @@ namespace SelveFen.UI.Export
                         {
                             if (GetExportMEPElementTypes_IsSyrarioSleeveFamilySymbol(elementType) == false)
                             {
-                                var mapItem = ExportSettings.ExportFamilyMapping[ElementIdUtils.ToIntValue(elementType.Category.Id), elementType.FamilyName, elementType.Name];
+                                var mapItem = ExportSettings.ExportFamilyMapping[ElementIdUtils.ToIntValue(elementType.Category.Id), elementType.FamilyName, elementType.Name, SelveFen.Geometries.GeometryTypes.None];
                                 if (!((mapItem != null) && (mapItem.ElementType == SelveFen.Documents.ElementTypes.ExcludedFromPart)))
                                 {
                                     elements.Add(elementType.Id);

@@ -40,7 +40,7 @@ namespace SelveFen.UI.Export
 		private GroupBox categoryGroupBox;
 		private Button deselectionAllButton;
 		private Button selectionAllButton;
-		private TreeView categoryTreeView;
+		private System.Windows.Forms.TreeView categoryTreeView;
 		private FlatButton debugButton;
 		private CheckBox saveLinkCheckBox;
 		private CheckBox unjoinCheckBox;
@@ -63,7 +63,7 @@ namespace SelveFen.UI.Export
 			InitializeComponent();
 
 
-			LanguageText.SetupDefaultFont( this );
+			SelveFen.LanguageText.SetupDefaultFont( this );
 
 
 		    // 分类树形视图
@@ -445,7 +445,7 @@ namespace SelveFen.UI.Export
 			// Categories missing from this file keep the check from the select-all above. If the
 			// file is missing or unreadable, options stays empty and the tree stays fully
 			// selected.
-			string fileName = Application.GetInstallFilesDirectory() + @"\Settings.xml";
+			string fileName = System.IO.Path.Combine(Application.GetInstallFilesDirectory(), "Settings.xml");
 
 			XmlDocument xmlDocument = new XmlDocument();
 
@@ -679,7 +679,7 @@ namespace SelveFen.UI.Export
 			this.debugButton.DropDownButton = true;
 			this.debugButton.FlatStyle = false;
 			this.debugButton.Name = "debugButton";
-			this.debugButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.center;
+			this.debugButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Center;
 			this.debugButton.ButtonClick += new System.EventHandler(this.DebugButton_ButtonClick);
 			//
 			// unjoinCheckBox

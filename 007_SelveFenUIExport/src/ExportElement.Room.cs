@@ -97,16 +97,16 @@ namespace SelveFen.UI.Export
                     switch (location)
                     {
                         case Autodesk.Revit.DB.SpatialElementBoundaryLocation.Center:
-                            boundaryLocationValue = LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCenter");
+                            boundaryLocationValue = Properties.LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCenter");
                             break;
                         case Autodesk.Revit.DB.SpatialElementBoundaryLocation.CoreBoundary:
-                            boundaryLocationValue = boundaryLocationValue = LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCoreBoundary");
+                            boundaryLocationValue = boundaryLocationValue = Properties.LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCoreBoundary");
                             break;
                         case Autodesk.Revit.DB.SpatialElementBoundaryLocation.CoreCenter:
-                            boundaryLocationValue = LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCoreCenter");
+                            boundaryLocationValue = Properties.LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationCoreCenter");
                             break;
                         default:
-                            boundaryLocationValue = LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationFinish");
+                            boundaryLocationValue = Properties.LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationFinish");
                             break;
                     }
                     var groupTypeId = Autodesk.Revit.DB.GroupTypeId.Geometry;
@@ -114,7 +114,7 @@ namespace SelveFen.UI.Export
                     parameter.ParameterKey = "Parameter.SpatialElementBoundaryLocation";
                     parameter.BuiltInParameterGroup = RevitEnumUtils.FindBuiltInParameterGroup(groupTypeId);
                     parameter.Group = Autodesk.Revit.DB.LabelUtils.GetLabelForGroup(groupTypeId);
-                    parameter.Name = LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationName");
+                    parameter.Name = Properties.LanguageText.ResourceManager.GetString("ExportElementRoom.BoundaryLocationName");
                     parameter.Value = boundaryLocationValue;
                     this.revitRoom.Parameters.Add(parameter);
                 }

@@ -17,8 +17,8 @@ namespace SelveFen.UI.Export
 
         public override bool IsSupportProfile(Geometries.GeometryTypes profileType)
         {
-            return (GeometryTypes.RECTANGLE == profileType)
-                || (GeometryTypes.SHAPEOFHTYPE == profileType);
+            return (GeometryTypes.Rectangle == profileType)
+                || (GeometryTypes.ShapeOfHType == profileType);
         }
 
         public override DotCAD.Math.Point GetOriginalInstanceNormal()
@@ -229,13 +229,13 @@ namespace SelveFen.UI.Export
                     // Left (0) and right (3) move the beam by half the largest width, e.g. 200 mm
                     // wide gives −100 or +100. Other values are left as they are.
                     if (j == 0) // 左
-                        foreach (var structure
+                        foreach (RevitStructure structure
                             in revitElement.Structures)
                         {
                             structure.OffsetHorizontal(-widthMax * 0.5, this.mappingStructure);
                         }
                     else if (j == 3) // 右
-                        foreach (var structure
+                        foreach (RevitStructure structure
                             in revitElement.Structures)
                         {
                             structure.OffsetHorizontal(+widthMax * 0.5, this.mappingStructure);
@@ -255,13 +255,13 @@ namespace SelveFen.UI.Export
                     // For 600 mm that is 300 or 600, so the top edge becomes the origin. Value 0
                     // is left unchanged.
                     if (j == 1 || j == 2)
-                        foreach (var structure
+                        foreach (RevitStructure structure
                             in revitElement.Structures)
                         {
                             structure.OffsetVertical(+heightMax * 0.5, true);
                         }
                     else if (j == 3)
-                        foreach (var structure
+                        foreach (RevitStructure structure
                             in revitElement.Structures)
                         {
                             structure.OffsetVertical(+heightMax, true);

@@ -7,9 +7,9 @@ using DotCAD.Math;
 using SelveFen.Documents;
 using SelveFen.Elements;
 using SelveFen.Geometries;
-using SelveFen.Settings;
+// using SelveFen.Settings;  (no such namespace; nothing here uses it)
 using SelveFen.UI.Forms;
-using SelveFen.UI.Forms.ProgressForms;
+// using SelveFen.UI.Forms.ProgressForms;  (no such namespace; nothing here uses it)
 
 using System;
 using System.Collections.Generic;
@@ -552,7 +552,7 @@ namespace SelveFen.UI.Export
             FamilySymbol familySymbol = familyInstance.Symbol;
             if (familySymbol == null || familySymbol.Category == null) return false;
 
-            ExportFamilyMapping.Item item = ExportSettings.ExportFamilyMapping[familySymbol.Category.Id.ToIntValue(), familySymbol.FamilyName, familyInstance.Name, GeometryTypes.Unknown];
+            ExportFamilyMapping.Item item = ExportSettings.ExportFamilyMapping[familySymbol.Category.Id.ToIntValue(), familySymbol.FamilyName, familyInstance.Name, GeometryTypes.None];
             if (item == null) return false;
             // Mappings to columns or beams are rejected so those families are not exported as
             // fixtures.

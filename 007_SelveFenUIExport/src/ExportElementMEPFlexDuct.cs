@@ -4,7 +4,7 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Structural;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Events;

@@ -4,7 +4,7 @@ using System.IO;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Structural;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
@@ -15,6 +15,7 @@ using Point = DotCAD.Math.Point;
 using SelveFen.Documents;
 using SelveFen.Elements;
 using SelveFen.Geometries;
+using Line = Autodesk.Revit.DB.Line;
 
 namespace SelveFen.UI.Export {
     /// <summary>書き出しを行う経路情報の要素クラスです。</summary>

@@ -6,7 +6,7 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Structural;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
 using DotCAD.Math;
@@ -14,6 +14,9 @@ using Point = DotCAD.Math.Point;
 using SelveFen.Documents;
 using SelveFen.Elements;
 using SelveFen.Geometries;
+using Line = Autodesk.Revit.DB.Line;
+using Arc = Autodesk.Revit.DB.Arc;
+using Ellipse = Autodesk.Revit.DB.Ellipse;
 
 namespace SelveFen.UI.Export {
     /// <summary>書き出しを行うパーツの要素クラスです。</summary>
@@ -225,7 +228,7 @@ namespace SelveFen.UI.Export {
                 }
             }
 
-            ParameterSet parameterSet = instance.Symbol.GetOrderedParameters();
+            IList<Parameter> parameterSet = instance.Symbol.GetOrderedParameters();
             foreach(Parameter parameter in parameterSet) {
                 if(parameter.Definition == null) continue;
 

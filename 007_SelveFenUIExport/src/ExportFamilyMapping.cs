@@ -45,6 +45,11 @@ namespace SelveFen.UI.Export
 			SleeveSizeW            	= 0x0015,
 			SleeveSizeH            	= 0x0016,
 
+			FixedSetBackOfStartS    = 0x0017,
+			FixedSetBackOfStartE    = 0x0018,
+			FixedSetBackOfEndS      = 0x0019,
+			FixedSetBackOfEndE      = 0x001A,
+
 			OffsetOfHorizontal      = 0x2000, 
 			OffsetOfVertical        = 0x2001, 
 

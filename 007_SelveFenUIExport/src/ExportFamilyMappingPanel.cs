@@ -489,7 +489,7 @@ namespace SelveFen.UI.Export
               // The type name "<default>" is not shown. Family "F" with type "T" reads "F [T]".
               if (item.TypeName != "<default>") text += " [" + item.TypeName + "]";
               if (item is ExportFamilyMapping.ItemOfStick) {
-                if ((item as ExportFamilyMapping.ItemOfStick).SweepType == Geometries.GeometryTypes.Solid) text += " " + Properties.LanguageText.ResourceManager.GetString("ExportFamilyMappingPanel.SweepTypeName01");
+                if ((item as ExportFamilyMapping.ItemOfStick).SweepType == Geometries.GeometryTypes.Arc) text += " " + Properties.LanguageText.ResourceManager.GetString("ExportFamilyMappingPanel.SweepTypeName01");
               }
 
               rec.X += this.expendButtonWidth;

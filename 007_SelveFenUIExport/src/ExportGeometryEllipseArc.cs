@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using DotCAD.Math;
 using SelveFen;
 using SelveFen.Geometries;
+using Ellipse = Autodesk.Revit.DB.Ellipse;
 
 namespace SelveFen.UI.Export
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using DotCAD.Math;
 using SelveFen;
 using SelveFen.Geometries;
+using Arc = Autodesk.Revit.DB.Arc;
 
 namespace SelveFen.UI.Export
 {

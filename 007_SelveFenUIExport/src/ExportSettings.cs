@@ -481,7 +481,7 @@ public class ExportSettings
         // Without a per-user file, the Settings.xml shipped in the install directory is used.
         if (!File.Exists(fileName))
         {
-            fileName = SelveFen.Application.GetInstallFilesDirectory() + "\\Settings.xml";
+            fileName = Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "Settings.xml");
         }
         XmlDocument xmlDocument = new XmlDocument();
         try
@@ -515,7 +515,7 @@ public class ExportSettings
         // result is not checked.
         if (!ExportSettings.ExportFamilyMapping.OpenXMLFile(SelveFen.Application.GetMappingFileName()))
         {
-            ExportSettings.ExportFamilyMapping.OpenXMLFile(SelveFen.Application.GetInstallFilesDirectory() + "\\Mapping.xml");
+            ExportSettings.ExportFamilyMapping.OpenXMLFile(Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "Mapping.xml"));
         }
         return true;
     }

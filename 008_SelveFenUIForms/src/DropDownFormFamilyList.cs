@@ -1,3 +1,5 @@
+using SelveFen.Forms;
+
 namespace SelveFen.UI.Forms
 {
     /// <summary>

@@ -1,3 +1,5 @@
+using SelveFen.Forms;
+
 namespace SelveFen.UI.Forms
 {
     partial class DropDownFormMEPCurveTypeList
@@ -31,7 +33,7 @@ namespace SelveFen.UI.Forms
         /// </summary>
         private void InitializeComponent()
         {
-            this.dataGridView = new SelveFen.UI.Forms.GroupingDataGridView();
+            this.dataGridView = new SelveFen.Forms.GroupingDataGridView();
             this.columnName = new System.Windows.Forms.DataGridViewTextBoxColumn();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).BeginInit();
             this.SuspendLayout();

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using DotCAD.Math;
+using SelveFen.Forms;
+using ControlPaint = SelveFen.Forms.ControlPaint;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.UI.Forms
 {

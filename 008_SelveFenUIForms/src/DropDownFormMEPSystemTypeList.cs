@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using DotCAD.Math;
+using SelveFen.Forms;
+using ControlPaint = SelveFen.Forms.ControlPaint;
 
 namespace SelveFen.UI.Forms
 {

@@ -10,7 +10,7 @@ namespace SelveFen.Geometries
 	/// </summary>
 	public class RevitFilledRegion : RevitSolid
 	{
-		private List<RevitLoop> profiles;
+		private List<RevitLoop> profiles = new List<RevitLoop>();
 		private bool filled;
 		public List<RevitLoop> Profiles
 		{

@@ -11,7 +11,7 @@ namespace SelveFen.Geometries
 	public class RevitPolyface : RevitLoop
 	{
 
-		private Polyface shape;
+		private Polyface shape = new Polyface();
 
 		public Polyface Shape
 		{

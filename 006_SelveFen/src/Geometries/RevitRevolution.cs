@@ -11,7 +11,7 @@ namespace SelveFen.Geometries
 	/// </summary>
 	public class RevitRevolution : RevitSolid
 	{
-		private List<RevitLoop> profiles;
+		private List<RevitLoop> profiles = new List<RevitLoop>();
 		public List<RevitLoop> Profiles
 		{
 			get { return profiles; }

@@ -223,9 +223,8 @@ namespace SelveFen.Geometries
 			}
 			// 値のコピー
 			RevitShapeOfHType shape = (RevitShapeOfHType)source;
-			// This assigns the shape reference rather than copying its values, so the source and
-			// this object share one shape and a Move or Rotate on either changes both.
-			Shape = shape.Shape;
+			// The values are copied, so a Move or Rotate on either object leaves the other as it is.
+			Shape = new ShapeOfHType { BasePoint = shape.Shape.BasePoint, Normal = shape.Shape.Normal, Vector = shape.Shape.Vector, Width = shape.Shape.Width, Height = shape.Shape.Height, FlangeWidth = shape.Shape.FlangeWidth, FlangeHeight = shape.Shape.FlangeHeight };
 		}
 
 		/// <summary>

@@ -246,9 +246,8 @@ namespace SelveFen.Geometries
 			}
 			// 値のコピー
 			RevitShapeOfOType shape = (RevitShapeOfOType)source;
-			// This assigns the shape reference rather than copying values, so the clone and the
-			// source share one shape object.
-			Shape = shape.Shape;
+			// The values are copied, so the clone and the source do not share one shape object.
+			Shape = new ShapeOfOType { BasePoint = shape.Shape.BasePoint, Normal = shape.Shape.Normal, Vector = shape.Shape.Vector, Width = shape.Shape.Width, Height = shape.Shape.Height, FlangeThickness = shape.Shape.FlangeThickness };
 		}
 
 		/// <summary>

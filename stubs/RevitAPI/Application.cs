@@ -1,0 +1,261 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public enum LanguageType { Unknown = -1, English_USA = 0, German = 1, Spanish = 2, French = 3, Italian = 4, Dutch = 5, Chinese_Simplified = 6, Chinese_Traditional = 7, Japanese = 8, Korean = 9, Russian = 10, Czech = 11, Polish = 12, Hungarian = 13, Brazilian_Portuguese = 14, English_GB = 15 }
+
+    public enum ProductType { Unknown = 0, Revit = 1, MEP = 2, Architecture = 3, Structure = 4, LT = 5 }
+
+    /// <summary>The session: open documents, version, events, shared parameter file.</summary>
+    public partial class Application : IDisposable
+    {
+        internal readonly DocumentSet documents = new DocumentSet();
+        internal UI.UIApplication uiApplication;
+        private readonly Creation.Application create = new Creation.Application();
+
+        public Application() { }
+
+        public Creation.Application Create { get { return this.create; } }
+        public DocumentSet Documents { get { return this.documents; } }
+        public string VersionNumber { get { return "2025"; } }
+        public string VersionName { get { return "Stand-in Revit 2025"; } }
+        public string VersionBuild { get { return "25.0.0.0"; } }
+        public string SubVersionNumber { get { return "2025.0"; } }
+        public ProductType Product { get { return ProductType.Revit; } }
+        public LanguageType Language { get; set; } = LanguageType.English_USA;
+        public string Username { get { return Environment.UserName; } }
+        public bool IsViewerModeActive { get { return false; } }
+        public string SharedParametersFilename { get; set; } = string.Empty;
+        public string FamilyTemplatePath { get; set; } = string.Empty;
+        public double ShortCurveTolerance { get { return 1.0 / 256; } }
+        public double VertexTolerance { get { return 1.0 / 1024; } }
+
+        public event EventHandler<DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+        internal void RaiseFailuresProcessing(DB.Events.FailuresProcessingEventArgs args) { this.FailuresProcessing?.Invoke(this, args); }
+
+        public Document OpenDocumentFile(string fileName)
+        {
+            if (!File.Exists(fileName)) throw new Exceptions.FileNotFoundException("The file does not exist: " + fileName);
+            var open = this.documents.Cast<Document>().FirstOrDefault(d => string.Equals(d.PathName, Path.GetFullPath(fileName), StringComparison.OrdinalIgnoreCase));
+            if (open != null) return open;
+            return ModelFile.Read(this, fileName);
+        }
+        public Document OpenDocumentFile(ModelPath modelPath, OpenOptions openOptions)
+        {
+            var path = ModelPathUtils.ConvertModelPathToUserVisiblePath(modelPath);
+            if (!File.Exists(path)) throw new Exceptions.FileNotFoundException("The file does not exist: " + path);
+            return ModelFile.Read(this, path);
+        }
+
+        public Document NewProjectDocument(UnitSystem unitSystem) { return new Document(this, false); }
+        public Document NewProjectDocument(string templateFileName)
+        {
+            if (string.IsNullOrEmpty(templateFileName) || !File.Exists(templateFileName)) return new Document(this, false);
+            var doc = ModelFile.Read(this, templateFileName);
+            doc.PathName = string.Empty;
+            return doc;
+        }
+        /// <summary>A family document from a family template file (a model file; its category and elements are kept).</summary>
+        public Document NewFamilyDocument(string templateFileName)
+        {
+            if (!File.Exists(templateFileName)) throw new Exceptions.FileNotFoundException("The template does not exist: " + templateFileName);
+            var doc = ModelFile.Read(this, templateFileName);
+            doc.IsFamilyDocument = true;
+            doc.PathName = string.Empty;
+            if (doc.OwnerFamily == null) doc.AddNew(new Family { isOwnerFamily = true, name = Path.GetFileNameWithoutExtension(templateFileName), category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) });
+            return doc;
+        }
+
+        /// <summary>The shared parameter file named by SharedParametersFilename (a plain tab-separated text file).</summary>
+        public DefinitionFile OpenSharedParameterFile()
+        {
+            if (string.IsNullOrEmpty(this.SharedParametersFilename) || !File.Exists(this.SharedParametersFilename)) return null;
+            return new DefinitionFile(this.SharedParametersFilename);
+        }
+
+        public void Dispose() { }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A shared parameter file: groups of definitions, written back on every change.</summary>
+    public partial class DefinitionFile : APIObject
+    {
+        internal readonly string path;
+        internal DefinitionFile(string path)
+        {
+            this.path = path;
+            this.Groups = new DefinitionGroups(this);
+            foreach (var line in File.ReadAllLines(path))
+            {
+                var f = line.Split('\t');
+                if (f.Length >= 3 && f[0] == "GROUP") this.Groups.Add(new DefinitionGroup(this, f[2]));
+            }
+            foreach (var line in File.ReadAllLines(path))
+            {
+                var f = line.Split('\t');
+                if (f.Length >= 6 && f[0] == "PARAM")
+                {
+                    var group = this.Groups.Cast<DefinitionGroup>().ElementAtOrDefault(int.Parse(f[5]) - 1);
+                    group?.Definitions.Add(new ExternalDefinition(f[2], new ForgeTypeId(f[3]), Guid.Parse(f[1])) { OwnerGroup = group });
+                }
+            }
+        }
+        public DefinitionGroups Groups { get; }
+        public string Filename { get { return this.path; } }
+
+        internal void Write()
+        {
+            var lines = new List<string> { "*META\tVERSION\tMINVERSION", "META\t2\t1", "*GROUP\tID\tNAME" };
+            var groups = this.Groups.Cast<DefinitionGroup>().ToList();
+            for (int i = 0; i < groups.Count; i++) lines.Add("GROUP\t" + (i + 1) + "\t" + groups[i].Name);
+            lines.Add("*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP");
+            for (int i = 0; i < groups.Count; i++)
+                foreach (ExternalDefinition d in groups[i].Definitions) lines.Add("PARAM\t" + d.GUID + "\t" + d.Name + "\t" + d.GetDataType().TypeId + "\t\t" + (i + 1));
+            File.WriteAllLines(this.path, lines);
+        }
+    }
+
+    public partial class DefinitionGroups : APIObject, System.Collections.IEnumerable
+    {
+        private readonly DefinitionFile file;
+        private readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
+        internal DefinitionGroups(DefinitionFile file) { this.file = file; }
+        internal void Add(DefinitionGroup g) { this.items.Add(g); }
+        public int Size { get { return this.items.Count; } }
+        public bool IsEmpty { get { return this.items.Count == 0; } }
+        public DefinitionGroup Create(string name)
+        {
+            if (this.items.Any(g => g.Name == name)) throw new Exceptions.ArgumentException("The group exists.");
+            var g = new DefinitionGroup(this.file, name);
+            this.items.Add(g);
+            this.file.Write();
+            return g;
+        }
+        public DefinitionGroup get_Item(string name) { return this.items.FirstOrDefault(g => g.Name == name); }
+        public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+    }
+
+    public partial class DefinitionGroup : APIObject
+    {
+        internal DefinitionGroup(DefinitionFile file, string name) { this.Name = name; this.Definitions = new Definitions(file, this); }
+        public string Name { get; }
+        public Definitions Definitions { get; }
+    }
+
+    public partial class Definitions : APIObject, System.Collections.IEnumerable
+    {
+        private readonly DefinitionFile file; private readonly DefinitionGroup group;
+        private readonly List<Definition> items = new List<Definition>();
+        internal Definitions(DefinitionFile file, DefinitionGroup group) { this.file = file; this.group = group; }
+        internal void Add(Definition d) { this.items.Add(d); }
+        public int Size { get { return this.items.Count; } }
+        public bool IsEmpty { get { return this.items.Count == 0; } }
+        public Definition Create(ExternalDefinitionCreationOptions options)
+        {
+            if (this.items.Any(d => d.Name == options.Name)) throw new Exceptions.ArgumentException("The definition exists.");
+            var d = new ExternalDefinition(options.Name, options.GetDataType(), options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID) { OwnerGroup = this.group, Description = options.Description, Visible = options.Visible };
+            this.items.Add(d);
+            this.file.Write();
+            return d;
+        }
+        public Definition get_Item(string name) { return this.items.FirstOrDefault(d => d.Name == name); }
+        public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+    }
+
+    public partial class ExternalDefinition
+    {
+        public DefinitionGroup OwnerGroup { get; internal set; }
+    }
+
+    public partial class ExternalDefinitionCreationOptions : APIObject
+    {
+        private readonly ForgeTypeId spec;
+        public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { this.Name = name; this.spec = dataType; }
+        public string Name { get; set; }
+        public Guid GUID { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool UserModifiable { get; set; } = true;
+        public string Description { get; set; } = string.Empty;
+        public ForgeTypeId GetDataType() { return this.spec; }
+    }
+
+    public partial class Binding : APIObject { }
+    public partial class ElementBinding : Binding
+    {
+        internal ElementBinding(CategorySet categories) { this.Categories = categories; }
+        public CategorySet Categories { get; set; }
+    }
+    public partial class InstanceBinding : ElementBinding { public InstanceBinding(CategorySet categories) : base(categories) { } }
+    public partial class TypeBinding : ElementBinding { public TypeBinding(CategorySet categories) : base(categories) { } }
+
+    /// <summary>Project parameters: a bound definition adds the parameter to the elements (or types) of its categories.</summary>
+    public partial class BindingMap : APIObject
+    {
+        private readonly Document document;
+        internal readonly List<Tuple<Definition, ElementBinding, ForgeTypeId>> bindings = new List<Tuple<Definition, ElementBinding, ForgeTypeId>>();
+        internal BindingMap(Document document) { this.document = document; }
+        public int Size { get { return this.bindings.Count; } }
+        public bool Contains(Definition key) { return this.bindings.Any(b => b.Item1.Name == key.Name); }
+        public Binding get_Item(Definition key) { return this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name)?.Item2; }
+        public bool Insert(Definition key, Binding item) { return this.Insert(key, item, GroupTypeId.Data); }
+        public bool Insert(Definition key, Binding item, ForgeTypeId parameterGroup)
+        {
+            if (this.Contains(key)) return false;
+            var entry = Tuple.Create(key, (ElementBinding)item, parameterGroup);
+            this.bindings.Add(entry);
+            this.document.RecordUndo(() => this.bindings.Remove(entry));
+            this.Apply(entry);
+            return true;
+        }
+        public bool ReInsert(Definition key, Binding item) { return this.ReInsert(key, item, GroupTypeId.Data); }
+        public bool ReInsert(Definition key, Binding item, ForgeTypeId parameterGroup)
+        {
+            var old = this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name);
+            if (old == null) return false;
+            int index = this.bindings.IndexOf(old);
+            var entry = Tuple.Create(key, (ElementBinding)item, parameterGroup);
+            this.bindings[index] = entry;
+            this.document.RecordUndo(() => this.bindings[index] = old);
+            this.Apply(entry);
+            return true;
+        }
+        public bool Remove(Definition key)
+        {
+            var old = this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name);
+            if (old == null) return false;
+            this.bindings.Remove(old);
+            this.document.RecordUndo(() => this.bindings.Add(old));
+            return true;
+        }
+
+        internal void Apply(Tuple<Definition, ElementBinding, ForgeTypeId> entry)
+        {
+            // a bound shared parameter has its parameter element in the document
+            if (entry.Item1 is ExternalDefinition external && SharedParameterElement.Lookup(this.document, external.GUID) == null)
+                this.document.AddNew(new SharedParameterElement { guid = external.GUID, name = external.Name, definition = external });
+            var categories = entry.Item2.Categories.Cast<Category>().Select(c => c.Id).ToList();
+            bool instance = entry.Item2 is InstanceBinding;
+            var spec = entry.Item1.GetDataType();
+            var storage = spec == SpecTypeId.String.Text || spec == SpecTypeId.String.Url ? StorageType.String : spec == SpecTypeId.Boolean.YesNo || spec == SpecTypeId.Int ? StorageType.Integer : StorageType.Double;
+            var guid = (entry.Item1 as ExternalDefinition)?.GUID ?? Guid.Empty;
+            foreach (var e in this.document.AllElements().ToList())
+            {
+                if (e.Category == null || !categories.Contains(e.Category.Id) || (e is ElementType) == instance) continue;
+                if (e.LookupParameter(entry.Item1.Name) == null) e.AddParameter(entry.Item1.Name, BuiltInParameter.INVALID, storage, null, spec, GroupTypeId.ToGroup(entry.Item3), false, guid);
+            }
+        }
+    }
+
+    public partial class Document
+    {
+        private BindingMap parameterBindings;
+        public BindingMap ParameterBindings { get { return this.parameterBindings ?? (this.parameterBindings = new BindingMap(this)); } }
+    }
+}

@@ -1,0 +1,137 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    public enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
+
+    /// <summary>A schema of named fields (held for the session).</summary>
+    public partial class Schema : IDisposable
+    {
+        private static readonly Dictionary<Guid, Schema> registry = new Dictionary<Guid, Schema>();
+        internal readonly List<Field> fields = new List<Field>();
+        internal Schema(Guid guid, string name) { this.GUID = guid; this.SchemaName = name; }
+
+        public Guid GUID { get; }
+        public string SchemaName { get; }
+        public string Documentation { get; internal set; } = string.Empty;
+        public string VendorId { get; internal set; } = string.Empty;
+        public AccessLevel ReadAccessLevel { get; internal set; } = AccessLevel.Public;
+        public AccessLevel WriteAccessLevel { get; internal set; } = AccessLevel.Public;
+        public bool IsValidObject { get { return true; } }
+        public Field GetField(string fieldName) { return this.fields.FirstOrDefault(f => f.FieldName == fieldName); }
+        public IList<Field> ListFields() { return this.fields.ToList(); }
+        public bool ReadAccessGranted() { return true; }
+        public bool WriteAccessGranted() { return true; }
+
+        public static Schema Lookup(Guid guid) { return registry.TryGetValue(guid, out var s) ? s : null; }
+        public static IList<Schema> ListSchemas() { return registry.Values.ToList(); }
+        internal static void Register(Schema schema) { registry[schema.GUID] = schema; }
+        public void Dispose() { }
+    }
+
+    public partial class SchemaBuilder : IDisposable
+    {
+        private readonly Guid guid;
+        private string name = string.Empty;
+        private string documentation = string.Empty;
+        private string vendorId = string.Empty;
+        private AccessLevel read = AccessLevel.Public, write = AccessLevel.Public;
+        private readonly List<FieldBuilder> fields = new List<FieldBuilder>();
+        private bool finished;
+
+        public SchemaBuilder(Guid guid)
+        {
+            if (Schema.Lookup(guid) != null) throw new Exceptions.ArgumentException("A schema with this GUID already exists.");
+            this.guid = guid;
+        }
+        public SchemaBuilder SetSchemaName(string schemaName)
+        {
+            if (string.IsNullOrEmpty(schemaName) || !char.IsLetter(schemaName[0]) || !schemaName.All(c => char.IsLetterOrDigit(c) || c == '_')) throw new Exceptions.ArgumentException("The schema name is not valid.");
+            this.name = schemaName; return this;
+        }
+        public SchemaBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
+        public SchemaBuilder SetVendorId(string vendorId) { this.vendorId = vendorId; return this; }
+        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { this.read = level; return this; }
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { this.write = level; return this; }
+        public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
+        {
+            if (this.fields.Any(f => f.name == fieldName)) throw new Exceptions.ArgumentException("The field already exists.");
+            var builder = new FieldBuilder(fieldName, fieldType);
+            this.fields.Add(builder);
+            return builder;
+        }
+        public bool Ready() { return !this.finished && this.name.Length > 0; }
+        public Schema Finish()
+        {
+            if (!this.Ready()) throw new Exceptions.InvalidOperationException("The schema has no name or is finished.");
+            var schema = new Schema(this.guid, this.name) { Documentation = this.documentation, VendorId = this.vendorId, ReadAccessLevel = this.read, WriteAccessLevel = this.write };
+            foreach (var f in this.fields) schema.fields.Add(new Field(schema, f.name, f.type, f.documentation));
+            Schema.Register(schema);
+            this.finished = true;
+            return schema;
+        }
+        public void Dispose() { }
+    }
+
+    public partial class FieldBuilder : IDisposable
+    {
+        internal readonly string name; internal readonly Type type; internal string documentation = string.Empty;
+        internal FieldBuilder(string name, Type type) { this.name = name; this.type = type; }
+        public FieldBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
+        public FieldBuilder SetSpec(ForgeTypeId specTypeId) { return this; }
+        public void Dispose() { }
+    }
+
+    public partial class Field : IDisposable
+    {
+        internal Field(Schema schema, string name, Type type, string documentation) { this.Schema = schema; this.FieldName = name; this.ValueType = type; this.Documentation = documentation; }
+        public Schema Schema { get; }
+        public string FieldName { get; }
+        public Type ValueType { get; }
+        public string Documentation { get; }
+        public void Dispose() { }
+    }
+
+    /// <summary>Values of a schema's fields, stored on an element by SetEntity.</summary>
+    public partial class Entity : IDisposable
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public Entity() { }
+        public Entity(Schema schema) { this.Schema = schema; }
+        public Entity(Guid guid) { this.Schema = Schema.Lookup(guid); }
+        public Schema Schema { get; }
+        public Guid SchemaGUID { get { return this.Schema?.GUID ?? Guid.Empty; } }
+        public bool IsValid() { return this.Schema != null; }
+        public bool IsValidObject { get { return true; } }
+
+        public FieldType Get<FieldType>(string fieldName) { return this.Get<FieldType>(this.FieldOf(fieldName)); }
+        public FieldType Get<FieldType>(Field field)
+        {
+            if (field.ValueType != typeof(FieldType)) throw new Exceptions.ArgumentException("The field is of another type.");
+            return this.values.TryGetValue(field.FieldName, out var v) ? (FieldType)v : default(FieldType);
+        }
+        public FieldType Get<FieldType>(string fieldName, ForgeTypeId unitTypeId) { return this.Get<FieldType>(fieldName); }
+        public void Set<FieldType>(string fieldName, FieldType value) { this.Set(this.FieldOf(fieldName), value); }
+        public void Set<FieldType>(Field field, FieldType value)
+        {
+            if (field.ValueType != typeof(FieldType)) throw new Exceptions.ArgumentException("The field is of another type.");
+            this.values[field.FieldName] = value;
+        }
+        public void Set<FieldType>(string fieldName, FieldType value, ForgeTypeId unitTypeId) { this.Set(fieldName, value); }
+        public void Clear(string fieldName) { this.values.Remove(fieldName); }
+
+        private Field FieldOf(string fieldName)
+        {
+            if (this.Schema == null) throw new Exceptions.InvalidOperationException("The entity is not valid.");
+            return this.Schema.GetField(fieldName) ?? throw new Exceptions.ArgumentException("The schema has no field " + fieldName + ".");
+        }
+
+        internal Entity Copy() { var e = new Entity(this.Schema); foreach (var p in this.values) e.values[p.Key] = p.Value; return e; }
+        internal IEnumerable<KeyValuePair<string, object>> Values { get { return this.values; } }
+        internal void SetRaw(string fieldName, object value) { this.values[fieldName] = value; }
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,479 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A family loaded into a project (or the own family of a family document).</summary>
+    public partial class Family : Element
+    {
+        internal bool isOwnerFamily;
+        internal bool isInPlace;
+        internal FamilyPlacementType placementType = FamilyPlacementType.OneLevelBased;
+        /// <summary>The family document's model text, kept for EditFamily.</summary>
+        internal string familyXml;
+        internal Family() { }
+
+        public ElementId FamilyCategoryId { get { return this.category?.Id ?? ElementId.InvalidElementId; } }
+        public Category FamilyCategory
+        {
+            get { return this.category; }
+            set { var old = this.category; this.document?.RecordUndo(() => this.category = old); this.category = value; }
+        }
+        public override Category Category { get { return this.isOwnerFamily ? this.category : null; } }
+        public FamilyPlacementType FamilyPlacementType { get { return this.placementType; } }
+        public bool IsEditable { get { return !this.isInPlace || this.familyXml != null; } }
+        public bool IsInPlace { get { return this.isInPlace; } }
+        public bool IsUserCreated { get { return true; } }
+        public bool IsParametric { get { return true; } }
+        public bool IsOwnerFamily { get { return this.isOwnerFamily; } }
+        public ISet<ElementId> GetFamilySymbolIds()
+        {
+            return new HashSet<ElementId>(this.document.AllElements().OfType<FamilySymbol>().Where(s => s.familyId == this.id).Select(s => s.Id));
+        }
+        /// <summary>Values a family-type parameter can take: the symbols of the family's own category.</summary>
+        public ISet<ElementId> GetFamilyTypeParameterValues(ElementId parameterId)
+        {
+            return new HashSet<ElementId>(this.document.AllElements().OfType<FamilySymbol>().Where(s => s.Category != null && this.category != null && s.Category.Id == this.category.Id).Select(s => s.Id));
+        }
+        internal override bool DependsOn(ElementId other) { return false; }
+    }
+
+    /// <summary>A type of a family.</summary>
+    public partial class FamilySymbol : InsertableObject
+    {
+        internal ElementId familyId = ElementId.InvalidElementId;
+        internal bool isActive = true;
+        /// <summary>Connectors the symbol's family defines (family coordinates).</summary>
+        internal List<ConnectorDefinition> connectorDefinitions = new List<ConnectorDefinition>();
+        internal FamilySymbol() { }
+
+        public Family Family { get { return this.document?.GetElement(this.familyId) as Family; } }
+        public override string FamilyName { get { return this.Family?.Name ?? this.familyName; } }
+        public bool IsActive { get { return this.isActive; } }
+        public void Activate() { var old = this.isActive; this.document?.RecordUndo(() => this.isActive = old); this.isActive = true; }
+        public ElementId GetThermalProperties() { return ElementId.InvalidElementId; }
+        internal override bool DependsOn(ElementId other) { return other == this.familyId; }
+        public override ElementType Duplicate(string name)
+        {
+            if (this.document.AllElements().OfType<FamilySymbol>().Any(s => s.familyId == this.familyId && s.Name == name)) throw new Exceptions.ArgumentException("The name is already in use.");
+            return base.Duplicate(name);
+        }
+    }
+
+    /// <summary>A connector of a family as its symbol carries it.</summary>
+    internal sealed class ConnectorDefinition
+    {
+        public XYZ Origin = XYZ.Zero;
+        public XYZ Direction = XYZ.BasisZ;
+        public XYZ XDirection = XYZ.BasisX;
+        public Domain Domain = Domain.DomainHvac;
+        public ConnectorProfileType Shape = ConnectorProfileType.Round;
+        public double Radius, Width, Height;
+        public FlowDirectionType Flow = FlowDirectionType.Bidirectional;
+        public MEPSystemClassification Classification = MEPSystemClassification.UndefinedSystemClassification;
+        public ConnectorDefinition Copy() { return (ConnectorDefinition)this.MemberwiseClone(); }
+    }
+
+    /// <summary>Placed elements with a transform.</summary>
+    public partial class Instance : Element
+    {
+        internal Instance() { }
+        public virtual Transform GetTransform() { return Transform.Identity; }
+        public Transform GetTotalTransform() { return this.GetTransform(); }
+    }
+
+    /// <summary>A placed family symbol.</summary>
+    public partial class FamilyInstance : Instance
+    {
+        internal ElementId hostId = ElementId.InvalidElementId;
+        internal ElementId superComponentId = ElementId.InvalidElementId;
+        internal ElementId roomId = ElementId.InvalidElementId;
+        internal XYZ handOrientation = XYZ.BasisX;
+        internal XYZ facingOrientation = XYZ.BasisY;
+        internal XYZ upOrientation = XYZ.BasisZ;
+        internal bool mirrored, handFlipped, facingFlipped, isSlantedColumn;
+        internal Structure.StructuralType structuralType = Structure.StructuralType.NonStructural;
+        internal FamilyInstance() { }
+
+        public FamilySymbol Symbol
+        {
+            get { return this.document?.GetElement(this.typeId) as FamilySymbol; }
+            set { this.ChangeTypeId(value.Id); this.BuildConnectors(); }
+        }
+        public Element Host { get { return this.document?.GetElement(this.hostId); } }
+        public Element SuperComponent { get { return this.document?.GetElement(this.superComponentId); } }
+        public ICollection<ElementId> GetSubComponentIds()
+        {
+            return this.document.AllElements().OfType<FamilyInstance>().Where(f => f.superComponentId == this.id).Select(f => f.Id).ToList();
+        }
+        public MEPModel MEPModel { get { return new MEPModel(this); } }
+        public bool Mirrored { get { return this.mirrored ^ this.handFlipped ^ this.facingFlipped; } }
+        public bool HandFlipped { get { return this.handFlipped; } }
+        public bool FacingFlipped { get { return this.facingFlipped; } }
+        public bool CanFlipHand { get { return true; } }
+        public bool CanFlipFacing { get { return true; } }
+        public bool CanRotate { get { return this.location is LocationPoint; } }
+        public bool IsSlantedColumn { get { return this.isSlantedColumn; } }
+        public XYZ HandOrientation { get { return this.handOrientation; } }
+        public XYZ FacingOrientation { get { return this.facingOrientation; } }
+        public Structure.StructuralType StructuralType { get { return this.structuralType; } }
+        public Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
+        public Architecture.Room Room { get { return this.document?.GetElement(this.roomId) as Architecture.Room; } }
+        public bool flipHand() { this.Flip(true); return true; }
+        public bool flipFacing() { this.Flip(false); return true; }
+
+        private void Flip(bool hand)
+        {
+            var h = this.handOrientation; var f = this.facingOrientation; var hf = this.handFlipped; var ff = this.facingFlipped;
+            this.document?.RecordUndo(() => { this.handOrientation = h; this.facingOrientation = f; this.handFlipped = hf; this.facingFlipped = ff; this.BuildConnectors(); });
+            if (hand) { this.handOrientation = -h; this.handFlipped = !hf; }
+            else { this.facingOrientation = -f; this.facingFlipped = !ff; }
+            this.BuildConnectors();
+        }
+
+        internal void RotateBasis(Transform rotation)
+        {
+            var h = this.handOrientation; var f = this.facingOrientation; var u = this.upOrientation;
+            this.document?.RecordUndo(() => { this.handOrientation = h; this.facingOrientation = f; this.upOrientation = u; });
+            this.handOrientation = rotation.OfVector(h); this.facingOrientation = rotation.OfVector(f); this.upOrientation = rotation.OfVector(u);
+            this.BuildConnectors();
+        }
+
+        /// <summary>Symbol coordinates to model coordinates (hand, facing and up as the basis).</summary>
+        public override Transform GetTransform()
+        {
+            if (this.location is LocationCurve lc && lc.Curve.IsBound)
+            {
+                var o = lc.Curve.GetEndPoint(0);
+                var x = (lc.Curve.GetEndPoint(1) - o).Normalize();
+                var y = Math.Abs(x.Z) > 0.999 ? XYZ.BasisY : XYZ.BasisZ.CrossProduct(x).Normalize();
+                return new Transform(o, x, y, x.CrossProduct(y).Normalize());
+            }
+            var origin = this.location is LocationPoint lp ? lp.Point : XYZ.Zero;
+            return new Transform(origin, this.handOrientation, this.facingOrientation, this.upOrientation);
+        }
+
+        public GeometryElement GetOriginalGeometry(Options options)
+        {
+            var symbol = this.Symbol;
+            var result = new GeometryElement();
+            if (symbol == null) return result;
+            foreach (var s in symbol.shapes) result.Add(s.CloneWithView(options));
+            return result;
+        }
+
+        internal override GeometryElement BuildGeometry(Options options)
+        {
+            if (this.shapes.Count > 0) return base.BuildGeometry(options);
+            var result = new GeometryElement();
+            var symbol = this.Symbol;
+            if (symbol == null || symbol.shapes.Count == 0) return result;
+            var symbolGeometry = new GeometryElement();
+            foreach (var s in symbol.shapes) symbolGeometry.Add(s.CloneWithView(options));
+            result.Add(new GeometryInstance(symbolGeometry, this.GetTransform(), symbol));
+            return result;
+        }
+
+        internal override bool DependsOn(ElementId other) { return other == this.typeId || other == this.hostId || other == this.superComponentId; }
+        internal override void OnLocationChanged() { this.BuildConnectors(); }
+
+        /// <summary>Places the symbol's connectors by the instance transform (keeps the connections of unchanged connectors).</summary>
+        internal void BuildConnectors()
+        {
+            var symbol = this.Symbol;
+            if (symbol == null || symbol.connectorDefinitions.Count == 0) return;
+            if (this.connectorManager == null) this.connectorManager = new ConnectorManager(this);
+            var t = this.GetTransform();
+            for (int i = 0; i < symbol.connectorDefinitions.Count; i++)
+            {
+                var d = symbol.connectorDefinitions[i];
+                var c = this.connectorManager.Lookup(i + 1) ?? this.connectorManager.Add(new Connector(this, i + 1, d.Domain, ConnectorType.End));
+                c.Place(t.OfPoint(d.Origin), t.OfVector(d.Direction), t.OfVector(d.XDirection));
+                c.shape = d.Shape; c.radius = d.Radius; c.width = d.Width; c.height = d.Height; c.flow_direction = d.Flow;
+            }
+        }
+    }
+
+    public partial class AnnotationSymbol : FamilyInstance { internal AnnotationSymbol() { } }
+
+    /// <summary>Per-view visibility of family geometry.</summary>
+    public partial class FamilyElementVisibility : APIObject
+    {
+        public FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
+        public FamilyElementVisibilityType VisibilityType { get; }
+        public bool IsShownInCoarse { get; set; } = true;
+        public bool IsShownInMedium { get; set; } = true;
+        public bool IsShownInFine { get; set; } = true;
+        public bool IsShownInFrontBack { get; set; } = true;
+        public bool IsShownInLeftRight { get; set; } = true;
+        public bool IsShownInPlanRCPCut { get; set; } = true;
+        public bool IsShownInTopBottom { get; set; } = true;
+        public bool IsShownOnlyWhenCut { get; set; }
+        internal FamilyElementVisibility Copy() { return (FamilyElementVisibility)this.MemberwiseClone(); }
+    }
+    public enum FamilyElementVisibilityType { Model = 0, ViewSpecific = 1 }
+
+    /// <summary>Elements that can be combined (family forms).</summary>
+    public partial class CombinableElement : Element
+    {
+        internal CombinableElement() { }
+    }
+
+    public partial class GeomCombination : CombinableElement
+    {
+        internal readonly List<ElementId> members = new List<ElementId>();
+        internal GeomCombination() { }
+        public CombinableElementArray AllMembers { get { var a = new CombinableElementArray(); foreach (var id in this.members) a.Append((CombinableElement)this.document.GetElement(id)); return a; } }
+        internal override GeometryElement BuildGeometry(Options options)
+        {
+            var g = new GeometryElement();
+            foreach (var id in this.members) foreach (var o in this.document.GetElement(id).get_Geometry(options)) g.Add(o);
+            return g;
+        }
+    }
+
+    /// <summary>A family form (extrusion, blend, revolution, sweep, swept blend).</summary>
+    public partial class GenericForm : CombinableElement
+    {
+        internal bool isSolid = true;
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal ElementId subcategoryId = ElementId.InvalidElementId;
+        internal GenericForm() { }
+        public bool IsSolid { get { return this.isSolid; } }
+        public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
+        public void SetVisibility(FamilyElementVisibility visibility)
+        {
+            var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old);
+            this.visibility = visibility.Copy();
+        }
+        public Category Subcategory
+        {
+            get { return this.document?.Settings.Categories.Find(this.subcategoryId); }
+            set { var old = this.subcategoryId; this.document?.RecordUndo(() => this.subcategoryId = old); this.subcategoryId = value?.Id ?? ElementId.InvalidElementId; }
+        }
+        public bool Visible { get; set; } = true;
+    }
+
+    public partial class Extrusion : GenericForm
+    {
+        internal double startOffset, endOffset;
+        internal List<List<XYZ>> profile = new List<List<XYZ>>();
+        internal XYZ normal = XYZ.BasisZ;
+        internal Extrusion() { }
+        public double StartOffset { get { return this.startOffset; } set { var o = this.startOffset; this.document?.RecordUndo(() => { this.startOffset = o; this.Rebuild(); }); this.startOffset = value; this.Rebuild(); } }
+        public double EndOffset { get { return this.endOffset; } set { var o = this.endOffset; this.document?.RecordUndo(() => { this.endOffset = o; this.Rebuild(); }); this.endOffset = value; this.Rebuild(); } }
+        /// <summary>The solid between the two offsets along the sketch plane normal.</summary>
+        internal void Rebuild()
+        {
+            if (this.profile.Count == 0 || Math.Abs(this.endOffset - this.startOffset) < 1e-9) return;
+            var n = this.normal.Normalize();
+            var lo = Math.Min(this.startOffset, this.endOffset);
+            var moved = this.profile.Select(l => l.Select(p => p + n * lo).ToList()).ToList();
+            this.shapes = new List<GeometryObject> { Solid.Extrusion(moved, n * Math.Abs(this.endOffset - this.startOffset), ElementId.InvalidElementId) };
+        }
+    }
+    public partial class Blend : GenericForm { internal Blend() { } }
+    public partial class Revolution : GenericForm { internal Revolution() { } }
+    public partial class Sweep : GenericForm { internal Sweep() { } }
+    public partial class SweptBlend : GenericForm { internal SweptBlend() { } }
+
+    /// <summary>A sweep profile given by curve loops.</summary>
+    public partial class SweepProfile : APIObject { }
+    public partial class CurveLoopsProfile : SweepProfile
+    {
+        internal CurveLoopsProfile(CurveArrArray profile) { this.Profile = profile; }
+        public CurveArrArray Profile { get; set; }
+    }
+
+    /// <summary>Curve elements (model lines, symbolic lines).</summary>
+    public partial class CurveElement : Element
+    {
+        internal ElementId sketchPlaneId = ElementId.InvalidElementId;
+        internal CurveElement() { }
+        public Curve GeometryCurve
+        {
+            get { return (this.location as LocationCurve)?.Curve; }
+            set { ((LocationCurve)this.location).Curve = value; }
+        }
+        public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } }
+        public bool IsReferenceLine { get; set; }
+        internal override GeometryElement BuildGeometry(Options options)
+        {
+            var g = new GeometryElement();
+            if (this.GeometryCurve != null) g.Add(this.GeometryCurve);
+            return g;
+        }
+    }
+
+    public partial class ModelCurve : CurveElement
+    {
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal ModelCurve() { }
+        public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
+        public void SetVisibility(FamilyElementVisibility visibility) { var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old); this.visibility = visibility.Copy(); }
+        public GraphicsStyle LineStyle { get; set; }
+    }
+    public partial class ModelLine : ModelCurve { internal ModelLine() { } }
+    public partial class ModelArc : ModelCurve { internal ModelArc() { } }
+    public partial class SymbolicCurve : CurveElement { internal SymbolicCurve() { } }
+    public partial class DetailCurve : CurveElement { internal DetailCurve() { } }
+
+    public partial class ModelText : GenericForm
+    {
+        internal string text = string.Empty;
+        internal ModelText() { }
+        public string Text { get { return this.text; } set { var o = this.text; this.document?.RecordUndo(() => this.text = o); this.text = value; } }
+        public double Depth { get; set; }
+        public HorizontalAlign HorizontalAlignment { get; set; }
+    }
+    public partial class ModelTextType : ElementType { internal ModelTextType() { } }
+
+    public partial class TextElement : Element
+    {
+        internal string text = string.Empty;
+        internal TextElement() { }
+        public string Text { get { return this.text; } set { this.text = value; } }
+        public XYZ Coord { get { return (this.location as LocationPoint)?.Point; } }
+    }
+    public partial class TextNote : TextElement { internal TextNote() { } }
+
+    public partial class NestedFamilyTypeReference : Element
+    {
+        internal ElementId categoryId = ElementId.InvalidElementId;
+        internal NestedFamilyTypeReference() { }
+        public ElementId CategoryId { get { return this.categoryId; } }
+        public string TypeName { get { return this.name; } }
+        public string FamilyName { get; internal set; } = string.Empty;
+    }
+
+    /// <summary>The parameters and types of a family document.</summary>
+    public partial class FamilyManager : APIObject
+    {
+        private readonly Document document;
+        internal readonly List<FamilyParameter> parameters = new List<FamilyParameter>();
+        internal readonly List<FamilyType> types = new List<FamilyType>();
+        internal FamilyType currentType;
+        internal FamilyManager(Document document) { this.document = document; }
+
+        public FamilyParameterSet Parameters { get { var s = new FamilyParameterSet(); foreach (var p in this.parameters) s.Insert(p); return s; } }
+        public IList<FamilyParameter> GetParameters() { return this.parameters.ToList(); }
+        public FamilyTypeSet Types { get { var s = new FamilyTypeSet(); foreach (var t in this.types) s.Insert(t); return s; } }
+        public FamilyType CurrentType
+        {
+            get { return this.currentType; }
+            set { var old = this.currentType; this.document.RecordUndo(() => this.currentType = old); this.currentType = value; }
+        }
+        public FamilyParameter get_Parameter(string name) { return this.parameters.FirstOrDefault(p => p.Definition.Name == name); }
+        public FamilyParameter get_Parameter(BuiltInParameter builtIn) { return this.parameters.FirstOrDefault(p => (p.Definition as InternalDefinition)?.BuiltInParameter == builtIn && builtIn != BuiltInParameter.INVALID); }
+        public FamilyParameter get_Parameter(Guid guid) { return this.parameters.FirstOrDefault(p => p.guid == guid); }
+
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance)
+        {
+            if (this.parameters.Any(p => p.Definition.Name == parameterName)) throw new Exceptions.ArgumentException("A parameter named " + parameterName + " already exists.");
+            var storage = specTypeId == SpecTypeId.String.Text || specTypeId == SpecTypeId.String.Url ? StorageType.String : specTypeId == SpecTypeId.Boolean.YesNo || specTypeId == SpecTypeId.Int ? StorageType.Integer : StorageType.Double;
+            var parameter = new FamilyParameter(new InternalDefinition(parameterName, BuiltInParameter.INVALID, specTypeId, GroupTypeId.ToGroup(groupTypeId)), storage, isInstance);
+            this.parameters.Add(parameter);
+            this.document.RecordUndo(() => this.parameters.Remove(parameter));
+            return parameter;
+        }
+        public FamilyParameter AddParameter(ExternalDefinition familyDefinition, ForgeTypeId groupTypeId, bool isInstance)
+        {
+            var p = this.AddParameter(familyDefinition.Name, groupTypeId, familyDefinition.GetDataType(), isInstance);
+            p.guid = familyDefinition.GUID;
+            return p;
+        }
+
+        public FamilyType NewType(string typeName)
+        {
+            if (this.types.Any(t => t.Name == typeName)) throw new Exceptions.ArgumentException("The type name is already in use.");
+            var type = new FamilyType(typeName);
+            if (this.currentType != null) foreach (var pair in this.currentType.values) type.values[pair.Key] = pair.Value;
+            this.types.Add(type);
+            var old = this.currentType;
+            this.document.RecordUndo(() => { this.types.Remove(type); this.currentType = old; });
+            this.currentType = type;
+            return type;
+        }
+
+        public void Set(FamilyParameter familyParameter, double value) { this.SetValue(familyParameter, value); }
+        public void Set(FamilyParameter familyParameter, int value) { this.SetValue(familyParameter, value); }
+        public void Set(FamilyParameter familyParameter, string value) { this.SetValue(familyParameter, value); }
+        public void Set(FamilyParameter familyParameter, ElementId value) { this.SetValue(familyParameter, value); }
+        public void SetFormula(FamilyParameter familyParameter, string formula) { familyParameter.formula = formula; }
+
+        private void SetValue(FamilyParameter parameter, object value)
+        {
+            if (this.currentType == null) this.NewType(this.document.Title);
+            var type = this.currentType;
+            type.values.TryGetValue(parameter, out var old);
+            bool had = type.values.ContainsKey(parameter);
+            this.document.RecordUndo(() => { if (had) type.values[parameter] = old; else type.values.Remove(parameter); });
+            type.values[parameter] = value;
+            foreach (var p in parameter.associated) p.SetValue(value);
+        }
+
+        public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
+        {
+            if (familyParameter == null) { foreach (var fp in this.parameters) fp.associated.Remove(elementParameter); return; }
+            if (!familyParameter.associated.Contains(elementParameter)) familyParameter.associated.Add(elementParameter);
+            this.document.RecordUndo(() => familyParameter.associated.Remove(elementParameter));
+            if (this.currentType != null && this.currentType.values.TryGetValue(familyParameter, out var v)) elementParameter.SetValue(v);
+        }
+
+        public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter) { return this.parameters.FirstOrDefault(p => p.associated.Contains(elementParameter)); }
+    }
+
+    public partial class FamilyParameter : APIObject
+    {
+        internal readonly List<Parameter> associated = new List<Parameter>();
+        internal Guid guid;
+        internal string formula;
+        internal FamilyParameter(Definition definition, StorageType storageType, bool isInstance) { this.Definition = definition; this.StorageType = storageType; this.IsInstance = isInstance; }
+        public Definition Definition { get; }
+        public StorageType StorageType { get; }
+        public bool IsInstance { get; }
+        public bool IsShared { get { return this.guid != Guid.Empty; } }
+        public Guid GUID { get { return this.guid; } }
+        public string Formula { get { return this.formula; } }
+        public ElementId Id { get { return new ElementId(-(long)Math.Abs(this.Definition.Name.GetHashCode() % 1000000) - 5000000); } }
+        public ParameterSet AssociatedParameters { get { var s = new ParameterSet(); foreach (var p in this.associated) s.Insert(p); return s; } }
+    }
+
+    public partial class FamilyParameterSet : APIObject, System.Collections.IEnumerable
+    {
+        private readonly List<FamilyParameter> items = new List<FamilyParameter>();
+        public int Size { get { return this.items.Count; } }
+        public bool IsEmpty { get { return this.items.Count == 0; } }
+        public bool Insert(FamilyParameter item) { this.items.Add(item); return true; }
+        public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+    }
+
+    public partial class FamilyType : APIObject
+    {
+        internal readonly Dictionary<FamilyParameter, object> values = new Dictionary<FamilyParameter, object>();
+        internal FamilyType(string name) { this.Name = name; }
+        public string Name { get; internal set; }
+        public bool HasValue(FamilyParameter familyParameter) { return this.values.ContainsKey(familyParameter); }
+        public double? AsDouble(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) && v is double d ? d : (double?)null; }
+        public int? AsInteger(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) && v is int i ? i : (int?)null; }
+        public string AsString(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) ? v as string : null; }
+        public ElementId AsElementId(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) ? v as ElementId : null; }
+        public string AsValueString(FamilyParameter familyParameter)
+        {
+            if (!this.values.TryGetValue(familyParameter, out var v) || v == null) return null;
+            if (v is double d && familyParameter.Definition.GetDataType() == SpecTypeId.Length) return Math.Round(d * 304.8, 1).ToString(System.Globalization.CultureInfo.InvariantCulture) + " mm";
+            return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    public partial class FamilyTypeSet : APIObject, System.Collections.IEnumerable
+    {
+        private readonly List<FamilyType> items = new List<FamilyType>();
+        public int Size { get { return this.items.Count; } }
+        public bool IsEmpty { get { return this.items.Count == 0; } }
+        public bool Insert(FamilyType item) { this.items.Add(item); return true; }
+        public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+    }
+}

@@ -1,0 +1,255 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public enum DuctSystemType { UndefinedSystemType = 0, SupplyAir = 1, ReturnAir = 2, ExhaustAir = 3, OtherAir = 12, Fitting = 17, Global = 18 }
+
+    public partial class Duct : MEPCurve
+    {
+        public Duct() { }
+        public DuctType DuctType { get { return this.document?.GetElement(this.typeId) as DuctType; } set { this.ChangeTypeId(value.Id); } }
+        public static Duct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint)
+        {
+            return CreateRun<Duct>(document, systemTypeId, ductTypeId, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_DuctCurves);
+        }
+        public static Duct Create(Document document, ElementId ductTypeId, ElementId levelId, Connector startConnector, XYZ endPoint)
+        {
+            var duct = CreateRun<Duct>(document, startConnector.MEPSystem?.GetTypeId() ?? ElementId.InvalidElementId, ductTypeId, levelId, new List<XYZ> { startConnector.Origin, endPoint }, BuiltInCategory.OST_DuctCurves);
+            duct.ConnectorManager.Lookup(0).ConnectTo(startConnector);
+            return duct;
+        }
+    }
+
+    public partial class FlexDuct : MEPCurve
+    {
+        internal List<XYZ> points = new List<XYZ>();
+        public FlexDuct() { }
+        public FlexDuctType FlexDuctType { get { return this.document?.GetElement(this.typeId) as FlexDuctType; } }
+        public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
+        public XYZ StartTangent { get; set; }
+        public XYZ EndTangent { get; set; }
+        internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
+        public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, IList<XYZ> points)
+        {
+            return CreateRun<FlexDuct>(document, systemTypeId, ductTypeId, levelId, points, BuiltInCategory.OST_FlexDuctCurves);
+        }
+        public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startTangent, XYZ endTangent, IList<XYZ> points)
+        {
+            var flex = Create(document, systemTypeId, ductTypeId, levelId, points);
+            flex.StartTangent = startTangent; flex.EndTangent = endTangent;
+            return flex;
+        }
+    }
+
+    public partial class DuctType : MEPCurveType { public DuctType() { } }
+    public partial class FlexDuctType : MEPCurveType { public FlexDuctType() { } }
+    public partial class MechanicalSystemType : MEPSystemType { public MechanicalSystemType() { } }
+    public partial class MechanicalSystem : MEPSystem
+    {
+        public MechanicalSystem() { }
+        public DuctSystemType SystemType { get { return (DuctSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
+    }
+
+    /// <summary>An MEP space.</summary>
+    public partial class Space : SpatialElement
+    {
+        public Space() { }
+        public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_LOWER_OFFSET, value); } }
+        public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_UPPER_OFFSET, value); } }
+        public double UnboundedHeight { get { return this.Height(); } }
+        public Level UpperLimit { get { return this.document?.GetElement(this.get_Parameter(BuiltInParameter.ROOM_UPPER_LEVEL)?.AsElementId()) as Level; } }
+    }
+
+    public partial class Zone : Element { public Zone() { } }
+}
+
+namespace Autodesk.Revit.DB.Plumbing
+{
+    public enum PipeSystemType { UndefinedSystemType = 0, SupplyHydronic = 4, ReturnHydronic = 5, Sanitary = 6, Vent = 7, Storm = 8, DomesticHotWater = 9, DomesticColdWater = 10, Recirculation = 11, FireProtectWet = 13, FireProtectDry = 14, FireProtectPreaction = 15, FireProtectOther = 16, Fitting = 17, Global = 18, OtherPipe = 29 }
+
+    public partial class Pipe : MEPCurve
+    {
+        public Pipe() { }
+        public PipeType PipeType { get { return this.document?.GetElement(this.typeId) as PipeType; } set { this.ChangeTypeId(value.Id); } }
+        public override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
+        internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
+        internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
+        internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
+        public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint)
+        {
+            return CreateRun<Pipe>(document, systemTypeId, pipeTypeId, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_PipeCurves);
+        }
+        public static Pipe Create(Document document, ElementId pipeTypeId, ElementId levelId, Connector startConnector, XYZ endPoint)
+        {
+            var pipe = CreateRun<Pipe>(document, startConnector.MEPSystem?.GetTypeId() ?? ElementId.InvalidElementId, pipeTypeId, levelId, new List<XYZ> { startConnector.Origin, endPoint }, BuiltInCategory.OST_PipeCurves);
+            pipe.ConnectorManager.Lookup(0).ConnectTo(startConnector);
+            return pipe;
+        }
+    }
+
+    public partial class FlexPipe : MEPCurve
+    {
+        internal List<XYZ> points = new List<XYZ>();
+        public FlexPipe() { }
+        public FlexPipeType FlexPipeType { get { return this.document?.GetElement(this.typeId) as FlexPipeType; } }
+        public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
+        public override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
+        internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
+        internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
+        internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
+        internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
+        public static FlexPipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, IList<XYZ> points)
+        {
+            return CreateRun<FlexPipe>(document, systemTypeId, pipeTypeId, levelId, points, BuiltInCategory.OST_FlexPipeCurves);
+        }
+    }
+
+    public partial class PipeType : MEPCurveType { public PipeType() { } }
+    public partial class FlexPipeType : MEPCurveType { public FlexPipeType() { } }
+    public partial class PipingSystemType : MEPSystemType { public PipingSystemType() { } }
+    public partial class PipingSystem : MEPSystem
+    {
+        public PipingSystem() { }
+        public PipeSystemType SystemType { get { return (PipeSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
+    }
+}
+
+namespace Autodesk.Revit.DB.Electrical
+{
+    public enum ElectricalSystemType { UndefinedSystemType = 0, Data = 22, PowerCircuit = 19, PowerBalanced = 20, PowerUnBalanced = 21, Communication = 23, Security = 24, FireAlarm = 25, NurseCall = 26, Telephone = 27, Controls = 28 }
+    public enum WiringType { Arc = 0, Chamfer = 1 }
+
+    public partial class CableTrayConduitBase : MEPCurve
+    {
+        public CableTrayConduitBase() { }
+        public override Domain ConnectorDomain { get { return Domain.DomainCableTrayConduit; } }
+    }
+
+    public partial class CableTray : CableTrayConduitBase
+    {
+        public CableTray() { }
+        internal override BuiltInParameter WidthParameter { get { return BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM; } }
+        internal override BuiltInParameter HeightParameter { get { return BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM; } }
+        internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Rectangular; } }
+        public static CableTray Create(Document document, ElementId cableTrayType, XYZ startPoint, XYZ endPoint, ElementId levelId)
+        {
+            return CreateRun<CableTray>(document, ElementId.InvalidElementId, cableTrayType, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_CableTray);
+        }
+    }
+
+    public partial class Conduit : CableTrayConduitBase
+    {
+        public Conduit() { }
+        internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM; } }
+        internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_CONDUIT_OUTSIDEDIAMETER_PARAM; } }
+        internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
+        public static Conduit Create(Document document, ElementId conduitType, XYZ startPoint, XYZ endPoint, ElementId levelId)
+        {
+            return CreateRun<Conduit>(document, ElementId.InvalidElementId, conduitType, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_Conduit);
+        }
+    }
+
+    public partial class CableTrayType : MEPCurveType
+    {
+        internal bool withFitting = true;
+        public CableTrayType() { }
+        public bool IsWithFitting { get { return this.withFitting; } }
+    }
+
+    public partial class ConduitType : MEPCurveType
+    {
+        internal bool withFitting = true;
+        public ConduitType() { }
+        public bool IsWithFitting { get { return this.withFitting; } }
+    }
+
+    /// <summary>A wire through its vertices.</summary>
+    public partial class Wire : MEPCurve
+    {
+        internal List<XYZ> vertices = new List<XYZ>();
+        internal WiringType wiringType = WiringType.Arc;
+        public Wire() { }
+        public override Domain ConnectorDomain { get { return Domain.DomainElectrical; } }
+        public int NumberOfVertices { get { return this.vertices.Count; } }
+        public XYZ GetVertex(int index) { return this.vertices[index]; }
+        public WiringType WiringType { get { return this.wiringType; } }
+        internal override List<XYZ> Path() { return this.vertices.Count >= 2 ? this.vertices.ToList() : base.Path(); }
+        internal override GeometryElement BuildGeometry(Options options)
+        {
+            var g = new GeometryElement();
+            if (this.vertices.Count >= 2) g.Add(PolyLine.Create(this.vertices));
+            return g;
+        }
+    }
+
+    public partial class WireType : ElementType { public WireType() { } }
+
+    public partial class ElectricalSystem : MEPSystem
+    {
+        public ElectricalSystem() { }
+        public ElectricalSystemType SystemType { get { return (ElectricalSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
+    }
+}
+
+namespace Autodesk.Revit.DB.Structure
+{
+    public enum StructuralType { NonStructural = 0, Beam = 1, Brace = 2, Column = 3, Footing = 4, UnknownFraming = 5 }
+
+    /// <summary>The analytical view of a structural member: its local frame.</summary>
+    public partial class AnalyticalModel : Element
+    {
+        private readonly Element member;
+        internal AnalyticalModel(Element member) { this.member = member; this.document = member.Document; this.id = member.Id; }
+        public ElementId GetElementId() { return this.member.Id; }
+        public Transform GetLocalCoordinateSystem() { return (this.member as FamilyInstance)?.GetTransform() ?? Transform.Identity; }
+        public Curve GetCurve() { return (this.member.Location as LocationCurve)?.Curve; }
+    }
+
+    public partial class Rebar : Element
+    {
+        public Rebar() { }
+        public GeometryElement GetFullGeometryForView(View view) { return this.get_Geometry(new Options { View = view }); }
+    }
+
+    public partial class StructuralConnectionHandler : Element { public StructuralConnectionHandler() { } }
+}
+
+namespace Autodesk.Revit.DB.Architecture
+{
+    /// <summary>A room: a spatial element with a height above its level.</summary>
+    public partial class Room : SpatialElement
+    {
+        public Room() { }
+        public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } }
+        public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } }
+        public double UnboundedHeight { get { return this.Height(); } }
+        public Level UpperLimit { get { return this.document?.GetElement(this.get_Parameter(BuiltInParameter.ROOM_UPPER_LEVEL)?.AsElementId()) as Level; } }
+        /// <summary>The room's volume as a solid: its boundary extruded by its height.</summary>
+        public GeometryElement ClosedShell
+        {
+            get
+            {
+                var g = new GeometryElement();
+                var loops = this.boundary;
+                if (loops.Count == 0) return g;
+                var baseZ = (this.Level?.Elevation ?? 0) + this.BaseOffset;
+                var profile = loops.Select(l => l.Select(p => new XYZ(p.X, p.Y, baseZ)).ToList()).ToList();
+                g.Add(Solid.Extrusion(profile, XYZ.BasisZ * this.Height(), ElementId.InvalidElementId));
+                return g;
+            }
+        }
+    }
+
+    public partial class Railing : Element
+    {
+        internal ElementId hostId = ElementId.InvalidElementId;
+        public Railing() { }
+        public ElementId HostId { get { return this.hostId; } }
+        internal override bool DependsOn(ElementId other) { return base.DependsOn(other) || other == this.hostId; }
+    }
+
+    public partial class Stairs : Element { public Stairs() { } }
+}

@@ -1,0 +1,379 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A transaction: changes made while it is open are undone by RollBack.</summary>
+    public partial class Transaction : IDisposable
+    {
+        private readonly Document document;
+        private string name;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+        private FailureHandlingOptions options = new FailureHandlingOptions();
+        private int mark;
+
+        public Transaction(Document document) : this(document, "Transaction") { }
+        public Transaction(Document document, string name)
+        {
+            if (document == null) throw new Exceptions.ArgumentNullException("document");
+            this.document = document; this.name = name;
+        }
+
+        public bool IsValidObject { get { return true; } }
+        public string GetName() { return this.name; }
+        public void SetName(string name) { this.name = name; }
+        public TransactionStatus GetStatus() { return this.status; }
+        public bool HasStarted() { return this.status == TransactionStatus.Started; }
+        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
+        public FailureHandlingOptions GetFailureHandlingOptions() { return this.options.Copy(); }
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.options = options.Copy(); }
+
+        public TransactionStatus Start() { return this.Start(this.name); }
+        public TransactionStatus Start(string name)
+        {
+            if (name == null) throw new Exceptions.ArgumentNullException("name");
+            if (this.status == TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has already started.");
+            if (this.document.openTransaction != null) throw new Exceptions.InvalidOperationException("Another transaction is already open in the document.");
+            if (this.document.isClosed) throw new Exceptions.InvalidOperationException("The document is closed.");
+            this.name = name;
+            this.mark = this.document.UndoMark;
+            this.document.openTransaction = this;
+            this.document.postedFailures.Clear();
+            this.status = TransactionStatus.Started;
+            return this.status;
+        }
+
+        public TransactionStatus Commit() { return this.Commit(this.options); }
+        public TransactionStatus Commit(FailureHandlingOptions options)
+        {
+            if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            if (this.document.openSubTransactions.Count > 0) throw new Exceptions.InvalidOperationException("A sub-transaction is still open.");
+            var result = FailuresAccessor.Process(this.document, options ?? this.options, this.name, true);
+            if (result == FailureProcessingResult.ProceedWithRollBack) return this.End(true);
+            return this.End(false);
+        }
+
+        public TransactionStatus RollBack() { return this.RollBack(this.options); }
+        public TransactionStatus RollBack(FailureHandlingOptions options)
+        {
+            if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            return this.End(true);
+        }
+
+        private TransactionStatus End(bool rollBack)
+        {
+            while (this.document.openSubTransactions.Count > 0) this.document.openSubTransactions.Pop().Abandon();
+            if (rollBack) this.document.UndoTo(this.mark);
+            this.document.openTransaction = null;
+            this.document.postedFailures.Clear();
+            this.document.ForgetUndo();
+            this.status = rollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed;
+            return this.status;
+        }
+
+        public void Dispose()
+        {
+            if (this.status == TransactionStatus.Started) this.End(true);
+        }
+    }
+
+    /// <summary>A part of an open transaction that can be undone on its own.</summary>
+    public partial class SubTransaction : IDisposable
+    {
+        private readonly Document document;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+        private int mark;
+
+        public SubTransaction(Document document)
+        {
+            if (document == null) throw new Exceptions.ArgumentNullException("document");
+            this.document = document;
+        }
+
+        public bool IsValidObject { get { return true; } }
+        public TransactionStatus GetStatus() { return this.status; }
+        public bool HasStarted() { return this.status == TransactionStatus.Started; }
+        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
+
+        public TransactionStatus Start()
+        {
+            if (this.document.openTransaction == null) throw new Exceptions.InvalidOperationException("A sub-transaction needs an open transaction.");
+            if (this.status == TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The sub-transaction has already started.");
+            this.mark = this.document.UndoMark;
+            this.document.openSubTransactions.Push(this);
+            this.status = TransactionStatus.Started;
+            return this.status;
+        }
+
+        public TransactionStatus Commit() { return this.End(false); }
+        public TransactionStatus RollBack() { return this.End(true); }
+
+        private TransactionStatus End(bool rollBack)
+        {
+            if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The sub-transaction has not been started.");
+            if (this.document.openSubTransactions.Count == 0 || this.document.openSubTransactions.Peek() != this) throw new Exceptions.InvalidOperationException("An inner sub-transaction is still open.");
+            this.document.openSubTransactions.Pop();
+            if (rollBack) this.document.UndoTo(this.mark);
+            this.status = rollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed;
+            return this.status;
+        }
+
+        internal void Abandon() { this.document.UndoTo(this.mark); this.status = TransactionStatus.RolledBack; }
+
+        public void Dispose() { if (this.status == TransactionStatus.Started && this.document.openSubTransactions.Count > 0 && this.document.openSubTransactions.Peek() == this) this.End(true); }
+    }
+
+    /// <summary>A group of transactions, undone together by RollBack.</summary>
+    public partial class TransactionGroup : IDisposable
+    {
+        private readonly Document document;
+        private string name;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+        private int mark;
+
+        public TransactionGroup(Document document) : this(document, "Group") { }
+        public TransactionGroup(Document document, string name)
+        {
+            if (document == null) throw new Exceptions.ArgumentNullException("document");
+            if (name == null) throw new Exceptions.ArgumentNullException("name");
+            this.document = document; this.name = name;
+        }
+
+        public bool IsValidObject { get { return true; } }
+        public bool IsFailureHandlingForcedModal { get; set; }
+        public string GetName() { return this.name; }
+        public void SetName(string name) { this.name = name; }
+        public TransactionStatus GetStatus() { return this.status; }
+        public bool HasStarted() { return this.status == TransactionStatus.Started; }
+        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
+
+        public TransactionStatus Start() { return this.Start(this.name); }
+        public TransactionStatus Start(string name)
+        {
+            if (this.document.openTransaction != null) throw new Exceptions.InvalidOperationException("A transaction is open in the document.");
+            this.name = name;
+            this.mark = this.document.UndoMark;
+            this.document.openGroups.Push(this);
+            this.status = TransactionStatus.Started;
+            return this.status;
+        }
+
+        public TransactionStatus Commit() { return this.End(false); }
+        public TransactionStatus Assimilate() { return this.End(false); }
+        public TransactionStatus RollBack() { return this.End(true); }
+
+        private TransactionStatus End(bool rollBack)
+        {
+            if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The group has not been started.");
+            if (this.document.openTransaction != null) throw new Exceptions.InvalidOperationException("A transaction is still open in the document.");
+            if (this.document.openGroups.Count == 0 || this.document.openGroups.Peek() != this) throw new Exceptions.InvalidOperationException("An inner group is still open.");
+            if (rollBack) this.document.UndoTo(this.mark);
+            this.document.openGroups.Pop();
+            this.document.ForgetUndo();
+            this.status = rollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed;
+            return this.status;
+        }
+
+        public void Dispose() { if (this.status == TransactionStatus.Started && this.document.openTransaction == null) this.End(true); }
+    }
+
+    /// <summary>How failures are handled at the end of a transaction.</summary>
+    public partial class FailureHandlingOptions : IDisposable
+    {
+        internal IFailuresPreprocessor preprocessor;
+        internal bool clearAfterRollback;
+        internal bool delayedMiniWarnings;
+        internal bool forcedModalHandling = true;
+        internal ITransactionFinalizer finalizer;
+
+        internal FailureHandlingOptions() { }
+        internal FailureHandlingOptions Copy() { return (FailureHandlingOptions)this.MemberwiseClone(); }
+
+        public bool IsValidObject { get { return true; } }
+        public IFailuresPreprocessor GetFailuresPreprocessor() { return this.preprocessor; }
+        public bool GetClearAfterRollback() { return this.clearAfterRollback; }
+        public bool GetDelayedMiniWarnings() { return this.delayedMiniWarnings; }
+        public bool GetForcedModalHandling() { return this.forcedModalHandling; }
+        public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { this.preprocessor = preprocessor; return this; }
+        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) { this.clearAfterRollback = clearAfterRollback; return this; }
+        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayedMiniWarnings) { this.delayedMiniWarnings = delayedMiniWarnings; return this; }
+        public FailureHandlingOptions SetForcedModalHandling(bool forcedModalHandling) { this.forcedModalHandling = forcedModalHandling; return this; }
+        public FailureHandlingOptions SetTransactionFinalizer(ITransactionFinalizer finalizer) { this.finalizer = finalizer; return this; }
+        public void Dispose() { }
+    }
+
+    public interface IFailuresPreprocessor
+    {
+        FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
+    }
+
+    public interface ITransactionFinalizer
+    {
+        void OnCommitted(Document document, string strTransactionName);
+        void OnRolledBack(Document document, string strTransactionName);
+    }
+
+    public partial class FailureDefinitionId : IEquatable<FailureDefinitionId>
+    {
+        public FailureDefinitionId(Guid guid) { this.Guid = guid; }
+        public Guid Guid { get; }
+        public bool Equals(FailureDefinitionId other) { return other != null && other.Guid == this.Guid; }
+        public override bool Equals(object obj) { return this.Equals(obj as FailureDefinitionId); }
+        public override int GetHashCode() { return this.Guid.GetHashCode(); }
+    }
+
+    /// <summary>A failure posted to a document during a transaction.</summary>
+    public partial class FailureMessage : IDisposable
+    {
+        internal readonly List<ElementId> failingIds = new List<ElementId>();
+        internal readonly List<FailureResolutionType> resolutions = new List<FailureResolutionType>();
+        internal string description = string.Empty;
+
+        public FailureMessage(FailureDefinitionId id) { this.FailureDefinitionId = id; }
+        public FailureDefinitionId FailureDefinitionId { get; }
+        public FailureSeverity Severity { get; set; } = FailureSeverity.Warning;
+        public FailureMessage SetFailingElement(ElementId id) { this.failingIds.Clear(); this.failingIds.Add(id); return this; }
+        public FailureMessage SetFailingElements(ICollection<ElementId> ids) { this.failingIds.Clear(); this.failingIds.AddRange(ids); return this; }
+        public FailureMessage SetDescription(string text) { this.description = text; return this; }
+        public FailureMessage AddResolution(FailureResolutionType type) { this.resolutions.Add(type); return this; }
+        public void Dispose() { }
+    }
+
+    /// <summary>A failure as the preprocessor sees it.</summary>
+    public partial class FailureMessageAccessor : IDisposable
+    {
+        internal readonly FailureMessage message;
+        internal FailureMessageAccessor(FailureMessage message) { this.message = message; }
+        public FailureDefinitionId GetFailureDefinitionId() { return this.message.FailureDefinitionId; }
+        public FailureSeverity GetSeverity() { return this.message.Severity; }
+        public string GetDescriptionText() { return this.message.description; }
+        public ICollection<ElementId> GetFailingElementIds() { return this.message.failingIds.ToList(); }
+        public ICollection<ElementId> GetAdditionalElementIds() { return new List<ElementId>(); }
+        public bool HasResolutions() { return this.message.resolutions.Count > 0; }
+        public bool HasResolutionOfType(FailureResolutionType type) { return this.message.resolutions.Contains(type); }
+        public int GetNumberOfResolutions() { return this.message.resolutions.Count; }
+        public FailureResolutionType GetCurrentResolutionType() { return this.CurrentResolutionType; }
+        public void SetCurrentResolutionType(FailureResolutionType type)
+        {
+            if (!this.HasResolutionOfType(type)) throw new Exceptions.ArgumentException("The failure has no resolution of that type.");
+            this.CurrentResolutionType = type;
+        }
+        internal FailureResolutionType CurrentResolutionType { get; set; } = FailureResolutionType.Invalid;
+        public void Dispose() { }
+    }
+
+    /// <summary>The failures of a transaction being committed.</summary>
+    public partial class FailuresAccessor : IDisposable
+    {
+        private readonly Document document;
+        private readonly string transactionName;
+        private readonly List<FailureMessageAccessor> messages;
+        private FailureProcessingResult? forced;
+
+        internal FailuresAccessor(Document document, string transactionName)
+        {
+            this.document = document; this.transactionName = transactionName;
+            this.messages = document.postedFailures.Select(m => new FailureMessageAccessor(m)).ToList();
+        }
+
+        public Document GetDocument() { return this.document; }
+        public string GetTransactionName() { return this.transactionName; }
+        public bool IsTransactionBeingCommitted() { return true; }
+        public FailureSeverity GetSeverity() { return this.messages.Count == 0 ? FailureSeverity.None : this.messages.Max(m => m.GetSeverity()); }
+        public IList<FailureMessageAccessor> GetFailureMessages() { return this.messages.ToList(); }
+        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) { return this.messages.Where(m => m.GetSeverity() == severity).ToList(); }
+        public FailureHandlingOptions GetFailureHandlingOptions() { return this.document.openTransaction?.GetFailureHandlingOptions() ?? new FailureHandlingOptions(); }
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.document.openTransaction?.SetFailureHandlingOptions(options); }
+
+        public void DeleteWarning(FailureMessageAccessor failure)
+        {
+            if (failure.GetSeverity() != FailureSeverity.Warning) throw new Exceptions.ArgumentException("The failure is no warning.");
+            this.Forget(failure);
+        }
+
+        public void DeleteAllWarnings()
+        {
+            foreach (var m in this.messages.Where(m => m.GetSeverity() == FailureSeverity.Warning).ToList()) this.Forget(m);
+        }
+
+        public void ResolveFailure(FailureMessageAccessor failure)
+        {
+            var type = failure.CurrentResolutionType != FailureResolutionType.Invalid ? failure.CurrentResolutionType : failure.message.resolutions.FirstOrDefault();
+            if (type == FailureResolutionType.DeleteElements || type == FailureResolutionType.DeleteAndMoveElements)
+                this.DeleteElements(failure.GetFailingElementIds().Where(id => this.document.GetElement(id) != null).ToList());
+            this.Forget(failure);
+        }
+
+        public void ResolveFailures(IList<FailureMessageAccessor> failures)
+        {
+            foreach (var f in failures.ToList()) this.ResolveFailure(f);
+        }
+
+        public void DeleteElements(IList<ElementId> idsToDelete)
+        {
+            this.document.Delete(idsToDelete.ToList());
+            foreach (var m in this.messages.ToList())
+                if (m.GetFailingElementIds().All(id => this.document.GetElement(id) == null)) this.Forget(m);
+        }
+
+        public void RollBackPendingTransaction() { this.forced = FailureProcessingResult.ProceedWithRollBack; }
+        public void CommitPendingTransaction() { this.forced = FailureProcessingResult.ProceedWithCommit; }
+
+        private void Forget(FailureMessageAccessor m) { this.messages.Remove(m); this.document.postedFailures.Remove(m.message); }
+
+        public void Dispose() { }
+
+        /// <summary>End of a transaction: preprocessor, then FailuresProcessing handlers; errors left over roll back.</summary>
+        internal static FailureProcessingResult Process(Document document, FailureHandlingOptions options, string name, bool committing)
+        {
+            var accessor = new FailuresAccessor(document, name);
+            var result = FailureProcessingResult.Continue;
+            if (options.preprocessor != null) result = options.preprocessor.PreprocessFailures(accessor);
+            if (result == FailureProcessingResult.ProceedWithRollBack) return result;
+            var app = document.Application;
+            if (app != null)
+            {
+                var args = new Events.FailuresProcessingEventArgs(accessor);
+                app.RaiseFailuresProcessing(args);
+                if (args.result == FailureProcessingResult.ProceedWithRollBack) return args.result;
+            }
+            if (accessor.forced.HasValue) return accessor.forced.Value;
+            if (accessor.messages.Any(m => m.GetSeverity() >= FailureSeverity.Error)) return FailureProcessingResult.ProceedWithRollBack;
+            return FailureProcessingResult.Continue;
+        }
+    }
+
+    public partial class Document
+    {
+        public void PostFailure(FailureMessage message)
+        {
+            if (this.openTransaction == null) throw new Exceptions.InvalidOperationException("No transaction is open.");
+            this.postedFailures.Add(message);
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Events
+{
+    public partial class RevitAPIEventArgs : EventArgs
+    {
+        public bool Cancellable { get { return false; } }
+        public bool IsCancelled() { return false; }
+    }
+    public partial class RevitAPISingleEventArgs : RevitAPIEventArgs { }
+    public partial class RevitAPIPreEventArgs : RevitAPIEventArgs { }
+    public partial class RevitAPIPostEventArgs : RevitAPIEventArgs { }
+
+    public partial class FailuresProcessingEventArgs : RevitAPISingleEventArgs
+    {
+        private readonly FailuresAccessor accessor;
+        internal FailureProcessingResult result = FailureProcessingResult.Continue;
+        internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
+        public FailuresAccessor GetFailuresAccessor() { return this.accessor; }
+        public FailureProcessingResult GetProcessingResult() { return this.result; }
+        public void SetProcessingResult(FailureProcessingResult result) { this.result = result; }
+    }
+
+}

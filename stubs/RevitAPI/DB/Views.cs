@@ -1,0 +1,293 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A view: what it hides, isolates and overrides.</summary>
+    public partial class View : Element
+    {
+        internal ViewType viewType = ViewType.Undefined;
+        internal ViewDetailLevel detailLevel = ViewDetailLevel.Medium;
+        internal DisplayStyle displayStyle = DisplayStyle.Wireframe;
+        internal int scale = 100;
+        internal bool isTemplate;
+        internal ElementId templateId = ElementId.InvalidElementId;
+        internal ElementId sketchPlaneId = ElementId.InvalidElementId;
+        internal ElementId genLevelId = ElementId.InvalidElementId;
+        internal readonly HashSet<ElementId> hiddenCategories = new HashSet<ElementId>();
+        internal readonly HashSet<ElementId> hiddenElements = new HashSet<ElementId>();
+        internal HashSet<ElementId> temporaryHidden = new HashSet<ElementId>();
+        internal HashSet<ElementId> temporaryIsolated;
+        internal readonly Dictionary<ElementId, OverrideGraphicSettings> overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        internal View() { }
+
+        public ViewType ViewType { get { return this.viewType; } }
+        public bool IsTemplate { get { return this.isTemplate; } }
+        public bool CanBePrinted { get { return !this.isTemplate; } }
+        public Level GenLevel { get { return this.document?.GetElement(this.genLevelId) as Level; } }
+        public ViewDetailLevel DetailLevel { get { return this.detailLevel; } set { var o = this.detailLevel; this.document?.RecordUndo(() => this.detailLevel = o); this.detailLevel = value; } }
+        public DisplayStyle DisplayStyle { get { return this.displayStyle; } set { var o = this.displayStyle; this.document?.RecordUndo(() => this.displayStyle = o); this.displayStyle = value; } }
+        public int Scale { get { return this.scale; } set { var o = this.scale; this.document?.RecordUndo(() => this.scale = o); this.scale = value; } }
+        public ElementId ViewTemplateId { get { return this.templateId; } set { var o = this.templateId; this.document?.RecordUndo(() => this.templateId = o); this.templateId = value; } }
+        public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } set { this.sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; } }
+        public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
+        public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
+        public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
+        public XYZ Origin { get; internal set; } = XYZ.Zero;
+
+        public bool GetCategoryHidden(ElementId categoryId) { return this.hiddenCategories.Contains(categoryId); }
+        public void SetCategoryHidden(ElementId categoryId, bool hide)
+        {
+            bool was = this.hiddenCategories.Contains(categoryId);
+            this.document?.RecordUndo(() => { if (was) this.hiddenCategories.Add(categoryId); else this.hiddenCategories.Remove(categoryId); });
+            if (hide) this.hiddenCategories.Add(categoryId); else this.hiddenCategories.Remove(categoryId);
+        }
+        public bool CanCategoryBeHidden(ElementId categoryId) { return true; }
+
+        public void HideElements(ICollection<ElementId> elementIds) { this.ChangeSet(this.hiddenElements, elementIds, true); }
+        public void UnhideElements(ICollection<ElementId> elementIds) { this.ChangeSet(this.hiddenElements, elementIds, false); this.ChangeSet(this.temporaryHidden, elementIds, false); }
+        public void HideElementTemporary(ElementId elementId) { this.HideElementsTemporary(new List<ElementId> { elementId }); }
+        public void HideElementsTemporary(ICollection<ElementId> elementIds) { this.ChangeSet(this.temporaryHidden, elementIds, true); }
+        public void IsolateElementTemporary(ElementId elementId) { this.IsolateElementsTemporary(new List<ElementId> { elementId }); }
+        public void IsolateElementsTemporary(ICollection<ElementId> elementIds)
+        {
+            var old = this.temporaryIsolated;
+            this.document?.RecordUndo(() => this.temporaryIsolated = old);
+            this.temporaryIsolated = new HashSet<ElementId>(elementIds);
+        }
+        public void DisableTemporaryViewMode(TemporaryViewMode mode)
+        {
+            var hidden = this.temporaryHidden; var isolated = this.temporaryIsolated;
+            this.document?.RecordUndo(() => { this.temporaryHidden = hidden; this.temporaryIsolated = isolated; });
+            this.temporaryHidden = new HashSet<ElementId>(); this.temporaryIsolated = null;
+        }
+        public bool IsInTemporaryViewMode(TemporaryViewMode mode) { return this.temporaryIsolated != null || this.temporaryHidden.Count > 0; }
+        public void ConvertTemporaryHideIsolateToPermanent()
+        {
+            if (this.temporaryIsolated != null && this.document != null)
+                this.HideElements(this.document.AllElements().Where(e => !(e is ElementType) && e.Category != null && !this.temporaryIsolated.Contains(e.Id)).Select(e => e.Id).ToList());
+            this.HideElements(this.temporaryHidden.ToList());
+            this.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
+        }
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) { return this.Shows(this.document.GetElement(id)); }
+
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId) { return this.overrides.TryGetValue(elementId, out var o) ? o.Copy() : new OverrideGraphicSettings(); }
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
+        {
+            var had = this.overrides.TryGetValue(elementId, out var old);
+            this.document?.RecordUndo(() => { if (had) this.overrides[elementId] = old; else this.overrides.Remove(elementId); });
+            this.overrides[elementId] = overrideGraphicSettings.Copy();
+        }
+
+        private void ChangeSet(HashSet<ElementId> set, ICollection<ElementId> ids, bool add)
+        {
+            var before = new HashSet<ElementId>(set);
+            this.document?.RecordUndo(() => { set.Clear(); set.UnionWith(before); });
+            foreach (var id in ids) { if (add) set.Add(id); else set.Remove(id); }
+        }
+
+        /// <summary>Whether the view shows the element (hidden, isolated, category hidden, owner view, view range, section box).</summary>
+        internal virtual bool Shows(Element e)
+        {
+            if (e == null || !(e is Instance || e is HostObject || e is DatumPlane || e is CurveElement || e is GenericForm || e is DirectShape || e is Opening || e is TextElement || e is Architecture.Railing || e is SpatialElement && this is ViewPlan)) return false;
+            if (e is ProjectLocation) return false;
+            if (e.ownerViewId != ElementId.InvalidElementId && e.ownerViewId != this.id) return false;
+            if (this.hiddenElements.Contains(e.Id) || this.temporaryHidden.Contains(e.Id)) return false;
+            if (this.temporaryIsolated != null && !this.temporaryIsolated.Contains(e.Id)) return false;
+            if (e.Category == null) return false;
+            if (this.hiddenCategories.Contains(e.Category.Id) || e.Category.Parent != null && this.hiddenCategories.Contains(e.Category.Parent.Id)) return false;
+            return true;
+        }
+    }
+
+    public enum TemporaryViewMode { TemporaryHideIsolate = 0, RevealHiddenElements = 1, RevealConstraints = 2, WorksharingDisplay = 3 }
+
+    public partial class View3D : View
+    {
+        internal BoundingBoxXYZ sectionBox;
+        internal bool isSectionBoxActive;
+        public View3D() { this.viewType = ViewType.ThreeD; }
+        public bool IsPerspective { get { return false; } }
+        public bool IsSectionBoxActive { get { return this.isSectionBoxActive; } set { this.isSectionBoxActive = value; } }
+        public BoundingBoxXYZ GetSectionBox() { return this.sectionBox ?? this.ModelBox(); }
+        public void SetSectionBox(BoundingBoxXYZ boundingBox) { var o = this.sectionBox; this.document?.RecordUndo(() => this.sectionBox = o); this.sectionBox = boundingBox; this.isSectionBoxActive = true; }
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
+        {
+            var type = document.GetElement(viewFamilyTypeId) as ViewFamilyType;
+            if (type == null || type.viewFamily != ViewFamily.ThreeDimensional) throw new Exceptions.ArgumentException("The view family type is not 3D.");
+            var view = new View3D { typeId = viewFamilyTypeId, name = "{3D} " + (document.AllElements().OfType<View3D>().Count() + 1), detailLevel = ViewDetailLevel.Coarse };
+            view.ViewDirection = new XYZ(-1, 1, -1).Normalize() * -1;
+            return document.AddNew(view);
+        }
+        private BoundingBoxXYZ ModelBox()
+        {
+            var pts = new List<XYZ>();
+            foreach (var e in this.document.AllElements().Where(e => this.ShowsBase(e))) e.get_Geometry(new Options()).CollectPoints(pts, Transform.Identity);
+            if (pts.Count == 0) return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
+        }
+        private bool ShowsBase(Element e) { return base.Shows(e); }
+        internal override bool Shows(Element e)
+        {
+            if (!base.Shows(e)) return false;
+            if (!this.isSectionBoxActive || this.sectionBox == null) return true;
+            var box = e.get_BoundingBox(null);
+            if (box == null) return true;
+            var inv = this.sectionBox.Transform.Inverse;
+            var a = inv.OfPoint(box.Min); var b = inv.OfPoint(box.Max);
+            return Math.Max(a.X, b.X) >= this.sectionBox.Min.X && Math.Min(a.X, b.X) <= this.sectionBox.Max.X
+                && Math.Max(a.Y, b.Y) >= this.sectionBox.Min.Y && Math.Min(a.Y, b.Y) <= this.sectionBox.Max.Y
+                && Math.Max(a.Z, b.Z) >= this.sectionBox.Min.Z && Math.Min(a.Z, b.Z) <= this.sectionBox.Max.Z;
+        }
+    }
+
+    /// <summary>A plan view of a level with its view range.</summary>
+    public partial class ViewPlan : View
+    {
+        internal PlanViewRange range;
+        public ViewPlan() { this.viewType = ViewType.FloorPlan; }
+        public PlanViewRange GetViewRange()
+        {
+            if (this.range == null) this.range = new PlanViewRange(this.genLevelId);
+            return this.range.Copy();
+        }
+        public void SetViewRange(PlanViewRange newViewRange) { var o = this.range; this.document?.RecordUndo(() => this.range = o); this.range = newViewRange.Copy(); }
+        public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
+        {
+            var type = document.GetElement(viewFamilyTypeId) as ViewFamilyType;
+            var level = document.GetElement(levelId) as Level;
+            if (type == null || level == null) throw new Exceptions.ArgumentException("The view family type or level is not valid.");
+            var plan = new ViewPlan { typeId = viewFamilyTypeId, genLevelId = levelId, levelId = levelId, name = level.Name + " " + (document.AllElements().OfType<ViewPlan>().Count() + 1) };
+            if (type.viewFamily == ViewFamily.CeilingPlan) plan.viewType = ViewType.CeilingPlan;
+            return document.AddNew(plan);
+        }
+        /// <summary>Plans show what lies between the bottom of the view depth and the top clip plane.</summary>
+        internal override bool Shows(Element e)
+        {
+            if (!base.Shows(e)) return false;
+            var range = this.GetViewRange();
+            double Elevation(PlanViewPlane plane)
+            {
+                var id = range.GetLevelId(plane);
+                if (id == PlanViewRange.Unlimited) return plane == PlanViewPlane.TopClipPlane ? double.MaxValue : double.MinValue;
+                var level = this.document.GetElement(id) as Level ?? this.GenLevel;
+                return (level?.Elevation ?? 0) + range.GetOffset(plane);
+            }
+            var box = e.get_BoundingBox(null);
+            if (box == null) return true;
+            return box.Max.Z >= Elevation(PlanViewPlane.ViewDepthPlane) - 1e-9 && box.Min.Z <= Elevation(PlanViewPlane.TopClipPlane) + 1e-9;
+        }
+    }
+
+    public partial class ViewSection : View { public ViewSection() { this.viewType = ViewType.Section; } }
+    public partial class ViewDrafting : View { public ViewDrafting() { this.viewType = ViewType.DraftingView; } }
+    public partial class ViewSheet : View { public ViewSheet() { this.viewType = ViewType.DrawingSheet; } }
+    public partial class TableView : View { internal TableView() { } }
+
+    public partial class ViewSchedule : TableView
+    {
+        internal string keyScheduleParameterName = string.Empty;
+        internal ScheduleDefinition definition = new ScheduleDefinition();
+        public ViewSchedule() { this.viewType = ViewType.Schedule; }
+        public string KeyScheduleParameterName { get { return this.keyScheduleParameterName; } }
+        public ScheduleDefinition Definition { get { return this.definition; } }
+        public static ViewSchedule CreateKeySchedule(Document document, ElementId categoryId)
+        {
+            var s = new ViewSchedule { name = "Key Schedule", keyScheduleParameterName = "Key Name" };
+            s.definition.categoryId = categoryId;
+            return document.AddNew(s);
+        }
+    }
+
+    public partial class ScheduleDefinition : APIObject
+    {
+        internal ElementId categoryId = ElementId.InvalidElementId;
+        public ElementId CategoryId { get { return this.categoryId; } }
+        public bool IsKeySchedule { get { return true; } }
+    }
+
+    /// <summary>Key values of a key schedule are the elements it owns.</summary>
+    public partial class ViewSchedule
+    {
+        public override IList<ElementId> GetDependentElements(ElementFilter filter)
+        {
+            return this.document.AllElements().Where(e => e.ownerViewId == this.id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();
+        }
+    }
+
+    public partial class ViewFamilyType : ElementType
+    {
+        internal ViewFamily viewFamily;
+        public ViewFamilyType() { }
+        public ViewFamily ViewFamily { get { return this.viewFamily; } }
+        public ElementId DefaultTemplateId { get; set; } = ElementId.InvalidElementId;
+    }
+
+    /// <summary>The planes of a plan view range: level and offset of each.</summary>
+    public partial class PlanViewRange : APIObject
+    {
+        private readonly Dictionary<PlanViewPlane, ElementId> levels = new Dictionary<PlanViewPlane, ElementId>();
+        private readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
+        internal PlanViewRange(ElementId levelId)
+        {
+            foreach (PlanViewPlane p in Enum.GetValues(typeof(PlanViewPlane))) this.levels[p] = levelId;
+            this.offsets[PlanViewPlane.TopClipPlane] = 7.5; this.offsets[PlanViewPlane.CutPlane] = 4;
+            this.offsets[PlanViewPlane.BottomClipPlane] = 0; this.offsets[PlanViewPlane.ViewDepthPlane] = 0; this.offsets[PlanViewPlane.UnderlayBottom] = 0;
+        }
+        private PlanViewRange() { }
+        public static ElementId Unlimited { get { return new ElementId(-4); } }
+        public static ElementId LevelAbove { get { return new ElementId(-3); } }
+        public static ElementId LevelBelow { get { return new ElementId(-2); } }
+        public static ElementId Current { get { return new ElementId(-1); } }
+        public ElementId GetLevelId(PlanViewPlane planViewPlane) { return this.levels[planViewPlane]; }
+        public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId) { this.levels[planViewPlane] = levelId; }
+        public double GetOffset(PlanViewPlane planViewPlane) { return this.offsets[planViewPlane]; }
+        public void SetOffset(PlanViewPlane planViewPlane, double offset) { this.offsets[planViewPlane] = offset; }
+        internal PlanViewRange Copy()
+        {
+            var c = new PlanViewRange();
+            foreach (var p in this.levels) c.levels[p.Key] = p.Value;
+            foreach (var p in this.offsets) c.offsets[p.Key] = p.Value;
+            return c;
+        }
+    }
+
+    public partial class OverrideGraphicSettings : APIObject
+    {
+        public OverrideGraphicSettings() { }
+        public int Transparency { get; private set; }
+        public bool Halftone { get; private set; }
+        public Color ProjectionLineColor { get; private set; }
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { this.Transparency = transparency; return this; }
+        public OverrideGraphicSettings SetHalftone(bool halftone) { this.Halftone = halftone; return this; }
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { this.ProjectionLineColor = color; return this; }
+        internal OverrideGraphicSettings Copy() { return (OverrideGraphicSettings)this.MemberwiseClone(); }
+    }
+
+    #region export options
+
+    public partial class BaseExportOptions : APIObject
+    {
+        public bool HideScopeBox { get; set; }
+        public bool HideUnreferenceViewTags { get; set; }
+        public bool HideReferencePlane { get; set; }
+        public string LayerMapping { get; set; } = string.Empty;
+    }
+
+    public partial class ACADExportOptions : BaseExportOptions
+    {
+        public ACADVersion FileVersion { get; set; } = ACADVersion.Default;
+        public bool MergedViews { get; set; }
+        public bool SharedCoords { get; set; }
+    }
+
+    public partial class DWGExportOptions : ACADExportOptions
+    {
+        public DWGExportOptions() { }
+        public static DWGExportOptions GetPredefinedOptions(Document document, string name) { return new DWGExportOptions(); }
+    }
+
+    #endregion
+}

@@ -1,0 +1,187 @@
+// Stand-in for Autodesk Revit's API (cannot run here): members SelveFen calls, plain but working.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A point or vector in model space (feet).</summary>
+    public partial class XYZ
+    {
+        public XYZ() { }
+        public XYZ(double x, double y, double z) { this.X = x; this.Y = y; this.Z = z; }
+
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
+        public double this[int index] { get { return index == 0 ? this.X : index == 1 ? this.Y : this.Z; } }
+
+        public static XYZ Zero { get { return new XYZ(0, 0, 0); } }
+        public static XYZ BasisX { get { return new XYZ(1, 0, 0); } }
+        public static XYZ BasisY { get { return new XYZ(0, 1, 0); } }
+        public static XYZ BasisZ { get { return new XYZ(0, 0, 1); } }
+
+        public bool IsZeroLength() { return this.GetLength() < 1e-9; }
+        public bool IsUnitLength() { return Math.Abs(this.GetLength() - 1) < 1e-9; }
+        public double GetLength() { return Math.Sqrt(this.X * this.X + this.Y * this.Y + this.Z * this.Z); }
+        public XYZ Normalize() { var l = this.GetLength(); return l < 1e-15 ? new XYZ(0, 0, 0) : new XYZ(this.X / l, this.Y / l, this.Z / l); }
+        public double DotProduct(XYZ source) { return this.X * source.X + this.Y * source.Y + this.Z * source.Z; }
+        public XYZ CrossProduct(XYZ source) { return new XYZ(this.Y * source.Z - this.Z * source.Y, this.Z * source.X - this.X * source.Z, this.X * source.Y - this.Y * source.X); }
+        public double TripleProduct(XYZ middle, XYZ right) { return this.DotProduct(middle.CrossProduct(right)); }
+        public XYZ Add(XYZ source) { return this + source; }
+        public XYZ Subtract(XYZ source) { return this - source; }
+        public XYZ Multiply(double value) { return this * value; }
+        public XYZ Divide(double value) { return this / value; }
+        public XYZ Negate() { return -this; }
+        public double DistanceTo(XYZ source) { return (this - source).GetLength(); }
+        public double AngleTo(XYZ source)
+        {
+            var d = this.Normalize().DotProduct(source.Normalize());
+            return Math.Acos(Math.Max(-1, Math.Min(1, d)));
+        }
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            var n = normal.Normalize();
+            var a = this - n * this.DotProduct(n);
+            var b = right - n * right.DotProduct(n);
+            var angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
+        public bool IsAlmostEqualTo(XYZ source) { return this.IsAlmostEqualTo(source, 1e-9); }
+        public bool IsAlmostEqualTo(XYZ source, double tolerance) { return source != null && Math.Abs(this.X - source.X) <= tolerance && Math.Abs(this.Y - source.Y) <= tolerance && Math.Abs(this.Z - source.Z) <= tolerance; }
+
+        public static XYZ operator +(XYZ a, XYZ b) { return new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
+        public static XYZ operator -(XYZ a, XYZ b) { return new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
+        public static XYZ operator -(XYZ a) { return new XYZ(-a.X, -a.Y, -a.Z); }
+        public static XYZ operator *(XYZ a, double v) { return new XYZ(a.X * v, a.Y * v, a.Z * v); }
+        public static XYZ operator *(double v, XYZ a) { return new XYZ(a.X * v, a.Y * v, a.Z * v); }
+        public static XYZ operator /(XYZ a, double v) { return new XYZ(a.X / v, a.Y / v, a.Z / v); }
+
+        public override string ToString()
+        {
+            return "(" + this.X.ToString("0.000000000", System.Globalization.CultureInfo.InvariantCulture) + ", " + this.Y.ToString("0.000000000", System.Globalization.CultureInfo.InvariantCulture) + ", " + this.Z.ToString("0.000000000", System.Globalization.CultureInfo.InvariantCulture) + ")";
+        }
+    }
+
+    /// <summary>A 2D parameter pair on a surface.</summary>
+    public partial class UV
+    {
+        public UV() { }
+        public UV(double u, double v) { this.U = u; this.V = v; }
+        public double U { get; }
+        public double V { get; }
+        public static UV Zero { get { return new UV(0, 0); } }
+        public static UV BasisU { get { return new UV(1, 0); } }
+        public static UV BasisV { get { return new UV(0, 1); } }
+        public double GetLength() { return Math.Sqrt(this.U * this.U + this.V * this.V); }
+        public double DistanceTo(UV source) { return (this - source).GetLength(); }
+        public bool IsAlmostEqualTo(UV source) { return Math.Abs(this.U - source.U) < 1e-9 && Math.Abs(this.V - source.V) < 1e-9; }
+        public static UV operator +(UV a, UV b) { return new UV(a.U + b.U, a.V + b.V); }
+        public static UV operator -(UV a, UV b) { return new UV(a.U - b.U, a.V - b.V); }
+        public static UV operator *(UV a, double v) { return new UV(a.U * v, a.V * v); }
+        public static UV operator *(double v, UV a) { return new UV(a.U * v, a.V * v); }
+        public static UV operator /(UV a, double v) { return new UV(a.U / v, a.V / v); }
+        public override string ToString() { return "(" + this.U.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + this.V.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")"; }
+    }
+
+    /// <summary>An affine transform (origin and three basis vectors).</summary>
+    public partial class Transform : APIObject
+    {
+        public Transform(Transform source) { this.Origin = source.Origin; this.BasisX = source.BasisX; this.BasisY = source.BasisY; this.BasisZ = source.BasisZ; }
+        internal Transform(XYZ origin, XYZ x, XYZ y, XYZ z) { this.Origin = origin; this.BasisX = x; this.BasisY = y; this.BasisZ = z; }
+
+        public XYZ Origin { get; set; }
+        public XYZ BasisX { get; set; }
+        public XYZ BasisY { get; set; }
+        public XYZ BasisZ { get; set; }
+        public XYZ get_Basis(int index) { return index == 0 ? this.BasisX : index == 1 ? this.BasisY : this.BasisZ; }
+
+        public static Transform Identity { get { return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); } }
+        public static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
+        public static Transform CreateRotation(XYZ axis, double angle) { return CreateRotationAtPoint(axis, angle, XYZ.Zero); }
+        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
+        {
+            var u = axis.Normalize();
+            Func<XYZ, XYZ> rotate = v => v * Math.Cos(angle) + u.CrossProduct(v) * Math.Sin(angle) + u * (u.DotProduct(v) * (1 - Math.Cos(angle)));
+            var t = new Transform(XYZ.Zero, rotate(XYZ.BasisX), rotate(XYZ.BasisY), rotate(XYZ.BasisZ));
+            t.Origin = origin - t.OfVector(origin);
+            return t;
+        }
+        public static Transform CreateReflection(Plane plane)
+        {
+            var n = plane.Normal.Normalize();
+            Func<XYZ, XYZ> reflect = v => v - n * (2 * v.DotProduct(n));
+            var t = new Transform(XYZ.Zero, reflect(XYZ.BasisX), reflect(XYZ.BasisY), reflect(XYZ.BasisZ));
+            t.Origin = n * (2 * plane.Origin.DotProduct(n));
+            return t;
+        }
+
+        public XYZ OfPoint(XYZ point) { return this.Origin + this.OfVector(point); }
+        public XYZ OfVector(XYZ vector) { return this.BasisX * vector.X + this.BasisY * vector.Y + this.BasisZ * vector.Z; }
+        public Transform Multiply(Transform right)
+        {
+            return new Transform(this.OfPoint(right.Origin), this.OfVector(right.BasisX), this.OfVector(right.BasisY), this.OfVector(right.BasisZ));
+        }
+        public static Transform operator *(Transform left, Transform right) { return left.Multiply(right); }
+        public double Determinant { get { return this.BasisX.TripleProduct(this.BasisY, this.BasisZ); } }
+        public bool HasReflection { get { return this.Determinant < 0; } }
+        public bool IsIdentity { get { return this.IsAlmostEqualTo(Identity); } }
+        public bool IsTranslation { get { return this.BasisX.IsAlmostEqualTo(XYZ.BasisX) && this.BasisY.IsAlmostEqualTo(XYZ.BasisY) && this.BasisZ.IsAlmostEqualTo(XYZ.BasisZ); } }
+        public bool IsConformal { get { return Math.Abs(this.BasisX.DotProduct(this.BasisY)) < 1e-9 && Math.Abs(this.BasisY.DotProduct(this.BasisZ)) < 1e-9 && Math.Abs(this.BasisX.DotProduct(this.BasisZ)) < 1e-9; } }
+        public double Scale { get { return this.BasisX.GetLength(); } }
+        public bool IsAlmostEqualTo(Transform other)
+        {
+            return this.Origin.IsAlmostEqualTo(other.Origin) && this.BasisX.IsAlmostEqualTo(other.BasisX) && this.BasisY.IsAlmostEqualTo(other.BasisY) && this.BasisZ.IsAlmostEqualTo(other.BasisZ);
+        }
+        public Transform ScaleBasis(double scale) { return new Transform(this.Origin, this.BasisX * scale, this.BasisY * scale, this.BasisZ * scale); }
+        public Transform Inverse
+        {
+            get
+            {
+                double det = this.Determinant;
+                if (Math.Abs(det) < 1e-15) throw new Exceptions.InvalidOperationException("The transform cannot be inverted.");
+                // rows of the inverse are the cross products of the columns divided by the determinant
+                var r0 = this.BasisY.CrossProduct(this.BasisZ) / det;
+                var r1 = this.BasisZ.CrossProduct(this.BasisX) / det;
+                var r2 = this.BasisX.CrossProduct(this.BasisY) / det;
+                var bx = new XYZ(r0.X, r1.X, r2.X);
+                var by = new XYZ(r0.Y, r1.Y, r2.Y);
+                var bz = new XYZ(r0.Z, r1.Z, r2.Z);
+                var inv = new Transform(XYZ.Zero, bx, by, bz);
+                inv.Origin = -inv.OfVector(this.Origin);
+                return inv;
+            }
+        }
+        public Transform GetInverse() { return this.Inverse; }
+        public override string ToString() { return "Origin " + this.Origin + " X " + this.BasisX + " Y " + this.BasisY + " Z " + this.BasisZ; }
+    }
+
+    /// <summary>A box aligned to its transform.</summary>
+    public partial class BoundingBoxXYZ : APIObject
+    {
+        public BoundingBoxXYZ() { }
+        public XYZ Min { get; set; } = XYZ.Zero;
+        public XYZ Max { get; set; } = XYZ.Zero;
+        public Transform Transform { get; set; } = Transform.Identity;
+        public bool Enabled { get; set; } = true;
+        public bool get_MinEnabled(int dim) { return true; }
+        public bool get_MaxEnabled(int dim) { return true; }
+        public XYZ get_Bounds(int bound) { return bound == 0 ? this.Min : this.Max; }
+    }
+
+    public partial class BoundingBoxUV : APIObject
+    {
+        public BoundingBoxUV() { }
+        public BoundingBoxUV(double minU, double minV, double maxU, double maxV) { this.Min = new UV(minU, minV); this.Max = new UV(maxU, maxV); }
+        public UV Min { get; set; } = UV.Zero;
+        public UV Max { get; set; } = UV.Zero;
+    }
+
+    /// <summary>An RGB colour.</summary>
+    public partial class Color : APIObject
+    {
+        public Color(byte red, byte green, byte blue) { this.Red = red; this.Green = green; this.Blue = blue; }
+        public byte Red { get; set; }
+        public byte Green { get; set; }
+        public byte Blue { get; set; }
+        public bool IsValid { get { return true; } }
+    }
+}

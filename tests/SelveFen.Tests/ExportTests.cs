@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using SelveFen.Documents;
+using SelveFen.UI.Export;
+using Xunit;
+
+namespace SelveFen.Tests
+{
+    /// <summary>
+    /// 007 (SelveFen.UI.Export): Export, ExportSelect, ExportSetting and ExportCommandAvailability,
+    /// started as the host starts them on the sample model (dialogs answered as a user would), then
+    /// the rules the export rests on.
+    /// </summary>
+    public class ExportTests : IDisposable
+    {
+        private readonly string folder;
+
+        public ExportTests()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // The per-user settings folder (%LOCALAPPDATA%, $XDG_DATA_HOME under Mono) is the test's own.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        private string SettingsFile(string name)
+        {
+            return Path.Combine(SelveFen.Application.GetSettingsDirectory(), name);
+        }
+
+        #region Host and user
+
+        private static string Sample(string name, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
+        {
+            string directory = Path.GetDirectoryName(source);
+            while (!File.Exists(Path.Combine(directory, "stubs", "Revit", "samples", name)))
+                directory = Path.GetDirectoryName(directory);
+            return Path.Combine(directory, "stubs", "Revit", "samples", name);
+        }
+
+        /// <summary>Opens a model and runs a command on it as the host does.</summary>
+        private static Result Run(IExternalCommand command, string model, params long[] selection)
+        {
+            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            UIDocument uiDocument = uiApplication.OpenAndActivateDocument(Sample(model));
+            if (selection.Length > 0)
+                uiDocument.Selection.SetElementIds(selection.Select(id => new ElementId(id)).ToList());
+            string message = "";
+            return command.Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
+        }
+
+        /// <summary>Answers the open dialogs every 100 ms with the first handler that takes one.</summary>
+        private static System.Windows.Forms.Timer Answer(Func<Form, bool> handler)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
+                    if (handler(form)) return;
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static IEnumerable<T> Controls<T>(Control parent) where T : Control
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is T) yield return (T)control;
+                foreach (T child in Controls<T>(control)) yield return child;
+            }
+        }
+
+        /// <summary>The export's save dialog (Mono's managed file dialog): types the name, then Save, or Cancel when null.</summary>
+        private static bool SaveAs(Form form, string fileName)
+        {
+            if (form.Text != "Syrario Output" || form is ExportConfigurationDialog) return false;
+            Button save = Controls<Button>(form).FirstOrDefault(b => b.Text == "Save");
+            if (save == null) return false;
+            if (fileName == null)
+            {
+                Controls<Button>(form).First(b => b.Text == "Cancel").PerformClick();
+                return true;
+            }
+            Controls<ComboBox>(form).First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+            save.PerformClick();
+            return true;
+        }
+
+        /// <summary>A dialog that should not have come: noted and closed.</summary>
+        private static bool Close(Form form, out bool shown)
+        {
+            shown = true;
+            form.Close();
+            return true;
+        }
+
+        private static RevitContents Load(string fileName, string temporaryFolder)
+        {
+            RevitFile file = new RevitFile(temporaryFolder);
+            Assert.Equal(RevitFileLoadErrorNo.Success, file.Load(fileName, RevitFileType.FromRevit));
+            return file[0];
+        }
+
+        #endregion
+
+        #region Jobs
+
+        [Fact]
+        public void ExportWritesTheModelAndKeepsTheSettingsAndCancelWritesNothing()
+        {
+            string fileName = Path.Combine(folder, "model.SyrarioLinkFromRevit");
+            var timer = Answer(form =>
+            {
+                var dialog = form as ExportConfigurationDialog;
+                if (dialog == null) return SaveAs(form, fileName);
+                dialog.IsSaveModel = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+                return true;
+            });
+            Result result = Run(new SelveFen.UI.Export.Export(), "sample.rvt.xml");
+            timer.Dispose();
+
+            Assert.Equal(Result.Succeeded, result);
+            RevitContents contents = Load(fileName, Path.Combine(folder, "read"));
+            Assert.Equal(new[] { "Level 1", "Level 2" }, contents.Levels.Values.Select(l => l.Name).OrderBy(n => n));
+            Assert.Equal(3000.0, contents.Levels[312].Elevation, 6);
+            RevitElement[] elements = contents.Elements.Cast<RevitElement>().ToArray();
+            Assert.Contains(elements, e => e.ID == 601 && e.ElementType == ElementTypes.Wall && e.LevelID == 311);
+            RevitElement duct = elements.Single(e => e.ID == 830);
+            Assert.Equal(ElementTypes.DuctCurve, duct.ElementType);
+            Assert.Equal(2, duct.Connectors.Count);
+            Assert.Contains(elements, e => e.Geometries.Count > 0 || e.Structures.Cast<object>().Any());
+            Assert.All(elements, e => Assert.True(e.Parameters.Count > 0));
+            // The settings chosen are saved ...
+            Assert.Contains("IsSaveModel\">True", File.ReadAllText(SettingsFile("Settings.xml")));
+
+            // ... and read again next time; Cancel in the configuration dialog writes nothing.
+            string secondName = Path.Combine(folder, "second.SyrarioLinkFromRevit");
+            bool? shownSaveModel = null;
+            timer = Answer(form =>
+            {
+                var dialog = form as ExportConfigurationDialog;
+                if (dialog == null) return SaveAs(form, secondName);
+                shownSaveModel = dialog.IsSaveModel;
+                ((Button)dialog.CancelButton).PerformClick();
+                return true;
+            });
+            result = Run(new SelveFen.UI.Export.Export(), "sample.rvt.xml");
+            timer.Dispose();
+            Assert.Equal(Result.Cancelled, result);
+            Assert.True(shownSaveModel);
+            Assert.False(File.Exists(secondName));
+
+            // Cancel in the save dialog: nothing is asked further.
+            bool configured = false;
+            timer = Answer(form => form is ExportConfigurationDialog ? Close(form, out configured) : SaveAs(form, null));
+            result = Run(new SelveFen.UI.Export.Export(), "sample.rvt.xml");
+            timer.Dispose();
+            Assert.Equal(Result.Cancelled, result);
+            Assert.False(configured);
+        }
+
+        [Fact]
+        public void ExportSelectWritesOnlyTheSelectedElements()
+        {
+            string fileName = Path.Combine(folder, "selection.SyrarioLinkFromRevit");
+            bool configured = false;
+            var timer = Answer(form => form is ExportConfigurationDialog ? Close(form, out configured) : SaveAs(form, fileName));
+            Result result = Run(new ExportSelect(), "sample.rvt.xml", 830, 840);
+            timer.Dispose();
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.False(configured);
+            RevitContents contents = Load(fileName, Path.Combine(folder, "read"));
+            Assert.Equal(new[] { 830, 840 }, contents.Elements.Cast<RevitElement>().Select(e => e.ID).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void ExportSettingSavesTheMappingOnOkAndNothingOnCancel()
+        {
+            var mapping = new ExportFamilyMapping();
+            mapping.AddMappingItem(new ExportFamilyMapping.ItemOfStick((int)BuiltInCategory.OST_StructuralFraming, "Concrete-Rectangular Beam", ExportFamilyMapping.DefaultTypeName, "BeamOfCube", SelveFen.Geometries.GeometryTypes.Rectangle));
+            var timer = Answer(form =>
+            {
+                var dialog = form as ExportFamilyMappingDialog;
+                if (dialog == null) return false;
+                dialog.SetFamilyMapping(mapping);
+                ((Button)dialog.AcceptButton).PerformClick();
+                return true;
+            });
+            Result result = Run(new ExportSetting(), "sample.rvt.xml");
+            timer.Dispose();
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.True(File.Exists(SettingsFile("Settings.xml")));
+            string saved = File.ReadAllText(SettingsFile("Mapping.xml"));
+            Assert.Contains("Concrete-Rectangular Beam", saved);
+
+            // Opened again, the dialog shows the saved mapping; a change cancelled is not saved.
+            ExportFamilyMapping shown = null;
+            timer = Answer(form =>
+            {
+                var dialog = form as ExportFamilyMappingDialog;
+                if (dialog == null) return false;
+                shown = dialog.GetFamilyMapping();
+                dialog.SetFamilyMapping(new ExportFamilyMapping());
+                ((Button)dialog.CancelButton).PerformClick();
+                return true;
+            });
+            result = Run(new ExportSetting(), "sample.rvt.xml");
+            timer.Dispose();
+
+            Assert.Equal(Result.Cancelled, result);
+            Assert.Equal("BeamOfCube", shown[(int)BuiltInCategory.OST_StructuralFraming, "Concrete-Rectangular Beam", "300 x 600mm", SelveFen.Geometries.GeometryTypes.Rectangle].EntityTypeName);
+            Assert.Equal(saved, File.ReadAllText(SettingsFile("Mapping.xml")));
+        }
+
+        [Fact]
+        public void ExportIsAvailableForProjectsOnly()
+        {
+            var availability = new ExportCommandAvailability();
+            var uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.False(availability.IsCommandAvailable(uiApplication, new CategorySet()));
+            uiApplication.OpenAndActivateDocument(Sample("sample.rvt.xml"));
+            Assert.True(availability.IsCommandAvailable(uiApplication, new CategorySet()));
+            uiApplication.OpenAndActivateDocument(Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Sample("sample.rvt.xml")), "families"))[0]);
+            Assert.False(availability.IsCommandAvailable(uiApplication, new CategorySet()));
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void ConnectorLinksNameTheNeighboursOwnConnector()
+        {
+            string fileName = Path.Combine(folder, "links.SyrarioLinkFromRevit");
+            var timer = Answer(form => SaveAs(form, fileName));
+            Assert.Equal(Result.Succeeded, Run(new ExportSelect(), "sample.rvt.xml", 830, 831, 832));
+            timer.Dispose();
+
+            RevitContents contents = Load(fileName, Path.Combine(folder, "read"));
+            Assert.NotEmpty(contents.ConnectorLinkages.Values);
+            foreach (RevitConnectorLinkage linkage in contents.ConnectorLinkages.Values)
+            {
+                RevitElement next = contents.Elements[linkage.NextElementID];
+                Assert.Contains(next.Connectors.Cast<RevitConnector>(), c => c.ID == linkage.NextConnectorID);
+            }
+        }
+
+        [Fact]
+        public void CategoriesSwitchedOffInTheSettingsAreNotExported()
+        {
+            Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());
+            File.WriteAllText(SettingsFile("Settings.xml"),
+                "<root xmlns=\"urn:schemas-taldevia-systems-com:default.root\">" +
+                "<Value Key=\"IsSaveModel\">True</Value><Value Key=\"ExportCategories.OST_DuctCurves\">False</Value></root>");
+            string fileName = Path.Combine(folder, "noducts.SyrarioLinkFromRevit");
+            var timer = Answer(form =>
+            {
+                var dialog = form as ExportConfigurationDialog;
+                if (dialog == null) return SaveAs(form, fileName);
+                ((Button)dialog.AcceptButton).PerformClick();
+                return true;
+            });
+            Assert.Equal(Result.Succeeded, Run(new SelveFen.UI.Export.Export(), "sample.rvt.xml"));
+            timer.Dispose();
+
+            RevitElement[] elements = Load(fileName, Path.Combine(folder, "read")).Elements.Cast<RevitElement>().ToArray();
+            Assert.DoesNotContain(elements, e => e.CategoryID == (int)BuiltInCategory.OST_DuctCurves);
+            Assert.Contains(elements, e => e.CategoryID == (int)BuiltInCategory.OST_PipeCurves);
+        }
+
+        #endregion
+    }
+}
