@@ -151,6 +151,16 @@ namespace SelveFen.Forms
 
         #endregion
 
+        #region パブリックメソッド
+
+        // <概要>    選択中のセルを行・列の順で取得します。
+        public DataGridViewCell[] GetSelectedCells()
+        {
+            return SelectedCells.Cast<DataGridViewCell>().OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).ToArray();
+        }
+
+        #endregion
+
         #region プライベートメソッド
 
         // <概要>    行を移動します。targetRowIndexは移動前の行番号で、その行の前に挿入します（RowCountで末尾）。

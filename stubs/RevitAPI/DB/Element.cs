@@ -64,6 +64,7 @@ namespace Autodesk.Revit.DB
                 var definition = new InternalDefinition(name ?? LabelUtils.GetLabelFor(builtIn), builtIn, spec ?? Parameter.SpecFor(storageType, builtIn), group);
                 parameter = new Parameter(this, definition, storageType) { readOnly = readOnly, guid = guid };
                 this.parameters.Add(parameter);
+                if (builtIn == BuiltInParameter.INVALID) this.document?.ParameterIdFor(definition.Name);
                 var doc = this.document;
                 doc?.RecordUndo(() => this.parameters.Remove(parameter));
             }
@@ -77,7 +78,23 @@ namespace Autodesk.Revit.DB
             return p != null && p.StorageType == StorageType.Double ? p.AsDouble() : defaultValue;
         }
 
-        public GeometryElement get_Geometry(Options options) { return this.BuildGeometry(options ?? new Options()); }
+        public GeometryElement get_Geometry(Options options)
+        {
+            var geometry = this.BuildGeometry(options ?? new Options());
+            Stamp(geometry, this.id);
+            return geometry;
+        }
+
+        /// <summary>Marks the faces handed out as this element's (their references name it).</summary>
+        private static void Stamp(GeometryElement geometry, ElementId owner)
+        {
+            foreach (var o in geometry)
+            {
+                if (o is Solid s) foreach (var f in s.faces) f.ownerId = owner;
+                else if (o is GeometryInstance gi) Stamp(gi.symbolGeometry, owner);
+                else if (o is GeometryElement ge) Stamp(ge, owner);
+            }
+        }
         public BoundingBoxXYZ get_BoundingBox(View view)
         {
             var geometry = this.get_Geometry(new Options { View = view });
@@ -247,7 +264,17 @@ namespace Autodesk.Revit.DB
         public bool IsShared { get { return this.guid != Guid.Empty; } }
         public Guid GUID { get { if (!this.IsShared) throw new Exceptions.InvalidOperationException("The parameter is not shared."); return this.guid; } }
         public bool HasValue { get { return this.value != null; } }
-        public ElementId Id { get { var d = this.definition as InternalDefinition; return d != null && d.BuiltInParameter != BuiltInParameter.INVALID ? new ElementId(d.BuiltInParameter) : d?.id ?? ElementId.InvalidElementId; } }
+        public ElementId Id
+        {
+            get
+            {
+                if (this.definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID) return new ElementId(d.BuiltInParameter);
+                var doc = this.element?.Document;
+                if (doc == null) return ElementId.InvalidElementId;
+                if (this.guid != Guid.Empty) { var shared = SharedParameterElement.Lookup(doc, this.guid); if (shared != null) return shared.Id; }
+                return doc.ParameterIdFor(this.definition.Name);
+            }
+        }
         public bool UserModifiable { get { return !this.readOnly; } }
 
         public double AsDouble() { return this.value is double d ? d : this.value is int i ? i : 0.0; }
@@ -349,7 +376,6 @@ namespace Autodesk.Revit.DB
 
     public partial class InternalDefinition : Definition
     {
-        internal ElementId id = ElementId.InvalidElementId;
         internal InternalDefinition(string name, BuiltInParameter builtIn, ForgeTypeId spec, BuiltInParameterGroup group)
         {
             this.name = name; this.BuiltInParameter = builtIn; this.spec = spec; this.group = group;

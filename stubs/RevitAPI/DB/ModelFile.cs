@@ -88,6 +88,7 @@ namespace Autodesk.Revit.DB
                 var sub = new Category(Id(A(s, "id")), A(s, "name"), parent.CategoryType, parent);
                 parent.subCategories.Insert(sub.Name, sub);
             }
+            foreach (var px in root.Elements("ParameterId")) doc.SetParameterId(A(px, "name"), IdA(px, "id"));
             var pending = new List<Tuple<Element, XElement>>();
             foreach (var x in root.Elements("Element"))
             {
@@ -505,6 +506,7 @@ namespace Autodesk.Revit.DB
             foreach (Category c in doc.Settings.Categories)
                 foreach (Category sub in c.SubCategories)
                     root.Add(new XElement("Subcategory", new XAttribute("parent", Cat(c)), new XAttribute("id", Id(sub.Id)), new XAttribute("name", sub.Name)));
+            foreach (var p in doc.parameterIds.OrderBy(p => p.Value.Value)) root.Add(new XElement("ParameterId", new XAttribute("name", p.Key), new XAttribute("id", Id(p.Value))));
             foreach (var e in doc.AllElements()) root.Add(WriteElement(e));
             if (doc.IsFamilyDocument && (doc.FamilyManager.parameters.Count > 0 || doc.FamilyManager.types.Count > 0)) root.Add(WriteFamilyManager(doc.FamilyManager));
             foreach (var j in doc.joins) root.Add(new XElement("Join", new XAttribute("first", Id(j.Item1)), new XAttribute("second", Id(j.Item2))));

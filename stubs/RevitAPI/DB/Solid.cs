@@ -108,7 +108,9 @@ namespace Autodesk.Revit.DB
         public double Area { get { return PolygonMath.Area(this.loops[0]) - this.loops.Skip(1).Sum(l => PolygonMath.Area(l)); } }
         public bool IsTwoSided { get { return false; } }
         public bool OrientationMatchesSurfaceOrientation { get { return true; } }
-        public Reference Reference { get { return new Reference(ElementId.InvalidElementId) { stableRepresentation = "face:" + this.Id }; } }
+        /// <summary>The element whose geometry handed the face out.</summary>
+        internal ElementId ownerId = ElementId.InvalidElementId;
+        public Reference Reference { get { return new Reference(this.ownerId) { stableRepresentation = "face:" + this.Id }; } }
         public double Period(int direction) { return 0; }
 
         internal XYZ NormalVector { get { return PolygonMath.Normal(this.loops[0]); } }
