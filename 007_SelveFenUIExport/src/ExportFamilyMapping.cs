@@ -457,9 +457,9 @@ namespace SelveFen.UI.Export
 		private void AddEntitySetting(string entityTypeName, string entityTypeCaption, Dictionary<MappingParameter, string> mappingParameters,
 			Dictionary<MappingParameter, string> mappingOptionParameters, BuiltInCategory[] categoryFilters, bool supportArcType)
         {
-			// Rectangle is always supported. Arc is added only when supportArcType is true.
+			// Line (a straight sweep) is always supported. Arc is added only when supportArcType is true.
 			GeometryTypes[] geometryFilters = new GeometryTypes[supportArcType ? 2 : 1];
-			geometryFilters[0] = GeometryTypes.Rectangle;
+			geometryFilters[0] = GeometryTypes.Line;
 			if (supportArcType) geometryFilters[1] = GeometryTypes.Arc;
 
 			// Registering the same entity name again replaces the earlier setting.
@@ -629,9 +629,9 @@ namespace SelveFen.UI.Export
 						if(string.IsNullOrEmpty(enityTypeName)) enityTypeName = "Automatic"; 
 						if(!IsSupportEntityType(enityTypeName)) continue;
 
-						GeometryTypes geometryType = GeometryTypes.Rectangle;
-						// A missing SweepType reads as Rectangle. SaveXMLFile writes the attribute
-						// only when the sweep type is not Rectangle, so both ends must agree on
+						GeometryTypes geometryType = GeometryTypes.Line;
+						// A missing SweepType reads as Line. SaveXMLFile writes the attribute
+						// only when the sweep type is not Line, so both ends must agree on
 						// this default.
 						string geometryTypeName = typeElement.GetAttribute("SweepType"); 
 						if(!string.IsNullOrEmpty(geometryTypeName))
@@ -642,7 +642,7 @@ namespace SelveFen.UI.Export
 							}
 							catch(Exception)
 							{
-								geometryType = GeometryTypes.Rectangle;
+								geometryType = GeometryTypes.Line;
 							}
 						}
 
@@ -784,7 +784,7 @@ namespace SelveFen.UI.Export
 
 							if (item is ItemOfStick itemOfStick)
 							{
-								if (itemOfStick.SweepType != GeometryTypes.Rectangle)
+								if (itemOfStick.SweepType != GeometryTypes.Line)
 								{
 									((XmlElement)typeNd).SetAttribute("SweepType", itemOfStick.SweepType.ToString());
 								}

@@ -48,11 +48,15 @@ namespace SelveFen.Tests
             return Path.Combine(directory, "stubs", "Revit", "samples", name);
         }
 
+        /// <summary>The model the last command ran on.</summary>
+        private static Document document;
+
         /// <summary>Opens a model and runs a command on it as the host does.</summary>
         private static Result Run(IExternalCommand command, string model, params long[] selection)
         {
             UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
             UIDocument uiDocument = uiApplication.OpenAndActivateDocument(Sample(model));
+            document = uiDocument.Document;
             if (selection.Length > 0)
                 uiDocument.Selection.SetElementIds(selection.Select(id => new ElementId(id)).ToList());
             string message = "";
@@ -186,26 +190,55 @@ namespace SelveFen.Tests
             Assert.Equal(new[] { 830, 840 }, contents.Elements.Cast<RevitElement>().Select(e => e.ID).OrderBy(id => id));
         }
 
+        /// <summary>
+        /// The mapping dialog's Add...: picks the sample's beam family, straight, the first entity
+        /// it lists, width and height from the family's b and h plus 100 mm, then OK, OK.
+        /// </summary>
+        private int step;
+
+        /// <summary>
+        /// The mapping dialog's Add...: picks the sample's beam family, straight, the first entity
+        /// it lists, width and height from the family's b and h plus 100 mm, then OK (Cancel when
+        /// it lists none), then OK.
+        /// </summary>
+        private bool AddBeamMapping(Form form, List<string> entities)
+        {
+            if (form is ExportFamilyMappingEditDialog edit)
+            {
+                if (step != 1) return false;
+                step = 2;
+                edit.SelectedFamily = new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().Single(f => f.Name == "Concrete-Rectangular Beam");
+                ComboBox entityList = Controls<ComboBox>(edit).Single(c => c.Name == "entityComboBox");
+                entities.AddRange(entityList.Items.Cast<ExportFamilyMapping.EntitySetting>().Select(e => e.EntityTypeName));
+                DataGridView grid = Controls<DataGridView>(edit).Single();
+                foreach (DataGridViewRow row in grid.Rows)
+                    row.Cells[1].Value = (ExportFamilyMapping.MappingParameter)row.Tag == ExportFamilyMapping.MappingParameter.Width ? "[b] + 100" : "[h] + 100";
+                edit.BeginInvoke((Action)((Button)(entities.Count > 0 ? edit.AcceptButton : edit.CancelButton)).PerformClick);
+                return true;
+            }
+            var dialog = form as ExportFamilyMappingDialog;
+            if (dialog == null || step == 1) return false;
+            // Add... opens its dialog modally: clicked after this tick, so that the timer goes on.
+            if (step++ == 0)
+                dialog.BeginInvoke((Action)Controls<Button>(dialog).Single(b => b.Name == "addButton").PerformClick);
+            else
+                ((Button)dialog.AcceptButton).PerformClick();
+            return true;
+        }
+
         [Fact]
         public void ExportSettingSavesTheMappingOnOkAndNothingOnCancel()
         {
-            var mapping = new ExportFamilyMapping();
-            mapping.AddMappingItem(new ExportFamilyMapping.ItemOfStick((int)BuiltInCategory.OST_StructuralFraming, "Concrete-Rectangular Beam", ExportFamilyMapping.DefaultTypeName, "BeamOfCube", SelveFen.Geometries.GeometryTypes.Rectangle));
-            var timer = Answer(form =>
-            {
-                var dialog = form as ExportFamilyMappingDialog;
-                if (dialog == null) return false;
-                dialog.SetFamilyMapping(mapping);
-                ((Button)dialog.AcceptButton).PerformClick();
-                return true;
-            });
+            var entities = new List<string>();
+            var timer = Answer(form => AddBeamMapping(form, entities));
             Result result = Run(new ExportSetting(), "sample.rvt.xml");
             timer.Dispose();
 
+            Assert.Equal("BeamOfCube", entities.First());
             Assert.Equal(Result.Succeeded, result);
             Assert.True(File.Exists(SettingsFile("Settings.xml")));
             string saved = File.ReadAllText(SettingsFile("Mapping.xml"));
-            Assert.Contains("Concrete-Rectangular Beam", saved);
+            Assert.Contains("Entity=\"BeamOfCube\"", saved);
 
             // Opened again, the dialog shows the saved mapping; a change cancelled is not saved.
             ExportFamilyMapping shown = null;
@@ -222,7 +255,7 @@ namespace SelveFen.Tests
             timer.Dispose();
 
             Assert.Equal(Result.Cancelled, result);
-            Assert.Equal("BeamOfCube", shown[(int)BuiltInCategory.OST_StructuralFraming, "Concrete-Rectangular Beam", "300 x 600mm", SelveFen.Geometries.GeometryTypes.Rectangle].EntityTypeName);
+            Assert.Equal("BeamOfCube", shown[(int)BuiltInCategory.OST_StructuralFraming, "Concrete-Rectangular Beam", "300 x 600mm", SelveFen.Geometries.GeometryTypes.Line].EntityTypeName);
             Assert.Equal(saved, File.ReadAllText(SettingsFile("Mapping.xml")));
         }
 
@@ -257,6 +290,25 @@ namespace SelveFen.Tests
                 RevitElement next = contents.Elements[linkage.NextElementID];
                 Assert.Contains(next.Connectors.Cast<RevitConnector>(), c => c.ID == linkage.NextConnectorID);
             }
+        }
+
+        [Fact]
+        public void AStraightBeamIsExportedThroughItsMapping()
+        {
+            var entities = new List<string>();
+            var timer = Answer(form => AddBeamMapping(form, entities));
+            Assert.Equal(Result.Succeeded, Run(new ExportSetting(), "sample.rvt.xml"));
+            timer.Dispose();
+            string fileName = Path.Combine(folder, "beam.SyrarioLinkFromRevit");
+            timer = Answer(form => SaveAs(form, fileName));
+            Assert.Equal(Result.Succeeded, Run(new ExportSelect(), "sample.rvt.xml", 740));
+            timer.Dispose();
+
+            // The mapping's sizes (the family's 300 x 600 plus 100), not the solid's, give the section.
+            RevitSwept swept = Load(fileName, Path.Combine(folder, "read")).Elements[740].Structures.Cast<RevitSwept>().Single();
+            DotCAD.Math.Rectangle section = ((SelveFen.Geometries.RevitRectangle)swept.Profile).Shape;
+            Assert.Equal(400.0, Math.Min(section.Width, section.Height), 3);
+            Assert.Equal(700.0, Math.Max(section.Width, section.Height), 3);
         }
 
         [Fact]
