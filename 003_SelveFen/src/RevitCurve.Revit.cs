@@ -1,6 +1,3 @@
-// Kept out of every build: the parts of 003's RevitCurve.cs that stay in 003. RevitCurve and
-// RevitArc moved to 006 (SelveFen.Geometries); this RevitLine is an older copy of 006's RevitLine,
-// and RevitArc.Create (Revit's Arc to RevitArc) is replaced by 007's ExportGeometryArc.Create.
 using DotCAD.Math;
 using System.IO;
 

@@ -1,6 +1,3 @@
-// Kept out of every build: the Revit-side and old-generation parts of 003's RevitGeometry.cs.
-// RevitGeometry, RevitGeometries and the factory moved to 006 (SelveFen.Geometries); these parts
-// need RevitAPI and 003's RevitContents/RevitPrimitive, and RevitPolygonMesh replaces them.
 using System;
 using System.Collections.Generic;
 using System.IO;

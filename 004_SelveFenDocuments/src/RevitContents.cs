@@ -120,7 +120,7 @@ namespace SelveFen.Documents
         }
 
         /// <summary>
-        /// The parts with this ID, or null when there is none (the indexer by another name).
+        /// The parts with this ID, or null when there is none.
         /// </summary>
         public RevitParts GetParts( int partsID )
         {

@@ -3,8 +3,7 @@ using Autodesk.Revit.DB;
 namespace SelveFen.UI.Export
 {
     /// <summary>
-    /// The rest of ExportElement: the connector manager GetConnectors reads, as 003's older
-    /// RevitElement.GetConnectorManager had it.
+    /// The rest of ExportElement: the connector manager GetConnectors reads.
     /// </summary>
     public abstract partial class ExportElement
     {

@@ -7,9 +7,7 @@ using DotCAD.Math;
 using SelveFen.Documents;
 using SelveFen.Elements;
 using SelveFen.Geometries;
-// using SelveFen.Settings;  (no such namespace; nothing here uses it)
 using SelveFen.UI.Forms;
-// using SelveFen.UI.Forms.ProgressForms;  (no such namespace; nothing here uses it)
 
 using System;
 using System.Collections.Generic;

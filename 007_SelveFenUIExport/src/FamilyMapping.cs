@@ -432,8 +432,6 @@ namespace SelveFen
                 ItemOfFixture.SetEntityTypeName(entityTypeName, out this.elementType, out structureType, out profileType, out fixtureType);
             }
 
-            // (SetEntityTypeName(string, out ...) moved to ExportFamilyMapping.2.cs)
-
             /// <summary>
             /// 系統のカテゴリIDと系統名を設定します。
             /// </summary>
@@ -699,8 +697,6 @@ namespace SelveFen
         /// </summary>
         private Dictionary<string, EntitySetting> entitySettingTable;
 
-
-        // (The constructor moved to ExportFamilyMapping.2.cs)
 
         #region FamilyMapping Properties, Indexers
 

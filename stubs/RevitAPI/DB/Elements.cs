@@ -340,7 +340,8 @@ namespace Autodesk.Revit.DB
     {
         internal ProjectPosition position = new ProjectPosition(0, 0, 0, 0);
         public ProjectLocation() { }
-        public ProjectPosition GetProjectPosition(XYZ point) { return this.position; }
+        /// <summary>The shared position at a project point: the stored origin's position moved by the rotated point.</summary>
+        public ProjectPosition GetProjectPosition(XYZ point) { var p = this.GetTransform().OfPoint(point); return new ProjectPosition(p.X, p.Y, p.Z, this.position.Angle); }
         public ProjectPosition get_ProjectPosition(XYZ point) { return this.GetProjectPosition(point); }
         public void SetProjectPosition(XYZ point, ProjectPosition position) { var o = this.position; this.document?.RecordUndo(() => this.position = o); this.position = position; }
         public void set_ProjectPosition(XYZ point, ProjectPosition position) { this.SetProjectPosition(point, position); }
