@@ -9,7 +9,6 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public enum LanguageType { Unknown = -1, English_USA = 0, German = 1, Spanish = 2, French = 3, Italian = 4, Dutch = 5, Chinese_Simplified = 6, Chinese_Traditional = 7, Japanese = 8, Korean = 9, Russian = 10, Czech = 11, Polish = 12, Hungarian = 13, Brazilian_Portuguese = 14, English_GB = 15 }
 
-    public enum ProductType { Unknown = 0, Revit = 1, MEP = 2, Architecture = 3, Structure = 4, LT = 5 }
 
     /// <summary>The session: open documents, version, events, shared parameter file.</summary>
     public partial class Application : IDisposable
@@ -25,15 +24,10 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionNumber { get { return "2025"; } }
         public string VersionName { get { return "Stand-in Revit 2025"; } }
         public string VersionBuild { get { return "25.0.0.0"; } }
-        public string SubVersionNumber { get { return "2025.0"; } }
-        public ProductType Product { get { return ProductType.Revit; } }
         public LanguageType Language { get; set; } = LanguageType.English_USA;
-        public string Username { get { return Environment.UserName; } }
         public bool IsViewerModeActive { get { return false; } }
         public string SharedParametersFilename { get; set; } = string.Empty;
-        public string FamilyTemplatePath { get; set; } = string.Empty;
         public double ShortCurveTolerance { get { return 1.0 / 256; } }
-        public double VertexTolerance { get { return 1.0 / 1024; } }
 
         public event EventHandler<DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
         internal void RaiseFailuresProcessing(DB.Events.FailuresProcessingEventArgs args) { this.FailuresProcessing?.Invoke(this, args); }
@@ -58,16 +52,6 @@ namespace Autodesk.Revit.ApplicationServices
             if (string.IsNullOrEmpty(templateFileName) || !File.Exists(templateFileName)) return new Document(this, false);
             var doc = ModelFile.Read(this, templateFileName);
             doc.PathName = string.Empty;
-            return doc;
-        }
-        /// <summary>A family document from a family template file (a model file; its category and elements are kept).</summary>
-        public Document NewFamilyDocument(string templateFileName)
-        {
-            if (!File.Exists(templateFileName)) throw new Exceptions.FileNotFoundException("The template does not exist: " + templateFileName);
-            var doc = ModelFile.Read(this, templateFileName);
-            doc.IsFamilyDocument = true;
-            doc.PathName = string.Empty;
-            if (doc.OwnerFamily == null) doc.AddNew(new Family { isOwnerFamily = true, name = Path.GetFileNameWithoutExtension(templateFileName), category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) });
             return doc;
         }
 
@@ -108,7 +92,6 @@ namespace Autodesk.Revit.DB
             }
         }
         public DefinitionGroups Groups { get; }
-        public string Filename { get { return this.path; } }
 
         internal void Write()
         {
@@ -171,7 +154,7 @@ namespace Autodesk.Revit.DB
 
     public partial class ExternalDefinition
     {
-        public DefinitionGroup OwnerGroup { get; internal set; }
+        internal DefinitionGroup OwnerGroup { get; set; }
     }
 
     public partial class ExternalDefinitionCreationOptions : APIObject
@@ -181,7 +164,6 @@ namespace Autodesk.Revit.DB
         public string Name { get; set; }
         public Guid GUID { get; set; }
         public bool Visible { get; set; } = true;
-        public bool UserModifiable { get; set; } = true;
         public string Description { get; set; } = string.Empty;
         public ForgeTypeId GetDataType() { return this.spec; }
     }

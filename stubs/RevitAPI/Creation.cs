@@ -16,10 +16,6 @@ namespace Autodesk.Revit.Creation
         public CategorySet NewCategorySet() { return new CategorySet(); }
         public InstanceBinding NewInstanceBinding(CategorySet categorySet) { return new InstanceBinding(categorySet); }
         public TypeBinding NewTypeBinding(CategorySet categorySet) { return new TypeBinding(categorySet); }
-        public CurveArray NewCurveArray() { return new CurveArray(); }
-        public CurveArrArray NewCurveArrArray() { return new CurveArrArray(); }
-        public XYZ NewXYZ(double x, double y, double z) { return new XYZ(x, y, z); }
-        public ElementSet NewElementSet() { return new ElementSet(); }
     }
 
     /// <summary>Creation calls shared by projects and families.</summary>
@@ -55,10 +51,6 @@ namespace Autodesk.Revit.Creation
             return this.document.AddNew(rp);
         }
 
-        public ReferencePlane NewReferencePlane2(XYZ bubbleEnd, XYZ freeEnd, XYZ thirdPnt, View pView)
-        {
-            return this.NewReferencePlane(bubbleEnd, freeEnd, thirdPnt - bubbleEnd, pView);
-        }
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType)
         {

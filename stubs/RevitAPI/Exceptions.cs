@@ -6,22 +6,19 @@ namespace Autodesk.Revit.Exceptions
         public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
         public ApplicationException(string message, System.Exception inner) : base(message, inner) { }
-        public string FunctionId { get { return this.TargetSite?.Name ?? string.Empty; } }
     }
     public partial class ArgumentException : ApplicationException
     {
         public ArgumentException() { }
         public ArgumentException(string message) : base(message) { }
         public ArgumentException(string message, string paramName) : base(message) { this.ParamName = paramName; }
-        public string ParamName { get; }
+        internal string ParamName { get; }
     }
     public partial class ArgumentNullException : ArgumentException { public ArgumentNullException() { } public ArgumentNullException(string paramName) : base("The argument " + paramName + " is null.", paramName) { } }
     public partial class ArgumentOutOfRangeException : ArgumentException { public ArgumentOutOfRangeException() { } public ArgumentOutOfRangeException(string paramName) : base("The argument " + paramName + " is out of range.", paramName) { } }
     public partial class ArgumentsInconsistentException : ArgumentException { public ArgumentsInconsistentException() { } public ArgumentsInconsistentException(string message) : base(message) { } }
     public partial class InvalidOperationException : ApplicationException { public InvalidOperationException() { } public InvalidOperationException(string message) : base(message) { } }
-    public partial class ModificationForbiddenException : InvalidOperationException { public ModificationForbiddenException() { } public ModificationForbiddenException(string message) : base(message) { } }
     public partial class InternalException : ApplicationException { public InternalException() { } public InternalException(string message) : base(message) { } }
-    public partial class OperationCanceledException : ApplicationException { public OperationCanceledException() { } public OperationCanceledException(string message) : base(message) { } }
     public partial class FileAccessException : ApplicationException { public FileAccessException() { } public FileAccessException(string message) : base(message) { } }
     public partial class FileNotFoundException : FileAccessException { public FileNotFoundException() { } public FileNotFoundException(string message) : base(message) { } }
 }

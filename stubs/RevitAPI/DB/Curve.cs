@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId graphicsStyleId = ElementId.InvalidElementId;
         public ElementId GraphicsStyleId { get { return this.graphicsStyleId; } }
-        public bool IsElementGeometry { get { return true; } }
         public int Id { get; internal set; } = -1;
         /// <summary>A copy moved by the transform.</summary>
         internal abstract GeometryObject Transformed(Transform transform);
@@ -26,12 +25,8 @@ namespace Autodesk.Revit.DB
         internal bool bound = true;
 
         public bool IsBound { get { return this.bound; } }
-        public bool IsClosed { get { return false; } }
-        public bool IsCyclic { get { return false; } }
-        public double Period { get { return 0; } }
         public Reference Reference { get { return null; } }
         public double Length { get { return this.LengthBetween(this.start, this.end); } }
-        public double ApproximateLength { get { return this.Length; } }
 
         public double GetEndParameter(int index) { return index == 0 ? this.start : this.end; }
         public XYZ GetEndPoint(int index)
@@ -40,17 +35,7 @@ namespace Autodesk.Revit.DB
             return this.PointAt(index == 0 ? this.start : this.end);
         }
         public XYZ Evaluate(double parameter, bool normalized) { return this.PointAt(normalized ? this.start + (this.end - this.start) * parameter : parameter); }
-        public Transform ComputeDerivatives(double parameter, bool normalized)
-        {
-            var t = normalized ? this.start + (this.end - this.start) * parameter : parameter;
-            var d1 = this.DerivativeAt(t);
-            var h = 1e-5;
-            var d2 = (this.DerivativeAt(t + h) - this.DerivativeAt(t - h)) / (2 * h);
-            return new Transform(this.PointAt(t), d1, d2, d1.CrossProduct(d2));
-        }
-        public double ComputeRawParameter(double normalizedParameter) { return this.start + (this.end - this.start) * normalizedParameter; }
-        public double ComputeNormalizedParameter(double rawParameter) { return (rawParameter - this.start) / (this.end - this.start); }
-        public bool IsInside(double parameter) { return parameter >= Math.Min(this.start, this.end) - 1e-9 && parameter <= Math.Max(this.start, this.end) + 1e-9; }
+        internal bool IsInside(double parameter) { return parameter >= Math.Min(this.start, this.end) - 1e-9 && parameter <= Math.Max(this.start, this.end) + 1e-9; }
 
         public virtual IList<XYZ> Tessellate()
         {
@@ -61,10 +46,8 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve CreateReversed() { return this.Reversed(); }
-        public Curve CreateTransformed(Transform transform) { return (Curve)this.Transformed(transform); }
+        internal Curve CreateTransformed(Transform transform) { return (Curve)this.Transformed(transform); }
         public Curve Clone() { return (Curve)this.MemberwiseClone(); }
-        public void MakeBound(double startParameter, double endParameter) { this.start = startParameter; this.end = endParameter; this.bound = true; }
-        public void MakeUnbound() { this.bound = false; }
         public double Distance(XYZ point) { return this.Project(point).Distance; }
         public IntersectionResult Project(XYZ point)
         {
@@ -97,10 +80,10 @@ namespace Autodesk.Revit.DB
     public partial class IntersectionResult : APIObject
     {
         internal IntersectionResult(XYZ point, double parameter, double distance) { this.XYZPoint = point; this.Parameter = parameter; this.Distance = distance; }
-        public XYZ XYZPoint { get; }
+        internal XYZ XYZPoint { get; }
         public double Parameter { get; }
         public double Distance { get; }
-        public UV UVPoint { get; internal set; }
+        internal UV UVPoint { get; set; }
     }
 
     /// <summary>A straight line; parameters run from 0 to its length.</summary>
@@ -115,7 +98,7 @@ namespace Autodesk.Revit.DB
             if (length < 1e-6) throw new Exceptions.ArgumentsInconsistentException("The points are too close to each other.");
             return new Line(endpoint1, (endpoint2 - endpoint1).Normalize(), 0, length, true);
         }
-        public static Line CreateUnbound(XYZ origin, XYZ direction) { return new Line(origin, direction.Normalize(), 0, 1, false); }
+        internal static Line CreateUnbound(XYZ origin, XYZ direction) { return new Line(origin, direction.Normalize(), 0, 1, false); }
 
         public XYZ Origin { get { return this.origin; } }
         public XYZ Direction { get { return this.direction; } }
@@ -169,7 +152,6 @@ namespace Autodesk.Revit.DB
         public double Radius { get { return this.radius; } }
         public XYZ Normal { get { return this.xDir.CrossProduct(this.yDir).Normalize(); } }
         public XYZ XDirection { get { return this.xDir; } }
-        public XYZ YDirection { get { return this.yDir; } }
         internal override XYZ PointAt(double t) { return this.center + this.xDir * (this.radius * Math.Cos(t)) + this.yDir * (this.radius * Math.Sin(t)); }
         internal override XYZ DerivativeAt(double t) { return this.xDir * (-this.radius * Math.Sin(t)) + this.yDir * (this.radius * Math.Cos(t)); }
         internal override double LengthBetween(double a, double b) { return Math.Abs(b - a) * this.radius; }
@@ -197,7 +179,6 @@ namespace Autodesk.Revit.DB
         public double RadiusX { get { return this.radiusX; } }
         public double RadiusY { get { return this.radiusY; } }
         public XYZ XDirection { get { return this.xDir; } }
-        public XYZ YDirection { get { return this.yDir; } }
         internal override XYZ PointAt(double t) { return this.center + this.xDir * (this.radiusX * Math.Cos(t)) + this.yDir * (this.radiusY * Math.Sin(t)); }
         internal override int TessellationCount() { return Math.Max(2, (int)Math.Ceiling(Math.Abs(this.end - this.start) / (Math.PI / 24))); }
         internal override Curve Reversed() { return new Ellipse(this.center, this.radiusX, this.radiusY, this.xDir, -this.yDir, -this.end, -this.start); }
@@ -216,8 +197,6 @@ namespace Autodesk.Revit.DB
         internal NurbSpline(IList<XYZ> controlPoints, int degree) { this.controlPoints = controlPoints.ToList(); this.degree = Math.Max(1, Math.Min(degree, controlPoints.Count - 1)); this.start = 0; this.end = 1; }
         public static NurbSpline CreateCurve(IList<XYZ> controlPoints, IList<double> weights) { return new NurbSpline(controlPoints, 3); }
         public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints) { return new NurbSpline(controlPoints, degree); }
-        public IList<XYZ> CtrlPoints { get { return this.controlPoints.ToList(); } }
-        public int Degree { get { return this.degree; } }
         internal override XYZ PointAt(double t)
         {
             // de Boor on a clamped uniform knot vector
@@ -249,7 +228,6 @@ namespace Autodesk.Revit.DB
         internal List<XYZ> points;
         internal HermiteSpline(IList<XYZ> points) { this.points = points.ToList(); this.start = 0; this.end = 1; }
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) { return new HermiteSpline(controlPoints); }
-        public IList<XYZ> ControlPoints { get { return this.points.ToList(); } }
         internal override XYZ PointAt(double t)
         {
             t = Math.Max(0, Math.Min(1, t)) * (this.points.Count - 1);
@@ -267,9 +245,6 @@ namespace Autodesk.Revit.DB
         internal List<XYZ> points;
         internal PolyLine(IList<XYZ> points) { this.points = points.ToList(); }
         public static PolyLine Create(IList<XYZ> coordinates) { return new PolyLine(coordinates); }
-        public int NumberOfCoordinates { get { return this.points.Count; } }
-        public IList<XYZ> GetCoordinates() { return this.points.ToList(); }
-        public XYZ GetCoordinate(int index) { return this.points[index]; }
         internal override GeometryObject Transformed(Transform t) { return new PolyLine(this.points.Select(t.OfPoint).ToList()) { graphicsStyleId = this.graphicsStyleId }; }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { points.AddRange(this.points.Select(transform.OfPoint)); }
     }
@@ -286,17 +261,10 @@ namespace Autodesk.Revit.DB
             this.Origin = origin; this.XVec = x.Normalize(); this.YVec = y.Normalize(); this.Normal = this.XVec.CrossProduct(this.YVec).Normalize();
         }
         public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin) { return new Plane(normal, origin); }
-        public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) { return new Plane(basisX, basisY, origin); }
-        public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3)
-        {
-            var x = (point2 - point1).Normalize();
-            var n = (point2 - point1).CrossProduct(point3 - point1).Normalize();
-            return new Plane(x, n.CrossProduct(x), point1);
-        }
         public XYZ Origin { get; }
         public XYZ Normal { get; }
-        public XYZ XVec { get; }
-        public XYZ YVec { get; }
+        internal XYZ XVec { get; }
+        internal XYZ YVec { get; }
         public void Project(XYZ point, out UV uv, out double distance)
         {
             var d = point - this.Origin;
@@ -317,25 +285,17 @@ namespace Autodesk.Revit.DB
         internal readonly List<Curve> curves = new List<Curve>();
         public CurveLoop() { }
         public static CurveLoop Create(IList<Curve> curves) { var loop = new CurveLoop(); foreach (var c in curves) loop.Append(c); return loop; }
-        public static CurveLoop CreateViaCopy(CurveLoop original) { return Create(original.curves); }
-        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) { return Create(loop.curves.Select(c => c.CreateTransformed(transform)).ToList()); }
         public void Append(Curve curve)
         {
             if (this.curves.Count > 0 && !this.curves[this.curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), 1e-4))
                 throw new Exceptions.ArgumentException("The curve does not start where the loop ends.");
             this.curves.Add(curve);
         }
-        public int NumberOfCurves() { return this.curves.Count; }
-        public bool IsOpen() { return this.curves.Count == 0 || !this.curves[this.curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(this.curves[0].GetEndPoint(0), 1e-4); }
-        public double GetExactLength() { return this.curves.Sum(c => c.Length); }
+        internal bool IsOpen() { return this.curves.Count == 0 || !this.curves[this.curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(this.curves[0].GetEndPoint(0), 1e-4); }
         public void Transform(Transform transform) { for (int i = 0; i < this.curves.Count; i++) this.curves[i] = this.curves[i].CreateTransformed(transform); }
-        public void Flip() { this.curves.Reverse(); for (int i = 0; i < this.curves.Count; i++) this.curves[i] = this.curves[i].CreateReversed(); }
-        public bool HasPlane() { return PolygonMath.PlaneOf(this.Points()) != null; }
-        public Plane GetPlane() { return PolygonMath.PlaneOf(this.Points()); }
-        public bool IsCounterclockwise(XYZ normal) { return PolygonMath.Normal(this.Points()).DotProduct(normal) > 0; }
+        internal Plane GetPlane() { return PolygonMath.PlaneOf(this.Points()); }
         public IEnumerator<Curve> GetEnumerator() { return this.curves.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return this.curves.GetEnumerator(); }
-        public CurveLoopIterator GetCurveLoopIterator() { return new CurveLoopIterator(this.curves); }
         /// <summary>The loop's points (each curve tessellated, end points shared).</summary>
         internal List<XYZ> Points()
         {
@@ -346,16 +306,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class CurveLoopIterator : IEnumerator<Curve>
-    {
-        private readonly List<Curve> items; private int index = -1;
-        internal CurveLoopIterator(List<Curve> items) { this.items = items; }
-        public Curve Current { get { return this.items[this.index]; } }
-        object System.Collections.IEnumerator.Current { get { return this.Current; } }
-        public bool MoveNext() { return ++this.index < this.items.Count; }
-        public void Reset() { this.index = -1; }
-        public void Dispose() { }
-    }
 
     /// <summary>An array of curves.</summary>
     public partial class CurveArray : APIObject, System.Collections.IEnumerable
@@ -368,11 +318,9 @@ namespace Autodesk.Revit.DB
         public void Insert(Curve item, int index) { this.items.Insert(index, item); }
         public void Clear() { this.items.Clear(); }
         public Curve get_Item(int index) { return this.items[index]; }
-        public void set_Item(int index, Curve item) { this.items[index] = item; }
         [System.Runtime.CompilerServices.IndexerName("Items")]
         public Curve this[int index] { get { return this.items[index]; } set { this.items[index] = value; } }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-        public CurveArrayIterator ForwardIterator() { return new CurveArrayIterator(this.items, false); }
         public CurveArrayIterator ReverseIterator() { return new CurveArrayIterator(this.items, true); }
     }
 

@@ -39,12 +39,9 @@ namespace Autodesk.Revit.DB
         public ElementId OwnerViewId { get { return this.ownerViewId; } }
         public ElementId CreatedPhaseId { get { return this.createdPhaseId; } }
         public virtual Location Location { get { return this.location; } }
-        public bool IsValidObject { get { return this.document != null && this.document.Contains(this); } }
-        public bool ViewSpecific { get { return this.ownerViewId != ElementId.InvalidElementId; } }
 
         public ElementId GetTypeId() { return this.typeId; }
-        public virtual bool CanHaveTypeAssigned() { return true; }
-        public Element ChangeTypeId(ElementId typeId) { var old = this.typeId; this.document?.RecordUndo(() => this.typeId = old); this.typeId = typeId; return this; }
+        internal Element ChangeTypeId(ElementId typeId) { var old = this.typeId; this.document?.RecordUndo(() => this.typeId = old); this.typeId = typeId; return this; }
 
         public ParameterSet Parameters { get { var set = new ParameterSet(); foreach (var p in this.parameters) set.Insert(p); return set; } }
         public IList<Parameter> GetOrderedParameters() { return this.parameters.ToList(); }
@@ -139,16 +136,8 @@ namespace Autodesk.Revit.DB
             return area;
         }
 
-        public double GetMaterialVolume(ElementId materialId)
-        {
-            double volume = 0;
-            foreach (var solid in this.get_Geometry(new Options()).AllSolids(Transform.Identity))
-                if (solid.Faces.Size > 0 && solid.Faces.get_Item(0).MaterialElementId == materialId) volume += solid.Volume;
-            return volume;
-        }
 
         public ExternalFileReference GetExternalFileReference() { return (this as RevitLinkType)?.externalReference; }
-        public bool IsExternalFileReference() { return this.GetExternalFileReference() != null; }
 
         public Structure.AnalyticalModel GetAnalyticalModel()
         {
@@ -171,14 +160,7 @@ namespace Autodesk.Revit.DB
             this.entities[guid] = entity.Copy();
         }
 
-        public bool DeleteEntity(ExtensibleStorage.Schema schema)
-        {
-            if (!this.entities.TryGetValue(schema.GUID, out var old)) return false;
-            this.document?.RecordUndo(() => this.entities[schema.GUID] = old);
-            return this.entities.Remove(schema.GUID);
-        }
 
-        public IList<Guid> GetEntitySchemaGuids() { return this.entities.Keys.ToList(); }
 
         public virtual IList<ElementId> GetDependentElements(ElementFilter filter)
         {
@@ -202,7 +184,6 @@ namespace Autodesk.Revit.DB
         internal string familyName = string.Empty;
         internal ElementType() { }
         public virtual string FamilyName { get { return this.familyName; } }
-        public bool CanBeDeleted { get { return true; } }
         public virtual ElementType Duplicate(string name)
         {
             var copy = (ElementType)this.document.CopyElement(this);
@@ -228,17 +209,8 @@ namespace Autodesk.Revit.DB
         public bool Insert(Parameter item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         public bool Contains(Parameter item) { return this.items.Contains(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-        public ParameterSetIterator ForwardIterator() { return new ParameterSetIterator(this.items); }
     }
 
-    public partial class ParameterSetIterator : APIObject, System.Collections.IEnumerator
-    {
-        private readonly List<Parameter> items; private int index = -1;
-        internal ParameterSetIterator(List<Parameter> items) { this.items = items; }
-        public object Current { get { return this.items[this.index]; } }
-        public bool MoveNext() { return ++this.index < this.items.Count; }
-        public void Reset() { this.index = -1; }
-    }
 
     /// <summary>A parameter value of an element.</summary>
     public partial class Parameter : APIObject
@@ -275,7 +247,6 @@ namespace Autodesk.Revit.DB
                 return doc.ParameterIdFor(this.definition.Name);
             }
         }
-        public bool UserModifiable { get { return !this.readOnly; } }
 
         public double AsDouble() { return this.value is double d ? d : this.value is int i ? i : 0.0; }
         public int AsInteger() { return this.value is int i ? i : 0; }
@@ -312,13 +283,6 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) { return (this.storageType == StorageType.Integer || this.storageType == StorageType.Double) && this.Assign(this.storageType == StorageType.Double ? (object)(double)value : value); }
         public bool Set(string value) { return this.storageType == StorageType.String && this.Assign(value); }
         public bool Set(ElementId value) { return this.storageType == StorageType.ElementId && this.Assign(value); }
-        public bool SetValueString(string value)
-        {
-            if (this.storageType != StorageType.Double) return this.storageType == StorageType.String ? this.Set(value) : this.storageType == StorageType.Integer && int.TryParse(value, out var i) && this.Set(i);
-            var text = (value ?? string.Empty).Replace("mm", "").Trim();
-            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d)) return false;
-            return this.Set(this.definition.GetDataType() == SpecTypeId.Length ? d / 304.8 : d);
-        }
 
         private bool Assign(object value)
         {
@@ -407,16 +371,12 @@ namespace Autodesk.Revit.DB
         public Material Material { get; set; }
         public bool HasMaterialQuantities { get { return this.CategoryType == CategoryType.Model; } }
         public bool AllowsBoundParameters { get { return this.CategoryType == CategoryType.Model; } }
-        public bool CanAddSubcategory { get { return this.Parent == null; } }
-        public bool IsCuttable { get { return this.CategoryType == CategoryType.Model; } }
         public BuiltInCategory BuiltInCategory { get { return Enum.IsDefined(typeof(BuiltInCategory), (int)this.Id.Value) ? (BuiltInCategory)(int)this.Id.Value : BuiltInCategory.INVALID; } }
         internal readonly CategoryNameMap subCategories = new CategoryNameMap();
         public CategoryNameMap SubCategories { get { return this.subCategories; } }
-        public Color LineColor { get; set; } = new Color(0, 0, 0);
 
         public bool get_AllowsVisibilityControl(View view) { return true; }
         public bool get_Visible(View view) { return view == null || !view.GetCategoryHidden(this.Id); }
-        public void set_Visible(View view, bool visible) { view?.SetCategoryHidden(this.Id, !visible); }
 
         public static bool IsBuiltInCategory(ElementId categoryId) { return categoryId != null && categoryId.Value < 0 && Enum.IsDefined(typeof(BuiltInCategory), (int)categoryId.Value); }
         public static bool IsBuiltInCategory(ForgeTypeId categoryTypeId) { return categoryTypeId != null && categoryTypeId.TypeId.StartsWith("autodesk.revit.category.family:"); }
@@ -437,18 +397,8 @@ namespace Autodesk.Revit.DB
         public Category get_Item(string name) { return this[name]; }
         public bool Insert(string name, Category category) { if (this.Contains(name)) return false; this.items.Add(category); return true; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-        public CategoryNameMapIterator ForwardIterator() { return new CategoryNameMapIterator(this.items); }
     }
 
-    public partial class CategoryNameMapIterator : APIObject, System.Collections.IEnumerator
-    {
-        private readonly List<Category> items; private int index = -1;
-        internal CategoryNameMapIterator(List<Category> items) { this.items = items; }
-        public object Current { get { return this.items[this.index]; } }
-        public string Key { get { return this.items[this.index].Name; } }
-        public bool MoveNext() { return ++this.index < this.items.Count; }
-        public void Reset() { this.index = -1; }
-    }
 
     /// <summary>The categories of a document (top level; subcategories hang below).</summary>
     public partial class Categories : CategoryNameMap
@@ -468,12 +418,6 @@ namespace Autodesk.Revit.DB
             return null;
         }
 
-        public Category NewSubcategory(Category parentCategory, string name)
-        {
-            var sub = new Category(new ElementId(this.nextSubId--), name, parentCategory.CategoryType, parentCategory);
-            parentCategory.subCategories.Insert(name, sub);
-            return sub;
-        }
         internal long nextSubId = -3000000;
     }
 

@@ -90,7 +90,6 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId IdentityData { get { return Of(BuiltInParameterGroup.PG_IDENTITY_DATA); } }
         public static ForgeTypeId Visibility { get { return Of(BuiltInParameterGroup.PG_VISIBILITY); } }
         public static ForgeTypeId AdskModelProperties { get { return Of(BuiltInParameterGroup.PG_ADSK_MODEL_PROPERTIES); } }
-        public static ForgeTypeId Constraints { get { return Of(BuiltInParameterGroup.PG_CONSTRAINTS); } }
         public static ForgeTypeId Mechanical { get { return Of(BuiltInParameterGroup.PG_MECHANICAL); } }
         public static ForgeTypeId Text { get { return Of(BuiltInParameterGroup.PG_TEXT); } }
         public static ForgeTypeId General { get { return Of(BuiltInParameterGroup.PG_GENERAL); } }
@@ -124,8 +123,6 @@ namespace Autodesk.Revit.DB
             if (!Enum.IsDefined(typeof(BuiltInParameterGroup), parameterGroup)) throw new Exceptions.ArgumentException("The parameter group is not valid.");
             return GroupTypeId.Of(parameterGroup);
         }
-        public static BuiltInParameterGroup GetBuiltInParameterGroup(ForgeTypeId groupTypeId) { return GroupTypeId.ToGroup(groupTypeId); }
-        public static ForgeTypeId GetParameterTypeId(BuiltInParameter builtInParameter) { return new ForgeTypeId("autodesk.revit.parameter:" + builtInParameter.ToString() + "-1.0.0"); }
     }
 
     /// <summary>User-visible labels of enums and groups.</summary>
@@ -142,7 +139,6 @@ namespace Autodesk.Revit.DB
             if (name.Contains("-")) name = name.Substring(0, name.LastIndexOf('-'));
             return Words(name);
         }
-        public static string GetLabelForSpec(ForgeTypeId specTypeId) { return GetLabelForGroup(specTypeId); }
 
         internal static string Words(string name)
         {

@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
             get { return this.elevation; }
             set { var old = this.elevation; this.document?.RecordUndo(() => this.elevation = old); this.elevation = value; }
         }
-        public double ProjectElevation { get { return this.elevation; } }
         public static Level Create(Document document, double elevation)
         {
             var level = new Level { elevation = elevation, category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Levels) };
@@ -33,7 +32,6 @@ namespace Autodesk.Revit.DB
     {
         public Grid() { }
         public Curve Curve { get { return (this.location as LocationCurve)?.Curve; } }
-        public bool IsCurved { get { return this.Curve is Arc; } }
         public ElementType GridType { get { return this.document?.GetElement(this.typeId) as ElementType; } }
         internal override GeometryElement BuildGeometry(Options options)
         {
@@ -54,11 +52,9 @@ namespace Autodesk.Revit.DB
     {
         internal XYZ bubbleEnd = XYZ.Zero, freeEnd = XYZ.BasisX, cutVector = XYZ.BasisZ;
         public ReferencePlane() { }
-        public XYZ BubbleEnd { get { return this.bubbleEnd; } }
-        public XYZ FreeEnd { get { return this.freeEnd; } }
         public XYZ Direction { get { return (this.freeEnd - this.bubbleEnd).Normalize(); } }
         public XYZ Normal { get { return this.Direction.CrossProduct(this.cutVector).Normalize(); } }
-        public Plane GetPlane() { return new Plane(this.Direction, this.cutVector.Normalize(), this.bubbleEnd); }
+        internal Plane GetPlane() { return new Plane(this.Direction, this.cutVector.Normalize(), this.bubbleEnd); }
         public Reference GetReference() { return new Reference(this); }
     }
 
@@ -67,7 +63,7 @@ namespace Autodesk.Revit.DB
     {
         internal Plane plane;
         public SketchPlane() { }
-        public Plane GetPlane() { return this.plane; }
+        internal Plane GetPlane() { return this.plane; }
         public static SketchPlane Create(Document document, Plane plane)
         {
             var sp = new SketchPlane { plane = plane, name = "Sketch Plane" };
@@ -96,7 +92,6 @@ namespace Autodesk.Revit.DB
         public double Width { get { return (this.document?.GetElement(this.typeId) as WallType)?.Width ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
         public WallType WallType { get { return this.document?.GetElement(this.typeId) as WallType; } }
         public CurtainGrid CurtainGrid { get { return null; } }
-        public bool Flipped { get { return this.flipped; } }
         public XYZ Orientation
         {
             get
@@ -129,8 +124,6 @@ namespace Autodesk.Revit.DB
     public partial class Floor : CeilingAndFloor { public Floor() { } public FloorType FloorType { get { return this.document?.GetElement(this.typeId) as FloorType; } } }
     public partial class Ceiling : CeilingAndFloor { public Ceiling() { } }
     public partial class RoofBase : HostObject { internal RoofBase() { } public RoofType RoofType { get { return this.document?.GetElement(this.typeId) as RoofType; } } }
-    public partial class FootPrintRoof : RoofBase { public FootPrintRoof() { } }
-    public partial class ExtrusionRoof : RoofBase { public ExtrusionRoof() { } }
 
     public partial class WallType : HostObjAttributes
     {
@@ -150,8 +143,7 @@ namespace Autodesk.Revit.DB
         internal CompoundStructure(IEnumerable<double> widths) { this.widths.AddRange(widths); }
         public int LayerCount { get { return this.widths.Count; } }
         public double GetLayerWidth(int layerIdx) { return this.widths[layerIdx]; }
-        public double GetWidth() { return this.widths.Sum(); }
-        public void SetLayerWidth(int layerIdx, double width) { this.widths[layerIdx] = width; }
+        internal double GetWidth() { return this.widths.Sum(); }
     }
 
     public partial class Opening : Element
@@ -159,7 +151,6 @@ namespace Autodesk.Revit.DB
         internal ElementId hostId = ElementId.InvalidElementId;
         public Opening() { }
         public Element Host { get { return this.document?.GetElement(this.hostId); } }
-        public bool IsRectBoundary { get { return true; } }
         internal override bool DependsOn(ElementId other) { return other == this.hostId; }
     }
 
@@ -175,7 +166,7 @@ namespace Autodesk.Revit.DB
     public partial class WallSweepInfo : APIObject
     {
         public WallSweepInfo(WallSweepType wallSweepType, bool isVertical) { this.WallSweepType = wallSweepType; this.IsVertical = isVertical; }
-        public WallSweepType WallSweepType { get; }
+        internal WallSweepType WallSweepType { get; }
         public bool IsVertical { get; }
         public bool CutsWall { get; set; }
     }
@@ -208,7 +199,6 @@ namespace Autodesk.Revit.DB
         }
         public Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
         public double Area { get { return this.boundary.Count == 0 ? 0 : PolygonMath.Area(this.boundary[0]) - this.boundary.Skip(1).Sum(l => PolygonMath.Area(l)); } }
-        public double Perimeter { get { return this.boundary.Sum(l => Enumerable.Range(0, l.Count).Sum(i => l[i].DistanceTo(l[(i + 1) % l.Count]))); } }
         public SpatialElementType SpatialElementType { get { return this is Architecture.Room ? SpatialElementType.Room : this is Mechanical.Space ? SpatialElementType.Space : SpatialElementType.Area; } }
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
@@ -263,7 +253,6 @@ namespace Autodesk.Revit.DB
         internal BoundarySegment(Curve curve, ElementId elementId) { this.curve = curve; this.ElementId = elementId; }
         public Curve GetCurve() { return this.curve; }
         public ElementId ElementId { get; }
-        public ElementId LinkElementId { get { return ElementId.InvalidElementId; } }
         public void Dispose() { }
     }
 
@@ -271,7 +260,6 @@ namespace Autodesk.Revit.DB
     {
         public SpatialElementBoundaryOptions() { }
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; } = SpatialElementBoundaryLocation.Finish;
-        public bool StoreFreeBoundaryFaces { get; set; }
     }
 
     public partial class AreaVolumeSettings : Element
@@ -286,13 +274,6 @@ namespace Autodesk.Revit.DB
         {
             return this.locations.TryGetValue(spatialElementType, out var l) ? l : SpatialElementBoundaryLocation.Finish;
         }
-        public void SetSpatialElementBoundaryLocation(SpatialElementBoundaryLocation location, SpatialElementType spatialElementType)
-        {
-            var had = this.locations.TryGetValue(spatialElementType, out var old);
-            this.document?.RecordUndo(() => { if (had) this.locations[spatialElementType] = old; else this.locations.Remove(spatialElementType); });
-            this.locations[spatialElementType] = location;
-        }
-        public bool ComputeVolumes { get; set; }
     }
 
     #endregion
@@ -306,7 +287,6 @@ namespace Autodesk.Revit.DB
         public Material() { }
         public Color Color { get { return this.color; } set { var o = this.color; this.document?.RecordUndo(() => this.color = o); this.color = value; } }
         public int Transparency { get { return this.transparency; } set { var o = this.transparency; this.document?.RecordUndo(() => this.transparency = o); this.transparency = value; } }
-        public string MaterialClass { get; set; } = string.Empty;
         public static ElementId Create(Document document, string name)
         {
             return document.AddNew(new Material { name = name, category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Materials) }).Id;
@@ -318,21 +298,12 @@ namespace Autodesk.Revit.DB
         internal ElementId styleCategoryId = ElementId.InvalidElementId;
         public GraphicsStyle() { }
         public Category GraphicsStyleCategory { get { return this.document?.Settings.Categories.Find(this.styleCategoryId); } }
-        public GraphicsStyleType GraphicsStyleType { get; internal set; } = GraphicsStyleType.Projection;
     }
-    public enum GraphicsStyleType { Projection = 1, Cut = 2 }
 
     public partial class ProjectInfo : Element
     {
         public ProjectInfo() { }
         public string Number { get { return this.LookupParameter("Project Number")?.AsString() ?? string.Empty; } set { this.AddParameter("Project Number", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string Address { get { return this.LookupParameter("Project Address")?.AsString() ?? string.Empty; } set { this.AddParameter("Project Address", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string ClientName { get { return this.LookupParameter("Client Name")?.AsString() ?? string.Empty; } set { this.AddParameter("Client Name", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string BuildingName { get { return this.LookupParameter("Building Name")?.AsString() ?? string.Empty; } set { this.AddParameter("Building Name", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string Author { get { return this.LookupParameter("Author")?.AsString() ?? string.Empty; } set { this.AddParameter("Author", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string OrganizationName { get { return this.LookupParameter("Organization Name")?.AsString() ?? string.Empty; } set { this.AddParameter("Organization Name", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string Status { get { return this.LookupParameter("Project Status")?.AsString() ?? string.Empty; } set { this.AddParameter("Project Status", BuiltInParameter.INVALID, StorageType.String, value); } }
-        public string IssueDate { get { return this.LookupParameter("Project Issue Date")?.AsString() ?? string.Empty; } set { this.AddParameter("Project Issue Date", BuiltInParameter.INVALID, StorageType.String, value); } }
     }
 
     /// <summary>The project's position relative to the survey point.</summary>
@@ -343,8 +314,6 @@ namespace Autodesk.Revit.DB
         /// <summary>The shared position at a project point: the stored origin's position moved by the rotated point.</summary>
         public ProjectPosition GetProjectPosition(XYZ point) { var p = this.GetTransform().OfPoint(point); return new ProjectPosition(p.X, p.Y, p.Z, this.position.Angle); }
         public ProjectPosition get_ProjectPosition(XYZ point) { return this.GetProjectPosition(point); }
-        public void SetProjectPosition(XYZ point, ProjectPosition position) { var o = this.position; this.document?.RecordUndo(() => this.position = o); this.position = position; }
-        public void set_ProjectPosition(XYZ point, ProjectPosition position) { this.SetProjectPosition(point, position); }
         public SiteLocation SiteLocation { get { return this.document.SiteLocation; } }
         public override Transform GetTransform()
         {
@@ -368,8 +337,7 @@ namespace Autodesk.Revit.DB
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public double Elevation { get; set; }
-        public double TimeZone { get; set; }
-        public string PlaceName { get; set; } = string.Empty;
+        internal string PlaceName { get; set; } = string.Empty;
     }
 
     #endregion
@@ -382,7 +350,6 @@ namespace Autodesk.Revit.DB
         internal ElementId parentId = ElementId.InvalidElementId;
         public RevitLinkType() { }
         public ElementId GetParentId() { return this.parentId; }
-        public bool IsNestedLink { get { return this.parentId != ElementId.InvalidElementId; } }
         public void Unload(ISaveSharedCoordinatesCallback callback) { this.SetStatus(LinkedFileStatus.Unloaded); }
         public bool UnloadLocally(ISaveSharedCoordinatesCallbackForUnloadLocally callback) { this.SetStatus(LinkedFileStatus.LocallyUnloaded); return true; }
         public RevitLinkLoadResult Load()
@@ -392,7 +359,6 @@ namespace Autodesk.Revit.DB
             this.SetStatus(LinkedFileStatus.Loaded);
             return new RevitLinkLoadResult(RevitLinkLoadResultType.LinkLoaded);
         }
-        public RevitLinkLoadResult Reload() { return this.Load(); }
         private void SetStatus(LinkedFileStatus status)
         {
             if (this.externalReference == null) return;
@@ -400,7 +366,6 @@ namespace Autodesk.Revit.DB
             this.externalReference.status = status;
             foreach (var instance in this.document.AllElements().OfType<RevitLinkInstance>().Where(i => i.typeId == this.id)) instance.linkDocument = null;
         }
-        public static bool IsLoaded(Document document, ElementId typeId) { return (document.GetElement(typeId) as RevitLinkType)?.externalReference?.status == LinkedFileStatus.Loaded; }
     }
 
     public interface ISaveSharedCoordinatesCallback { SaveModifiedLinksOptions GetSaveModifiedLinksOption(RevitLinkType link); }
@@ -410,9 +375,8 @@ namespace Autodesk.Revit.DB
     public partial class RevitLinkLoadResult : APIObject
     {
         internal RevitLinkLoadResult(RevitLinkLoadResultType type) { this.LoadResult = type; }
-        public RevitLinkLoadResultType LoadResult { get; }
+        internal RevitLinkLoadResultType LoadResult { get; }
         public ElementId ElementId { get { return ElementId.InvalidElementId; } }
-        public static bool IsCodeSuccess(RevitLinkLoadResultType type) { return type == RevitLinkLoadResultType.LinkLoaded; }
     }
 
     /// <summary>A placed link: the linked model and its transform.</summary>
@@ -422,12 +386,6 @@ namespace Autodesk.Revit.DB
         internal Document linkDocument;
         public RevitLinkInstance() { }
         public override Transform GetTransform() { return new Transform(this.transform); }
-        public Document GetLinkDocument()
-        {
-            var type = this.document.GetElement(this.typeId) as RevitLinkType;
-            if (type?.externalReference == null || type.externalReference.status != LinkedFileStatus.Loaded) return null;
-            return this.linkDocument ?? (this.linkDocument = ModelFile.Read(this.document.Application, type.externalReference.path, true));
-        }
     }
 
     public partial class ExternalFileReference : APIObject
@@ -437,10 +395,7 @@ namespace Autodesk.Revit.DB
         internal ExternalFileReference(string path) { this.path = path; }
         public LinkedFileStatus GetLinkedFileStatus() { return this.status; }
         public ModelPath GetAbsolutePath() { return new ModelPath(this.path); }
-        public ModelPath GetPath() { return new ModelPath(this.path); }
-        public ExternalFileReferenceType ExternalFileReferenceType { get { return ExternalFileReferenceType.RevitLink; } }
     }
-    public enum ExternalFileReferenceType { CADLink = 0, DWFMarkup = 1, Decal = 2, RevitLink = 3, KeynoteTable = 4, AssemblyCodeTable = 5 }
 
     #endregion
 
@@ -465,8 +420,6 @@ namespace Autodesk.Revit.DB
     {
         internal string applicationId = string.Empty, applicationDataId = string.Empty;
         public DirectShape() { }
-        public string ApplicationId { get { return this.applicationId; } set { this.applicationId = value; } }
-        public string ApplicationDataId { get { return this.applicationDataId; } set { this.applicationDataId = value; } }
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
             var category = document.Settings.Categories.Find(categoryId);
@@ -477,31 +430,14 @@ namespace Autodesk.Revit.DB
         {
             var ds = CreateElement(document, categoryId); ds.applicationId = applicationId; ds.applicationDataId = applicationDataId; return ds;
         }
-        public static bool IsValidCategoryId(ElementId categoryId, Document document) { return document.Settings.Categories.Find(categoryId) != null; }
         public void AppendShape(IList<GeometryObject> pGeomArr)
         {
             var old = this.shapes.ToList();
             this.document?.RecordUndo(() => this.shapes = old);
             this.shapes = this.shapes.Concat(pGeomArr).ToList();
         }
-        public void SetShape(IList<GeometryObject> pGeomArr)
-        {
-            var old = this.shapes;
-            this.document?.RecordUndo(() => this.shapes = old);
-            this.shapes = pGeomArr.ToList();
-        }
-        public void SetTypeId(ElementId typeId) { this.ChangeTypeId(typeId); }
     }
 
-    public partial class DirectShapeType : ElementType
-    {
-        public DirectShapeType() { }
-        public static DirectShapeType Create(Document document, string name, ElementId categoryId)
-        {
-            return document.AddNew(new DirectShapeType { name = name, category = document.Settings.Categories.Find(categoryId) });
-        }
-        public void SetShape(IList<GeometryObject> shape) { this.shapes = shape.ToList(); }
-    }
 
     public partial class ShapeBuilder : IDisposable { public void Dispose() { } }
 
@@ -515,7 +451,6 @@ namespace Autodesk.Revit.DB
         public TessellatedShapeBuilderTarget Target { get; set; } = TessellatedShapeBuilderTarget.AnyGeometry;
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
         public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
-        public bool IsFaceSetOpen { get { return this.open != null; } }
         public void OpenConnectedFaceSet(bool isSolid) { if (this.open != null) throw new Exceptions.InvalidOperationException("A face set is already open."); this.open = new List<TessellatedFace>(); this.isSolid = isSolid; }
         private bool isSolid;
         public void AddFace(TessellatedFace face) { if (this.open == null) throw new Exceptions.InvalidOperationException("No face set is open."); this.open.Add(face); }
@@ -569,15 +504,14 @@ namespace Autodesk.Revit.DB
         internal readonly List<List<XYZ>> loops;
         public TessellatedFace(IList<XYZ> outerLoopVertices, ElementId materialId) { this.loops = new List<List<XYZ>> { outerLoopVertices.ToList() }; this.MaterialId = materialId; }
         public TessellatedFace(IList<IList<XYZ>> loopVertices, ElementId materialId) { this.loops = loopVertices.Select(l => l.ToList()).ToList(); this.MaterialId = materialId; }
-        public ElementId MaterialId { get; set; }
+        internal ElementId MaterialId { get; set; }
     }
 
     public partial class TessellatedShapeBuilderResult : APIObject
     {
         private readonly List<GeometryObject> objects;
         internal TessellatedShapeBuilderResult(List<GeometryObject> objects, TessellatedShapeBuilderOutcome outcome) { this.objects = objects; this.Outcome = outcome; }
-        public TessellatedShapeBuilderOutcome Outcome { get; }
-        public bool AreObjectsAvailable { get { return this.objects.Count > 0; } }
+        internal TessellatedShapeBuilderOutcome Outcome { get; }
         public IList<GeometryObject> GetGeometricalObjects() { return this.objects.ToList(); }
     }
 
@@ -592,13 +526,11 @@ namespace Autodesk.Revit.DB
             var e = document.GetElement(elementToMove);
             if (e?.Location == null || !e.Location.Move(translation)) MoveShapes(e, Transform.CreateTranslation(translation));
         }
-        public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation) { foreach (var id in elementsToMove) MoveElement(document, id, translation); }
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
         {
             var e = document.GetElement(elementToRotate);
             if (e?.Location == null || !e.Location.Rotate(axis, angle)) MoveShapes(e, Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
         }
-        public static void RotateElements(Document document, ICollection<ElementId> elementsToRotate, Line axis, double angle) { foreach (var id in elementsToRotate) RotateElement(document, id, axis, angle); }
         /// <summary>Mirrored copies (or the elements themselves) reflected in the plane.</summary>
         public static IList<ElementId> MirrorElements(Document document, ICollection<ElementId> elementsToMirror, Plane plane, bool mirrorCopies)
         {
@@ -622,12 +554,6 @@ namespace Autodesk.Revit.DB
             }
             return result;
         }
-        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation)
-        {
-            var copy = document.CopyElement(document.GetElement(elementToCopy));
-            MoveElement(document, copy.Id, translation);
-            return new List<ElementId> { copy.Id };
-        }
         private static void MoveShapes(Element e, Transform t)
         {
             if (e == null) return;
@@ -644,20 +570,12 @@ namespace Autodesk.Revit.DB
         {
             return document.joins.Where(j => j.Item1 == element.Id || j.Item2 == element.Id).Select(j => j.Item1 == element.Id ? j.Item2 : j.Item1).ToList();
         }
-        public static bool AreElementsJoined(Document document, Element firstElement, Element secondElement) { return document.joins.Any(j => Pair(j, firstElement.Id, secondElement.Id)); }
         /// <summary>The first element of a join cuts the second.</summary>
         public static bool IsCuttingElementInJoin(Document document, Element firstElement, Element secondElement)
         {
             var join = document.joins.FirstOrDefault(j => Pair(j, firstElement.Id, secondElement.Id));
             if (join == null) throw new Exceptions.ArgumentException("The elements are not joined.");
             return join.Item1 == firstElement.Id;
-        }
-        public static void JoinGeometry(Document document, Element firstElement, Element secondElement)
-        {
-            if (AreElementsJoined(document, firstElement, secondElement)) throw new Exceptions.ArgumentException("The elements are already joined.");
-            var join = Tuple.Create(firstElement.Id, secondElement.Id);
-            document.joins.Add(join);
-            document.RecordUndo(() => document.joins.Remove(join));
         }
         public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement)
         {
@@ -666,13 +584,6 @@ namespace Autodesk.Revit.DB
             int index = document.joins.IndexOf(join);
             document.joins.Remove(join);
             document.RecordUndo(() => document.joins.Insert(index, join));
-        }
-        public static void SwitchJoinOrder(Document document, Element firstElement, Element secondElement)
-        {
-            UnjoinGeometry(document, firstElement, secondElement);
-            var join = Tuple.Create(secondElement.Id, firstElement.Id);
-            document.joins.Add(join);
-            document.RecordUndo(() => document.joins.Remove(join));
         }
         private static bool Pair(Tuple<ElementId, ElementId> j, ElementId a, ElementId b) { return j.Item1 == a && j.Item2 == b || j.Item1 == b && j.Item2 == a; }
     }
@@ -686,13 +597,6 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Instances whose voids cut the element (kept as cut pairs on the document).</summary>
         public static ICollection<ElementId> GetCuttingVoidInstances(Element element) { return element.Document.voidCuts.Where(c => c.Item1 == element.Id).Select(c => c.Item2).ToList(); }
-        public static ICollection<ElementId> GetElementsBeingCut(Element cuttingInstance) { return cuttingInstance.Document.voidCuts.Where(c => c.Item2 == cuttingInstance.Id).Select(c => c.Item1).ToList(); }
-        public static void AddInstanceVoidCut(Document document, Element element, Element cuttingInstance)
-        {
-            var cut = Tuple.Create(element.Id, cuttingInstance.Id);
-            document.voidCuts.Add(cut);
-            document.RecordUndo(() => document.voidCuts.Remove(cut));
-        }
     }
 
     public partial class Document

@@ -245,12 +245,9 @@ namespace Autodesk.Revit.DB
 
     public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments = 0, Elbows = 1, Junctions = 2, Crosses = 3, Transitions = 4, Unions = 5, MechanicalJoints = 6, TransitionsRectangularToRound = 7, TransitionsRectangularToOval = 8, TransitionsOvalToRound = 9, Caps = 10 }
 
-    public enum PreferredJunctionType { Tee = 0, Tap = 1 }
 
     public enum RevitLinkLoadResultType { LinkLoaded = 0, LinkNotFound = 1, LinkNotLoaded = 2 }
 
-    public enum WallLocationLine { WallCenterline = 0, CoreCenterline = 1, FinishFaceExterior = 2, FinishFaceInterior = 3, CoreExterior = 4, CoreInterior = 5 }
 
-    public enum JoinType { Abut = 0, Miter = 1, SquareOff = 2 }
 
 }

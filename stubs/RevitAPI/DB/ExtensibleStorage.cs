@@ -15,19 +15,14 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Schema(Guid guid, string name) { this.GUID = guid; this.SchemaName = name; }
 
         public Guid GUID { get; }
-        public string SchemaName { get; }
-        public string Documentation { get; internal set; } = string.Empty;
-        public string VendorId { get; internal set; } = string.Empty;
-        public AccessLevel ReadAccessLevel { get; internal set; } = AccessLevel.Public;
-        public AccessLevel WriteAccessLevel { get; internal set; } = AccessLevel.Public;
-        public bool IsValidObject { get { return true; } }
+        internal string SchemaName { get; }
+        internal string Documentation { get; set; } = string.Empty;
+        internal string VendorId { get; set; } = string.Empty;
+        internal AccessLevel ReadAccessLevel { get; set; } = AccessLevel.Public;
+        internal AccessLevel WriteAccessLevel { get; set; } = AccessLevel.Public;
         public Field GetField(string fieldName) { return this.fields.FirstOrDefault(f => f.FieldName == fieldName); }
-        public IList<Field> ListFields() { return this.fields.ToList(); }
-        public bool ReadAccessGranted() { return true; }
-        public bool WriteAccessGranted() { return true; }
 
         public static Schema Lookup(Guid guid) { return registry.TryGetValue(guid, out var s) ? s : null; }
-        public static IList<Schema> ListSchemas() { return registry.Values.ToList(); }
         internal static void Register(Schema schema) { registry[schema.GUID] = schema; }
         public void Dispose() { }
     }
@@ -53,9 +48,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             this.name = schemaName; return this;
         }
         public SchemaBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
-        public SchemaBuilder SetVendorId(string vendorId) { this.vendorId = vendorId; return this; }
-        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { this.read = level; return this; }
-        public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { this.write = level; return this; }
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
             if (this.fields.Any(f => f.name == fieldName)) throw new Exceptions.ArgumentException("The field already exists.");
@@ -63,7 +55,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             this.fields.Add(builder);
             return builder;
         }
-        public bool Ready() { return !this.finished && this.name.Length > 0; }
+        internal bool Ready() { return !this.finished && this.name.Length > 0; }
         public Schema Finish()
         {
             if (!this.Ready()) throw new Exceptions.InvalidOperationException("The schema has no name or is finished.");
@@ -81,7 +73,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal readonly string name; internal readonly Type type; internal string documentation = string.Empty;
         internal FieldBuilder(string name, Type type) { this.name = name; this.type = type; }
         public FieldBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
-        public FieldBuilder SetSpec(ForgeTypeId specTypeId) { return this; }
         public void Dispose() { }
     }
 
@@ -89,9 +80,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         internal Field(Schema schema, string name, Type type, string documentation) { this.Schema = schema; this.FieldName = name; this.ValueType = type; this.Documentation = documentation; }
         public Schema Schema { get; }
-        public string FieldName { get; }
+        internal string FieldName { get; }
         public Type ValueType { get; }
-        public string Documentation { get; }
+        internal string Documentation { get; }
         public void Dispose() { }
     }
 
@@ -103,9 +94,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Entity(Schema schema) { this.Schema = schema; }
         public Entity(Guid guid) { this.Schema = Schema.Lookup(guid); }
         public Schema Schema { get; }
-        public Guid SchemaGUID { get { return this.Schema?.GUID ?? Guid.Empty; } }
         public bool IsValid() { return this.Schema != null; }
-        public bool IsValidObject { get { return true; } }
 
         public FieldType Get<FieldType>(string fieldName) { return this.Get<FieldType>(this.FieldOf(fieldName)); }
         public FieldType Get<FieldType>(Field field)

@@ -25,9 +25,6 @@ namespace Autodesk.Revit.DB
         public FamilyPlacementType FamilyPlacementType { get { return this.placementType; } }
         public bool IsEditable { get { return !this.isInPlace || this.familyXml != null; } }
         public bool IsInPlace { get { return this.isInPlace; } }
-        public bool IsUserCreated { get { return true; } }
-        public bool IsParametric { get { return true; } }
-        public bool IsOwnerFamily { get { return this.isOwnerFamily; } }
         public ISet<ElementId> GetFamilySymbolIds()
         {
             return new HashSet<ElementId>(this.document.AllElements().OfType<FamilySymbol>().Where(s => s.familyId == this.id).Select(s => s.Id));
@@ -53,7 +50,6 @@ namespace Autodesk.Revit.DB
         public override string FamilyName { get { return this.Family?.Name ?? this.familyName; } }
         public bool IsActive { get { return this.isActive; } }
         public void Activate() { var old = this.isActive; this.document?.RecordUndo(() => this.isActive = old); this.isActive = true; }
-        public ElementId GetThermalProperties() { return ElementId.InvalidElementId; }
         internal override bool DependsOn(ElementId other) { return other == this.familyId; }
         public override ElementType Duplicate(string name)
         {
@@ -112,17 +108,10 @@ namespace Autodesk.Revit.DB
         public bool Mirrored { get { return this.mirrored ^ this.handFlipped ^ this.facingFlipped; } }
         public bool HandFlipped { get { return this.handFlipped; } }
         public bool FacingFlipped { get { return this.facingFlipped; } }
-        public bool CanFlipHand { get { return true; } }
-        public bool CanFlipFacing { get { return true; } }
-        public bool CanRotate { get { return this.location is LocationPoint; } }
         public bool IsSlantedColumn { get { return this.isSlantedColumn; } }
-        public XYZ HandOrientation { get { return this.handOrientation; } }
-        public XYZ FacingOrientation { get { return this.facingOrientation; } }
         public Structure.StructuralType StructuralType { get { return this.structuralType; } }
         public Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
         public Architecture.Room Room { get { return this.document?.GetElement(this.roomId) as Architecture.Room; } }
-        public bool flipHand() { this.Flip(true); return true; }
-        public bool flipFacing() { this.Flip(false); return true; }
 
         private void Flip(bool hand)
         {
@@ -202,7 +191,7 @@ namespace Autodesk.Revit.DB
     public partial class FamilyElementVisibility : APIObject
     {
         public FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
-        public FamilyElementVisibilityType VisibilityType { get; }
+        internal FamilyElementVisibilityType VisibilityType { get; }
         public bool IsShownInCoarse { get; set; } = true;
         public bool IsShownInMedium { get; set; } = true;
         public bool IsShownInFine { get; set; } = true;
@@ -225,7 +214,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<ElementId> members = new List<ElementId>();
         internal GeomCombination() { }
-        public CombinableElementArray AllMembers { get { var a = new CombinableElementArray(); foreach (var id in this.members) a.Append((CombinableElement)this.document.GetElement(id)); return a; } }
         internal override GeometryElement BuildGeometry(Options options)
         {
             var g = new GeometryElement();
@@ -241,7 +229,6 @@ namespace Autodesk.Revit.DB
         internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
         internal ElementId subcategoryId = ElementId.InvalidElementId;
         internal GenericForm() { }
-        public bool IsSolid { get { return this.isSolid; } }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
         public void SetVisibility(FamilyElementVisibility visibility)
         {
@@ -298,7 +285,6 @@ namespace Autodesk.Revit.DB
             set { ((LocationCurve)this.location).Curve = value; }
         }
         public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } }
-        public bool IsReferenceLine { get; set; }
         internal override GeometryElement BuildGeometry(Options options)
         {
             var g = new GeometryElement();
@@ -313,12 +299,9 @@ namespace Autodesk.Revit.DB
         internal ModelCurve() { }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
         public void SetVisibility(FamilyElementVisibility visibility) { var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old); this.visibility = visibility.Copy(); }
-        public GraphicsStyle LineStyle { get; set; }
     }
     public partial class ModelLine : ModelCurve { internal ModelLine() { } }
     public partial class ModelArc : ModelCurve { internal ModelArc() { } }
-    public partial class SymbolicCurve : CurveElement { internal SymbolicCurve() { } }
-    public partial class DetailCurve : CurveElement { internal DetailCurve() { } }
 
     public partial class ModelText : GenericForm
     {
@@ -335,9 +318,7 @@ namespace Autodesk.Revit.DB
         internal string text = string.Empty;
         internal TextElement() { }
         public string Text { get { return this.text; } set { this.text = value; } }
-        public XYZ Coord { get { return (this.location as LocationPoint)?.Point; } }
     }
-    public partial class TextNote : TextElement { internal TextNote() { } }
 
     public partial class NestedFamilyTypeReference : Element
     {
@@ -385,7 +366,7 @@ namespace Autodesk.Revit.DB
             return p;
         }
 
-        public FamilyType NewType(string typeName)
+        internal FamilyType NewType(string typeName)
         {
             if (this.types.Any(t => t.Name == typeName)) throw new Exceptions.ArgumentException("The type name is already in use.");
             var type = new FamilyType(typeName);
@@ -401,7 +382,6 @@ namespace Autodesk.Revit.DB
         public void Set(FamilyParameter familyParameter, int value) { this.SetValue(familyParameter, value); }
         public void Set(FamilyParameter familyParameter, string value) { this.SetValue(familyParameter, value); }
         public void Set(FamilyParameter familyParameter, ElementId value) { this.SetValue(familyParameter, value); }
-        public void SetFormula(FamilyParameter familyParameter, string formula) { familyParameter.formula = formula; }
 
         private void SetValue(FamilyParameter parameter, object value)
         {
@@ -422,7 +402,6 @@ namespace Autodesk.Revit.DB
             if (this.currentType != null && this.currentType.values.TryGetValue(familyParameter, out var v)) elementParameter.SetValue(v);
         }
 
-        public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter) { return this.parameters.FirstOrDefault(p => p.associated.Contains(elementParameter)); }
     }
 
     public partial class FamilyParameter : APIObject
@@ -433,12 +412,10 @@ namespace Autodesk.Revit.DB
         internal FamilyParameter(Definition definition, StorageType storageType, bool isInstance) { this.Definition = definition; this.StorageType = storageType; this.IsInstance = isInstance; }
         public Definition Definition { get; }
         public StorageType StorageType { get; }
-        public bool IsInstance { get; }
+        internal bool IsInstance { get; }
         public bool IsShared { get { return this.guid != Guid.Empty; } }
         public Guid GUID { get { return this.guid; } }
-        public string Formula { get { return this.formula; } }
         public ElementId Id { get { return new ElementId(-(long)Math.Abs(this.Definition.Name.GetHashCode() % 1000000) - 5000000); } }
-        public ParameterSet AssociatedParameters { get { var s = new ParameterSet(); foreach (var p in this.associated) s.Insert(p); return s; } }
     }
 
     public partial class FamilyParameterSet : APIObject, System.Collections.IEnumerable

@@ -46,8 +46,6 @@ namespace Autodesk.Revit.DB
             get { return this.curve; }
             set { var old = this.curve; this.owner?.Document?.RecordUndo(() => this.curve = old); this.curve = value; this.owner?.OnLocationChanged(); }
         }
-        public JoinType get_JoinType(int end) { return JoinType.Abut; }
-        public ElementArray get_ElementsAtJoin(int end) { return new ElementArray(); }
         public override bool Move(XYZ translation) { this.Curve = this.curve.CreateTransformed(Transform.CreateTranslation(translation)); return true; }
         public override bool Rotate(Line axis, double angle) { this.Curve = this.curve.CreateTransformed(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin)); return true; }
     }
@@ -74,7 +72,7 @@ namespace Autodesk.Revit.DB
     public partial class SolidOptions : APIObject
     {
         public SolidOptions(ElementId materialId, ElementId graphicsStyleId) { this.MaterialId = materialId; this.GraphicsStyleId = graphicsStyleId; }
-        public ElementId MaterialId { get; set; }
+        internal ElementId MaterialId { get; set; }
         public ElementId GraphicsStyleId { get; set; }
     }
 

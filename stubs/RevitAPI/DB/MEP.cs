@@ -45,7 +45,6 @@ namespace Autodesk.Revit.DB
         public double Flow { get { return this.flow; } }
         public FlowDirectionType Direction { get { return this.flow_direction; } }
         public string Description { get { return this.description; } }
-        public double EngagementLength { get { return 0; } }
         public bool IsConnected { get { return this.refs.Any(r => r.connectorType != ConnectorType.Logical); } }
         public ConnectorSet AllRefs { get { var s = new ConnectorSet(); foreach (var r in this.refs) s.Insert(r); return s; } }
         public MEPSystem MEPSystem { get { return this.owner.Document?.GetElement(this.systemId) as MEPSystem ?? (this.owner as MEPCurve)?.MEPSystem; } }
@@ -61,7 +60,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsConnectedTo(Connector other) { return this.refs.Contains(other); }
 
-        public void ConnectTo(Connector other)
+        internal void ConnectTo(Connector other)
         {
             if (other == null || other == this) throw new Exceptions.ArgumentException("The connector cannot connect to itself.");
             if (other.owner == this.owner) throw new Exceptions.ArgumentException("The connectors belong to one element.");
@@ -70,12 +69,6 @@ namespace Autodesk.Revit.DB
             this.owner.Document?.RecordUndo(() => { this.refs.Remove(other); other.refs.Remove(this); });
         }
 
-        public void DisconnectFrom(Connector other)
-        {
-            if (!this.refs.Contains(other)) throw new Exceptions.InvalidOperationException("The connectors are not connected.");
-            this.refs.Remove(other); other.refs.Remove(this);
-            this.owner.Document?.RecordUndo(() => { this.refs.Add(other); other.refs.Add(this); });
-        }
 
         internal void Place(XYZ origin, XYZ direction, XYZ xDirection) { this.origin = origin; this.direction = direction.Normalize(); this.xDirection = xDirection.Normalize(); }
         public override string ToString() { return "Connector " + this.id + " of " + this.owner.Id + " at " + this.origin; }
@@ -90,20 +83,11 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty { get { return this.items.Count == 0; } }
         public bool Insert(Connector item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         public bool Contains(Connector item) { return this.items.Contains(item); }
-        public void Erase(Connector item) { this.items.Remove(item); }
+        internal void Erase(Connector item) { this.items.Remove(item); }
         public void Clear() { this.items.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-        public ConnectorSetIterator ForwardIterator() { return new ConnectorSetIterator(this.items); }
     }
 
-    public partial class ConnectorSetIterator : APIObject, System.Collections.IEnumerator
-    {
-        private readonly List<Connector> items; private int index = -1;
-        internal ConnectorSetIterator(List<Connector> items) { this.items = items; }
-        public object Current { get { return this.items[this.index]; } }
-        public bool MoveNext() { return ++this.index < this.items.Count; }
-        public void Reset() { this.index = -1; }
-    }
 
     /// <summary>The connectors of an element.</summary>
     public partial class ConnectorManager : APIObject
@@ -112,7 +96,6 @@ namespace Autodesk.Revit.DB
         internal ConnectorManager(Element owner) { this.Owner = owner; }
         public Element Owner { get; }
         public ConnectorSet Connectors { get { var s = new ConnectorSet(); foreach (var c in this.connectors) s.Insert(c); return s; } }
-        public ConnectorSet UnusedConnectors { get { var s = new ConnectorSet(); foreach (var c in this.connectors.Where(c => !c.IsConnected)) s.Insert(c); return s; } }
         public Connector Lookup(int index) { return this.connectors.FirstOrDefault(c => c.id == index); }
         internal Connector Add(Connector c) { this.connectors.Add(c); return c; }
     }
@@ -123,10 +106,8 @@ namespace Autodesk.Revit.DB
         private readonly FamilyInstance owner;
         internal MEPModel(FamilyInstance owner) { this.owner = owner; }
         public ConnectorManager ConnectorManager { get { return this.owner.connectorManager; } }
-        public ElementSet ElectricalSystems { get { var s = new ElementSet(); foreach (var c in this.owner.connectorManager?.connectors ?? new List<Connector>()) if (c.MEPSystem is Electrical.ElectricalSystem e) s.Insert(e); return s; } }
     }
 
-    public partial class MechanicalFitting : MEPModel { internal MechanicalFitting(FamilyInstance owner) : base(owner) { } public PartType PartType { get; internal set; } }
 
     public partial class Element
     {
@@ -167,12 +148,11 @@ namespace Autodesk.Revit.DB
 
         public MEPSystem MEPSystem { get { return this.document?.GetElement(this.systemId) as MEPSystem; } }
         public ConnectorManager ConnectorManager { get { if (this.connectorManager == null) this.BuildConnectors(); return this.connectorManager; } }
-        public Level ReferenceLevel { get { return this.document?.GetElement(this.levelId) as Level; } set { this.levelId = value.Id; } }
-        public double LevelOffset { get { var l = this.ReferenceLevel; var c = (this.location as LocationCurve)?.Curve; return c == null ? 0 : c.GetEndPoint(0).Z - (l?.Elevation ?? 0); } }
+        internal Level ReferenceLevel { get { return this.document?.GetElement(this.levelId) as Level; } set { this.levelId = value.Id; } }
         public double Diameter { get { return this.GetDouble(this.DiameterParameter); } }
         public double Width { get { return this.GetDouble(this.WidthParameter); } }
         public double Height { get { return this.GetDouble(this.HeightParameter); } }
-        public virtual Domain ConnectorDomain { get { return Domain.DomainHvac; } }
+        internal virtual Domain ConnectorDomain { get { return Domain.DomainHvac; } }
         internal virtual BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_CURVE_DIAMETER_PARAM; } }
         internal virtual BuiltInParameter WidthParameter { get { return BuiltInParameter.RBS_CURVE_WIDTH_PARAM; } }
         internal virtual BuiltInParameter HeightParameter { get { return BuiltInParameter.RBS_CURVE_HEIGHT_PARAM; } }
@@ -303,8 +283,6 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Tap { get { return this.Fitting("Tap"); } set { this.SetFitting("Tap", value); } }
         public FamilySymbol Transition { get { return this.Fitting("Transition"); } set { this.SetFitting("Transition", value); } }
         public FamilySymbol Union { get { return this.Fitting("Union"); } set { this.SetFitting("Union", value); } }
-        public FamilySymbol MultiShapeTransition { get { return this.Fitting("MultiShapeTransition"); } set { this.SetFitting("MultiShapeTransition", value); } }
-        public double Roughness { get; set; }
         internal FamilySymbol Fitting(string kind) { return this.fittings.TryGetValue(kind, out var id) ? this.document?.GetElement(id) as FamilySymbol : null; }
         private void SetFitting(string kind, FamilySymbol symbol)
         {
@@ -320,11 +298,8 @@ namespace Autodesk.Revit.DB
         private readonly MEPCurveType owner;
         internal readonly Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>> rules = new Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>>();
         internal RoutingPreferenceManager(MEPCurveType owner) { this.owner = owner; }
-        public ElementId OwnerId { get { return this.owner.Id; } }
-        public PreferredJunctionType PreferredJunctionType { get; set; } = PreferredJunctionType.Tee;
         internal List<RoutingPreferenceRule> Group(RoutingPreferenceRuleGroupType g) { if (!this.rules.TryGetValue(g, out var l)) this.rules[g] = l = new List<RoutingPreferenceRule>(); return l; }
         public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) { return this.Group(groupType).Count; }
-        public RoutingPreferenceRule GetRule(RoutingPreferenceRuleGroupType groupType, int index) { return this.Group(groupType)[index]; }
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule) { this.AddRule(groupType, rule, this.Group(groupType).Count); }
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index)
         {
@@ -347,9 +322,8 @@ namespace Autodesk.Revit.DB
     public partial class RoutingPreferenceRule : APIObject
     {
         public RoutingPreferenceRule(ElementId MEPPartId, string description) { this.MEPPartId = MEPPartId; this.Description = description; }
-        public ElementId MEPPartId { get; set; }
+        internal ElementId MEPPartId { get; set; }
         public string Description { get; set; }
-        public int NumberOfCriteria { get { return 0; } }
     }
 
     /// <summary>A type of MEP system (classification, e.g. supply air).</summary>
@@ -358,8 +332,6 @@ namespace Autodesk.Revit.DB
         internal MEPSystemClassification classification;
         internal MEPSystemType() { }
         public MEPSystemClassification SystemClassification { get { return this.classification; } }
-        public Color LineColor { get; set; } = new Color(0, 0, 0);
-        public string Abbreviation { get; set; } = string.Empty;
     }
 
     /// <summary>A system joining MEP elements.</summary>
@@ -400,20 +372,11 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty { get { return this.items.Count == 0; } }
         public bool Insert(Element item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         public bool Contains(Element item) { return this.items.Contains(item); }
-        public int Erase(Element item) { return this.items.Remove(item) ? 1 : 0; }
+        internal int Erase(Element item) { return this.items.Remove(item) ? 1 : 0; }
         public void Clear() { this.items.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-        public ElementSetIterator ForwardIterator() { return new ElementSetIterator(this.items); }
     }
 
-    public partial class ElementSetIterator : APIObject, System.Collections.IEnumerator
-    {
-        private readonly List<Element> items; private int index = -1;
-        internal ElementSetIterator(List<Element> items) { this.items = items; }
-        public object Current { get { return this.items[this.index]; } }
-        public bool MoveNext() { return ++this.index < this.items.Count; }
-        public void Reset() { this.index = -1; }
-    }
 
     public partial class ElementArray : APIObject, System.Collections.IEnumerable
     {
@@ -478,7 +441,6 @@ namespace Autodesk.Revit.DB
         public XYZ Direction { get { return this.definition.Direction; } }
         public Domain Domain { get { return this.definition.Domain; } }
         public ConnectorProfileType Shape { get { return this.definition.Shape; } }
-        public bool IsPrimary { get { return this.isPrimary; } }
         public FlowDirectionType FlowDirection { get { return this.definition.Flow; } }
         public MEPSystemClassification SystemClassification { get { return this.definition.Classification; } set { this.definition.Classification = value; } }
         public void AssignAsPrimary()
@@ -523,10 +485,6 @@ namespace Autodesk.Revit.DB
         public static ConnectorElement CreateConduitConnector(Document document, Reference planarFace)
         {
             return Create(document, Domain.DomainCableTrayConduit, ConnectorProfileType.Round, planarFace, MEPSystemClassification.CableTrayConduit);
-        }
-        public static ConnectorElement CreateElectricalConnector(Document document, Electrical.ElectricalSystemType electricalSystemType, Reference planarFace)
-        {
-            return Create(document, Domain.DomainElectrical, ConnectorProfileType.Invalid, planarFace, (MEPSystemClassification)electricalSystemType);
         }
 
         /// <summary>A connector at the centre of the referenced planar face (or sketch plane), facing out of it.</summary>

@@ -29,8 +29,8 @@ namespace Autodesk.Revit.DB.Mechanical
         public FlexDuct() { }
         public FlexDuctType FlexDuctType { get { return this.document?.GetElement(this.typeId) as FlexDuctType; } }
         public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
-        public XYZ StartTangent { get; set; }
-        public XYZ EndTangent { get; set; }
+        internal XYZ StartTangent { get; set; }
+        internal XYZ EndTangent { get; set; }
         internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
         public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, IList<XYZ> points)
         {
@@ -60,7 +60,6 @@ namespace Autodesk.Revit.DB.Mechanical
         public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_LOWER_OFFSET, value); } }
         public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_UPPER_OFFSET, value); } }
         public double UnboundedHeight { get { return this.Height(); } }
-        public Level UpperLimit { get { return this.document?.GetElement(this.get_Parameter(BuiltInParameter.ROOM_UPPER_LEVEL)?.AsElementId()) as Level; } }
     }
 
     public partial class Zone : Element { public Zone() { } }
@@ -74,7 +73,7 @@ namespace Autodesk.Revit.DB.Plumbing
     {
         public Pipe() { }
         public PipeType PipeType { get { return this.document?.GetElement(this.typeId) as PipeType; } set { this.ChangeTypeId(value.Id); } }
-        public override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
+        internal override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
         internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
         internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
         internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
@@ -96,7 +95,7 @@ namespace Autodesk.Revit.DB.Plumbing
         public FlexPipe() { }
         public FlexPipeType FlexPipeType { get { return this.document?.GetElement(this.typeId) as FlexPipeType; } }
         public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
-        public override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
+        internal override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
         internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
         internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
         internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
@@ -125,7 +124,7 @@ namespace Autodesk.Revit.DB.Electrical
     public partial class CableTrayConduitBase : MEPCurve
     {
         public CableTrayConduitBase() { }
-        public override Domain ConnectorDomain { get { return Domain.DomainCableTrayConduit; } }
+        internal override Domain ConnectorDomain { get { return Domain.DomainCableTrayConduit; } }
     }
 
     public partial class CableTray : CableTrayConduitBase
@@ -172,7 +171,7 @@ namespace Autodesk.Revit.DB.Electrical
         internal List<XYZ> vertices = new List<XYZ>();
         internal WiringType wiringType = WiringType.Arc;
         public Wire() { }
-        public override Domain ConnectorDomain { get { return Domain.DomainElectrical; } }
+        internal override Domain ConnectorDomain { get { return Domain.DomainElectrical; } }
         public int NumberOfVertices { get { return this.vertices.Count; } }
         public XYZ GetVertex(int index) { return this.vertices[index]; }
         public WiringType WiringType { get { return this.wiringType; } }
@@ -226,7 +225,6 @@ namespace Autodesk.Revit.DB.Architecture
         public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } }
         public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } }
         public double UnboundedHeight { get { return this.Height(); } }
-        public Level UpperLimit { get { return this.document?.GetElement(this.get_Parameter(BuiltInParameter.ROOM_UPPER_LEVEL)?.AsElementId()) as Level; } }
         /// <summary>The room's volume as a solid: its boundary extruded by its height.</summary>
         public GeometryElement ClosedShell
         {

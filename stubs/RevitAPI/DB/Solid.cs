@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
             return Math.Abs(sum.DotProduct(n)) / 2;
         }
 
-        public static Plane PlaneOf(IList<XYZ> points)
+        internal static Plane PlaneOf(IList<XYZ> points)
         {
             if (points.Count < 3) return null;
             var n = Normal(points);
@@ -106,12 +106,9 @@ namespace Autodesk.Revit.DB
 
         public ElementId MaterialElementId { get { return this.materialId; } }
         public double Area { get { return PolygonMath.Area(this.loops[0]) - this.loops.Skip(1).Sum(l => PolygonMath.Area(l)); } }
-        public bool IsTwoSided { get { return false; } }
-        public bool OrientationMatchesSurfaceOrientation { get { return true; } }
         /// <summary>The element whose geometry handed the face out.</summary>
         internal ElementId ownerId = ElementId.InvalidElementId;
         public Reference Reference { get { return new Reference(this.ownerId) { stableRepresentation = "face:" + this.Id }; } }
-        public double Period(int direction) { return 0; }
 
         internal XYZ NormalVector { get { return PolygonMath.Normal(this.loops[0]); } }
         internal XYZ XAxis { get { return (this.loops[0][1] - this.loops[0][0]).Normalize(); } }
@@ -131,10 +128,6 @@ namespace Autodesk.Revit.DB
                 }
                 return result;
             }
-        }
-        public IList<CurveLoop> GetEdgesAsCurveLoops()
-        {
-            return this.loops.Select(l => CurveLoop.Create(Enumerable.Range(0, l.Count).Select(i => (Curve)Line.CreateBound(l[i], l[(i + 1) % l.Count])).ToList())).ToList();
         }
 
         public Mesh Triangulate() { return this.Triangulate(1.0); }
@@ -158,7 +151,7 @@ namespace Autodesk.Revit.DB
             var p = this.Evaluate(uv);
             return new IntersectionResult(p, 0, p.DistanceTo(point)) { UVPoint = uv };
         }
-        public bool IsInside(UV point) { return this.Contains(this.Evaluate(point)); }
+        internal bool IsInside(UV point) { return this.Contains(this.Evaluate(point)); }
         internal UV ToUV(XYZ p) { var d = p - this.PlaneOrigin; return new UV(d.DotProduct(this.XAxis), d.DotProduct(this.YAxis)); }
 
         /// <summary>Whether a point of the face's plane lies inside the face (even-odd over all loops).</summary>
@@ -207,10 +200,6 @@ namespace Autodesk.Revit.DB
         public XYZ get_Radius(int index) { return index == 0 ? this.radiusX : this.radiusY; }
     }
 
-    public partial class ConicalFace : Face { internal ConicalFace() { } }
-    public partial class RevolvedFace : Face { internal RevolvedFace() { } }
-    public partial class RuledFace : Face { internal RuledFace() { } }
-    public partial class HermiteFace : Face { internal HermiteFace() { } }
 
     /// <summary>An edge between faces.</summary>
     public partial class Edge : GeometryObject
@@ -219,11 +208,8 @@ namespace Autodesk.Revit.DB
         internal Face[] faces = new Face[0];
         internal Edge(Curve curve) { this.curve = curve; }
         public Curve AsCurve() { return this.curve; }
-        public Curve AsCurveFollowingFace(Face faceForDir) { return this.curve; }
-        public double ApproximateLength { get { return this.curve.Length; } }
         public IList<XYZ> Tessellate() { return this.curve.Tessellate(); }
         public XYZ Evaluate(double param) { return this.curve.Evaluate(param, true); }
-        public Face GetFace(int index) { return index < this.faces.Length ? this.faces[index] : null; }
         public Reference Reference { get { return new Reference(ElementId.InvalidElementId); } }
         internal override GeometryObject Transformed(Transform t) { return new Edge(this.curve.CreateTransformed(t)); }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { this.curve.CollectPoints(points, transform); }
@@ -307,7 +293,6 @@ namespace Autodesk.Revit.DB
                 return Math.Abs(v);
             }
         }
-        public double SurfaceArea { get { return this.faces.Sum(f => f.Area); } }
         public XYZ ComputeCentroid()
         {
             double v = 0; var c = XYZ.Zero;
@@ -466,16 +451,13 @@ namespace Autodesk.Revit.DB
 
     public partial class SolidCurveIntersectionOptions : APIObject
     {
-        public SolidCurveIntersectionMode ResultType { get; set; } = SolidCurveIntersectionMode.CurveSegmentsInside;
     }
-    public enum SolidCurveIntersectionMode { CurveSegmentsInside = 0, CurveSegmentsOutside = 1 }
 
     public partial class SolidCurveIntersection : APIObject
     {
         private readonly List<Curve> segments;
         internal SolidCurveIntersection(List<Curve> segments) { this.segments = segments; }
         public int SegmentCount { get { return this.segments.Count; } }
-        public Curve GetCurveSegment(int index) { return this.segments[index]; }
     }
 
     /// <summary>A triangle mesh.</summary>
@@ -488,10 +470,7 @@ namespace Autodesk.Revit.DB
         public IList<XYZ> Vertices { get { return this.vertices.ToList(); } }
         public int NumTriangles { get { return this.triangles.Count; } }
         public ElementId MaterialElementId { get { return this.materialId; } }
-        public bool IsClosed { get { return false; } }
         public MeshTriangle get_Triangle(int index) { return new MeshTriangle(this, this.triangles[index]); }
-        public double SurfaceArea { get { return Enumerable.Range(0, this.NumTriangles).Sum(i => { var t = this.get_Triangle(i); return (t.get_Vertex(1) - t.get_Vertex(0)).CrossProduct(t.get_Vertex(2) - t.get_Vertex(0)).GetLength() / 2; }); } }
-        public Mesh get_Transformed(Transform transform) { return (Mesh)this.Transformed(transform); }
         internal override GeometryObject Transformed(Transform t)
         {
             var tris = this.triangles.Select(x => t.HasReflection ? new[] { x[0], x[2], x[1] } : x.ToArray()).ToList();
@@ -516,8 +495,7 @@ namespace Autodesk.Revit.DB
         internal void Add(GeometryObject o) { this.objects.Add(o); }
         public IEnumerator<GeometryObject> GetEnumerator() { return this.objects.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return this.objects.GetEnumerator(); }
-        public Material MaterialElement { get { return null; } }
-        public GeometryElement GetTransformed(Transform transform) { return (GeometryElement)this.Transformed(transform); }
+        internal GeometryElement GetTransformed(Transform transform) { return (GeometryElement)this.Transformed(transform); }
         public BoundingBoxXYZ GetBoundingBox()
         {
             var pts = new List<XYZ>(); this.CollectPoints(pts, Transform.Identity);
@@ -548,10 +526,6 @@ namespace Autodesk.Revit.DB
         internal GeometryInstance(GeometryElement symbolGeometry, Transform transform, Element symbol) { this.symbolGeometry = symbolGeometry; this.transform = transform; this.symbol = symbol; }
         public Transform Transform { get { return new Transform(this.transform); } }
         public Element Symbol { get { return this.symbol; } }
-        public ElementId GetSymbolGeometryId() { return this.symbol?.Id ?? ElementId.InvalidElementId; }
-        public GeometryElement SymbolGeometry { get { return this.symbolGeometry; } }
-        public GeometryElement GetSymbolGeometry() { return this.symbolGeometry; }
-        public GeometryElement GetSymbolGeometry(Transform transform) { return this.symbolGeometry.GetTransformed(transform); }
         public GeometryElement GetInstanceGeometry() { return this.symbolGeometry.GetTransformed(this.transform); }
         public GeometryElement GetInstanceGeometry(Transform transform) { return this.symbolGeometry.GetTransformed(transform * this.transform); }
         internal override GeometryObject Transformed(Transform t) { return new GeometryInstance(this.symbolGeometry, t * this.transform, this.symbol); }
@@ -574,9 +548,7 @@ namespace Autodesk.Revit.DB
         public Reference(Element element) { this.ElementId = element.Id; }
         internal Reference(ElementId id) { this.ElementId = id; }
         public ElementId ElementId { get; }
-        public ElementId LinkedElementId { get { return ElementId.InvalidElementId; } }
-        public XYZ GlobalPoint { get; internal set; }
-        public string ConvertToStableRepresentation(Document document) { return this.stableRepresentation ?? this.ElementId.ToString(); }
+        internal XYZ GlobalPoint { get; set; }
     }
 
     public static partial class SolidUtils
@@ -601,8 +573,7 @@ namespace Autodesk.Revit.DB
             return parts.Select(p => new Solid(p)).ToList();
         }
         private static bool SharesVertex(Face a, Face b) { return a.loops.SelectMany(l => l).Any(p => b.loops.SelectMany(l => l).Any(q => q.IsAlmostEqualTo(p, 1e-6))); }
-        public static Solid CreateTransformed(Solid solid, Transform transform) { return (Solid)solid.Transformed(transform); }
+        internal static Solid CreateTransformed(Solid solid, Transform transform) { return (Solid)solid.Transformed(transform); }
         public static Solid Clone(Solid solid) { return new Solid(solid.faces.Select(f => f.TransformedFace(Transform.Identity))); }
-        public static bool IsValidForTessellation(Solid solid) { return solid.faces.Count > 0; }
     }
 }

@@ -21,12 +21,9 @@ namespace Autodesk.Revit.DB
             this.document = document; this.name = name;
         }
 
-        public bool IsValidObject { get { return true; } }
         public string GetName() { return this.name; }
-        public void SetName(string name) { this.name = name; }
         public TransactionStatus GetStatus() { return this.status; }
         public bool HasStarted() { return this.status == TransactionStatus.Started; }
-        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
         public FailureHandlingOptions GetFailureHandlingOptions() { return this.options.Copy(); }
         public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.options = options.Copy(); }
 
@@ -92,10 +89,8 @@ namespace Autodesk.Revit.DB
             this.document = document;
         }
 
-        public bool IsValidObject { get { return true; } }
         public TransactionStatus GetStatus() { return this.status; }
         public bool HasStarted() { return this.status == TransactionStatus.Started; }
-        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
 
         public TransactionStatus Start()
         {
@@ -141,13 +136,9 @@ namespace Autodesk.Revit.DB
             this.document = document; this.name = name;
         }
 
-        public bool IsValidObject { get { return true; } }
-        public bool IsFailureHandlingForcedModal { get; set; }
         public string GetName() { return this.name; }
-        public void SetName(string name) { this.name = name; }
         public TransactionStatus GetStatus() { return this.status; }
         public bool HasStarted() { return this.status == TransactionStatus.Started; }
-        public bool HasEnded() { return this.status == TransactionStatus.Committed || this.status == TransactionStatus.RolledBack; }
 
         public TransactionStatus Start() { return this.Start(this.name); }
         public TransactionStatus Start(string name)
@@ -191,16 +182,9 @@ namespace Autodesk.Revit.DB
         internal FailureHandlingOptions() { }
         internal FailureHandlingOptions Copy() { return (FailureHandlingOptions)this.MemberwiseClone(); }
 
-        public bool IsValidObject { get { return true; } }
-        public IFailuresPreprocessor GetFailuresPreprocessor() { return this.preprocessor; }
-        public bool GetClearAfterRollback() { return this.clearAfterRollback; }
-        public bool GetDelayedMiniWarnings() { return this.delayedMiniWarnings; }
-        public bool GetForcedModalHandling() { return this.forcedModalHandling; }
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { this.preprocessor = preprocessor; return this; }
         public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) { this.clearAfterRollback = clearAfterRollback; return this; }
         public FailureHandlingOptions SetDelayedMiniWarnings(bool delayedMiniWarnings) { this.delayedMiniWarnings = delayedMiniWarnings; return this; }
-        public FailureHandlingOptions SetForcedModalHandling(bool forcedModalHandling) { this.forcedModalHandling = forcedModalHandling; return this; }
-        public FailureHandlingOptions SetTransactionFinalizer(ITransactionFinalizer finalizer) { this.finalizer = finalizer; return this; }
         public void Dispose() { }
     }
 
@@ -232,12 +216,8 @@ namespace Autodesk.Revit.DB
         internal string description = string.Empty;
 
         public FailureMessage(FailureDefinitionId id) { this.FailureDefinitionId = id; }
-        public FailureDefinitionId FailureDefinitionId { get; }
-        public FailureSeverity Severity { get; set; } = FailureSeverity.Warning;
-        public FailureMessage SetFailingElement(ElementId id) { this.failingIds.Clear(); this.failingIds.Add(id); return this; }
-        public FailureMessage SetFailingElements(ICollection<ElementId> ids) { this.failingIds.Clear(); this.failingIds.AddRange(ids); return this; }
-        public FailureMessage SetDescription(string text) { this.description = text; return this; }
-        public FailureMessage AddResolution(FailureResolutionType type) { this.resolutions.Add(type); return this; }
+        internal FailureDefinitionId FailureDefinitionId { get; }
+        internal FailureSeverity Severity { get; set; } = FailureSeverity.Warning;
         public void Dispose() { }
     }
 
@@ -246,20 +226,10 @@ namespace Autodesk.Revit.DB
     {
         internal readonly FailureMessage message;
         internal FailureMessageAccessor(FailureMessage message) { this.message = message; }
-        public FailureDefinitionId GetFailureDefinitionId() { return this.message.FailureDefinitionId; }
-        public FailureSeverity GetSeverity() { return this.message.Severity; }
+        internal FailureSeverity GetSeverity() { return this.message.Severity; }
         public string GetDescriptionText() { return this.message.description; }
         public ICollection<ElementId> GetFailingElementIds() { return this.message.failingIds.ToList(); }
-        public ICollection<ElementId> GetAdditionalElementIds() { return new List<ElementId>(); }
-        public bool HasResolutions() { return this.message.resolutions.Count > 0; }
         public bool HasResolutionOfType(FailureResolutionType type) { return this.message.resolutions.Contains(type); }
-        public int GetNumberOfResolutions() { return this.message.resolutions.Count; }
-        public FailureResolutionType GetCurrentResolutionType() { return this.CurrentResolutionType; }
-        public void SetCurrentResolutionType(FailureResolutionType type)
-        {
-            if (!this.HasResolutionOfType(type)) throw new Exceptions.ArgumentException("The failure has no resolution of that type.");
-            this.CurrentResolutionType = type;
-        }
         internal FailureResolutionType CurrentResolutionType { get; set; } = FailureResolutionType.Invalid;
         public void Dispose() { }
     }
@@ -279,26 +249,19 @@ namespace Autodesk.Revit.DB
         }
 
         public Document GetDocument() { return this.document; }
-        public string GetTransactionName() { return this.transactionName; }
-        public bool IsTransactionBeingCommitted() { return true; }
-        public FailureSeverity GetSeverity() { return this.messages.Count == 0 ? FailureSeverity.None : this.messages.Max(m => m.GetSeverity()); }
+        internal FailureSeverity GetSeverity() { return this.messages.Count == 0 ? FailureSeverity.None : this.messages.Max(m => m.GetSeverity()); }
         public IList<FailureMessageAccessor> GetFailureMessages() { return this.messages.ToList(); }
         public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) { return this.messages.Where(m => m.GetSeverity() == severity).ToList(); }
         public FailureHandlingOptions GetFailureHandlingOptions() { return this.document.openTransaction?.GetFailureHandlingOptions() ?? new FailureHandlingOptions(); }
         public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.document.openTransaction?.SetFailureHandlingOptions(options); }
 
-        public void DeleteWarning(FailureMessageAccessor failure)
-        {
-            if (failure.GetSeverity() != FailureSeverity.Warning) throw new Exceptions.ArgumentException("The failure is no warning.");
-            this.Forget(failure);
-        }
 
         public void DeleteAllWarnings()
         {
             foreach (var m in this.messages.Where(m => m.GetSeverity() == FailureSeverity.Warning).ToList()) this.Forget(m);
         }
 
-        public void ResolveFailure(FailureMessageAccessor failure)
+        internal void ResolveFailure(FailureMessageAccessor failure)
         {
             var type = failure.CurrentResolutionType != FailureResolutionType.Invalid ? failure.CurrentResolutionType : failure.message.resolutions.FirstOrDefault();
             if (type == FailureResolutionType.DeleteElements || type == FailureResolutionType.DeleteAndMoveElements)
@@ -318,8 +281,6 @@ namespace Autodesk.Revit.DB
                 if (m.GetFailingElementIds().All(id => this.document.GetElement(id) == null)) this.Forget(m);
         }
 
-        public void RollBackPendingTransaction() { this.forced = FailureProcessingResult.ProceedWithRollBack; }
-        public void CommitPendingTransaction() { this.forced = FailureProcessingResult.ProceedWithCommit; }
 
         private void Forget(FailureMessageAccessor m) { this.messages.Remove(m); this.document.postedFailures.Remove(m.message); }
 
@@ -347,11 +308,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Document
     {
-        public void PostFailure(FailureMessage message)
-        {
-            if (this.openTransaction == null) throw new Exceptions.InvalidOperationException("No transaction is open.");
-            this.postedFailures.Add(message);
-        }
     }
 }
 
@@ -359,12 +315,9 @@ namespace Autodesk.Revit.DB.Events
 {
     public partial class RevitAPIEventArgs : EventArgs
     {
-        public bool Cancellable { get { return false; } }
-        public bool IsCancelled() { return false; }
     }
     public partial class RevitAPISingleEventArgs : RevitAPIEventArgs { }
     public partial class RevitAPIPreEventArgs : RevitAPIEventArgs { }
-    public partial class RevitAPIPostEventArgs : RevitAPIEventArgs { }
 
     public partial class FailuresProcessingEventArgs : RevitAPISingleEventArgs
     {
@@ -372,7 +325,6 @@ namespace Autodesk.Revit.DB.Events
         internal FailureProcessingResult result = FailureProcessingResult.Continue;
         internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
         public FailuresAccessor GetFailuresAccessor() { return this.accessor; }
-        public FailureProcessingResult GetProcessingResult() { return this.result; }
         public void SetProcessingResult(FailureProcessingResult result) { this.result = result; }
     }
 

@@ -23,18 +23,14 @@ namespace Autodesk.Revit.DB
         internal readonly Dictionary<ElementId, OverrideGraphicSettings> overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         internal View() { }
 
-        public ViewType ViewType { get { return this.viewType; } }
-        public bool IsTemplate { get { return this.isTemplate; } }
-        public bool CanBePrinted { get { return !this.isTemplate; } }
-        public Level GenLevel { get { return this.document?.GetElement(this.genLevelId) as Level; } }
+        internal bool IsTemplate { get { return this.isTemplate; } }
+        internal Level GenLevel { get { return this.document?.GetElement(this.genLevelId) as Level; } }
         public ViewDetailLevel DetailLevel { get { return this.detailLevel; } set { var o = this.detailLevel; this.document?.RecordUndo(() => this.detailLevel = o); this.detailLevel = value; } }
         public DisplayStyle DisplayStyle { get { return this.displayStyle; } set { var o = this.displayStyle; this.document?.RecordUndo(() => this.displayStyle = o); this.displayStyle = value; } }
         public int Scale { get { return this.scale; } set { var o = this.scale; this.document?.RecordUndo(() => this.scale = o); this.scale = value; } }
         public ElementId ViewTemplateId { get { return this.templateId; } set { var o = this.templateId; this.document?.RecordUndo(() => this.templateId = o); this.templateId = value; } }
         public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } set { this.sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; } }
-        public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
-        public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
-        public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
+        internal XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ Origin { get; internal set; } = XYZ.Zero;
 
         public bool GetCategoryHidden(ElementId categoryId) { return this.hiddenCategories.Contains(categoryId); }
@@ -44,26 +40,24 @@ namespace Autodesk.Revit.DB
             this.document?.RecordUndo(() => { if (was) this.hiddenCategories.Add(categoryId); else this.hiddenCategories.Remove(categoryId); });
             if (hide) this.hiddenCategories.Add(categoryId); else this.hiddenCategories.Remove(categoryId);
         }
-        public bool CanCategoryBeHidden(ElementId categoryId) { return true; }
 
-        public void HideElements(ICollection<ElementId> elementIds) { this.ChangeSet(this.hiddenElements, elementIds, true); }
+        internal void HideElements(ICollection<ElementId> elementIds) { this.ChangeSet(this.hiddenElements, elementIds, true); }
         public void UnhideElements(ICollection<ElementId> elementIds) { this.ChangeSet(this.hiddenElements, elementIds, false); this.ChangeSet(this.temporaryHidden, elementIds, false); }
         public void HideElementTemporary(ElementId elementId) { this.HideElementsTemporary(new List<ElementId> { elementId }); }
-        public void HideElementsTemporary(ICollection<ElementId> elementIds) { this.ChangeSet(this.temporaryHidden, elementIds, true); }
-        public void IsolateElementTemporary(ElementId elementId) { this.IsolateElementsTemporary(new List<ElementId> { elementId }); }
+        internal void HideElementsTemporary(ICollection<ElementId> elementIds) { this.ChangeSet(this.temporaryHidden, elementIds, true); }
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds)
         {
             var old = this.temporaryIsolated;
             this.document?.RecordUndo(() => this.temporaryIsolated = old);
             this.temporaryIsolated = new HashSet<ElementId>(elementIds);
         }
-        public void DisableTemporaryViewMode(TemporaryViewMode mode)
+        internal void DisableTemporaryViewMode(TemporaryViewMode mode)
         {
             var hidden = this.temporaryHidden; var isolated = this.temporaryIsolated;
             this.document?.RecordUndo(() => { this.temporaryHidden = hidden; this.temporaryIsolated = isolated; });
             this.temporaryHidden = new HashSet<ElementId>(); this.temporaryIsolated = null;
         }
-        public bool IsInTemporaryViewMode(TemporaryViewMode mode) { return this.temporaryIsolated != null || this.temporaryHidden.Count > 0; }
+        internal bool IsInTemporaryViewMode(TemporaryViewMode mode) { return this.temporaryIsolated != null || this.temporaryHidden.Count > 0; }
         public void ConvertTemporaryHideIsolateToPermanent()
         {
             if (this.temporaryIsolated != null && this.document != null)
@@ -71,7 +65,6 @@ namespace Autodesk.Revit.DB
             this.HideElements(this.temporaryHidden.ToList());
             this.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
         }
-        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) { return this.Shows(this.document.GetElement(id)); }
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) { return this.overrides.TryGetValue(elementId, out var o) ? o.Copy() : new OverrideGraphicSettings(); }
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
@@ -109,10 +102,7 @@ namespace Autodesk.Revit.DB
         internal BoundingBoxXYZ sectionBox;
         internal bool isSectionBoxActive;
         public View3D() { this.viewType = ViewType.ThreeD; }
-        public bool IsPerspective { get { return false; } }
-        public bool IsSectionBoxActive { get { return this.isSectionBoxActive; } set { this.isSectionBoxActive = value; } }
         public BoundingBoxXYZ GetSectionBox() { return this.sectionBox ?? this.ModelBox(); }
-        public void SetSectionBox(BoundingBoxXYZ boundingBox) { var o = this.sectionBox; this.document?.RecordUndo(() => this.sectionBox = o); this.sectionBox = boundingBox; this.isSectionBoxActive = true; }
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
             var type = document.GetElement(viewFamilyTypeId) as ViewFamilyType;
@@ -181,9 +171,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class ViewSection : View { public ViewSection() { this.viewType = ViewType.Section; } }
-    public partial class ViewDrafting : View { public ViewDrafting() { this.viewType = ViewType.DraftingView; } }
-    public partial class ViewSheet : View { public ViewSheet() { this.viewType = ViewType.DrawingSheet; } }
     public partial class TableView : View { internal TableView() { } }
 
     public partial class ViewSchedule : TableView
@@ -193,19 +180,12 @@ namespace Autodesk.Revit.DB
         public ViewSchedule() { this.viewType = ViewType.Schedule; }
         public string KeyScheduleParameterName { get { return this.keyScheduleParameterName; } }
         public ScheduleDefinition Definition { get { return this.definition; } }
-        public static ViewSchedule CreateKeySchedule(Document document, ElementId categoryId)
-        {
-            var s = new ViewSchedule { name = "Key Schedule", keyScheduleParameterName = "Key Name" };
-            s.definition.categoryId = categoryId;
-            return document.AddNew(s);
-        }
     }
 
     public partial class ScheduleDefinition : APIObject
     {
         internal ElementId categoryId = ElementId.InvalidElementId;
         public ElementId CategoryId { get { return this.categoryId; } }
-        public bool IsKeySchedule { get { return true; } }
     }
 
     /// <summary>Key values of a key schedule are the elements it owns.</summary>
@@ -222,7 +202,6 @@ namespace Autodesk.Revit.DB
         internal ViewFamily viewFamily;
         public ViewFamilyType() { }
         public ViewFamily ViewFamily { get { return this.viewFamily; } }
-        public ElementId DefaultTemplateId { get; set; } = ElementId.InvalidElementId;
     }
 
     /// <summary>The planes of a plan view range: level and offset of each.</summary>
@@ -238,13 +217,11 @@ namespace Autodesk.Revit.DB
         }
         private PlanViewRange() { }
         public static ElementId Unlimited { get { return new ElementId(-4); } }
-        public static ElementId LevelAbove { get { return new ElementId(-3); } }
-        public static ElementId LevelBelow { get { return new ElementId(-2); } }
         public static ElementId Current { get { return new ElementId(-1); } }
         public ElementId GetLevelId(PlanViewPlane planViewPlane) { return this.levels[planViewPlane]; }
         public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId) { this.levels[planViewPlane] = levelId; }
         public double GetOffset(PlanViewPlane planViewPlane) { return this.offsets[planViewPlane]; }
-        public void SetOffset(PlanViewPlane planViewPlane, double offset) { this.offsets[planViewPlane] = offset; }
+        internal void SetOffset(PlanViewPlane planViewPlane, double offset) { this.offsets[planViewPlane] = offset; }
         internal PlanViewRange Copy()
         {
             var c = new PlanViewRange();
@@ -258,8 +235,8 @@ namespace Autodesk.Revit.DB
     {
         public OverrideGraphicSettings() { }
         public int Transparency { get; private set; }
-        public bool Halftone { get; private set; }
-        public Color ProjectionLineColor { get; private set; }
+        internal bool Halftone { get; private set; }
+        internal Color ProjectionLineColor { get; private set; }
         public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { this.Transparency = transparency; return this; }
         public OverrideGraphicSettings SetHalftone(bool halftone) { this.Halftone = halftone; return this; }
         public OverrideGraphicSettings SetProjectionLineColor(Color color) { this.ProjectionLineColor = color; return this; }
@@ -270,23 +247,16 @@ namespace Autodesk.Revit.DB
 
     public partial class BaseExportOptions : APIObject
     {
-        public bool HideScopeBox { get; set; }
-        public bool HideUnreferenceViewTags { get; set; }
-        public bool HideReferencePlane { get; set; }
-        public string LayerMapping { get; set; } = string.Empty;
     }
 
     public partial class ACADExportOptions : BaseExportOptions
     {
         public ACADVersion FileVersion { get; set; } = ACADVersion.Default;
-        public bool MergedViews { get; set; }
-        public bool SharedCoords { get; set; }
     }
 
     public partial class DWGExportOptions : ACADExportOptions
     {
         public DWGExportOptions() { }
-        public static DWGExportOptions GetPredefinedOptions(Document document, string name) { return new DWGExportOptions(); }
     }
 
     #endregion

@@ -19,25 +19,22 @@ namespace Autodesk.Revit.DB
         public static XYZ BasisY { get { return new XYZ(0, 1, 0); } }
         public static XYZ BasisZ { get { return new XYZ(0, 0, 1); } }
 
-        public bool IsZeroLength() { return this.GetLength() < 1e-9; }
-        public bool IsUnitLength() { return Math.Abs(this.GetLength() - 1) < 1e-9; }
+        internal bool IsZeroLength() { return this.GetLength() < 1e-9; }
         public double GetLength() { return Math.Sqrt(this.X * this.X + this.Y * this.Y + this.Z * this.Z); }
         public XYZ Normalize() { var l = this.GetLength(); return l < 1e-15 ? new XYZ(0, 0, 0) : new XYZ(this.X / l, this.Y / l, this.Z / l); }
-        public double DotProduct(XYZ source) { return this.X * source.X + this.Y * source.Y + this.Z * source.Z; }
-        public XYZ CrossProduct(XYZ source) { return new XYZ(this.Y * source.Z - this.Z * source.Y, this.Z * source.X - this.X * source.Z, this.X * source.Y - this.Y * source.X); }
-        public double TripleProduct(XYZ middle, XYZ right) { return this.DotProduct(middle.CrossProduct(right)); }
+        internal double DotProduct(XYZ source) { return this.X * source.X + this.Y * source.Y + this.Z * source.Z; }
+        internal XYZ CrossProduct(XYZ source) { return new XYZ(this.Y * source.Z - this.Z * source.Y, this.Z * source.X - this.X * source.Z, this.X * source.Y - this.Y * source.X); }
+        internal double TripleProduct(XYZ middle, XYZ right) { return this.DotProduct(middle.CrossProduct(right)); }
         public XYZ Add(XYZ source) { return this + source; }
-        public XYZ Subtract(XYZ source) { return this - source; }
-        public XYZ Multiply(double value) { return this * value; }
+        internal XYZ Multiply(double value) { return this * value; }
         public XYZ Divide(double value) { return this / value; }
-        public XYZ Negate() { return -this; }
         public double DistanceTo(XYZ source) { return (this - source).GetLength(); }
-        public double AngleTo(XYZ source)
+        internal double AngleTo(XYZ source)
         {
             var d = this.Normalize().DotProduct(source.Normalize());
             return Math.Acos(Math.Max(-1, Math.Min(1, d)));
         }
-        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        internal double AngleOnPlaneTo(XYZ right, XYZ normal)
         {
             var n = normal.Normalize();
             var a = this - n * this.DotProduct(n);
@@ -69,8 +66,6 @@ namespace Autodesk.Revit.DB
         public double U { get; }
         public double V { get; }
         public static UV Zero { get { return new UV(0, 0); } }
-        public static UV BasisU { get { return new UV(1, 0); } }
-        public static UV BasisV { get { return new UV(0, 1); } }
         public double GetLength() { return Math.Sqrt(this.U * this.U + this.V * this.V); }
         public double DistanceTo(UV source) { return (this - source).GetLength(); }
         public bool IsAlmostEqualTo(UV source) { return Math.Abs(this.U - source.U) < 1e-9 && Math.Abs(this.V - source.V) < 1e-9; }
@@ -92,12 +87,11 @@ namespace Autodesk.Revit.DB
         public XYZ BasisX { get; set; }
         public XYZ BasisY { get; set; }
         public XYZ BasisZ { get; set; }
-        public XYZ get_Basis(int index) { return index == 0 ? this.BasisX : index == 1 ? this.BasisY : this.BasisZ; }
 
         public static Transform Identity { get { return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); } }
-        public static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
-        public static Transform CreateRotation(XYZ axis, double angle) { return CreateRotationAtPoint(axis, angle, XYZ.Zero); }
-        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
+        internal static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
+        internal static Transform CreateRotation(XYZ axis, double angle) { return CreateRotationAtPoint(axis, angle, XYZ.Zero); }
+        internal static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
         {
             var u = axis.Normalize();
             Func<XYZ, XYZ> rotate = v => v * Math.Cos(angle) + u.CrossProduct(v) * Math.Sin(angle) + u * (u.DotProduct(v) * (1 - Math.Cos(angle)));
@@ -105,7 +99,7 @@ namespace Autodesk.Revit.DB
             t.Origin = origin - t.OfVector(origin);
             return t;
         }
-        public static Transform CreateReflection(Plane plane)
+        internal static Transform CreateReflection(Plane plane)
         {
             var n = plane.Normal.Normalize();
             Func<XYZ, XYZ> reflect = v => v - n * (2 * v.DotProduct(n));
@@ -116,22 +110,19 @@ namespace Autodesk.Revit.DB
 
         public XYZ OfPoint(XYZ point) { return this.Origin + this.OfVector(point); }
         public XYZ OfVector(XYZ vector) { return this.BasisX * vector.X + this.BasisY * vector.Y + this.BasisZ * vector.Z; }
-        public Transform Multiply(Transform right)
+        internal Transform Multiply(Transform right)
         {
             return new Transform(this.OfPoint(right.Origin), this.OfVector(right.BasisX), this.OfVector(right.BasisY), this.OfVector(right.BasisZ));
         }
         public static Transform operator *(Transform left, Transform right) { return left.Multiply(right); }
-        public double Determinant { get { return this.BasisX.TripleProduct(this.BasisY, this.BasisZ); } }
-        public bool HasReflection { get { return this.Determinant < 0; } }
-        public bool IsIdentity { get { return this.IsAlmostEqualTo(Identity); } }
-        public bool IsTranslation { get { return this.BasisX.IsAlmostEqualTo(XYZ.BasisX) && this.BasisY.IsAlmostEqualTo(XYZ.BasisY) && this.BasisZ.IsAlmostEqualTo(XYZ.BasisZ); } }
-        public bool IsConformal { get { return Math.Abs(this.BasisX.DotProduct(this.BasisY)) < 1e-9 && Math.Abs(this.BasisY.DotProduct(this.BasisZ)) < 1e-9 && Math.Abs(this.BasisX.DotProduct(this.BasisZ)) < 1e-9; } }
+        internal double Determinant { get { return this.BasisX.TripleProduct(this.BasisY, this.BasisZ); } }
+        internal bool HasReflection { get { return this.Determinant < 0; } }
+        internal bool IsIdentity { get { return this.IsAlmostEqualTo(Identity); } }
         public double Scale { get { return this.BasisX.GetLength(); } }
         public bool IsAlmostEqualTo(Transform other)
         {
             return this.Origin.IsAlmostEqualTo(other.Origin) && this.BasisX.IsAlmostEqualTo(other.BasisX) && this.BasisY.IsAlmostEqualTo(other.BasisY) && this.BasisZ.IsAlmostEqualTo(other.BasisZ);
         }
-        public Transform ScaleBasis(double scale) { return new Transform(this.Origin, this.BasisX * scale, this.BasisY * scale, this.BasisZ * scale); }
         public Transform Inverse
         {
             get
@@ -150,7 +141,6 @@ namespace Autodesk.Revit.DB
                 return inv;
             }
         }
-        public Transform GetInverse() { return this.Inverse; }
         public override string ToString() { return "Origin " + this.Origin + " X " + this.BasisX + " Y " + this.BasisY + " Z " + this.BasisZ; }
     }
 
@@ -162,9 +152,6 @@ namespace Autodesk.Revit.DB
         public XYZ Max { get; set; } = XYZ.Zero;
         public Transform Transform { get; set; } = Transform.Identity;
         public bool Enabled { get; set; } = true;
-        public bool get_MinEnabled(int dim) { return true; }
-        public bool get_MaxEnabled(int dim) { return true; }
-        public XYZ get_Bounds(int bound) { return bound == 0 ? this.Min : this.Max; }
     }
 
     public partial class BoundingBoxUV : APIObject

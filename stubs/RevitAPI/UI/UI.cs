@@ -18,17 +18,7 @@ namespace Autodesk.Revit.UI
         bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
     }
 
-    public interface IExternalApplication
-    {
-        Result OnStartup(UIControlledApplication application);
-        Result OnShutdown(UIControlledApplication application);
-    }
 
-    public partial class UIControlledApplication
-    {
-        internal UIControlledApplication(ApplicationServices.Application application) { this.ControlledApplication = application; }
-        public ApplicationServices.Application ControlledApplication { get; }
-    }
 
     /// <summary>What Revit hands a command: the UI application and the journal data.</summary>
     public partial class ExternalCommandData : APIObject
@@ -87,20 +77,16 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public Selection.Selection Selection { get; }
         public View ActiveView { get { return this.Document.ActiveView; } set { this.Document.ActiveView = value; } }
-        public View ActiveGraphicalView { get { return this.Document.ActiveView; } }
-        public void RefreshActiveView() { }
-        public void ShowElements(ICollection<ElementId> elementIds) { }
         public void Dispose() { }
     }
 
     public partial class UIView : IDisposable
     {
         internal UIView(ElementId viewId) { this.ViewId = viewId; }
-        public ElementId ViewId { get; }
-        public double ZoomFactor { get; private set; } = 1;
+        internal ElementId ViewId { get; }
+        internal double ZoomFactor { get; private set; } = 1;
         /// <summary>Zooms to the view's contents.</summary>
         public void ZoomToFit() { this.ZoomFactor = 1; }
-        public void Zoom(double zoomFactor) { this.ZoomFactor *= zoomFactor; }
         public void Dispose() { }
     }
 
@@ -114,7 +100,7 @@ namespace Autodesk.Revit.UI
             this.UIView = new UIView(viewId);
         }
         public Document Document { get; }
-        public ElementId ViewId { get; }
+        internal ElementId ViewId { get; }
         public UIView UIView { get; }
         public void Dispose() { }
     }
@@ -151,11 +137,10 @@ namespace Autodesk.Revit.UI
         public string MainInstruction { get; set; } = string.Empty;
         public string MainContent { get; set; } = string.Empty;
         public string ExpandedContent { get; set; } = string.Empty;
-        public string FooterText { get; set; } = string.Empty;
+        internal string FooterText { get; set; } = string.Empty;
         public TaskDialogIcon MainIcon { get; set; } = TaskDialogIcon.TaskDialogIconNone;
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.None;
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
-        public bool EnableMarqueeProgressBar { get; set; }
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) { this.AddCommandLink(id, mainContent, string.Empty); }
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent)
@@ -227,11 +212,6 @@ namespace Autodesk.Revit.UI.Selection
         public void Dispose() { }
     }
 
-    public interface ISelectionFilter
-    {
-        bool AllowElement(Element elem);
-        bool AllowReference(Reference reference, XYZ position);
-    }
 }
 
 namespace Autodesk.Revit.UI.Events
@@ -252,9 +232,4 @@ namespace Autodesk.Revit.UI.Events
         public string Message { get; internal set; } = string.Empty;
     }
 
-    public partial class MessageBoxShowingEventArgs : DialogBoxShowingEventArgs
-    {
-        internal MessageBoxShowingEventArgs(string dialogId) : base(dialogId) { }
-        public string Message { get; internal set; } = string.Empty;
-    }
 }
