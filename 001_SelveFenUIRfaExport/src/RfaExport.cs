@@ -163,12 +163,12 @@ namespace SelveFen.UI.RfaExport
                 return Result.Cancelled;
             }
 
-            string waitingText0 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage01");
-			string waitingText1 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage02");
-			string waitingText2 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage03");
-			string waitingText3 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage05");
-			string waitingText4 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage06");
-			string waitingTitle = LanguageText.ResourceManager.GetString("RfaExport.ExportTitle01");
+            string waitingText0 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage01");
+			string waitingText1 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage02");
+			string waitingText2 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage03");
+			string waitingText3 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage05");
+			string waitingText4 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage06");
+			string waitingTitle = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportTitle01");
 
 			RfaFamilyFile rfaFile = new RfaFamilyFile(Application.CreateTemporaryFolder());
             rfaFile.UpdateProgress += new RevitContentsUpdateProgressHandler(this.OnUpdateProgress);
@@ -245,7 +245,7 @@ namespace SelveFen.UI.RfaExport
 
 			if (IsNecessaryBacktracking)
 			{
-				string message4 = LanguageText.ResourceManager.GetString("RfaExport.ExportMessage04");
+				string message4 = Properties.LanguageText.ResourceManager.GetString("RfaExport.ExportMessage04");
 				Autodesk.Revit.UI.TaskDialog.Show(waitingTitle, message4);
 			}
 

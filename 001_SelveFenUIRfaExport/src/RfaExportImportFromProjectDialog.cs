@@ -13,7 +13,6 @@ using System.Reflection;
 using SelveFen.Geometries;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using SelveFen.Documents;
@@ -23,7 +22,6 @@ using SelveFen.UI.Export;
 using SC = System.Convert;
 using STR = SelveFen.UI.RfaExport.Properties.LanguageText;
 using LTR = SelveFen.Forms.LanguageText;
-using DCT = SelveFen.DebugTest;
 
 namespace SelveFen.UI.RfaExport
 {

@@ -4,7 +4,6 @@ using System.IO;
 using DotCAD.Math;
 
 using SelveFen.Geometries;
-using SelveFen.Parameters;
 
 namespace SelveFen.UI.RfaExport {
 	/// <summary>
@@ -34,16 +33,16 @@ namespace SelveFen.UI.RfaExport {
 		public static void Load() {
 			// The per-user file is preferred, with the installed copy as a fallback. Save always
 			// writes the per-user path, so after the first save that file takes over.
-			string xmlFileName = SelveFen.Application.GetSettingsDirectory() + @"\RfaExportSettings.xml";
+			string xmlFileName = Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml");
 			if (!File.Exists(xmlFileName)) {
-				xmlFileName = SelveFen.Application.GetInstallFilesDirectory() + @"\RfaExportSettings.xml";
+				xmlFileName = Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "RfaExportSettings.xml");
 			}
 
 			filterSettings.Load(xmlFileName);
 		}
 
 		public static void Save() {
-			string xmlFileName = SelveFen.Application.GetSettingsDirectory() + @"\RfaExportSettings.xml";
+			string xmlFileName = Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml");
 			filterSettings.Save(xmlFileName);
 		}
 

@@ -6,6 +6,9 @@ using SelveFen.Geometries;
 using SelveFen.Documents;
 using DotCAD.Math;
 using SelveFen.UI.Export;
+using Line = Autodesk.Revit.DB.Line;
+using Arc = Autodesk.Revit.DB.Arc;
+using Ellipse = Autodesk.Revit.DB.Ellipse;
 
 namespace SelveFen.UI.RfaExport
 {
@@ -217,7 +220,7 @@ namespace SelveFen.UI.RfaExport
 				RfaFamilyType rfaFamilyType = rfaFamily.AddFamilyType(exportType.TypeName);
 
 				// Dwg-Symbol
-				string saveDwgFolder = temporaryFolder + @"\DwgSymbol-" + rfaFamily.FamilyUniqueId;
+				string saveDwgFolder = Path.Combine(temporaryFolder, "DwgSymbol-" + rfaFamily.FamilyUniqueId);
 
 				CreateSyrarioLinkRfaFamily_ExportType(
 					rfaFamilyType,

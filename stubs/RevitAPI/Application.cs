@@ -52,7 +52,7 @@ namespace Autodesk.Revit.ApplicationServices
             return ModelFile.Read(this, path);
         }
 
-        public Document NewProjectDocument(UnitSystem unitSystem) { return new Document(this, false); }
+        public Document NewProjectDocument(UnitSystem unitSystem) { return this.NewDefaultProjectDocument(); }
         public Document NewProjectDocument(string templateFileName)
         {
             if (string.IsNullOrEmpty(templateFileName) || !File.Exists(templateFileName)) return new Document(this, false);
