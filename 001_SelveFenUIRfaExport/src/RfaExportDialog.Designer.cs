@@ -48,10 +48,10 @@ namespace SelveFen.UI.RfaExport
             debugButton = new SelveFen.Forms.FlatButton();
             okButton = new Button();
             cancelButton = new Button();
-            addContextMenuStrip = new ContextMenuStrip(components);
-            familyFilesToolStripMenuItem = new ToolStripMenuItem();
+            projectButton = new SelveFen.Forms.FlatButton();
+            projectContextMenuStrip = new ContextMenuStrip(components);
             ((System.ComponentModel.ISupportInitialize)familiesDataGridView).BeginInit();
-            addContextMenuStrip.SuspendLayout();
+            projectContextMenuStrip.SuspendLayout();
             SuspendLayout();
             // 
             // label1
@@ -102,12 +102,20 @@ namespace SelveFen.UI.RfaExport
             // 
             resources.ApplyResources(addButton, "addButton");
             addButton.ButtonImageKey = "FolderPlus";
-            addButton.DropDownButton = true;
             addButton.FlatStyle = false;
             addButton.Name = "addButton";
             addButton.ShowImage = true;
             addButton.TextHorizontalAlignment = FlatButton.TextAlignment.Center;
             addButton.ButtonClick += AddButton_ButtonClick;
+            // 
+            // projectButton
+            // 
+            resources.ApplyResources(projectButton, "projectButton");
+            projectButton.DropDownButton = true;
+            projectButton.FlatStyle = false;
+            projectButton.Name = "projectButton";
+            projectButton.TextHorizontalAlignment = FlatButton.TextAlignment.Center;
+            projectButton.ButtonClick += ProjectButton_ButtonClick;
             // 
             // removeButton
             // 
@@ -163,16 +171,9 @@ namespace SelveFen.UI.RfaExport
             cancelButton.Name = "cancelButton";
             cancelButton.UseVisualStyleBackColor = true;
             // 
-            // addContextMenuStrip
+            // projectContextMenuStrip
             // 
-            addContextMenuStrip.Items.AddRange(new ToolStripItem[] { familyFilesToolStripMenuItem });
-            addContextMenuStrip.Name = "addContextMenuStrip";
-            // 
-            // familyFilesToolStripMenuItem
-            // 
-            familyFilesToolStripMenuItem.Name = "familyFilesToolStripMenuItem";
-            resources.ApplyResources(familyFilesToolStripMenuItem, "familyFilesToolStripMenuItem");
-            familyFilesToolStripMenuItem.Click += FamilyFilesToolStripMenuItem_Click;
+            projectContextMenuStrip.Name = "projectContextMenuStrip";
             // 
             // RfaExportDialog
             // 
@@ -183,6 +184,7 @@ namespace SelveFen.UI.RfaExport
             Controls.Add(label1);
             Controls.Add(familiesDataGridView);
             Controls.Add(addButton);
+            Controls.Add(projectButton);
             Controls.Add(removeButton);
             Controls.Add(label2);
             Controls.Add(directionButton);
@@ -196,7 +198,7 @@ namespace SelveFen.UI.RfaExport
             ShowIcon = false;
             ShowInTaskbar = false;
             ((System.ComponentModel.ISupportInitialize)familiesDataGridView).EndInit();
-            addContextMenuStrip.ResumeLayout(false);
+            projectContextMenuStrip.ResumeLayout(false);
             ResumeLayout(false);
         }
 
@@ -210,13 +212,13 @@ namespace SelveFen.UI.RfaExport
         private DataGridViewTextBoxColumn categoryColumn;
         private DataGridViewTextBoxColumn typesColumn;
         private FlatButton addButton;
+        private FlatButton projectButton;
         private FlatButton removeButton;
         private FlatButton directionButton;
         private FlatButton subComponentFilterButton;
         private FlatButton debugButton;
         private Button okButton;
         private Button cancelButton;
-        private ContextMenuStrip addContextMenuStrip;
-        private ToolStripMenuItem familyFilesToolStripMenuItem;
+        private ContextMenuStrip projectContextMenuStrip;
     }
 }

@@ -83,9 +83,10 @@ namespace SelveFen.UI.RfaExport
                 ToolStripMenuItem projectToolStripMenuItem = new ToolStripMenuItem(string.Format(STR.ResourceManager.GetString("RfaExport.ProjectMenu01"), document.Title));
                 projectToolStripMenuItem.Tag = document;
                 projectToolStripMenuItem.Click += ProjectToolStripMenuItem_Click;
-                addContextMenuStrip.Items.Add(projectToolStripMenuItem);
+                projectContextMenuStrip.Items.Add(projectToolStripMenuItem);
             }
 
+            projectButton.Enabled = projectContextMenuStrip.Items.Count > 0;
             directionButton.ButtonText = partsDirection.ToString();
             debugButton.Visible = SelveFen.Application.Debug;
             return true;
@@ -222,7 +223,7 @@ namespace SelveFen.UI.RfaExport
             familiesDataGridView.Rows[index].Tag = familyDocument;
         }
 
-        private void FamilyFilesToolStripMenuItem_Click(object sender, EventArgs e)
+        private void AddButton_ButtonClick(object sender, EventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog()
             {
@@ -303,9 +304,9 @@ namespace SelveFen.UI.RfaExport
         #endregion
 
         #region イベント処理
-        private void AddButton_ButtonClick(object sender, EventArgs e)
+        private void ProjectButton_ButtonClick(object sender, EventArgs e)
         {
-            addContextMenuStrip.Show(addButton, 0, addButton.Height);
+            projectContextMenuStrip.Show(projectButton, 0, projectButton.Height);
         }
 
         private void RemoveButton_ButtonClick(object sender, EventArgs e)
