@@ -95,7 +95,7 @@ namespace SelveFen.Tests
         /// The export dialog: adds the family files, sets the sub-family patterns, then Export (or
         /// Cancel) and the output name.
         /// </summary>
-        private Func<Form, bool> User(string fileName, string[] families, bool cancel = false)
+        private Func<Form, bool> User(string fileName, string[] families, bool cancel = false, Action<RfaExportDialog> before = null)
         {
             bool answered = false;
             int family = 0;
@@ -109,6 +109,7 @@ namespace SelveFen.Tests
                 // Clicked from the dialog's own message loop, so the timer answers the file dialogs.
                 dialog.BeginInvoke(new Action(() =>
                 {
+                    before?.Invoke(dialog);
                     foreach (string name in families) Click(dialog, "addButton");
                     ((Button)(cancel ? dialog.CancelButton : dialog.AcceptButton)).PerformClick();
                 }));
@@ -118,7 +119,7 @@ namespace SelveFen.Tests
 
         private RfaFamilyFile Read(string fileName)
         {
-            RfaFamilyFile file = new RfaFamilyFile(Path.Combine(folder, "read"));
+            RfaFamilyFile file = new RfaFamilyFile(Path.Combine(folder, "read-" + Path.GetFileNameWithoutExtension(fileName)));
             Assert.Equal(RevitFileLoadErrorNo.Success, file.Read(fileName));
             return file;
         }
@@ -165,6 +166,75 @@ namespace SelveFen.Tests
             Assert.True(availability.IsCommandAvailable(uiApplication, new CategorySet()));
             uiApplication.OpenAndActivateDocument(Sample("families/Elbow - Generic.rfa"));
             Assert.True(availability.IsCommandAvailable(uiApplication, new CategorySet()));
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void SubCategoryPatternsLeaveOutTheGeometryTheyMatch()
+        {
+            string[] families = { Sample("families/Elbow - Insulated.rfa") };
+            string whole = Path.Combine(folder, "whole.SyrarioLinkFamilyFromRevit");
+            var timer = Answer(User(whole, families));
+            Assert.Equal(Result.Succeeded, Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
+            timer.Dispose();
+
+            // The pattern is read from the settings folder.
+            Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());
+            File.WriteAllText(Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml"),
+                "<root xmlns=\"urn:schemas-taldevia-systems-com:default.root\"><ExcludeSubCategoryPatterns><Pattern Note=\"\">Insul*</Pattern></ExcludeSubCategoryPatterns></root>");
+            string filtered = Path.Combine(folder, "filtered.SyrarioLinkFamilyFromRevit");
+            timer = Answer(User(filtered, families));
+            Assert.Equal(Result.Succeeded, Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
+            timer.Dispose();
+
+            int wholeCount = Read(whole).Families.Single().FamilyTypes.Single().Geometries.Count;
+            int filteredCount = Read(filtered).Families.Single().FamilyTypes.Single().Geometries.Count;
+            Assert.Equal(2, wholeCount);
+            Assert.Equal(1, filteredCount);
+        }
+
+        [Fact]
+        public void PatternsEditedInTheFilterDialogAreSavedEvenOnCancel()
+        {
+            Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());
+            bool added = false;
+            var timer = Answer(form =>
+            {
+                var pattern = form as RfaExportSubComponentFilterPatternDialog;
+                if (pattern != null)
+                {
+                    pattern.PatternText = "Bolt*";
+                    ((Button)pattern.AcceptButton).PerformClick();
+                    return true;
+                }
+                var filter = form as RfaExportSubComponentFilterDialog;
+                if (filter == null || added && filter.GetSubFamilyPatterns().Count == 0) return false;
+                if (added) ((Button)filter.AcceptButton).PerformClick();
+                else filter.BeginInvoke(new Action(() => Click(filter, "subFamilyPatternAddButton")));
+                added = true;
+                return true;
+            });
+            var user = Answer(User(null, new string[0], true, dialog => Click(dialog, "subComponentFilterButton")));
+            Assert.Equal(Result.Cancelled, Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
+            timer.Dispose();
+            user.Dispose();
+
+            var saved = new RfaExportFilterSettings();
+            saved.Load(Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml"));
+            Assert.Equal(new[] { "Bolt*" }, saved.ExcludeSubFamilyPatterns.Keys);
+            Assert.Empty(saved.ExcludeSubCategoryPatterns);
+        }
+
+        [Fact]
+        public void WildCardsMatchAnywhereInTheName()
+        {
+            Assert.True(StringWildCard.IsMatch("Insulation", "Insul*"));
+            Assert.True(StringWildCard.IsMatch("Pipe Insulation", "Insul*"));
+            Assert.True(StringWildCard.IsMatch("Bolt (2)", "B?lt"));
+            Assert.False(StringWildCard.IsMatch("Hidden Lines", "Insul*"));
         }
 
         #endregion

@@ -24,7 +24,7 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
-    internal static class ModelFile
+    internal static partial class ModelFile
     {
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
@@ -696,7 +696,7 @@ namespace Autodesk.Revit.DB
             var shapes = new List<GeometryObject>();
             foreach (var e in familyDocument.AllElements())
             {
-                if (e is GenericForm gf && gf.isSolid && gf.visibility.IsShownInFine || e is DirectShape) shapes.AddRange(e.get_Geometry(new Options { DetailLevel = ViewDetailLevel.Fine }));
+                if (e is GenericForm gf && gf.isSolid && gf.visibility.IsShownInFine || e is DirectShape) shapes.AddRange(e is GenericForm ? StyledGeometry((GenericForm)e, target) : e.get_Geometry(new Options { DetailLevel = ViewDetailLevel.Fine }));
                 else if (e is FamilyInstance nested) shapes.AddRange(nested.get_Geometry(new Options()));
             }
             var connectors = familyDocument.AllElements().OfType<ConnectorElement>().ToList();
