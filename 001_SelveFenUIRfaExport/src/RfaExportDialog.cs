@@ -268,14 +268,7 @@ namespace SelveFen.UI.RfaExport
             try
             {
                 transactionGroup.Start();
-                using (RfaExportImportFromProjectDialog importDialog = new RfaExportImportFromProjectDialog(uiApplication, projectDocument))
-                {
-                    bool cancelled;
-                    if (importDialog.Initialize(out cancelled) && !cancelled && importDialog.ShowDialog(this) == DialogResult.OK)
-                    {
-                        families = importDialog.GetImportFamilies();
-                    }
-                }
+                families = ShowImportFromProjectDialog(projectDocument);
             }
             catch (Exception ex)
             {
@@ -300,6 +293,23 @@ namespace SelveFen.UI.RfaExport
                     TaskDialog.Show(Text, string.Format(STR.ResourceManager.GetString("RfaExport.ImportFamilyErrorMessage01"), family.Name));
                 }
             }
+        }
+
+        /// <summary>
+        /// プロジェクトのファミリ選択ダイアログ（プレビューにWPFを使う）
+        /// </summary>
+        /// <returns>選ばれたファミリ（キャンセル時null）</returns>
+        private List<Family> ShowImportFromProjectDialog(Document projectDocument)
+        {
+            using (RfaExportImportFromProjectDialog importDialog = new RfaExportImportFromProjectDialog(uiApplication, projectDocument))
+            {
+                bool cancelled;
+                if (importDialog.Initialize(out cancelled) && !cancelled && importDialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    return importDialog.GetImportFamilies();
+                }
+            }
+            return null;
         }
         #endregion
 
