@@ -418,6 +418,12 @@ namespace Autodesk.Revit.DB
             return null;
         }
 
+        internal Category NewSubcategory(Category parentCategory, string name)
+        {
+            var sub = new Category(new ElementId(this.nextSubId--), name, parentCategory.CategoryType, parentCategory);
+            parentCategory.subCategories.Insert(name, sub);
+            return sub;
+        }
         internal long nextSubId = -3000000;
     }
 
