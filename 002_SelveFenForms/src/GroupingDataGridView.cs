@@ -11,7 +11,7 @@ using Rectangle = System.Drawing.Rectangle;
 namespace SelveFen.Forms
 {
     /// <summary>DataGridViewを拡張してグループ化機能を実装したクラス</summary>
-    public class GroupingDataGridView: DataGridView
+    public partial class GroupingDataGridView: DataGridView
     {
         /// <summary>行情報クラス</summary>
         public class RowTag

@@ -71,7 +71,7 @@ namespace SelveFen.UI.Import
 			Point normal = revitPartsInstance.Normal;
 			Point vector = revitPartsInstance.Vector;
 			boundingBoxOfSyrario = GetInstanceBoundingBox(contents).GetSameBox(normal, vector);
-			boundingBox = ImportElement.GetBoundingBox(replacedFamilyInstance).GetSameBox(normal, vector);
+			boundingBox = ImportElement.GetBoundingBox(replacedFamilyInstance, null).GetSameBox(normal, vector);
 
 			Point cross = Point.Cross(normal, vector).UnitVector();
 
@@ -83,7 +83,7 @@ namespace SelveFen.UI.Import
 			// For example, max-min 200 with AlignZ 8 gives +40.
 			double unit_z = (max_z - min_z) / 10d;
 
-			if (mappingPartsItem.AlignZ != AlignType.None)
+			if (mappingPartsItem.AlignZ != ImportMappingPartsItem.AlignmentZ.None)
 			{
 				result.Z = DotCAD.Math.Point.Dot(boundingBoxOfSyrario.Median - boundingBox.Median, normal);
 				result.Z += unit_z * ((int)mappingPartsItem.AlignZ - 6);
@@ -96,7 +96,7 @@ namespace SelveFen.UI.Import
 			double max_x = DotCAD.Math.Point.Dot(boundingBoxOfSyrario.get_Plane(5).Center - boundingBox.get_Plane(5).Center, vector);
 			double unit_x = (max_x - min_x) / 10d;
 
-			if (mappingPartsItem.AlignX != AlignType.None)
+			if (mappingPartsItem.AlignX != ImportMappingPartsItem.AlignmentX.None)
 			{
 				result.X = DotCAD.Math.Point.Dot(boundingBoxOfSyrario.Median - boundingBox.Median, vector);
 				result.X += unit_x * ((int)mappingPartsItem.AlignX - 6);
@@ -108,7 +108,7 @@ namespace SelveFen.UI.Import
 			double max_y = DotCAD.Math.Point.Dot(boundingBoxOfSyrario.get_Plane(2).Center - boundingBox.get_Plane(2).Center, cross);
 			double unit_y = (max_y - min_y) / 10d;
 
-			if (mappingPartsItem.AlignY != AlignType.None)
+			if (mappingPartsItem.AlignY != ImportMappingPartsItem.AlignmentY.None)
 			{
 				result.Y = DotCAD.Math.Point.Dot(boundingBoxOfSyrario.Median - boundingBox.Median, cross);
 				result.Y += unit_y * ((int)mappingPartsItem.AlignY - 6);
@@ -661,7 +661,7 @@ namespace SelveFen.UI.Import
 						if (Calc.IsNearValue(Point.Dot(ld, d1), -1))
 						{
 							// フランジは除外済
-							bool isTransition = routeConnectors[0].Shape != routeConnectors[1].Shape;
+							isTransition = routeConnectors[0].Shape != routeConnectors[1].Shape;
 							if (!isTransition)
 							{
 								switch (routeConnectors[0].Shape)

@@ -36,7 +36,7 @@ namespace SelveFen.UI.Import
         public DirectShape RevitCreateDirectShape(ImportDocumentContents contents, Document document)
         {
             // XYZ変数化
-            XYZ offset = GeometryUtils.CreateXYZ(this.revitPartsInstance.Point) * SelveFen.FeetPerMillimeter;
+            XYZ offset = GeometryUtils.CreateXYZ(this.revitPartsInstance.Point) * Constants.MmToFeet;
 
             // カテゴリ
             Category category = document.Settings.Categories[(BuiltInCategory)System.Enum.ToObject(typeof(BuiltInCategory), this.revitElement.CategoryID)];
@@ -161,7 +161,7 @@ namespace SelveFen.UI.Import
                     // 2000 - 914.4 = 1085.6 mm.
                     location.Z -= level.Elevation * 304.8;
 
-                    XYZ point = GeometryUtils.CreateXYZ(location) * SelveFen.FeetPerMillimeter;
+                    XYZ point = GeometryUtils.CreateXYZ(location) * Constants.MmToFeet;
 
                     // The point is in feet and is relative to the level, because NewFamilyInstance
                     // places it on that level.

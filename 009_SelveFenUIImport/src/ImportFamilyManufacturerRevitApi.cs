@@ -70,7 +70,7 @@ namespace SelveFen.UI.Import
 				transOptions.SetFailuresPreprocessor(preProcessor);
 				trans.SetFailureHandlingOptions(transOptions);
 				int numberOfParts = 0;
-				foreach (var revitGeometry in revitParts.Geometries)
+				foreach (RevitGeometry revitGeometry in revitParts.Geometries)
 				{
 					var importGeometry = ImportGeometry.CreateRevitGeometry(revitGeometry);
 					if (importGeometry == null) continue;
@@ -262,7 +262,7 @@ namespace SelveFen.UI.Import
 			int numberOfParts = 0;
 			// Each remaining shape gets its own transaction. One shape failing its commit then
 			// cannot roll back the others.
-			foreach (var revitGeometry in revitParts.Geometries)
+			foreach (RevitGeometry revitGeometry in revitParts.Geometries)
 			{
 				numberOfParts++;
 				// The progress count includes skipped shapes, so this pass always ends at 600.
@@ -711,7 +711,7 @@ namespace SelveFen.UI.Import
 						//--
 						var p = connector.Point / (double)304.8;
 						var point = GeometryUtils.CreateXYZ(p);
-						var line = Line.CreateBound(point, point + GeometryUtils.CreateXYZ(connector.Vector));
+						var line = Autodesk.Revit.DB.Line.CreateBound(point, point + GeometryUtils.CreateXYZ(connector.Vector));
 						ElementTransformUtils.RotateElement(familyDocument, connectorElement.Id, line, Angle.ToRadian(angle));
 						//--
 						if (isPrimary)
@@ -770,7 +770,7 @@ namespace SelveFen.UI.Import
 				transOptions.SetFailuresPreprocessor(new DeleteElementFailuresPreprocessor(familyDocument));
 				trans.SetFailureHandlingOptions(transOptions);
 				//--
-				var newParameter = familyDocument.FamilyManager.AddParameter(LanguageText.ResourceManager.GetString("ImportFamilyManufacturer.ParameterName01"), GroupTypeId.Visibility, SpecTypeId.Boolean.YesNo, true);
+				var newParameter = familyDocument.FamilyManager.AddParameter(Properties.LanguageText.ResourceManager.GetString("ImportFamilyManufacturer.ParameterName01"), GroupTypeId.Visibility, SpecTypeId.Boolean.YesNo, true);
 				if (newParameter != null)
 				{
 					familyDocument.FamilyManager.AssociateElementParameterToFamilyParameter(parameter, newParameter);

@@ -19,7 +19,7 @@ namespace SelveFen.UI.Import
         /// </summary>
         public static ImportGeometry CreateRevitGeometry(RevitGeometry geometry)
         {
-            if (GeometryTypes.NONE == geometry.GeometryType)
+            if (GeometryTypes.None == geometry.GeometryType)
                 return null;
             string subclassNameSpace = "SelveFen.UI.Import";
             string subclassName = subclassNameSpace + ".ImportGeometry" + geometry.GeometryType.ToString();

@@ -2,16 +2,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Form = System.Windows.Forms.Form;
 using DotCAD.Math;
-using SelveFen.Primitives;
-using SelveFen.Globals.Forms;
-using SelveFen.Globals;
+using Plane = Autodesk.Revit.DB.Plane;
+using SelveFen.Forms;
+using SelveFen;
 using SelveFen.UI.Forms;
 using SelveFen.Documents;
-using SelveFen.Documents.Views;
-using SelveFen.Documents.Lists;
 using SelveFen.Geometries;
 using SelveFen.Elements;
-using SelveFen.Documents.Items;
 namespace SelveFen.UI.Import
 {
     /// <summary>

@@ -2,15 +2,11 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Form = System.Windows.Forms.Form;
 using DotCAD.Math;
-using SelveFen.Primitives;
-using SelveFen.Globals.Forms;
+using SelveFen.Forms;
 using SelveFen.UI.Forms;
 using SelveFen.Documents;
-using SelveFen.Documents.Views;
-using SelveFen.Documents.Lists;
 using SelveFen.Geometries;
 using SelveFen.Elements;
-using SelveFen.Documents.Items;
 using System.Xml.Serialization;
 namespace SelveFen.UI.Import
 {

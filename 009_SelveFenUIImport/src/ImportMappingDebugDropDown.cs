@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SelveFen.Forms;
 using SelveFen;
 using DotCAD.Math;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.UI.Import
 {

@@ -366,7 +366,7 @@ namespace SelveFen.UI.Import
 						// type-change handler all find rows by its Name.
 						int rowIndex = this.typeParameterDataGridView.RowAdd(LabelUtils.GetLabelForGroup(parameter.Definition.GetGroupTypeId()));
 						this.typeParameterDataGridView.Rows[rowIndex].Cells[0].Value = parameter.Definition;
-						this.typeParameterDataGridView.RowTags[rowIndex] = label;
+						this.typeParameterDataGridView[rowIndex] = label;
 					}
 				}
 			}
@@ -386,7 +386,7 @@ namespace SelveFen.UI.Import
 
 					int rowIndex = this.instanceParameterDataGridView.RowAdd(LabelUtils.GetLabelForGroup(parameter.Definition.GetGroupTypeId()));
 					this.instanceParameterDataGridView.Rows[rowIndex].Cells[0].Value = parameter.Definition;
-					this.instanceParameterDataGridView.RowTags[rowIndex] = label;
+					this.instanceParameterDataGridView[rowIndex] = label;
 				}
 			}
 			this.previewPanel.UpdatePreview(false, false);
@@ -725,7 +725,7 @@ namespace SelveFen.UI.Import
 
 				Parameter? parameter = symbol.get_Parameter(definition);
 				if (parameter == null) continue;
-				this.typeParameterDataGridView.RowTags[row.Index] = parameter.AsValueString();
+				this.typeParameterDataGridView[row.Index] = parameter.AsValueString();
 			}
 			this.typeParameterDataGridView.Invalidate();
 
@@ -737,7 +737,7 @@ namespace SelveFen.UI.Import
 
 				Parameter? parameter = previewInstance.get_Parameter(definition);
 				if (parameter == null) continue;
-				this.instanceParameterDataGridView.RowTags[row.Index] = parameter.AsValueString();
+				this.instanceParameterDataGridView[row.Index] = parameter.AsValueString();
 			}
 			this.instanceParameterDataGridView.Invalidate();
 
@@ -777,7 +777,7 @@ namespace SelveFen.UI.Import
 				GroupingDataGridView? dataGridView = cell.DataGridView as GroupingDataGridView;
 				if (dataGridView != null)
 				{
-					string? parameter = dataGridView.RowTags[cell.RowIndex] as string;
+					string? parameter = dataGridView[cell.RowIndex] as string;
 					if (!string.IsNullOrEmpty(parameter))
 					{
 						temporary = true;

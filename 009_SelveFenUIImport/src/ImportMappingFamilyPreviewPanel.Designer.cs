@@ -436,7 +436,7 @@ namespace SelveFen.UI.Import {
 			this.rotationYLButton.Name = "rotationYLButton";
 			this.rotationYLButton.ShowImage = true;
 			this.rotationYLButton.ShowText = false;
-			this.rotationYLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationYLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationYLButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// rotationYRButton
@@ -447,7 +447,7 @@ namespace SelveFen.UI.Import {
 			this.rotationYRButton.Name = "rotationYRButton";
 			this.rotationYRButton.ShowImage = true;
 			this.rotationYRButton.ShowText = false;
-			this.rotationYRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationYRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationYRButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// rotationXLButton
@@ -458,7 +458,7 @@ namespace SelveFen.UI.Import {
 			this.rotationXLButton.Name = "rotationXLButton";
 			this.rotationXLButton.ShowImage = true;
 			this.rotationXLButton.ShowText = false;
-			this.rotationXLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationXLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationXLButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// rotationXRButton
@@ -469,7 +469,7 @@ namespace SelveFen.UI.Import {
 			this.rotationXRButton.Name = "rotationXRButton";
 			this.rotationXRButton.ShowImage = true;
 			this.rotationXRButton.ShowText = false;
-			this.rotationXRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationXRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationXRButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// alignmentZCheckBox
@@ -487,7 +487,7 @@ namespace SelveFen.UI.Import {
 			this.rotationZLButton.Name = "rotationZLButton";
 			this.rotationZLButton.ShowImage = true;
 			this.rotationZLButton.ShowText = false;
-			this.rotationZLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationZLButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationZLButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// alignmentYCheckBox
@@ -505,7 +505,7 @@ namespace SelveFen.UI.Import {
 			this.rotationZRButton.Name = "rotationZRButton";
 			this.rotationZRButton.ShowImage = true;
 			this.rotationZRButton.ShowText = false;
-			this.rotationZRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Left;
+			this.rotationZRButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Near;
 			this.rotationZRButton.ButtonClick += new System.EventHandler(this.RotationButton_ButtonClick);
 			// 
 			// alignmentXCheckBox

@@ -299,7 +299,7 @@ namespace SelveFen.UI.Import
                 if (!string.IsNullOrEmpty(value))
                 {
                     string[] bunruiKeys = value.Split(
-                                '\\', StringSplitOptions.None);
+                                new char[] { '\\' }, StringSplitOptions.None);
                     if (bunruiKeys != null && 2 <= bunruiKeys.Length)
                     {
                         squeezedata = this.GetJpnToEngBunruiKey(bunruiKeys[0]);

@@ -683,7 +683,7 @@ namespace SelveFen.UI.Import
                 // Any failure while building the schemas is reported through the localized message
                 // plus the exception text. In that case, the schema fields built before the
                 // failure stay set.
-                errorMessage = LanguageText.ResourceManager.GetString("Import.ErrorMessage10");
+                errorMessage = Properties.LanguageText.ResourceManager.GetString("Import.ErrorMessage10");
                 errorDetailMessage = staticInitializeException.Message;
                 return false;
             }

@@ -3,6 +3,7 @@ using SelveFen.Forms;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace SelveFen.UI.Import
 {

@@ -41,7 +41,7 @@ namespace SelveFen.UI.Import
             {
                 double value = StringConvert.ToDouble(revitParameter.Value);
                 // For example, 100 mm becomes about 0.328 ft, which is Revit's internal unit.
-                value *= SelveFen.FeetPerMillimeter;
+                value *= Constants.MmToFeet;
 
                 parameter.Set(value);
             }

@@ -972,7 +972,7 @@ public class ImportViewScheduleParameterSettingDialog : Form
             resources.ApplyResources(this.deleteButton, "deleteButton");
             this.deleteButton.FlatStyle = false;
             this.deleteButton.Name = "deleteButton";
-            this.deleteButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Right;
+            this.deleteButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Far;
             this.deleteButton.ButtonClick += new System.EventHandler(this.DeleteButton_ButtonClick);
             // 
             // addButton
@@ -980,7 +980,7 @@ public class ImportViewScheduleParameterSettingDialog : Form
             resources.ApplyResources(this.addButton, "addButton");
             this.addButton.FlatStyle = false;
             this.addButton.Name = "addButton";
-            this.addButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Right;
+            this.addButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Far;
             this.addButton.ButtonClick += new System.EventHandler(this.AddButton_ButtonClick);
             // 
             // viewSchedulePropertyTreeView
@@ -1012,7 +1012,7 @@ public class ImportViewScheduleParameterSettingDialog : Form
             this.settingFileButton.DropDownButton = true;
             this.settingFileButton.FlatStyle = false;
             this.settingFileButton.Name = "settingFileButton";
-            this.settingFileButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Right;
+            this.settingFileButton.TextHorizontalAlignment = SelveFen.Forms.FlatButton.TextAlignment.Far;
             this.settingFileButton.ButtonClick += new System.EventHandler(this.SettingFileButton_ButtonClick);
             // 
             // contextMenuStrip

@@ -63,7 +63,7 @@ namespace SelveFen.UI.Import
 
             LoadFamilyCollection loadedFamilies = new LoadFamilyCollection(mainDocument);
             Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> SyrarioFamilyChecks = new Dictionary<string, SyrarioFamiliesDialog.FamilyCheck>();
-            foreach (var setting in settings)
+            foreach (ImportSyrarioFamilySetting setting in settings)
             {
                 BuiltInCategory builtInCategory = DotCAD.Math.StringConvert.ToEnum<BuiltInCategory>(setting.FolderID);
                 SyrarioFamiliesDialog.FamilyCheck familyCheck = SyrarioFamiliesDialog.FamilyCheck.None;
@@ -99,8 +99,8 @@ namespace SelveFen.UI.Import
 
             StopWatch.Initialize();
             List<ProgressDialog.SectionInfo> sections = new List<ProgressDialog.SectionInfo>();
-            sections.Add(new ProgressDialog.SectionInfo(LanguageText.ResourceManager.GetString("SyrarioFamilies.Message01"), LanguageText.ResourceManager.GetString("ProgressDialog.Text01"), 1000, ProgressDialog.SectionInfo.CancelModes.Process));
-            var progress = ProgressDialog.Start(LanguageText.ResourceManager.GetString("SyrarioFamilies.Title01"), LanguageText.ResourceManager.GetString("ProgressDialog.Message01"), sections, true);
+            sections.Add(new ProgressDialog.SectionInfo(Properties.LanguageText.ResourceManager.GetString("SyrarioFamilies.Message01"), Properties.LanguageText.ResourceManager.GetString("ProgressDialog.Text01"), 1000, ProgressDialog.SectionInfo.CancelModes.Process));
+            var progress = ProgressDialog.Start(Properties.LanguageText.ResourceManager.GetString("SyrarioFamilies.Title01"), Properties.LanguageText.ResourceManager.GetString("ProgressDialog.Message01"), sections, true);
 
             // ファミリーの数の取得
             var syrarioFamilies = dialog.GetSyrarioFamilies();
