@@ -13,7 +13,7 @@ namespace SelveFen.Documents
         BetaVersion,
         FailedExtract,
         VersionMismatchFamily,
-        NotFile,
+        NotFile = Cancel,
         NoContents,
         WrongVersion,
         PriorVersion,
