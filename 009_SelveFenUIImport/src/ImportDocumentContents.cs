@@ -55,7 +55,7 @@ namespace SelveFen.UI.Import
             {
                 ImportElement importElement = ImportElement.CreateRevitElement(element);
                 if (importElement != null) this.importElements.Add(importElement);
-                if (ProgressDialog.SetValue(progressHandle, ++position) == false) return false;
+                if (ProgressDialog.SetValue(progressHandle, ++position) == true) return false;
             }
             if (ImportSettings.StaticSettings.IsLoadProjectLocation) this.ProjectLocation = ImportSettings.StaticSettings.BasePoint;
             return true;
@@ -87,7 +87,7 @@ namespace SelveFen.UI.Import
                     level.Name = revitLevel.Name;
                 }
                 this.levels[revitLevel.ID] = level;
-                if (ProgressDialog.SetValue(progressHandle, ++position) == false) { transaction.RollBack(); return Result.Cancelled; }
+                if (ProgressDialog.SetValue(progressHandle, ++position) == true) { transaction.RollBack(); return Result.Cancelled; }
             }
             transaction.Commit();
 
@@ -96,16 +96,17 @@ namespace SelveFen.UI.Import
             foreach (ImportElement e in this.importElements) if (e is ImportElementMEPRouteInstance || e is ImportElementMEPFlexRouteInstance) ordered.Add(e);
             foreach (ImportElement e in this.importElements) if (e is ImportElementPartsInstance) ordered.Add(e);
             ProgressDialog.SetSection(progressHandle, 1, Math.Max(1, ordered.Count));
+            position = 0;
             this.familyManufacturerManager = new ImportFamilyManufacturerManager(SelveFen.UI.Import.Import.UIApplication, SelveFen.UI.Import.Import.Composer, SelveFen.UI.Import.Import.Manufacturer);
+            // ファミリ作成中は現在の位置のまま中止だけを確かめる
             this.familyManufacturerManager.StartProgress += (text, isVisibleBar) => { };
-            this.familyManufacturerManager.UpdateProgress += (p) => true;
+            this.familyManufacturerManager.UpdateProgress += (p) => ProgressDialog.SetValue(progressHandle, position);
             this.familyManufacturerManager.EndProgress += () => { };
             this.familyManufacturerManager.Start(SelveFen.UI.Import.Import.FileName, this.contents, new List<RevitPartsInstance>());
-            position = 0;
             foreach (ImportElement importElement in ordered)
             {
                 if (this.createdElements.ContainsKey(importElement.ID) == false) this.CreateElement(importElement, document);
-                if (ProgressDialog.SetValue(progressHandle, ++position) == false) return Result.Cancelled;
+                if (ProgressDialog.SetValue(progressHandle, ++position) == true) return Result.Cancelled;
             }
 
             // スペース
@@ -114,7 +115,7 @@ namespace SelveFen.UI.Import
             foreach (ImportElement importElement in this.importElements)
             {
                 if (importElement is ImportElementSpatial) this.CreateElement(importElement, document);
-                if (ProgressDialog.SetValue(progressHandle, ++position) == false) return Result.Cancelled;
+                if (ProgressDialog.SetValue(progressHandle, ++position) == true) return Result.Cancelled;
             }
             return Result.Succeeded;
         }
@@ -141,17 +142,23 @@ namespace SelveFen.UI.Import
         {
             Transaction transaction = new Transaction(document);
             transaction.Start("Connect");
-            foreach (RevitConnector revitConnector in importElement.Connectors)
+            try
             {
-                RevitConnectorLinkage linkage;
-                if (this.contents.ConnectorLinkages.TryGetValue(revitConnector.ID, out linkage) == false) continue;
-                RevitElement nextElement = this.contents.Elements[linkage.NextElementID];
-                if (nextElement == null || this.createdElements.ContainsKey(nextElement.ID) == false) continue;
-                Connector next = this.FindElementConnector(document, nextElement.Connectors[linkage.NextConnectorID]);
-                Connector own = this.FindElementConnector(document, revitConnector);
-                if (next != null && own != null && next.IsConnectedTo(own) == false) own.ConnectTo(next);
+                foreach (RevitConnector revitConnector in importElement.Connectors)
+                {
+                    RevitConnectorLinkage linkage;
+                    if (this.contents.ConnectorLinkages.TryGetValue(revitConnector.ID, out linkage) == false) continue;
+                    RevitElement nextElement = this.contents.Elements[linkage.NextElementID];
+                    if (nextElement == null || this.createdElements.ContainsKey(nextElement.ID) == false) continue;
+                    Connector next = this.FindElementConnector(document, nextElement.Connectors[linkage.NextConnectorID]);
+                    Connector own = this.FindElementConnector(document, revitConnector);
+                    if (next != null && own != null && next.IsConnectedTo(own) == false) own.ConnectTo(next);
+                }
             }
-            transaction.Commit();
+            finally
+            {
+                transaction.Commit();
+            }
         }
 
         /// <summary>作成済みの要素を登録し、SyrarioGUIDを書く</summary>
@@ -163,8 +170,14 @@ namespace SelveFen.UI.Import
             if (parameter == null || parameter.IsReadOnly) return;
             Transaction transaction = new Transaction(element.Document);
             transaction.Start("SyrarioGUID");
-            parameter.Set(revitElement.SyrarioGuid);
-            transaction.Commit();
+            try
+            {
+                parameter.Set(revitElement.SyrarioGuid);
+            }
+            finally
+            {
+                transaction.Commit();
+            }
         }
 
         /// <summary>継手に含まれたフランジを作成済みにする</summary>
@@ -278,17 +291,14 @@ namespace SelveFen.UI.Import
             RevitMEPFamily mepFamily;
             if (mepPartsInstance == null || this.contents.MEPFamilies.TryGetValue(mepPartsInstance.MEPFamilyID, out mepFamily) == false) return null;
             if (string.IsNullOrEmpty(mepFamily.FolderFullID)) return null;
-            ImportSyrarioFamilySettings settings = new ImportSyrarioFamilySettings(Application.AssemblyDirectory);
+            ImportSyrarioFamilySettings settings = new ImportSyrarioFamilySettings(Application.GetInstallFilesDirectory() + "\\SyrarioFamilies");
             if (settings.Load() == false) return null;
             ImportSyrarioFamilySetting setting = settings.GetFamilySetting(mepFamily.FolderFullID);
             if (setting == null) return null;
             Family family = this.loadFamilies.GetFamily(setting.FamilyName);
             if (family == null)
             {
-                Transaction transaction = new Transaction(document);
-                transaction.Start("LoadFamily");
                 family = ImportFamilyManufacturer.LoadFamily(document, setting.FamilyFileName);
-                transaction.Commit();
                 if (family == null) return null;
                 this.loadFamilies.Add(family);
             }
@@ -316,9 +326,17 @@ namespace SelveFen.UI.Import
             string partsGuid;
             ImportFamilyManufacturer.GetLoadFamilyName(familyName, revitParts, out partsGuid);
             Transaction transaction = new Transaction(document);
-            transaction.Start("CreateFamily");
-            familySymbol = this.familyManufacturerManager.CreateFamily(document, category, partType, familyName, ImportElementPartsInstance.GetTypeName(this, partsInstance), revitParts, partsGuid, new List<ImportFamilyManufacturerCacheParameterInfo>(), this.loadFamilies);
-            transaction.Commit();
+            try
+            {
+                transaction.Start("CreateFamily");
+                familySymbol = this.familyManufacturerManager.CreateFamily(document, category, partType, familyName, ImportElementPartsInstance.GetTypeName(this, partsInstance), revitParts, partsGuid, new List<ImportFamilyManufacturerCacheParameterInfo>(), this.loadFamilies);
+                transaction.Commit();
+                transaction = null;
+            }
+            finally
+            {
+                if (transaction != null) transaction.RollBack();
+            }
             return familySymbol;
         }
 

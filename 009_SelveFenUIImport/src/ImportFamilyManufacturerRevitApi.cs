@@ -493,6 +493,7 @@ namespace SelveFen.UI.Import
 			try
 			{
 				instanceTrans.Start("Create");
+				if (!familySymbol.IsActive) familySymbol.Activate();
 				var transOptions = instanceTrans.GetFailureHandlingOptions();
 				transOptions.SetClearAfterRollback(true);
 				transOptions.SetFailuresPreprocessor(new DeleteElementFailuresPreprocessor(familyDocument));

@@ -56,7 +56,7 @@ namespace SelveFen.UI.Import
             this.levelGridView.Columns.Add(revitColumn);
             foreach (RevitLevel revitLevel in contents.Contents.Levels.Values)
             {
-                Level same = this.loadLevels.GetSameElevationAndNameLevel(revitLevel.Name, revitLevel.Elevation * Constants.MmToFeet);
+                Level same = this.loadLevels.GetSameElevationAndNameLevel(revitLevel.Name, revitLevel.Elevation);
                 int row = this.levelGridView.Rows.Add(revitLevel.Name, same != null ? same.Name : "");
                 this.levelGridView.Rows[row].Tag = revitLevel;
             }

@@ -161,7 +161,10 @@ namespace Autodesk.Revit.DB
             if (type == null || level == null) throw new Exceptions.ArgumentException("The view family type or level is not valid.");
             var plan = new ViewPlan { typeId = viewFamilyTypeId, genLevelId = levelId, levelId = levelId, name = level.Name + " " + (document.AllElements().OfType<ViewPlan>().Count() + 1) };
             if (type.viewFamily == ViewFamily.CeilingPlan) plan.viewType = ViewType.CeilingPlan;
-            return document.AddNew(plan);
+            document.AddNew(plan);
+            // a plan's work plane is its level's plane
+            plan.SketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, level.Elevation)));
+            return plan;
         }
         /// <summary>Plans show what lies between the bottom of the view depth and the top clip plane.</summary>
         internal override bool Shows(Element e)
