@@ -114,7 +114,7 @@ namespace SelveFen.UI.Import
             position = 0;
             foreach (ImportElement importElement in this.importElements)
             {
-                if (importElement is ImportElementSpatial) this.CreateElement(importElement, document);
+                if (importElement is ImportElementSpatial && this.createdElements.ContainsKey(importElement.ID) == false) this.CreateElement(importElement, document);
                 if (ProgressDialog.SetValue(progressHandle, ++position) == true) return Result.Cancelled;
             }
             return Result.Succeeded;
@@ -128,8 +128,8 @@ namespace SelveFen.UI.Import
                 Element element = importElement.CreateRevitElement(this, document);
                 if (element == null) return;
                 this.AddElementCreatedDictionary(importElement.Get(), element, true);
-                // ルート同士の接続
-                if (element is MEPCurve) this.ConnectToCreatedRoutes(document, importElement, element as MEPCurve);
+                // 作成済みの隣の要素と接続
+                this.ConnectToCreatedElements(document, importElement);
             }
             catch (Exception exception)
             {
@@ -137,8 +137,8 @@ namespace SelveFen.UI.Import
             }
         }
 
-        /// <summary>既に作成した隣のルートと直接つながるコネクタを接続する</summary>
-        private void ConnectToCreatedRoutes(Document document, ImportElement importElement, MEPCurve mepCurve)
+        /// <summary>既に作成した隣の要素(ルート、部材)とつながるコネクタを接続する</summary>
+        private void ConnectToCreatedElements(Document document, ImportElement importElement)
         {
             Transaction transaction = new Transaction(document);
             transaction.Start("Connect");

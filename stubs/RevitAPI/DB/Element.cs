@@ -50,7 +50,7 @@ namespace Autodesk.Revit.DB
         public IList<Parameter> GetOrderedParameters() { return this.parameters.ToList(); }
         public IList<Parameter> GetParameters(string name) { return this.parameters.Where(p => p.Definition.Name == name).ToList(); }
         public Parameter get_Parameter(BuiltInParameter parameterId) { return this.parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId && parameterId != BuiltInParameter.INVALID); }
-        public Parameter get_Parameter(Guid guid) { return this.parameters.FirstOrDefault(p => p.guid == guid); }
+        public Parameter get_Parameter(Guid guid) { this.document?.ParameterBindings.ApplyTo(this); return this.parameters.FirstOrDefault(p => p.guid == guid); }
         public Parameter get_Parameter(Definition definition) { return definition == null ? null : this.parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition.Name); }
         public Parameter get_Parameter(string name) { return this.LookupParameter(name); }
         public Parameter LookupParameter(string name) { return this.parameters.FirstOrDefault(p => p.Definition.Name == name); }
