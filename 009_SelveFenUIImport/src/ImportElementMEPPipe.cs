@@ -63,8 +63,8 @@ namespace SelveFen.UI.Import
 				pipe = Pipe.Create(document, system.Id, type.Id, contents.GetLevel(this.revitElement.LevelID).Id,
 					GeometryUtils.CreateXYZ(ps, true), GeometryUtils.CreateXYZ(pe, true));
 
-				// 外径
-				var pd = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
+				// 直径
+				var pd = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
 				if (pd != null)
 				{
 					// The outer diameter is set from the source's inside size, converted from
