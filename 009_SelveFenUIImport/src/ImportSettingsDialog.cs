@@ -79,6 +79,7 @@ namespace SelveFen.UI.Import
             this.Controls.AddRange(new Control[] { mappingButton, scheduleButton, okButton, cancelButton });
             this.AcceptButton = okButton;
             this.CancelButton = cancelButton;
+            this.ActiveControl = okButton;
         }
 
         /// <summary>設定を画面に読み込む</summary>
