@@ -38,7 +38,42 @@ namespace SelveFen.UI.Import
             }
             this.dataGridView.Columns.Add(familyColumn);
             this.dataGridView.Columns.Add(new DataGridViewTextBoxColumn() { Name = "TypeName", Width = 160 });
+            this.dataGridView.CellDoubleClick += this.DataGridView_CellDoubleClick;
             this.Controls.Add(this.dataGridView);
+        }
+
+        /// <summary>行のダブルクリック：ファミリ マッピング ダイアログで選ぶ(プレビュー付き)</summary>
+        private void DataGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0) return;
+            DataGridViewRow row = this.dataGridView.Rows[e.RowIndex];
+            RevitMEPFamily mepFamily = null;
+            foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values) if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value) mepFamily = f;
+            if (mepFamily == null) return;
+            bool mirrored = (bool)row.Cells[2].Value;
+            // 部材のインスタンスを型式ごとに
+            var instances = new Dictionary<Tuple<int, bool>, Dictionary<int, List<ImportElementMEPPartsInstance>>>();
+            foreach (RevitElement element in this.syrarioContents.Contents.Elements)
+            {
+                ImportElementMEPPartsInstance partsInstance = element is SelveFen.Elements.RevitMEPPartsInstance ? ImportElement.CreateRevitElement(element) as ImportElementMEPPartsInstance : null;
+                if (partsInstance == null) continue;
+                var key = new Tuple<int, bool>(partsInstance.MEPFamilyID, partsInstance.Mirrored);
+                if (!instances.ContainsKey(key)) instances[key] = new Dictionary<int, List<ImportElementMEPPartsInstance>>();
+                if (!instances[key].ContainsKey(partsInstance.MEPTypeID)) instances[key][partsInstance.MEPTypeID] = new List<ImportElementMEPPartsInstance>();
+                instances[key][partsInstance.MEPTypeID].Add(partsInstance);
+            }
+            ImportMappingPartsItem item = row.Tag as ImportMappingPartsItem;
+            Category category = Category.GetCategory(this.document, item != null ? item.FamilyCategory : (BuiltInCategory)mepFamily.CategoryID);
+            ImportMappingFamilyDialog dialog = new ImportMappingFamilyDialog(this.document, this.viewId, this.loadFamilies, this.syrarioContents, category, mepFamily, mirrored, null,
+                new Dictionary<string, string>(), instances, new SelveFen.Forms.ParameterValuesCollection());
+            dialog.SetSelectedFamily(item != null ? this.loadFamilies.GetFamily(item.FamilyName) : null, item != null ? item.TypeName : null);
+            dialog.AcquireParameters();
+            DialogResult result = dialog.ShowDialog(this);
+            dialog.UpdateParameters();
+            if (result != DialogResult.OK || dialog.SelectedFamily == null) return;
+            row.Tag = dialog.SelectedMappingPartsItem;
+            row.Cells[3].Value = dialog.SelectedFamily.Name;
+            row.Cells[4].Value = dialog.SelectedTypeName;
         }
 
         public void AcquireParameters()
@@ -91,7 +126,9 @@ namespace SelveFen.UI.Import
                 if (string.IsNullOrEmpty(familyName)) continue;
                 Family family = this.loadFamilies.GetFamily(familyName);
                 BuiltInCategory category = family != null && family.FamilyCategory != null ? (BuiltInCategory)family.FamilyCategory.Id.IntegerValue : BuiltInCategory.INVALID;
-                ImportMappingPartsItem item = new ImportMappingPartsItem(category, familyName, row.Cells[4].Value as string ?? "", new Dictionary<string, string>());
+                ImportMappingPartsItem item = row.Tag as ImportMappingPartsItem;
+                if (item == null || item.FamilyName != familyName) item = new ImportMappingPartsItem(category, familyName, row.Cells[4].Value as string ?? "", new Dictionary<string, string>());
+                item.TypeName = row.Cells[4].Value as string ?? "";
                 importMapping.AddPartsMappingItem(bunruiGroupKey, partsName, mirrored, item);
             }
         }
