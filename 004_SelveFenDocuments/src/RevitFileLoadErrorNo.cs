@@ -13,6 +13,9 @@ namespace SelveFen.Documents
         BetaVersion,
         FailedExtract,
         VersionMismatchFamily,
+        // The import's names for the results above, each one after the other: NotFile = Cancel,
+        // NoContents = InvalidHeader (another kind of file), WrongVersion = InvalidVersion (newer),
+        // PriorVersion = BetaVersion.
         NotFile = Cancel,
         NoContents,
         WrongVersion,
