@@ -13,7 +13,10 @@ namespace SelveFen.Documents
         BetaVersion,
         FailedExtract,
         VersionMismatchFamily,
-        NotFile,
+        // The import's names for the results above, each one after the other: NotFile = Cancel,
+        // NoContents = InvalidHeader (another kind of file), WrongVersion = InvalidVersion (newer),
+        // PriorVersion = BetaVersion.
+        NotFile = Cancel,
         NoContents,
         WrongVersion,
         PriorVersion,

@@ -55,6 +55,16 @@ namespace Autodesk.Revit.ApplicationServices
             return doc;
         }
 
+        public Document NewFamilyDocument(string templateFileName)
+        {
+            if (!File.Exists(templateFileName)) throw new Exceptions.FileNotFoundException("The template does not exist: " + templateFileName);
+            var doc = ModelFile.Read(this, templateFileName);
+            doc.IsFamilyDocument = true;
+            doc.PathName = string.Empty;
+            if (doc.OwnerFamily == null) doc.AddNew(new Family { isOwnerFamily = true, name = Path.GetFileNameWithoutExtension(templateFileName), category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) });
+            return doc;
+        }
+
         /// <summary>The shared parameter file named by SharedParametersFilename (a plain tab-separated text file).</summary>
         public DefinitionFile OpenSharedParameterFile()
         {

@@ -60,7 +60,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsConnectedTo(Connector other) { return this.refs.Contains(other); }
 
-        internal void ConnectTo(Connector other)
+        public void ConnectTo(Connector other)
         {
             if (other == null || other == this) throw new Exceptions.ArgumentException("The connector cannot connect to itself.");
             if (other.owner == this.owner) throw new Exceptions.ArgumentException("The connectors belong to one element.");
