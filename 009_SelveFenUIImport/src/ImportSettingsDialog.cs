@@ -62,10 +62,11 @@ namespace SelveFen.UI.Import
             }
             this.Controls.Add(this.levelGridView);
 
+            // Unsaved settings show RefreshStaticSettings' defaults: every one on but the last.
             string[] keys = { "LoadProjectLocation", "LoadDirection", "CreateView", "PaintElectricalRoute", "SummaryLevel", "ReadSpaceOnFamilyInstance", "AutoFamilyNameWithModelNumber" };
             for (int i = 0; i < keys.Length; i++)
             {
-                CheckBox checkBox = new CheckBox() { Name = keys[i], Text = System.Text.RegularExpressions.Regex.Replace(keys[i], "(\\B[A-Z])", " $1"), Location = new System.Drawing.Point(12 + (i % 2) * 250, 196 + (i / 2) * 26), Size = new Size(240, 24) };
+                CheckBox checkBox = new CheckBox() { Name = keys[i], Text = System.Text.RegularExpressions.Regex.Replace(keys[i], "(\\B[A-Z])", " $1"), Location = new System.Drawing.Point(12 + (i % 2) * 250, 196 + (i / 2) * 26), Size = new Size(240, 24), Checked = i < keys.Length - 1 };
                 this.settingCheckBoxes[keys[i]] = checkBox;
                 this.Controls.Add(checkBox);
             }
