@@ -139,6 +139,7 @@ namespace Autodesk.Revit.Creation
                 instance.AddParameter(null, BuiltInParameter.FAMILY_LEVEL_PARAM, StorageType.ElementId, level.Id, null, BuiltInParameterGroup.PG_CONSTRAINTS);
                 instance.AddParameter(null, BuiltInParameter.INSTANCE_ELEVATION_PARAM, StorageType.Double, location.Z - level.Elevation, SpecTypeId.Length, BuiltInParameterGroup.PG_CONSTRAINTS);
             }
+            instance.PlaceSubComponents();
             instance.BuildConnectors();
             return instance;
         }

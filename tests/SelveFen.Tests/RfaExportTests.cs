@@ -173,27 +173,27 @@ namespace SelveFen.Tests
         #region Rules
 
         [Fact]
-        public void SubCategoryPatternsLeaveOutTheGeometryTheyMatch()
+        public void SubComponentPatternsLeaveOutTheGeometryTheyMatch()
         {
-            string[] families = { Sample("families/Elbow - Insulated.rfa") };
+            // A sub-category (the insulation) and a sub-family (the nested shared flange).
+            string[] families = { Sample("families/Elbow - Insulated.rfa"), Sample("families/Elbow - Flanged.rfa") };
             string whole = Path.Combine(folder, "whole.SyrarioLinkFamilyFromRevit");
             var timer = Answer(User(whole, families));
             Assert.Equal(Result.Succeeded, Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
             timer.Dispose();
 
-            // The pattern is read from the settings folder.
+            // The patterns are read from the settings folder.
             Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());
             File.WriteAllText(Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml"),
-                "<root xmlns=\"urn:schemas-taldevia-systems-com:default.root\"><ExcludeSubCategoryPatterns><Pattern Note=\"\">Insul*</Pattern></ExcludeSubCategoryPatterns></root>");
+                "<root xmlns=\"urn:schemas-taldevia-systems-com:default.root\"><ExcludeSubCategoryPatterns><Pattern Note=\"\">Insul*</Pattern></ExcludeSubCategoryPatterns>" +
+                "<ExcludeSubFamilyPatterns><Pattern Note=\"\">Flange*</Pattern></ExcludeSubFamilyPatterns></root>");
             string filtered = Path.Combine(folder, "filtered.SyrarioLinkFamilyFromRevit");
             timer = Answer(User(filtered, families));
             Assert.Equal(Result.Succeeded, Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
             timer.Dispose();
 
-            int wholeCount = Read(whole).Families.Single().FamilyTypes.Single().Geometries.Count;
-            int filteredCount = Read(filtered).Families.Single().FamilyTypes.Single().Geometries.Count;
-            Assert.Equal(2, wholeCount);
-            Assert.Equal(1, filteredCount);
+            Assert.Equal(new[] { 2, 2 }, Read(whole).Families.Select(f => f.FamilyTypes.Single().Geometries.Count));
+            Assert.Equal(new[] { 1, 1 }, Read(filtered).Families.Select(f => f.FamilyTypes.Single().Geometries.Count));
         }
 
         [Fact]

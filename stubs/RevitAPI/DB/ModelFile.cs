@@ -274,7 +274,7 @@ namespace Autodesk.Revit.DB
             {
                 case Level l: l.elevation = DA(s, "elevation"); break;
                 case Family f:
-                    f.isOwnerFamily = BA(s, "owner"); f.isInPlace = BA(s, "inPlace"); f.placementType = EA(s, "placement", FamilyPlacementType.OneLevelBased);
+                    f.isOwnerFamily = BA(s, "owner"); f.isInPlace = BA(s, "inPlace"); f.placementType = EA(s, "placement", FamilyPlacementType.OneLevelBased); f.isShared = BA(s, "shared");
                     var fd = x.Element("FamilyDocument");
                     if (fd != null) f.familyXml = fd.Elements().First().ToString();
                     break;
@@ -410,7 +410,7 @@ namespace Autodesk.Revit.DB
             {
                 case Level l: Set(s, "elevation", l.elevation); break;
                 case Family f:
-                    Set(s, "owner", f.isOwnerFamily); Set(s, "inPlace", f.isInPlace); Set(s, "placement", f.placementType);
+                    Set(s, "owner", f.isOwnerFamily); Set(s, "inPlace", f.isInPlace); Set(s, "placement", f.placementType); if (f.isShared) Set(s, "shared", true);
                     if (f.familyXml != null) x.Add(new XElement("FamilyDocument", XElement.Parse(f.familyXml)));
                     break;
                 case FamilySymbol fs:
@@ -697,7 +697,7 @@ namespace Autodesk.Revit.DB
             foreach (var e in familyDocument.AllElements())
             {
                 if (e is GenericForm gf && gf.isSolid && gf.visibility.IsShownInFine || e is DirectShape) shapes.AddRange(e is GenericForm ? StyledGeometry((GenericForm)e, target) : e.get_Geometry(new Options { DetailLevel = ViewDetailLevel.Fine }));
-                else if (e is FamilyInstance nested) shapes.AddRange(nested.get_Geometry(new Options()));
+                else if (e is FamilyInstance nested && !LoadsAsSubComponent(nested, target, options)) shapes.AddRange(nested.get_Geometry(new Options()));
             }
             var connectors = familyDocument.AllElements().OfType<ConnectorElement>().ToList();
             var fm = familyDocument.FamilyManager;
