@@ -16,7 +16,7 @@ namespace SelveFen.Tests
     /// <summary>
     /// 009 (SelveFen.UI.Import): Import and ImportCommandAvailability, started as the host starts
     /// them on the sample model with the sample ToRevit file (dialogs answered as a user would),
-    /// then the rules the import rests on.
+    /// and SyrarioFamilies on the sleeves sample; then the rules they rest on.
     /// </summary>
     public class ImportTests : IDisposable
     {
@@ -126,6 +126,35 @@ namespace SelveFen.Tests
             return element.get_Parameter(SelveFen.Application.ParameterGUIDOfSyrarioGUID)?.AsString();
         }
 
+        /// <summary>Runs SyrarioFamilies on the document as the host does; its dialog is answered with the family rows' states.</summary>
+        private static Result LoadSyrarioFamilies(UIApplication uiApplication, Func<SyrarioFamiliesDialog, Dictionary<string, SyrarioFamiliesDialog.FamilyCheck>, bool> answer)
+        {
+            var timer = Answer(form =>
+            {
+                var dialog = form as SyrarioFamiliesDialog;
+                if (dialog == null) return false;
+                var grid = Controls<SelveFen.Forms.DataGridView>(dialog).Single();
+                return answer(dialog, grid.Rows.Cast<DataGridViewRow>().ToDictionary(r => (string)r.Cells[0].Value, r => (SyrarioFamiliesDialog.FamilyCheck)r.Cells[2].Value));
+            });
+            string message = "";
+            try { return new SyrarioFamilies().Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet()); }
+            finally { timer.Dispose(); }
+        }
+
+        /// <summary>Clicks a family row's Load cell as the mouse does.</summary>
+        private static void ClickLoad(SyrarioFamiliesDialog dialog, string familyName)
+        {
+            var grid = Controls<SelveFen.Forms.DataGridView>(dialog).Single();
+            int row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == familyName).Index;
+            typeof(System.Windows.Forms.DataGridView).GetMethod("OnCellMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(2, row, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+        }
+
+        private static double Sleeve(Document document, long id, string guid)
+        {
+            return document.GetElement(new ElementId(id)).get_Parameter(new Guid(guid)).AsDouble() / SelveFen.Constants.MmToFeet;
+        }
+
         #endregion
 
         #region Jobs
@@ -194,6 +223,35 @@ namespace SelveFen.Tests
         }
 
         [Fact]
+        public void SyrarioFamiliesLoadsTheChosenFamiliesAndConvertsTheSleeveSizes()
+        {
+            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
+            Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> shown = null, chosen = null;
+            Result result = LoadSyrarioFamilies(uiApplication, (dialog, checks) =>
+            {
+                if (shown == null)
+                {
+                    shown = checks;
+                    ClickLoad(dialog, Cube);
+                    return true;
+                }
+                chosen = checks;
+                return Click(dialog, "okButton");
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            // The sample holds the cylinder sleeve family; the cube one ships beside the add-in only.
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Loaded, shown[Cylinder]);
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.None, shown[Cube]);
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Load, chosen[Cube]);
+            Assert.Single(new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>(), f => f.Name == Cube);
+            // The sleeves' outer diameters (100 mm) now hold their nominal sizes.
+            Assert.Equal(150, Sleeve(document, 1010, ImportSyrarioFamilySettings.OuterCylinderSizeGUID), 6);
+            Assert.Equal(200, Sleeve(document, 1011, ImportSyrarioFamilySettings.OuterCylinderSizeGUID), 6);
+        }
+
+        [Fact]
         public void ImportIsAvailableForProjectsOnly()
         {
             var availability = new ImportCommandAvailability();
@@ -239,6 +297,67 @@ namespace SelveFen.Tests
             timer.Dispose();
             Assert.False(asked);
             Assert.Contains("viewer mode", output);
+        }
+
+        private const string Cylinder = "TALDEVIA_G_スリーブ_一般モデル", Cube = "TALDEVIA_G_スリーブ(角)_一般モデル";
+
+        [Fact]
+        public void SyrarioFamiliesCancelReturnsFailedAndChangesNothing()
+        {
+            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
+            int count = Count(document);
+            Assert.Equal(Result.Failed, LoadSyrarioFamilies(uiApplication, (dialog, checks) => { ClickLoad(dialog, Cube); return Click(dialog, "cancelButton"); }));
+            Assert.Equal(count, Count(document));
+            Assert.Equal(100, Sleeve(document, 1010, ImportSyrarioFamilySettings.OuterCylinderSizeGUID), 6);
+        }
+
+        [Fact]
+        public void CubeSleevesTakeTheirNominalWidthAndHeightAsOuterSizes()
+        {
+            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
+            FamilyInstance sleeve;
+            using (Transaction transaction = new Transaction(document, "Sleeve"))
+            {
+                transaction.Start();
+                string cube = Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "SyrarioFamilies", Cube + ".rfa");
+                Assert.True(document.LoadFamily(cube, out Family family));
+                FamilySymbol symbol = (FamilySymbol)document.GetElement(family.GetFamilySymbolIds().First());
+                symbol.Activate();
+                sleeve = document.Create.NewFamilyInstance(XYZ.Zero, symbol, (Level)document.GetElement(new ElementId(311)), Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                sleeve.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCubeSizeWGUID)).Set(300 * SelveFen.Constants.MmToFeet);
+                sleeve.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCubeSizeHGUID)).Set(150 * SelveFen.Constants.MmToFeet);
+                transaction.Commit();
+            }
+            // Both sleeve families are loaded: OK loads nothing and still converts every sleeve.
+            Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> shown = null;
+            Assert.Equal(Result.Succeeded, LoadSyrarioFamilies(uiApplication, (dialog, checks) => { shown = checks; return Click(dialog, "okButton"); }));
+            Assert.All(shown.Values, check => Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Loaded, check));
+            Assert.Equal(300, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.OuterCubeSizeWGUID), 6);
+            Assert.Equal(150, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.OuterCubeSizeHGUID), 6);
+            Assert.Equal(150, Sleeve(document, 1010, ImportSyrarioFamilySettings.OuterCylinderSizeGUID), 6);
+        }
+
+        [Fact]
+        public void ASleeveFamilyWithoutTheOuterSizeParameterIsOfferedForLoadingAgain()
+        {
+            string folder = Path.Combine(this.folder, "old");
+            Directory.CreateDirectory(folder);
+            string old = Path.Combine(folder, Cube + ".rfa");
+            File.WriteAllLines(old, File.ReadAllLines(Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "SyrarioFamilies", Cube + ".rfa")).Where(l => !l.Contains("Outer Width")));
+            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
+            using (Transaction transaction = new Transaction(document, "Old sleeve"))
+            {
+                transaction.Start();
+                Assert.True(document.LoadFamily(old, out Family family));
+                transaction.Commit();
+            }
+            Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> shown = null;
+            Assert.Equal(Result.Failed, LoadSyrarioFamilies(uiApplication, (dialog, checks) => { shown = checks; return Click(dialog, "cancelButton"); }));
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.None, shown[Cube]);
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Loaded, shown[Cylinder]);
         }
 
         #endregion
