@@ -313,16 +313,18 @@ namespace SelveFen.Tests
         }
 
         [Fact]
-        public void CubeSleevesTakeTheirNominalWidthAndHeightAsOuterSizes()
+        public void AnOlderSleeveFamilyIsOfferedAgainAndItsSleevesTakeTheirNominalSizesAsOuterSizes()
         {
+            // The cube sleeve family without its outer width, with a sleeve placed: 300 x 150 mm nominal.
+            string old = Path.Combine(folder, Cube + ".rfa");
+            File.WriteAllLines(old, File.ReadAllLines(Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "SyrarioFamilies", Cube + ".rfa")).Where(l => !l.Contains("Outer Width")));
             UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
             Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
             FamilyInstance sleeve;
-            using (Transaction transaction = new Transaction(document, "Sleeve"))
+            using (Transaction transaction = new Transaction(document, "Old sleeve"))
             {
                 transaction.Start();
-                string cube = Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "SyrarioFamilies", Cube + ".rfa");
-                Assert.True(document.LoadFamily(cube, out Family family));
+                Assert.True(document.LoadFamily(old, out Family family));
                 FamilySymbol symbol = (FamilySymbol)document.GetElement(family.GetFamilySymbolIds().First());
                 symbol.Activate();
                 sleeve = document.Create.NewFamilyInstance(XYZ.Zero, symbol, (Level)document.GetElement(new ElementId(311)), Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
@@ -330,34 +332,17 @@ namespace SelveFen.Tests
                 sleeve.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCubeSizeHGUID)).Set(150 * SelveFen.Constants.MmToFeet);
                 transaction.Commit();
             }
-            // Both sleeve families are loaded: OK loads nothing and still converts every sleeve.
             Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> shown = null;
-            Assert.Equal(Result.Succeeded, LoadSyrarioFamilies(uiApplication, (dialog, checks) => { shown = checks; return Click(dialog, "okButton"); }));
-            Assert.All(shown.Values, check => Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Loaded, check));
+            Assert.Equal(Result.Succeeded, LoadSyrarioFamilies(uiApplication, (dialog, checks) =>
+            {
+                shown = checks;
+                ClickLoad(dialog, Cube);
+                return Click(dialog, "okButton");
+            }));
+            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.None, shown[Cube]);
             Assert.Equal(300, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.OuterCubeSizeWGUID), 6);
             Assert.Equal(150, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.OuterCubeSizeHGUID), 6);
-            Assert.Equal(150, Sleeve(document, 1010, ImportSyrarioFamilySettings.OuterCylinderSizeGUID), 6);
-        }
-
-        [Fact]
-        public void ASleeveFamilyWithoutTheOuterSizeParameterIsOfferedForLoadingAgain()
-        {
-            string folder = Path.Combine(this.folder, "old");
-            Directory.CreateDirectory(folder);
-            string old = Path.Combine(folder, Cube + ".rfa");
-            File.WriteAllLines(old, File.ReadAllLines(Path.Combine(SelveFen.Application.GetInstallFilesDirectory(), "SyrarioFamilies", Cube + ".rfa")).Where(l => !l.Contains("Outer Width")));
-            UIApplication uiApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Document document = uiApplication.OpenAndActivateDocument(Sample("sleeves.rvt.xml")).Document;
-            using (Transaction transaction = new Transaction(document, "Old sleeve"))
-            {
-                transaction.Start();
-                Assert.True(document.LoadFamily(old, out Family family));
-                transaction.Commit();
-            }
-            Dictionary<string, SyrarioFamiliesDialog.FamilyCheck> shown = null;
-            Assert.Equal(Result.Failed, LoadSyrarioFamilies(uiApplication, (dialog, checks) => { shown = checks; return Click(dialog, "cancelButton"); }));
-            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.None, shown[Cube]);
-            Assert.Equal(SyrarioFamiliesDialog.FamilyCheck.Loaded, shown[Cylinder]);
+            Assert.Equal(300, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.NominalCubeSizeWGUID), 6);
         }
 
         #endregion

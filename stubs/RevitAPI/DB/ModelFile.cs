@@ -678,10 +678,10 @@ namespace Autodesk.Revit.DB
             var ownerFamily = familyDocument.OwnerFamily;
             var category = ownerFamily?.FamilyCategory == null ? target.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) : target.Settings.Categories.Find(ownerFamily.FamilyCategory.Id) ?? target.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel);
             var family = target.AllElements().OfType<Family>().FirstOrDefault(f => f.Name == name && !f.isOwnerFamily);
+            bool overwrite = true;
             if (family != null)
             {
                 bool inUse = target.AllElements().OfType<FamilyInstance>().Any(i => (target.GetElement(i.typeId) as FamilySymbol)?.familyId == family.Id);
-                bool overwrite = true;
                 if (options != null && !options.OnFamilyFound(inUse, out overwrite)) return family;
             }
             else
@@ -724,10 +724,11 @@ namespace Autodesk.Revit.DB
                 }).ToList();
                 foreach (var fp in fm.parameters)
                 {
-                    if (!t.values.TryGetValue(fp, out var v)) continue;
+                    if (!t.values.TryGetValue(fp, out var v) || !overwrite && symbol.LookupParameter(fp.Definition.Name) != null) continue;
                     var p = symbol.AddParameter(fp.Definition.Name, BuiltInParameter.INVALID, fp.StorageType, v, fp.Definition.GetDataType(), fp.Definition.ParameterGroup, false, fp.guid);
                     p.instanceDefault = fp.IsInstance;
                 }
+                AddInstanceParameters(target, symbol);
                 // built-in family parameters (part type and the like) carried by the owner family
                 if (ownerFamily != null)
                     foreach (var p in ownerFamily.parameters)
