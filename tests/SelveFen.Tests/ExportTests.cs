@@ -16,22 +16,9 @@ namespace SelveFen.Tests
     /// started as the host starts them on the sample model (dialogs answered as a user would), then
     /// the rules the export rests on.
     /// </summary>
-    public class ExportTests : IDisposable
+    public class ExportTests : HostTests
     {
-        private readonly string folder;
-
-        public ExportTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            // The per-user settings folder (%LOCALAPPDATA%, $XDG_DATA_HOME under Mono) is the test's own.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
+        public ExportTests() : base("export") { }
 
         private string SettingsFile(string name)
         {
@@ -39,14 +26,6 @@ namespace SelveFen.Tests
         }
 
         #region Host and user
-
-        private static string Sample(string name, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
-        {
-            string directory = Path.GetDirectoryName(source);
-            while (!File.Exists(Path.Combine(directory, "stubs", "Revit", "samples", name)))
-                directory = Path.GetDirectoryName(directory);
-            return Path.Combine(directory, "stubs", "Revit", "samples", name);
-        }
 
         /// <summary>The model the last command ran on.</summary>
         private static Document document;
@@ -63,42 +42,10 @@ namespace SelveFen.Tests
             return command.Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
         }
 
-        /// <summary>Answers the open dialogs every 100 ms with the first handler that takes one.</summary>
-        private static System.Windows.Forms.Timer Answer(Func<Form, bool> handler)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
-                    if (handler(form)) return;
-            };
-            timer.Start();
-            return timer;
-        }
-
-        private static IEnumerable<T> Controls<T>(Control parent) where T : Control
-        {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is T) yield return (T)control;
-                foreach (T child in Controls<T>(control)) yield return child;
-            }
-        }
-
         /// <summary>The export's save dialog (Mono's managed file dialog): types the name, then Save, or Cancel when null.</summary>
         private static bool SaveAs(Form form, string fileName)
         {
-            if (form.Text != "Syrario Output" || form is ExportConfigurationDialog) return false;
-            Button save = Controls<Button>(form).FirstOrDefault(b => b.Text == "Save");
-            if (save == null) return false;
-            if (fileName == null)
-            {
-                Controls<Button>(form).First(b => b.Text == "Cancel").PerformClick();
-                return true;
-            }
-            Controls<ComboBox>(form).First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-            save.PerformClick();
-            return true;
+            return !(form is ExportConfigurationDialog) && FileDialog(form, "Syrario Output", "Save", fileName);
         }
 
         /// <summary>A dialog that should not have come: noted and closed.</summary>

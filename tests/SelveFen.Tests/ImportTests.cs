@@ -18,32 +18,11 @@ namespace SelveFen.Tests
     /// them on the sample model with the sample ToRevit file (dialogs answered as a user would),
     /// and SyrarioFamilies on the sleeves sample; then the rules they rest on.
     /// </summary>
-    public class ImportTests : IDisposable
+    public class ImportTests : HostTests
     {
-        private readonly string folder;
-
-        public ImportTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            // The per-user settings folder (%LOCALAPPDATA%, $XDG_DATA_HOME under Mono) is the test's own.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
+        public ImportTests() : base("import") { }
 
         #region Host and user
-
-        private static string Sample(string name, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
-        {
-            string directory = Path.GetDirectoryName(source);
-            while (!File.Exists(Path.Combine(directory, "stubs", "Revit", "samples", name)))
-                directory = Path.GetDirectoryName(directory);
-            return Path.Combine(directory, "stubs", "Revit", "samples", name);
-        }
 
         /// <summary>Runs Import on the sample model as the host does; the TaskDialogs' texts go to output.</summary>
         private static Result Run(out Document document, out string output, bool viewerMode = false)
@@ -67,42 +46,10 @@ namespace SelveFen.Tests
             }
         }
 
-        /// <summary>Answers the open dialogs every 100 ms with the first handler that takes one.</summary>
-        private static System.Windows.Forms.Timer Answer(Func<Form, bool> handler)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
-                    if (handler(form)) return;
-            };
-            timer.Start();
-            return timer;
-        }
-
-        private static IEnumerable<T> Controls<T>(Control parent) where T : Control
-        {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is T) yield return (T)control;
-                foreach (T child in Controls<T>(control)) yield return child;
-            }
-        }
-
         /// <summary>The import's open dialog (Mono's managed file dialog): types the name, then Open, or Cancel when null.</summary>
         private static bool Open(Form form, string fileName)
         {
-            if (form.Text != "Syrario Import" || form is ImportSettingsDialog) return false;
-            Button open = Controls<Button>(form).FirstOrDefault(b => b.Text == "Open");
-            if (open == null) return false;
-            if (fileName == null)
-            {
-                Controls<Button>(form).First(b => b.Text == "Cancel").PerformClick();
-                return true;
-            }
-            Controls<ComboBox>(form).First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-            open.PerformClick();
-            return true;
+            return !(form is ImportSettingsDialog) && FileDialog(form, "Syrario Import", "Open", fileName);
         }
 
         private static bool Click(Form form, string name)

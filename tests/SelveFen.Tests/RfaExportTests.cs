@@ -17,32 +17,11 @@ namespace SelveFen.Tests
     /// 001 (SelveFen.UI.RfaExport): RfaExport and RfaExportCommandAvailability, started as the host
     /// starts them (dialogs answered as a user would), then the rules the family export rests on.
     /// </summary>
-    public class RfaExportTests : IDisposable
+    public class RfaExportTests : HostTests
     {
-        private readonly string folder;
-
-        public RfaExportTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "rfaexport-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            // The per-user settings folder (%LOCALAPPDATA%, $XDG_DATA_HOME under Mono) is the test's own.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
+        public RfaExportTests() : base("rfaexport") { }
 
         #region Host and user
-
-        private static string Sample(string name, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
-        {
-            string directory = Path.GetDirectoryName(source);
-            while (!File.Exists(Path.Combine(directory, "stubs", "Revit", "samples", name)))
-                directory = Path.GetDirectoryName(directory);
-            return Path.Combine(directory, "stubs", "Revit", "samples", name);
-        }
 
         /// <summary>Opens the sample model and runs the command on it as the host does.</summary>
         private static Result Run(UIApplication uiApplication)
@@ -52,43 +31,10 @@ namespace SelveFen.Tests
             return new SelveFen.UI.RfaExport.RfaExport().Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
         }
 
-        /// <summary>Answers the open dialogs every 100 ms with the first handler that takes one.</summary>
-        private static System.Windows.Forms.Timer Answer(Func<Form, bool> handler)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
-                    if (handler(form)) return;
-            };
-            timer.Start();
-            return timer;
-        }
-
-        private static IEnumerable<T> Controls<T>(Control parent) where T : Control
-        {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is T) yield return (T)control;
-                foreach (T child in Controls<T>(control)) yield return child;
-            }
-        }
-
         private static void Click(Form form, string buttonName)
         {
             var button = (FlatButton)form.Controls.Find(buttonName, true).Single();
             typeof(FlatButton).GetMethod("OnButtonClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
-        }
-
-        /// <summary>Mono's managed file dialog with this title: types the name, then its button.</summary>
-        private static bool FileDialog(Form form, string title, string button, string fileName)
-        {
-            if (form.Text != title) return false;
-            Button accept = Controls<Button>(form).FirstOrDefault(b => b.Text == button);
-            if (accept == null) return false;
-            Controls<ComboBox>(form).First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-            accept.PerformClick();
-            return true;
         }
 
         /// <summary>
