@@ -33,20 +33,20 @@ namespace Autodesk.Revit.Attributes
     public partial class TransactionAttribute : System.Attribute
     {
         public TransactionAttribute(TransactionMode mode) { this.Mode = mode; }
-        public TransactionMode Mode { get; }
+        internal TransactionMode Mode { get; }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, Inherited = false)]
     public partial class RegenerationAttribute : System.Attribute
     {
         public RegenerationAttribute(RegenerationOption option) { this.Option = option; }
-        public RegenerationOption Option { get; }
+        internal RegenerationOption Option { get; }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, Inherited = false)]
     public partial class JournalingAttribute : System.Attribute
     {
         public JournalingAttribute(JournalingMode mode) { this.Mode = mode; }
-        public JournalingMode Mode { get; }
+        internal JournalingMode Mode { get; }
     }
 }

@@ -61,7 +61,6 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public abstract partial class ElementQuickFilter : ElementFilter { }
 
 
 

@@ -34,7 +34,7 @@ namespace Autodesk.Revit.DB
             if (!this.bound) throw new Exceptions.InvalidOperationException("The curve is unbound.");
             return this.PointAt(index == 0 ? this.start : this.end);
         }
-        public XYZ Evaluate(double parameter, bool normalized) { return this.PointAt(normalized ? this.start + (this.end - this.start) * parameter : parameter); }
+        internal XYZ Evaluate(double parameter, bool normalized) { return this.PointAt(normalized ? this.start + (this.end - this.start) * parameter : parameter); }
         internal bool IsInside(double parameter) { return parameter >= Math.Min(this.start, this.end) - 1e-9 && parameter <= Math.Max(this.start, this.end) + 1e-9; }
 
         public virtual IList<XYZ> Tessellate()

@@ -32,7 +32,6 @@ namespace Autodesk.Revit.DB
     {
         public Grid() { }
         public Curve Curve { get { return (this.location as LocationCurve)?.Curve; } }
-        public ElementType GridType { get { return this.document?.GetElement(this.typeId) as ElementType; } }
         internal override GeometryElement BuildGeometry(Options options)
         {
             var g = base.BuildGeometry(options);
@@ -91,7 +90,6 @@ namespace Autodesk.Revit.DB
         public Wall() { }
         public double Width { get { return (this.document?.GetElement(this.typeId) as WallType)?.Width ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
         public WallType WallType { get { return this.document?.GetElement(this.typeId) as WallType; } }
-        public CurtainGrid CurtainGrid { get { return null; } }
         public XYZ Orientation
         {
             get
@@ -171,12 +169,6 @@ namespace Autodesk.Revit.DB
         public bool CutsWall { get; set; }
     }
 
-    public partial class CurtainGrid : APIObject
-    {
-        internal CurtainGrid() { }
-        public ICollection<CurtainCell> GetCurtainCells() { return new List<CurtainCell>(); }
-    }
-    public partial class CurtainCell : APIObject { internal CurtainCell() { } public CurveArrArray CurveLoops { get { return new CurveArrArray(); } } }
 
     #endregion
 
@@ -286,7 +278,7 @@ namespace Autodesk.Revit.DB
         internal int transparency;
         public Material() { }
         public Color Color { get { return this.color; } set { var o = this.color; this.document?.RecordUndo(() => this.color = o); this.color = value; } }
-        public int Transparency { get { return this.transparency; } set { var o = this.transparency; this.document?.RecordUndo(() => this.transparency = o); this.transparency = value; } }
+        internal int Transparency { get { return this.transparency; } set { var o = this.transparency; this.document?.RecordUndo(() => this.transparency = o); this.transparency = value; } }
         public static ElementId Create(Document document, string name)
         {
             return document.AddNew(new Material { name = name, category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Materials) }).Id;
@@ -313,7 +305,6 @@ namespace Autodesk.Revit.DB
         public ProjectLocation() { }
         /// <summary>The shared position at a project point: the stored origin's position moved by the rotated point.</summary>
         public ProjectPosition GetProjectPosition(XYZ point) { var p = this.GetTransform().OfPoint(point); return new ProjectPosition(p.X, p.Y, p.Z, this.position.Angle); }
-        public ProjectPosition get_ProjectPosition(XYZ point) { return this.GetProjectPosition(point); }
         public SiteLocation SiteLocation { get { return this.document.SiteLocation; } }
         public override Transform GetTransform()
         {
@@ -349,7 +340,6 @@ namespace Autodesk.Revit.DB
         internal ExternalFileReference externalReference;
         internal ElementId parentId = ElementId.InvalidElementId;
         public RevitLinkType() { }
-        public ElementId GetParentId() { return this.parentId; }
         public void Unload(ISaveSharedCoordinatesCallback callback) { this.SetStatus(LinkedFileStatus.Unloaded); }
         public bool UnloadLocally(ISaveSharedCoordinatesCallbackForUnloadLocally callback) { this.SetStatus(LinkedFileStatus.LocallyUnloaded); return true; }
         public RevitLinkLoadResult Load()

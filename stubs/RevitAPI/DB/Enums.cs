@@ -229,7 +229,6 @@ namespace Autodesk.Revit.DB
 
     public enum DetachFromCentralOption { DoNotDetach = 0, DetachAndPreserveWorksets = 1, DetachAndDiscardWorksets = 2, ClearTransmittedSaveAsNewCentral = 3 }
 
-    public enum ExtrusionAnalyzerFaceAlignment { FullyAligned = 0, PartiallyAligned = 1, Unaligned = 2 }
 
     public enum UnitSystem { Imperial = 0, Metric = 1 }
 

@@ -198,44 +198,4 @@ namespace Autodesk.Revit.DB
         public int Bottom { get; }
     }
 
-    /// <summary>Analyses a solid as an extrusion along a direction.</summary>
-    public partial class ExtrusionAnalyzer : IDisposable
-    {
-        private readonly Solid solid; private readonly Plane plane; private readonly XYZ direction;
-        private ExtrusionAnalyzer(Solid solid, Plane plane, XYZ direction) { this.solid = solid; this.plane = plane; this.direction = direction.Normalize(); }
-
-        public static ExtrusionAnalyzer Create(Solid solid, Plane plane, XYZ direction)
-        {
-            if (solid == null || solid.faces.Count == 0) throw new Exceptions.ArgumentException("The solid is empty.");
-            return new ExtrusionAnalyzer(solid, plane, direction);
-        }
-
-        public double StartParameter { get { return this.Parameters().Min(); } }
-        public double EndParameter { get { return this.Parameters().Max(); } }
-        private IEnumerable<double> Parameters() { return this.solid.faces.SelectMany(f => f.loops.SelectMany(l => l)).Select(p => (p - this.plane.Origin).DotProduct(this.direction)); }
-
-        /// <summary>The largest face facing against the direction, projected onto the plane.</summary>
-        public Face GetExtrusionBase()
-        {
-            var candidates = this.solid.faces.Where(f => Math.Abs(f.NormalVector.DotProduct(this.direction)) > 1 - 1e-6).OrderByDescending(f => f.Area).ToList();
-            var face = candidates.FirstOrDefault() ?? this.solid.faces.OrderByDescending(f => Math.Abs(f.NormalVector.DotProduct(this.direction)) * f.Area).First();
-            var n = this.plane.Normal;
-            var projected = face.loops.Select(l => l.Select(p => p - n * (p - this.plane.Origin).DotProduct(n)).ToList()).ToList();
-            if (PolygonMath.Normal(projected[0]).DotProduct(this.direction) > 0) foreach (var l in projected) l.Reverse();
-            return new PlanarFace(projected, face.materialId);
-        }
-
-        public IDictionary<Face, ExtrusionAnalyzerFaceAlignment> CalculateFaceAlignment()
-        {
-            var result = new Dictionary<Face, ExtrusionAnalyzerFaceAlignment>();
-            foreach (var f in this.solid.faces)
-            {
-                var d = Math.Abs(f.NormalVector.DotProduct(this.direction));
-                result[f] = d < 1e-6 || d > 1 - 1e-6 ? ExtrusionAnalyzerFaceAlignment.FullyAligned : ExtrusionAnalyzerFaceAlignment.Unaligned;
-            }
-            return result;
-        }
-
-        public void Dispose() { }
-    }
 }

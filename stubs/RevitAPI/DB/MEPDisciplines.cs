@@ -203,7 +203,6 @@ namespace Autodesk.Revit.DB.Structure
         private readonly Element member;
         internal AnalyticalModel(Element member) { this.member = member; this.document = member.Document; this.id = member.Id; }
         public ElementId GetElementId() { return this.member.Id; }
-        public Transform GetLocalCoordinateSystem() { return (this.member as FamilyInstance)?.GetTransform() ?? Transform.Identity; }
         public Curve GetCurve() { return (this.member.Location as LocationCurve)?.Curve; }
     }
 

@@ -139,7 +139,7 @@ namespace Autodesk.Revit.DB
         public Mesh Triangulate(int levelOfDetail) { return this.Triangulate((double)levelOfDetail); }
 
         public XYZ ComputeNormal(UV point) { return this.NormalVector; }
-        public XYZ Evaluate(UV parameters) { return this.PlaneOrigin + this.XAxis * parameters.U + this.YAxis * parameters.V; }
+        internal XYZ Evaluate(UV parameters) { return this.PlaneOrigin + this.XAxis * parameters.U + this.YAxis * parameters.V; }
         public BoundingBoxUV GetBoundingBox()
         {
             var uvs = this.loops[0].Select(p => this.ToUV(p)).ToList();
@@ -209,7 +209,7 @@ namespace Autodesk.Revit.DB
         internal Edge(Curve curve) { this.curve = curve; }
         public Curve AsCurve() { return this.curve; }
         public IList<XYZ> Tessellate() { return this.curve.Tessellate(); }
-        public XYZ Evaluate(double param) { return this.curve.Evaluate(param, true); }
+        internal XYZ Evaluate(double param) { return this.curve.Evaluate(param, true); }
         public Reference Reference { get { return new Reference(ElementId.InvalidElementId); } }
         internal override GeometryObject Transformed(Transform t) { return new Edge(this.curve.CreateTransformed(t)); }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { this.curve.CollectPoints(points, transform); }
@@ -316,40 +316,6 @@ namespace Autodesk.Revit.DB
             return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
         }
 
-        public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
-        {
-            var segments = new List<Curve>();
-            var pts = curve.Tessellate();
-            for (int k = 0; k < pts.Count - 1; k++)
-            {
-                var a = pts[k]; var b = pts[k + 1]; var dir = b - a; var len = dir.GetLength();
-                if (len < 1e-9) continue;
-                var ts = new List<double> { 0, 1 };
-                foreach (var f in this.faces)
-                {
-                    var n = f.NormalVector; var denom = n.DotProduct(dir);
-                    if (Math.Abs(denom) < 1e-12) continue;
-                    var t = n.DotProduct(f.PlaneOrigin - a) / denom;
-                    if (t > 0 && t < 1 && f.Contains(a + dir * t)) ts.Add(t);
-                }
-                ts.Sort();
-                for (int i = 0; i < ts.Count - 1; i++)
-                {
-                    if (ts[i + 1] - ts[i] < 1e-9) continue;
-                    var mid = a + dir * ((ts[i] + ts[i + 1]) / 2);
-                    if (this.IsInside(mid)) segments.Add(Line.CreateBound(a + dir * ts[i], a + dir * ts[i + 1]));
-                }
-            }
-            // join touching pieces
-            var joined = new List<Curve>();
-            foreach (var s in segments)
-            {
-                if (joined.Count > 0 && joined[joined.Count - 1].GetEndPoint(1).IsAlmostEqualTo(s.GetEndPoint(0), 1e-6) && curve is Line)
-                    joined[joined.Count - 1] = Line.CreateBound(joined[joined.Count - 1].GetEndPoint(0), s.GetEndPoint(1));
-                else joined.Add(s);
-            }
-            return new SolidCurveIntersection(joined);
-        }
 
         /// <summary>Ray parity test along a slightly skewed direction.</summary>
         internal bool IsInside(XYZ point)
@@ -449,16 +415,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class SolidCurveIntersectionOptions : APIObject
-    {
-    }
 
-    public partial class SolidCurveIntersection : APIObject
-    {
-        private readonly List<Curve> segments;
-        internal SolidCurveIntersection(List<Curve> segments) { this.segments = segments; }
-        public int SegmentCount { get { return this.segments.Count; } }
-    }
 
     /// <summary>A triangle mesh.</summary>
     public partial class Mesh : GeometryObject

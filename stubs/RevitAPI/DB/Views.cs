@@ -237,7 +237,7 @@ namespace Autodesk.Revit.DB
     public partial class OverrideGraphicSettings : APIObject
     {
         public OverrideGraphicSettings() { }
-        public int Transparency { get; private set; }
+        internal int Transparency { get; private set; }
         internal bool Halftone { get; private set; }
         internal Color ProjectionLineColor { get; private set; }
         public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { this.Transparency = transparency; return this; }
