@@ -25,7 +25,6 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionName { get { return "Stand-in Revit 2025"; } }
         public string VersionBuild { get { return "25.0.0.0"; } }
         public LanguageType Language { get; set; } = LanguageType.English_USA;
-        public bool IsViewerModeActive { get { return false; } }
         public string SharedParametersFilename { get; set; } = string.Empty;
         public double ShortCurveTolerance { get { return 1.0 / 256; } }
 

@@ -25,7 +25,6 @@ namespace Autodesk.Revit.DB
         internal bool bound = true;
 
         public bool IsBound { get { return this.bound; } }
-        public Reference Reference { get { return null; } }
         public double Length { get { return this.LengthBetween(this.start, this.end); } }
 
         public double GetEndParameter(int index) { return index == 0 ? this.start : this.end; }

@@ -345,7 +345,6 @@ namespace Autodesk.Revit.DB
             this.name = name; this.BuiltInParameter = builtIn; this.spec = spec; this.group = group;
         }
         public BuiltInParameter BuiltInParameter { get; }
-        public bool Visible { get { return true; } }
     }
 
     public partial class ExternalDefinition : Definition
@@ -375,7 +374,8 @@ namespace Autodesk.Revit.DB
         internal readonly CategoryNameMap subCategories = new CategoryNameMap();
         public CategoryNameMap SubCategories { get { return this.subCategories; } }
 
-        public bool get_AllowsVisibilityControl(View view) { return true; }
+        /// <summary>Internal categories have no visibility of their own in a view.</summary>
+        public bool get_AllowsVisibilityControl(View view) { return this.CategoryType != CategoryType.Internal; }
         public bool get_Visible(View view) { return view == null || !view.GetCategoryHidden(this.Id); }
 
         public static bool IsBuiltInCategory(ElementId categoryId) { return categoryId != null && categoryId.Value < 0 && Enum.IsDefined(typeof(BuiltInCategory), (int)categoryId.Value); }

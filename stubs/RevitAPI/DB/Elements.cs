@@ -127,9 +127,7 @@ namespace Autodesk.Revit.DB
     {
         public WallType() { }
         public double Width { get { return this.compoundStructure?.GetWidth() ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
-        public WallKind Kind { get { return WallKind.Basic; } }
     }
-    public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
     public partial class FloorType : HostObjAttributes { public FloorType() { } }
     public partial class CeilingType : HostObjAttributes { public CeilingType() { } }
     public partial class RoofType : HostObjAttributes { public RoofType() { } }
@@ -366,7 +364,6 @@ namespace Autodesk.Revit.DB
     {
         internal RevitLinkLoadResult(RevitLinkLoadResultType type) { this.LoadResult = type; }
         internal RevitLinkLoadResultType LoadResult { get; }
-        public ElementId ElementId { get { return ElementId.InvalidElementId; } }
     }
 
     /// <summary>A placed link: the linked model and its transform.</summary>

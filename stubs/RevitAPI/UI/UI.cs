@@ -43,7 +43,6 @@ namespace Autodesk.Revit.UI
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get { return this.active != null && !this.active.Document.isClosed ? this.active : null; } }
         public bool IsViewerModeActive { get; set; }
-        public IntPtr MainWindowHandle { get { return IntPtr.Zero; } }
 
         public event EventHandler<Events.DialogBoxShowingEventArgs> DialogBoxShowing;
 
