@@ -231,16 +231,22 @@ namespace Autodesk.Revit.DB
             // a bound shared parameter has its parameter element in the document
             if (entry.Item1 is ExternalDefinition external && SharedParameterElement.Lookup(this.document, external.GUID) == null)
                 this.document.AddNew(new SharedParameterElement { guid = external.GUID, name = external.Name, definition = external });
-            var categories = entry.Item2.Categories.Cast<Category>().Select(c => c.Id).ToList();
-            bool instance = entry.Item2 is InstanceBinding;
+            foreach (var e in this.document.AllElements().ToList()) Apply(entry, e);
+        }
+
+        /// <summary>Gives an element added to the document the parameters bound to its category.</summary>
+        internal void ApplyTo(Element element)
+        {
+            foreach (var entry in this.bindings) Apply(entry, element);
+        }
+
+        /// <summary>Gives an element the parameter bound to its category (instances or types) when it does not have it yet.</summary>
+        internal static void Apply(Tuple<Definition, ElementBinding, ForgeTypeId> entry, Element e)
+        {
+            if (e.Category == null || (e is ElementType) == (entry.Item2 is InstanceBinding) || e.LookupParameter(entry.Item1.Name) != null) return;
+            if (!entry.Item2.Categories.Cast<Category>().Any(c => c.Id == e.Category.Id)) return;
             var spec = entry.Item1.GetDataType();
-            var storage = spec == SpecTypeId.String.Text || spec == SpecTypeId.String.Url ? StorageType.String : spec == SpecTypeId.Boolean.YesNo || spec == SpecTypeId.Int ? StorageType.Integer : StorageType.Double;
-            var guid = (entry.Item1 as ExternalDefinition)?.GUID ?? Guid.Empty;
-            foreach (var e in this.document.AllElements().ToList())
-            {
-                if (e.Category == null || !categories.Contains(e.Category.Id) || (e is ElementType) == instance) continue;
-                if (e.LookupParameter(entry.Item1.Name) == null) e.AddParameter(entry.Item1.Name, BuiltInParameter.INVALID, storage, null, spec, GroupTypeId.ToGroup(entry.Item3), false, guid);
-            }
+            e.AddParameter(entry.Item1.Name, BuiltInParameter.INVALID, Parameter.StorageFor(spec), null, spec, GroupTypeId.ToGroup(entry.Item3), false, (entry.Item1 as ExternalDefinition)?.GUID ?? Guid.Empty);
         }
     }
 

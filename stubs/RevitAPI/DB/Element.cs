@@ -47,7 +47,7 @@ namespace Autodesk.Revit.DB
         public IList<Parameter> GetOrderedParameters() { return this.parameters.ToList(); }
         public IList<Parameter> GetParameters(string name) { return this.parameters.Where(p => p.Definition.Name == name).ToList(); }
         public Parameter get_Parameter(BuiltInParameter parameterId) { return this.parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId && parameterId != BuiltInParameter.INVALID); }
-        public Parameter get_Parameter(Guid guid) { this.document?.ParameterBindings.ApplyTo(this); return this.parameters.FirstOrDefault(p => p.guid == guid); }
+        public Parameter get_Parameter(Guid guid) { return this.parameters.FirstOrDefault(p => p.guid == guid); }
         public Parameter get_Parameter(Definition definition) { return definition == null ? null : this.parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition.Name); }
         public Parameter get_Parameter(string name) { return this.LookupParameter(name); }
         public Parameter LookupParameter(string name) { return this.parameters.FirstOrDefault(p => p.Definition.Name == name); }
@@ -307,6 +307,12 @@ namespace Autodesk.Revit.DB
                 case StorageType.ElementId: this.value = value as ElementId ?? new ElementId(Convert.ToInt64(value, System.Globalization.CultureInfo.InvariantCulture)); break;
                 default: this.value = value; break;
             }
+        }
+
+        /// <summary>How a value of this spec is stored: text as strings, yes/no and integers as integers, the rest as doubles.</summary>
+        internal static StorageType StorageFor(ForgeTypeId specTypeId)
+        {
+            return specTypeId == SpecTypeId.String.Text || specTypeId == SpecTypeId.String.Url ? StorageType.String : specTypeId == SpecTypeId.Boolean.YesNo || specTypeId == SpecTypeId.Int ? StorageType.Integer : StorageType.Double;
         }
 
         internal static ForgeTypeId SpecFor(StorageType storageType, BuiltInParameter builtIn)

@@ -353,7 +353,7 @@ namespace Autodesk.Revit.DB
         public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance)
         {
             if (this.parameters.Any(p => p.Definition.Name == parameterName)) throw new Exceptions.ArgumentException("A parameter named " + parameterName + " already exists.");
-            var storage = specTypeId == SpecTypeId.String.Text || specTypeId == SpecTypeId.String.Url ? StorageType.String : specTypeId == SpecTypeId.Boolean.YesNo || specTypeId == SpecTypeId.Int ? StorageType.Integer : StorageType.Double;
+            var storage = Parameter.StorageFor(specTypeId);
             var parameter = new FamilyParameter(new InternalDefinition(parameterName, BuiltInParameter.INVALID, specTypeId, GroupTypeId.ToGroup(groupTypeId)), storage, isInstance);
             this.parameters.Add(parameter);
             this.document.RecordUndo(() => this.parameters.Remove(parameter));
