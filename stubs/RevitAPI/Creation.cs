@@ -133,7 +133,7 @@ namespace Autodesk.Revit.Creation
             instance.facingOrientation = XYZ.BasisZ.CrossProduct(instance.handOrientation).Normalize();
             instance.location = new LocationPoint(location, Math.Atan2(instance.handOrientation.Y, instance.handOrientation.X)) { owner = instance };
             this.document.AddNew(instance);
-            foreach (var p in symbol.parameters.Where(p => p.instanceDefault)) instance.AddParameter(p.Definition.Name, (p.Definition as InternalDefinition)?.BuiltInParameter ?? BuiltInParameter.INVALID, p.StorageType, p.value, p.Definition.GetDataType(), p.Definition.ParameterGroup, false, p.guid);
+            instance.AddInstanceParameters(symbol);
             if (level != null)
             {
                 instance.AddParameter(null, BuiltInParameter.FAMILY_LEVEL_PARAM, StorageType.ElementId, level.Id, null, BuiltInParameterGroup.PG_CONSTRAINTS);
