@@ -127,7 +127,8 @@ namespace SelveFen.UI.Import
             {
                 Element element = importElement.CreateRevitElement(this, document);
                 if (element == null) return;
-                this.AddElementCreatedDictionary(importElement.Get(), element, true);
+                // 部材は作成時に自分で登録する (MEP parts register themselves when they are made)
+                if (this.createdElements.ContainsKey(importElement.ID) == false) this.AddElementCreatedDictionary(importElement.Get(), element, true);
                 // 作成済みの隣の要素と接続
                 this.ConnectToCreatedElements(document, importElement);
             }
