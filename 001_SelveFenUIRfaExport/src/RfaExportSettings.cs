@@ -42,6 +42,7 @@ namespace SelveFen.UI.RfaExport {
 		}
 
 		public static void Save() {
+			SelveFen.Application.CreateSettingPath();
 			string xmlFileName = Path.Combine(SelveFen.Application.GetSettingsDirectory(), "RfaExportSettings.xml");
 			filterSettings.Save(xmlFileName);
 		}

@@ -145,7 +145,6 @@ namespace SelveFen.Tests
         [Fact]
         public void PatternsEditedInTheFilterDialogAreSavedEvenOnCancel()
         {
-            Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());
             bool added = false;
             var timer = Answer(form =>
             {
