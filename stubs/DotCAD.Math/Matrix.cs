@@ -11,6 +11,8 @@ namespace DotCAD.Math
     {
         private readonly double[,] m = new double[4, 4];
 
+        private Matrix() { }
+
         public static Matrix Identity
         {
             get

@@ -21,7 +21,6 @@ namespace DotCAD.Math
         public static Point operator -(Point a, Point b) => new Point(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point operator -(Point a) => new Point(-a.X, -a.Y, -a.Z);
         public static Point operator *(Point a, double d) => new Point(a.X * d, a.Y * d, a.Z * d);
-        public static Point operator *(double d, Point a) => a * d;
         public static Point operator /(Point a, double d) => new Point(a.X / d, a.Y / d, a.Z / d);
         /// <summary>Row vector times matrix: the point transformed by the matrix.</summary>
         public static Point operator *(Point p, Matrix m) => m.Transform(p);
@@ -93,7 +92,7 @@ namespace DotCAD.Math
         }
 
         public bool IsNear(Point p) => IsNear(p, Calc.PointTolerance);
-        public bool IsNear(Point p, double tolerance) => Distance(p) <= tolerance;
+        internal bool IsNear(Point p, double tolerance) => Distance(p) <= tolerance;
         public bool IsNearXY(Point p) => DistanceXY(p) <= Calc.PointTolerance;
     }
 
@@ -113,7 +112,6 @@ namespace DotCAD.Math
         public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
         public static Point2D operator *(Point2D a, double d) => new Point2D(a.X * d, a.Y * d);
 
-        public Point ToPoint() => new Point(X, Y, 0);
         public bool IsNear(Point2D p) => System.Math.Sqrt((p.X - X) * (p.X - X) + (p.Y - Y) * (p.Y - Y)) <= Calc.PointTolerance;
         /// <summary>Keeps the larger coordinate of this and p on each axis.</summary>
         public void Maximize(Point2D p) { X = System.Math.Max(X, p.X); Y = System.Math.Max(Y, p.Y); }

@@ -9,7 +9,7 @@ namespace DotCAD.Math
     public partial class Point2DArray : List<Point2D>
     {
         public Point2DArray() { }
-        public Point2DArray(IEnumerable<Point2D> points) : base(points) { }
+        internal Point2DArray(IEnumerable<Point2D> points) : base(points) { }
 
         public void Add(Point2DArray points) { AddRange(points); }
 

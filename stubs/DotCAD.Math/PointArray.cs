@@ -25,17 +25,11 @@ namespace DotCAD.Math
     public partial class PointArray : List<Point>
     {
         public PointArray() { }
-        public PointArray(IEnumerable<Point> points) : base(points) { }
+        internal PointArray(IEnumerable<Point> points) : base(points) { }
 
         public void Add(PointArray points) { AddRange(points); }
 
         public PointArray Clone() => new PointArray(this);
-
-        public void Copy(PointArray source)
-        {
-            Clear();
-            AddRange(source);
-        }
 
         public static PointArray operator +(PointArray a, Point v)
         {
@@ -51,9 +45,6 @@ namespace DotCAD.Math
             return r;
         }
 
-        public void op_AdditionAssignment(Point v) { Move(v); }
-        public void op_MultiplicationAssignment(Matrix m) { Rotate(m); }
-
         public void Move(Point vector)
         {
             for (int i = 0; i < Count; i++) this[i] = this[i] + vector;
@@ -62,16 +53,6 @@ namespace DotCAD.Math
         public void Rotate(Matrix matrix)
         {
             for (int i = 0; i < Count; i++) this[i] = this[i] * matrix;
-        }
-
-        /// <summary>Mirrors the points: negates the coordinates whose flag is true.</summary>
-        public void Reverse(bool x, bool y, bool z)
-        {
-            for (int i = 0; i < Count; i++)
-            {
-                Point p = this[i];
-                this[i] = new Point(x ? -p.X : p.X, y ? -p.Y : p.Y, z ? -p.Z : p.Z);
-            }
         }
 
         /// <summary>Sorts the points by their position along the direction vector.</summary>
@@ -106,14 +87,6 @@ namespace DotCAD.Math
             for (int i = Count - 1; i > 0; i--)
                 for (int j = 0; j < i; j++)
                     if (this[i].IsNear(this[j])) { RemoveAt(i); break; }
-        }
-
-        /// <summary>Removes points near the point before them; for a closed loop also a last point near the first.</summary>
-        public void RemoveNearPoint(bool isClosed)
-        {
-            for (int i = Count - 1; i > 0; i--)
-                if (this[i].IsNear(this[i - 1])) RemoveAt(i);
-            if (isClosed && Count > 1 && this[Count - 1].IsNear(this[0])) RemoveAt(Count - 1);
         }
 
         private List<Point2D> ToXY()

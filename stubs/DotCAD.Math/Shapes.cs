@@ -16,7 +16,6 @@ namespace DotCAD.Math
         public Point Vector => (E - S).UnitVector();
         public Point Middle => (S + E) * 0.5;
         public double Length() => (E - S).Length();
-        public void Swap() { Point t = S; S = E; E = t; }
         public void Move(Point vector) { S += vector; E += vector; }
         public void Rotate(Matrix matrix) { S *= matrix; E *= matrix; }
 
@@ -294,7 +293,7 @@ namespace DotCAD.Math
         public double Width;
         public double Height;
 
-        public Point YVector => Point.Cross(Normal, Vector).UnitVector();
+        internal Point YVector => Point.Cross(Normal, Vector).UnitVector();
         /// <summary>Middle of the left side (towards -Vector).</summary>
         public Point Left => Center - Vector.UnitVector() * (Width * 0.5);
         public Point Right => Center + Vector.UnitVector() * (Width * 0.5);
@@ -335,7 +334,7 @@ namespace DotCAD.Math
         public double FlangeWidth;
         public double FlangeHeight;
 
-        public Point YVector => Point.Cross(Normal, Vector).UnitVector();
+        internal Point YVector => Point.Cross(Normal, Vector).UnitVector();
 
         /// <summary>The twelve outline points, counter-clockwise from the bottom-left corner.</summary>
         public PointArray Edges
