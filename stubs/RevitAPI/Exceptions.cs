@@ -3,24 +3,21 @@ namespace Autodesk.Revit.Exceptions
 {
     public partial class ApplicationException : System.ApplicationException
     {
-        public ApplicationException() { }
-        public ApplicationException(string message) : base(message) { }
-        public ApplicationException(string message, System.Exception inner) : base(message, inner) { }
+        internal ApplicationException(string message) : base(message) { }
     }
     public partial class ArgumentException : ApplicationException
     {
-        public ArgumentException() { }
-        public ArgumentException(string message) : base(message) { }
-        public ArgumentException(string message, string paramName) : base(message) { this.ParamName = paramName; }
+        internal ArgumentException(string message) : base(message) { }
+        internal ArgumentException(string message, string paramName) : base(message) { this.ParamName = paramName; }
         internal string ParamName { get; }
     }
-    public partial class ArgumentNullException : ArgumentException { public ArgumentNullException() { } public ArgumentNullException(string paramName) : base("The argument " + paramName + " is null.", paramName) { } }
-    public partial class ArgumentOutOfRangeException : ArgumentException { public ArgumentOutOfRangeException() { } public ArgumentOutOfRangeException(string paramName) : base("The argument " + paramName + " is out of range.", paramName) { } }
-    public partial class ArgumentsInconsistentException : ArgumentException { public ArgumentsInconsistentException() { } public ArgumentsInconsistentException(string message) : base(message) { } }
-    public partial class InvalidOperationException : ApplicationException { public InvalidOperationException() { } public InvalidOperationException(string message) : base(message) { } }
-    public partial class InternalException : ApplicationException { public InternalException() { } public InternalException(string message) : base(message) { } }
-    public partial class FileAccessException : ApplicationException { public FileAccessException() { } public FileAccessException(string message) : base(message) { } }
-    public partial class FileNotFoundException : FileAccessException { public FileNotFoundException() { } public FileNotFoundException(string message) : base(message) { } }
+    internal partial class ArgumentNullException : ArgumentException { public ArgumentNullException(string paramName) : base("The argument " + paramName + " is null.", paramName) { } }
+    internal partial class ArgumentOutOfRangeException : ArgumentException { public ArgumentOutOfRangeException(string paramName) : base("The argument " + paramName + " is out of range.", paramName) { } }
+    internal partial class ArgumentsInconsistentException : ArgumentException { public ArgumentsInconsistentException(string message) : base(message) { } }
+    internal partial class InvalidOperationException : ApplicationException { public InvalidOperationException(string message) : base(message) { } }
+    public partial class InternalException : ApplicationException { private InternalException() : base(null) { } }
+    internal partial class FileAccessException : ApplicationException { public FileAccessException(string message) : base(message) { } }
+    internal partial class FileNotFoundException : FileAccessException { public FileNotFoundException(string message) : base(message) { } }
 }
 
 namespace Autodesk.Revit.Attributes

@@ -24,8 +24,7 @@ namespace Autodesk.Revit.UI
     public partial class ExternalCommandData : APIObject
     {
         public ExternalCommandData(UIApplication application) { this.Application = application; }
-        public UIApplication Application { get; set; }
-        public View View { get { return this.Application.ActiveUIDocument?.ActiveView; } }
+        public UIApplication Application { get; }
     }
 
     /// <summary>The session as the UI sees it: application, active document and dialog events.</summary>
@@ -68,14 +67,14 @@ namespace Autodesk.Revit.UI
     /// <summary>A document as the UI shows it: its active view and selection.</summary>
     public partial class UIDocument : IDisposable
     {
-        public UIDocument(Document document)
+        internal UIDocument(Document document)
         {
             this.Document = document;
             this.Selection = new Selection.Selection(document);
         }
         public Document Document { get; }
         public Selection.Selection Selection { get; }
-        public View ActiveView { get { return this.Document.ActiveView; } set { this.Document.ActiveView = value; } }
+        public View ActiveView { get { return this.Document.ActiveView; } }
         public void Dispose() { }
     }
 
@@ -95,10 +94,9 @@ namespace Autodesk.Revit.UI
         public PreviewControl(Document document, ElementId viewId)
         {
             if (!(document.GetElement(viewId) is View)) throw new Exceptions.ArgumentException("The id is not a view.");
-            this.Document = document; this.ViewId = viewId;
+            this.ViewId = viewId;
             this.UIView = new UIView(viewId);
         }
-        public Document Document { get; }
         internal ElementId ViewId { get; }
         public UIView UIView { get; }
         public void Dispose() { }
@@ -127,22 +125,21 @@ namespace Autodesk.Revit.UI
 
         public string Title
         {
-            get { return this.title; }
             set { if (value == null) throw new Exceptions.ArgumentNullException("Title"); this.title = value; }
         }
-        public string Id { get; set; } = string.Empty;
-        public bool TitleAutoPrefix { get; set; } = true;
-        public bool AllowCancellation { get; set; } = true;
-        public string MainInstruction { get; set; } = string.Empty;
-        public string MainContent { get; set; } = string.Empty;
-        public string ExpandedContent { get; set; } = string.Empty;
+        public string Id { internal get; set; } = string.Empty;
+        public bool TitleAutoPrefix { internal get; set; } = true;
+        public bool AllowCancellation { private get; set; } = true;
+        public string MainInstruction { internal get; set; } = string.Empty;
+        public string MainContent { internal get; set; } = string.Empty;
+        public string ExpandedContent { internal get; set; } = string.Empty;
         internal string FooterText { get; set; } = string.Empty;
-        public TaskDialogIcon MainIcon { get; set; } = TaskDialogIcon.TaskDialogIconNone;
-        public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.None;
-        public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
+        public TaskDialogIcon MainIcon { private get; set; } = TaskDialogIcon.TaskDialogIconNone;
+        public TaskDialogCommonButtons CommonButtons { internal get; set; } = TaskDialogCommonButtons.None;
+        public TaskDialogResult DefaultButton { internal get; set; } = TaskDialogResult.None;
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) { this.AddCommandLink(id, mainContent, string.Empty); }
-        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent)
+        internal void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent)
         {
             if (mainContent == null) throw new Exceptions.ArgumentNullException("mainContent");
             this.links.RemoveAll(l => l.Item1 == id);
@@ -183,14 +180,6 @@ namespace Autodesk.Revit.UI
         {
             return new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = TaskDialogCommonButtons.Close }.Show();
         }
-        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons)
-        {
-            return new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
-        }
-        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons, TaskDialogResult defaultButton)
-        {
-            return new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons, DefaultButton = defaultButton }.Show();
-        }
 
         /// <summary>The UI application whose dialog handlers see task dialogs (the last one made).</summary>
         internal static UIApplication current;
@@ -228,7 +217,6 @@ namespace Autodesk.Revit.UI.Events
     public partial class TaskDialogShowingEventArgs : DialogBoxShowingEventArgs
     {
         internal TaskDialogShowingEventArgs(string dialogId) : base(dialogId) { }
-        public string Message { get; internal set; } = string.Empty;
     }
 
 }
