@@ -8,9 +8,10 @@ namespace Autodesk.Revit.DB
     /// <summary>Base of all geometry.</summary>
     public abstract partial class GeometryObject : APIObject
     {
+        internal GeometryObject() { }
         internal ElementId graphicsStyleId = ElementId.InvalidElementId;
         public ElementId GraphicsStyleId { get { return this.graphicsStyleId; } }
-        public int Id { get; internal set; } = -1;
+        internal int Id { get; set; } = -1;
         /// <summary>A copy moved by the transform.</summary>
         internal abstract GeometryObject Transformed(Transform transform);
         /// <summary>The object as handed out for the given options.</summary>
@@ -21,6 +22,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A curve with a parameter range.</summary>
     public abstract partial class Curve : GeometryObject
     {
+        internal Curve() { }
         internal double start, end;
         internal bool bound = true;
 
@@ -34,7 +36,6 @@ namespace Autodesk.Revit.DB
             return this.PointAt(index == 0 ? this.start : this.end);
         }
         internal XYZ Evaluate(double parameter, bool normalized) { return this.PointAt(normalized ? this.start + (this.end - this.start) * parameter : parameter); }
-        internal bool IsInside(double parameter) { return parameter >= Math.Min(this.start, this.end) - 1e-9 && parameter <= Math.Max(this.start, this.end) + 1e-9; }
 
         public virtual IList<XYZ> Tessellate()
         {
@@ -46,22 +47,6 @@ namespace Autodesk.Revit.DB
 
         public Curve CreateReversed() { return this.Reversed(); }
         internal Curve CreateTransformed(Transform transform) { return (Curve)this.Transformed(transform); }
-        public Curve Clone() { return (Curve)this.MemberwiseClone(); }
-        public double Distance(XYZ point) { return this.Project(point).Distance; }
-        public IntersectionResult Project(XYZ point)
-        {
-            // closest point by sampling, then refining
-            double best = this.start, bestD = double.MaxValue; int n = 64;
-            for (int i = 0; i <= n; i++) { var t = this.start + (this.end - this.start) * i / n; var d = this.PointAt(t).DistanceTo(point); if (d < bestD) { bestD = d; best = t; } }
-            double step = (this.end - this.start) / n;
-            for (int k = 0; k < 40; k++)
-            {
-                step /= 2;
-                foreach (var t in new[] { best - step, best + step })
-                    if (this.IsInside(t)) { var d = this.PointAt(t).DistanceTo(point); if (d < bestD) { bestD = d; best = t; } }
-            }
-            return new IntersectionResult(this.PointAt(best), best, bestD);
-        }
 
         internal abstract XYZ PointAt(double t);
         internal virtual XYZ DerivativeAt(double t) { var h = 1e-6; return (this.PointAt(t + h) - this.PointAt(t - h)) / (2 * h); }
@@ -74,15 +59,6 @@ namespace Autodesk.Revit.DB
         internal virtual int TessellationCount() { return 24; }
         internal abstract Curve Reversed();
         internal override void CollectPoints(List<XYZ> points, Transform transform) { foreach (var p in this.Tessellate()) points.Add(transform.OfPoint(p)); }
-    }
-
-    public partial class IntersectionResult : APIObject
-    {
-        internal IntersectionResult(XYZ point, double parameter, double distance) { this.XYZPoint = point; this.Parameter = parameter; this.Distance = distance; }
-        internal XYZ XYZPoint { get; }
-        public double Parameter { get; }
-        public double Distance { get; }
-        internal UV UVPoint { get; set; }
     }
 
     /// <summary>A straight line; parameters run from 0 to its length.</summary>
@@ -99,8 +75,8 @@ namespace Autodesk.Revit.DB
         }
         internal static Line CreateUnbound(XYZ origin, XYZ direction) { return new Line(origin, direction.Normalize(), 0, 1, false); }
 
-        public XYZ Origin { get { return this.origin; } }
-        public XYZ Direction { get { return this.direction; } }
+        internal XYZ Origin { get { return this.origin; } }
+        internal XYZ Direction { get { return this.direction; } }
         internal override XYZ PointAt(double t) { return this.origin + this.direction * t; }
         internal override XYZ DerivativeAt(double t) { return this.direction; }
         internal override double LengthBetween(double a, double b) { return Math.Abs(b - a); }
@@ -131,26 +107,10 @@ namespace Autodesk.Revit.DB
             if (endAngle <= startAngle) throw new Exceptions.ArgumentException("The end angle must be greater than the start angle.");
             return new Arc(center, radius, startAngle, endAngle, xAxis, yAxis);
         }
-        public static Arc Create(Plane plane, double radius, double startAngle, double endAngle) { return Create(plane.Origin, radius, startAngle, endAngle, plane.XVec, plane.YVec); }
-        public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
-        {
-            // circle through three points
-            var a = end0; var b = pointOnArc; var c = end1;
-            var ab = b - a; var ac = c - a;
-            var n = ab.CrossProduct(ac);
-            if (n.GetLength() < 1e-9) throw new Exceptions.ArgumentException("The points are collinear.");
-            var center = a + (n.CrossProduct(ab) * ac.DotProduct(ac) + ac.CrossProduct(n) * ab.DotProduct(ab)) / (2 * n.DotProduct(n));
-            var normal = n.Normalize();
-            var x = (a - center).Normalize();
-            var y = normal.CrossProduct(x);
-            var endAngle = x.AngleOnPlaneTo(c - center, normal);
-            return new Arc(center, a.DistanceTo(center), 0, endAngle, x, y);
-        }
 
         public XYZ Center { get { return this.center; } }
         public double Radius { get { return this.radius; } }
         public XYZ Normal { get { return this.xDir.CrossProduct(this.yDir).Normalize(); } }
-        public XYZ XDirection { get { return this.xDir; } }
         internal override XYZ PointAt(double t) { return this.center + this.xDir * (this.radius * Math.Cos(t)) + this.yDir * (this.radius * Math.Sin(t)); }
         internal override XYZ DerivativeAt(double t) { return this.xDir * (-this.radius * Math.Sin(t)) + this.yDir * (this.radius * Math.Cos(t)); }
         internal override double LengthBetween(double a, double b) { return Math.Abs(b - a) * this.radius; }
@@ -195,7 +155,6 @@ namespace Autodesk.Revit.DB
         internal int degree;
         internal NurbSpline(IList<XYZ> controlPoints, int degree) { this.controlPoints = controlPoints.ToList(); this.degree = Math.Max(1, Math.Min(degree, controlPoints.Count - 1)); this.start = 0; this.end = 1; }
         public static NurbSpline CreateCurve(IList<XYZ> controlPoints, IList<double> weights) { return new NurbSpline(controlPoints, 3); }
-        public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints) { return new NurbSpline(controlPoints, degree); }
         internal override XYZ PointAt(double t)
         {
             // de Boor on a clamped uniform knot vector
@@ -222,11 +181,10 @@ namespace Autodesk.Revit.DB
         internal override GeometryObject Transformed(Transform t) { return new NurbSpline(this.controlPoints.Select(t.OfPoint).ToList(), this.degree) { graphicsStyleId = this.graphicsStyleId }; }
     }
 
-    public partial class HermiteSpline : Curve
+    internal partial class HermiteSpline : Curve
     {
         internal List<XYZ> points;
         internal HermiteSpline(IList<XYZ> points) { this.points = points.ToList(); this.start = 0; this.end = 1; }
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) { return new HermiteSpline(controlPoints); }
         internal override XYZ PointAt(double t)
         {
             t = Math.Max(0, Math.Min(1, t)) * (this.points.Count - 1);
@@ -239,22 +197,22 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A chain of points.</summary>
-    public partial class PolyLine : GeometryObject
+    internal partial class PolyLine : GeometryObject
     {
         internal List<XYZ> points;
         internal PolyLine(IList<XYZ> points) { this.points = points.ToList(); }
-        public static PolyLine Create(IList<XYZ> coordinates) { return new PolyLine(coordinates); }
+        internal static PolyLine Create(IList<XYZ> coordinates) { return new PolyLine(coordinates); }
         internal override GeometryObject Transformed(Transform t) { return new PolyLine(this.points.Select(t.OfPoint).ToList()) { graphicsStyleId = this.graphicsStyleId }; }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { points.AddRange(this.points.Select(transform.OfPoint)); }
     }
 
     /// <summary>A plane.</summary>
-    public partial class Surface : APIObject { }
+    public partial class Surface : APIObject { internal Surface() { } }
 
     public partial class Plane : Surface
     {
-        public Plane(XYZ normal, XYZ origin) : this(true, origin, PerpendicularOf(normal), normal.Normalize().CrossProduct(PerpendicularOf(normal))) { }
-        public Plane(XYZ xVec, XYZ yVec, XYZ origin) : this(true, origin, xVec, yVec) { }
+        internal Plane(XYZ normal, XYZ origin) : this(true, origin, PerpendicularOf(normal), normal.Normalize().CrossProduct(PerpendicularOf(normal))) { }
+        internal Plane(XYZ xVec, XYZ yVec, XYZ origin) : this(true, origin, xVec, yVec) { }
         private Plane(bool basis, XYZ origin, XYZ x, XYZ y)
         {
             this.Origin = origin; this.XVec = x.Normalize(); this.YVec = y.Normalize(); this.Normal = this.XVec.CrossProduct(this.YVec).Normalize();
@@ -264,12 +222,6 @@ namespace Autodesk.Revit.DB
         public XYZ Normal { get; }
         internal XYZ XVec { get; }
         internal XYZ YVec { get; }
-        public void Project(XYZ point, out UV uv, out double distance)
-        {
-            var d = point - this.Origin;
-            uv = new UV(d.DotProduct(this.XVec), d.DotProduct(this.YVec));
-            distance = Math.Abs(d.DotProduct(this.Normal));
-        }
         internal static XYZ PerpendicularOf(XYZ normal)
         {
             var n = normal.Normalize();
@@ -291,7 +243,6 @@ namespace Autodesk.Revit.DB
             this.curves.Add(curve);
         }
         internal bool IsOpen() { return this.curves.Count == 0 || !this.curves[this.curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(this.curves[0].GetEndPoint(0), 1e-4); }
-        public void Transform(Transform transform) { for (int i = 0; i < this.curves.Count; i++) this.curves[i] = this.curves[i].CreateTransformed(transform); }
         internal Plane GetPlane() { return PolygonMath.PlaneOf(this.Points()); }
         public IEnumerator<Curve> GetEnumerator() { return this.curves.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return this.curves.GetEnumerator(); }
@@ -312,13 +263,7 @@ namespace Autodesk.Revit.DB
         internal readonly List<Curve> items = new List<Curve>();
         public CurveArray() { }
         public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public void Append(Curve item) { this.items.Add(item); }
-        public void Insert(Curve item, int index) { this.items.Insert(index, item); }
-        public void Clear() { this.items.Clear(); }
-        public Curve get_Item(int index) { return this.items[index]; }
-        [System.Runtime.CompilerServices.IndexerName("Items")]
-        public Curve this[int index] { get { return this.items[index]; } set { this.items[index] = value; } }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
         public CurveArrayIterator ReverseIterator() { return new CurveArrayIterator(this.items, true); }
     }
@@ -336,11 +281,8 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<CurveArray> items = new List<CurveArray>();
         public CurveArrArray() { }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public void Append(CurveArray item) { this.items.Add(item); }
-        public void Clear() { this.items.Clear(); }
-        public CurveArray get_Item(int index) { return this.items[index]; }
+        internal CurveArray get_Item(int index) { return this.items[index]; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 }

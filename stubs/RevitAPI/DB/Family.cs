@@ -161,7 +161,7 @@ namespace Autodesk.Revit.DB
             if (symbol == null || symbol.shapes.Count == 0) return result;
             var symbolGeometry = new GeometryElement();
             foreach (var s in symbol.shapes) symbolGeometry.Add(s.CloneWithView(options));
-            result.Add(new GeometryInstance(symbolGeometry, this.GetTransform(), symbol));
+            result.Add(new GeometryInstance(symbolGeometry, this.GetTransform()));
             return result;
         }
 

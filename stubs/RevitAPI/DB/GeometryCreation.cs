@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Where an element is: a point (with rotation) or a curve.</summary>
     public partial class Location : APIObject
     {
+        internal Location() { }
         internal Element owner;
         public virtual bool Move(XYZ translation) { return false; }
         public virtual bool Rotate(Line axis, double angle) { return false; }
@@ -22,9 +23,9 @@ namespace Autodesk.Revit.DB
         public XYZ Point
         {
             get { return this.point; }
-            set { var old = this.point; this.owner?.Document?.RecordUndo(() => this.point = old); this.point = value; }
+            internal set { var old = this.point; this.owner?.Document?.RecordUndo(() => this.point = old); this.point = value; }
         }
-        public double Rotation { get { return this.rotation; } }
+        internal double Rotation { get { return this.rotation; } }
         internal void SetRotation(double r) { var old = this.rotation; this.owner?.Document?.RecordUndo(() => this.rotation = old); this.rotation = r; }
         public override bool Move(XYZ translation) { this.Point = this.point + translation; return true; }
         public override bool Rotate(Line axis, double angle)
@@ -61,19 +62,18 @@ namespace Autodesk.Revit.DB
     /// <summary>A local frame (origin and axes).</summary>
     public partial class Frame : APIObject
     {
-        public Frame() : this(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ) { }
         public Frame(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ) { this.Origin = origin; this.BasisX = basisX; this.BasisY = basisY; this.BasisZ = basisZ; }
-        public XYZ Origin { get; set; }
-        public XYZ BasisX { get; set; }
-        public XYZ BasisY { get; set; }
-        public XYZ BasisZ { get; set; }
+        internal XYZ Origin { get; }
+        internal XYZ BasisX { get; }
+        internal XYZ BasisY { get; }
+        internal XYZ BasisZ { get; }
     }
 
     public partial class SolidOptions : APIObject
     {
         public SolidOptions(ElementId materialId, ElementId graphicsStyleId) { this.MaterialId = materialId; this.GraphicsStyleId = graphicsStyleId; }
         internal ElementId MaterialId { get; set; }
-        public ElementId GraphicsStyleId { get; set; }
+        internal ElementId GraphicsStyleId { get; }
     }
 
     /// <summary>Makes solids from curve loops (curves are tessellated into faceted solids).</summary>
@@ -83,7 +83,7 @@ namespace Autodesk.Revit.DB
         {
             return CreateExtrusionGeometry(profileLoops, extrusionDir, extrusionDist, null);
         }
-        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist, SolidOptions options)
+        internal static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist, SolidOptions options)
         {
             if (profileLoops.Count == 0) throw new Exceptions.ArgumentException("No profile loops.");
             if (extrusionDist <= 0) throw new Exceptions.ArgumentOutOfRangeException("extrusionDist");
@@ -96,14 +96,14 @@ namespace Autodesk.Revit.DB
         {
             return CreateBlendGeometry(firstLoop, secondLoop, vertexPairs, null);
         }
-        public static Solid CreateBlendGeometry(CurveLoop firstLoop, CurveLoop secondLoop, ICollection<VertexPair> vertexPairs, SolidOptions options)
+        internal static Solid CreateBlendGeometry(CurveLoop firstLoop, CurveLoop secondLoop, ICollection<VertexPair> vertexPairs, SolidOptions options)
         {
             var lower = firstLoop.Points(); var upper = secondLoop.Points();
             EqualCounts(ref lower, ref upper);
             return Solid.Loft(lower, upper, options?.MaterialId);
         }
 
-        public static Solid CreateRevolvedGeometry(Frame coordinateFrame, IList<CurveLoop> profileLoops, double startAngle, double endAngle)
+        internal static Solid CreateRevolvedGeometry(Frame coordinateFrame, IList<CurveLoop> profileLoops, double startAngle, double endAngle)
         {
             return CreateRevolvedGeometry(coordinateFrame, profileLoops, startAngle, endAngle, null);
         }
@@ -126,7 +126,7 @@ namespace Autodesk.Revit.DB
         {
             return CreateSweptGeometry(sweepPath, pathAttachmentCrvIdx, pathAttachmentParam, profileLoops, null);
         }
-        public static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops, SolidOptions options)
+        internal static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops, SolidOptions options)
         {
             var path = sweepPath.Points();
             var profile = profileLoops[0].Points();
@@ -137,7 +137,7 @@ namespace Autodesk.Revit.DB
         {
             return CreateSweptBlendGeometry(pathCurve, pathParams, profileLoops, vertexPairs, null);
         }
-        public static Solid CreateSweptBlendGeometry(Curve pathCurve, IList<double> pathParams, IList<CurveLoop> profileLoops, ICollection<ICollection<VertexPair>> vertexPairs, SolidOptions options)
+        internal static Solid CreateSweptBlendGeometry(Curve pathCurve, IList<double> pathParams, IList<CurveLoop> profileLoops, ICollection<ICollection<VertexPair>> vertexPairs, SolidOptions options)
         {
             var lower = profileLoops[0].Points(); var upper = profileLoops[profileLoops.Count - 1].Points();
             EqualCounts(ref lower, ref upper);
@@ -193,9 +193,7 @@ namespace Autodesk.Revit.DB
 
     public partial class VertexPair : APIObject
     {
-        public VertexPair(int top, int bottom) { this.Top = top; this.Bottom = bottom; }
-        public int Top { get; }
-        public int Bottom { get; }
+        private VertexPair() { }
     }
 
 }

@@ -102,7 +102,7 @@ namespace Autodesk.Revit.DB
         internal ElementId materialId = ElementId.InvalidElementId;
         internal List<Edge> edgeCache;
         private static int nextFaceId;
-        protected Face() { this.Id = ++nextFaceId; }
+        internal Face() { this.Id = ++nextFaceId; }
 
         public ElementId MaterialElementId { get { return this.materialId; } }
         public double Area { get { return PolygonMath.Area(this.loops[0]) - this.loops.Skip(1).Sum(l => PolygonMath.Area(l)); } }
@@ -136,7 +136,6 @@ namespace Autodesk.Revit.DB
             PolygonMath.Triangulate(this.loops[0], this.loops.Skip(1).ToList(), this.NormalVector, out var vertices, out var triangles);
             return new Mesh(vertices, triangles) { materialId = this.materialId };
         }
-        public Mesh Triangulate(int levelOfDetail) { return this.Triangulate((double)levelOfDetail); }
 
         public XYZ ComputeNormal(UV point) { return this.NormalVector; }
         internal XYZ Evaluate(UV parameters) { return this.PlaneOrigin + this.XAxis * parameters.U + this.YAxis * parameters.V; }
@@ -144,12 +143,6 @@ namespace Autodesk.Revit.DB
         {
             var uvs = this.loops[0].Select(p => this.ToUV(p)).ToList();
             return new BoundingBoxUV(uvs.Min(u => u.U), uvs.Min(u => u.V), uvs.Max(u => u.U), uvs.Max(u => u.V));
-        }
-        public IntersectionResult Project(XYZ point)
-        {
-            var uv = this.ToUV(point);
-            var p = this.Evaluate(uv);
-            return new IntersectionResult(p, 0, p.DistanceTo(point)) { UVPoint = uv };
         }
         internal bool IsInside(UV point) { return this.Contains(this.Evaluate(point)); }
         internal UV ToUV(XYZ p) { var d = p - this.PlaneOrigin; return new UV(d.DotProduct(this.XAxis), d.DotProduct(this.YAxis)); }
@@ -184,10 +177,7 @@ namespace Autodesk.Revit.DB
     {
         internal PlanarFace(List<List<XYZ>> loops, ElementId materialId) { this.loops = loops; this.materialId = materialId ?? ElementId.InvalidElementId; }
         public XYZ FaceNormal { get { return this.NormalVector; } }
-        public XYZ Normal { get { return this.NormalVector; } }
         public XYZ Origin { get { return this.PlaneOrigin; } }
-        public XYZ XVector { get { return this.XAxis; } }
-        public XYZ YVector { get { return this.YAxis; } }
     }
 
     /// <summary>A cylindrical face (the stand-in's solids are faceted, so none is made; the type is kept for callers).</summary>
@@ -210,7 +200,6 @@ namespace Autodesk.Revit.DB
         public Curve AsCurve() { return this.curve; }
         public IList<XYZ> Tessellate() { return this.curve.Tessellate(); }
         internal XYZ Evaluate(double param) { return this.curve.Evaluate(param, true); }
-        public Reference Reference { get { return new Reference(ElementId.InvalidElementId); } }
         internal override GeometryObject Transformed(Transform t) { return new Edge(this.curve.CreateTransformed(t)); }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { this.curve.CollectPoints(points, transform); }
     }
@@ -218,36 +207,27 @@ namespace Autodesk.Revit.DB
     public partial class EdgeArray : APIObject, System.Collections.IEnumerable
     {
         internal readonly List<Edge> items = new List<Edge>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public void Append(Edge item) { this.items.Add(item); }
-        public Edge get_Item(int index) { return this.items[index]; }
-        [System.Runtime.CompilerServices.IndexerName("Items")]
-        public Edge this[int index] { get { return this.items[index]; } }
+        internal EdgeArray() { }
+        internal void Append(Edge item) { this.items.Add(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
     public partial class EdgeArrayArray : APIObject, System.Collections.IEnumerable
     {
         internal readonly List<EdgeArray> items = new List<EdgeArray>();
+        internal EdgeArrayArray() { }
         public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public void Append(EdgeArray item) { this.items.Add(item); }
+        internal void Append(EdgeArray item) { this.items.Add(item); }
         public EdgeArray get_Item(int index) { return this.items[index]; }
-        [System.Runtime.CompilerServices.IndexerName("Items")]
-        public EdgeArray this[int index] { get { return this.items[index]; } }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
     public partial class FaceArray : APIObject, System.Collections.IEnumerable
     {
         internal readonly List<Face> items = new List<Face>();
+        internal FaceArray() { }
         public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public void Append(Face item) { this.items.Add(item); }
-        public Face get_Item(int index) { return this.items[index]; }
-        [System.Runtime.CompilerServices.IndexerName("Items")]
-        public Face this[int index] { get { return this.items[index]; } }
+        internal void Append(Face item) { this.items.Add(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -258,7 +238,7 @@ namespace Autodesk.Revit.DB
         internal Solid(IEnumerable<Face> faces) { this.faces.AddRange(faces); }
 
         public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in this.faces) a.Append(f); return a; } }
-        public EdgeArray Edges
+        internal EdgeArray Edges
         {
             get
             {
@@ -308,12 +288,6 @@ namespace Autodesk.Revit.DB
                 }
             }
             return Math.Abs(v) < 1e-12 ? XYZ.Zero : c / v;
-        }
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            var pts = new List<XYZ>(); this.CollectPoints(pts, Transform.Identity);
-            if (pts.Count == 0) return new BoundingBoxXYZ();
-            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
         }
 
 
@@ -453,12 +427,6 @@ namespace Autodesk.Revit.DB
         public IEnumerator<GeometryObject> GetEnumerator() { return this.objects.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return this.objects.GetEnumerator(); }
         internal GeometryElement GetTransformed(Transform transform) { return (GeometryElement)this.Transformed(transform); }
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            var pts = new List<XYZ>(); this.CollectPoints(pts, Transform.Identity);
-            if (pts.Count == 0) return null;
-            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
-        }
         internal override GeometryObject Transformed(Transform t) { var g = new GeometryElement(); foreach (var o in this.objects) g.Add(o.Transformed(t)); return g; }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { foreach (var o in this.objects) o.CollectPoints(points, transform); }
 
@@ -479,32 +447,28 @@ namespace Autodesk.Revit.DB
     {
         internal readonly GeometryElement symbolGeometry;
         internal readonly Transform transform;
-        internal readonly Element symbol;
-        internal GeometryInstance(GeometryElement symbolGeometry, Transform transform, Element symbol) { this.symbolGeometry = symbolGeometry; this.transform = transform; this.symbol = symbol; }
-        public Transform Transform { get { return new Transform(this.transform); } }
-        public Element Symbol { get { return this.symbol; } }
+        internal GeometryInstance(GeometryElement symbolGeometry, Transform transform) { this.symbolGeometry = symbolGeometry; this.transform = transform; }
         public GeometryElement GetInstanceGeometry() { return this.symbolGeometry.GetTransformed(this.transform); }
-        public GeometryElement GetInstanceGeometry(Transform transform) { return this.symbolGeometry.GetTransformed(transform * this.transform); }
-        internal override GeometryObject Transformed(Transform t) { return new GeometryInstance(this.symbolGeometry, t * this.transform, this.symbol); }
+        internal override GeometryObject Transformed(Transform t) { return new GeometryInstance(this.symbolGeometry, t * this.transform); }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { this.symbolGeometry.CollectPoints(points, transform * this.transform); }
     }
 
     /// <summary>Options for reading geometry.</summary>
     public partial class Options : APIObject
     {
-        public Options() { }
-        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
-        public View View { get; set; }
-        public bool ComputeReferences { get; set; }
-        public bool IncludeNonVisibleObjects { get; set; }
+        internal Options() { }
+        public ViewDetailLevel DetailLevel { private get; set; } = ViewDetailLevel.Medium;
+        public View View { private get; set; }
+        public bool ComputeReferences { private get; set; }
+        public bool IncludeNonVisibleObjects { private get; set; }
     }
 
     public partial class Reference : APIObject
     {
         internal string stableRepresentation;
-        public Reference(Element element) { this.ElementId = element.Id; }
+        internal Reference(Element element) { this.ElementId = element.Id; }
         internal Reference(ElementId id) { this.ElementId = id; }
-        public ElementId ElementId { get; }
+        internal ElementId ElementId { get; }
         internal XYZ GlobalPoint { get; set; }
     }
 
@@ -531,6 +495,5 @@ namespace Autodesk.Revit.DB
         }
         private static bool SharesVertex(Face a, Face b) { return a.loops.SelectMany(l => l).Any(p => b.loops.SelectMany(l => l).Any(q => q.IsAlmostEqualTo(p, 1e-6))); }
         internal static Solid CreateTransformed(Solid solid, Transform transform) { return (Solid)solid.Transformed(transform); }
-        public static Solid Clone(Solid solid) { return new Solid(solid.faces.Select(f => f.TransformedFace(Transform.Identity))); }
     }
 }

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
-        public double this[int index] { get { return index == 0 ? this.X : index == 1 ? this.Y : this.Z; } }
 
         public static XYZ Zero { get { return new XYZ(0, 0, 0); } }
         public static XYZ BasisX { get { return new XYZ(1, 0, 0); } }
@@ -21,26 +20,16 @@ namespace Autodesk.Revit.DB
 
         internal bool IsZeroLength() { return this.GetLength() < 1e-9; }
         public double GetLength() { return Math.Sqrt(this.X * this.X + this.Y * this.Y + this.Z * this.Z); }
-        public XYZ Normalize() { var l = this.GetLength(); return l < 1e-15 ? new XYZ(0, 0, 0) : new XYZ(this.X / l, this.Y / l, this.Z / l); }
+        internal XYZ Normalize() { var l = this.GetLength(); return l < 1e-15 ? new XYZ(0, 0, 0) : new XYZ(this.X / l, this.Y / l, this.Z / l); }
         internal double DotProduct(XYZ source) { return this.X * source.X + this.Y * source.Y + this.Z * source.Z; }
         internal XYZ CrossProduct(XYZ source) { return new XYZ(this.Y * source.Z - this.Z * source.Y, this.Z * source.X - this.X * source.Z, this.X * source.Y - this.Y * source.X); }
         internal double TripleProduct(XYZ middle, XYZ right) { return this.DotProduct(middle.CrossProduct(right)); }
-        public XYZ Add(XYZ source) { return this + source; }
         internal XYZ Multiply(double value) { return this * value; }
-        public XYZ Divide(double value) { return this / value; }
         public double DistanceTo(XYZ source) { return (this - source).GetLength(); }
         internal double AngleTo(XYZ source)
         {
             var d = this.Normalize().DotProduct(source.Normalize());
             return Math.Acos(Math.Max(-1, Math.Min(1, d)));
-        }
-        internal double AngleOnPlaneTo(XYZ right, XYZ normal)
-        {
-            var n = normal.Normalize();
-            var a = this - n * this.DotProduct(n);
-            var b = right - n * right.DotProduct(n);
-            var angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
-            return angle < 0 ? angle + 2 * Math.PI : angle;
         }
         public bool IsAlmostEqualTo(XYZ source) { return this.IsAlmostEqualTo(source, 1e-9); }
         public bool IsAlmostEqualTo(XYZ source, double tolerance) { return source != null && Math.Abs(this.X - source.X) <= tolerance && Math.Abs(this.Y - source.Y) <= tolerance && Math.Abs(this.Z - source.Z) <= tolerance; }
@@ -49,7 +38,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator -(XYZ a, XYZ b) { return new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static XYZ operator -(XYZ a) { return new XYZ(-a.X, -a.Y, -a.Z); }
         public static XYZ operator *(XYZ a, double v) { return new XYZ(a.X * v, a.Y * v, a.Z * v); }
-        public static XYZ operator *(double v, XYZ a) { return new XYZ(a.X * v, a.Y * v, a.Z * v); }
         public static XYZ operator /(XYZ a, double v) { return new XYZ(a.X / v, a.Y / v, a.Z / v); }
 
         public override string ToString()
@@ -61,34 +49,26 @@ namespace Autodesk.Revit.DB
     /// <summary>A 2D parameter pair on a surface.</summary>
     public partial class UV
     {
-        public UV() { }
         public UV(double u, double v) { this.U = u; this.V = v; }
         public double U { get; }
         public double V { get; }
-        public static UV Zero { get { return new UV(0, 0); } }
-        public double GetLength() { return Math.Sqrt(this.U * this.U + this.V * this.V); }
-        public double DistanceTo(UV source) { return (this - source).GetLength(); }
-        public bool IsAlmostEqualTo(UV source) { return Math.Abs(this.U - source.U) < 1e-9 && Math.Abs(this.V - source.V) < 1e-9; }
-        public static UV operator +(UV a, UV b) { return new UV(a.U + b.U, a.V + b.V); }
-        public static UV operator -(UV a, UV b) { return new UV(a.U - b.U, a.V - b.V); }
-        public static UV operator *(UV a, double v) { return new UV(a.U * v, a.V * v); }
-        public static UV operator *(double v, UV a) { return new UV(a.U * v, a.V * v); }
-        public static UV operator /(UV a, double v) { return new UV(a.U / v, a.V / v); }
+        internal static UV Zero { get { return new UV(0, 0); } }
+        internal bool IsAlmostEqualTo(UV source) { return Math.Abs(this.U - source.U) < 1e-9 && Math.Abs(this.V - source.V) < 1e-9; }
         public override string ToString() { return "(" + this.U.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + this.V.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")"; }
     }
 
     /// <summary>An affine transform (origin and three basis vectors).</summary>
     public partial class Transform : APIObject
     {
-        public Transform(Transform source) { this.Origin = source.Origin; this.BasisX = source.BasisX; this.BasisY = source.BasisY; this.BasisZ = source.BasisZ; }
+        internal Transform(Transform source) { this.Origin = source.Origin; this.BasisX = source.BasisX; this.BasisY = source.BasisY; this.BasisZ = source.BasisZ; }
         internal Transform(XYZ origin, XYZ x, XYZ y, XYZ z) { this.Origin = origin; this.BasisX = x; this.BasisY = y; this.BasisZ = z; }
 
-        public XYZ Origin { get; set; }
-        public XYZ BasisX { get; set; }
-        public XYZ BasisY { get; set; }
-        public XYZ BasisZ { get; set; }
+        public XYZ Origin { get; internal set; }
+        public XYZ BasisX { get; }
+        internal XYZ BasisY { get; }
+        public XYZ BasisZ { get; }
 
-        public static Transform Identity { get { return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); } }
+        internal static Transform Identity { get { return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); } }
         internal static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
         internal static Transform CreateRotation(XYZ axis, double angle) { return CreateRotationAtPoint(axis, angle, XYZ.Zero); }
         internal static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
@@ -118,12 +98,11 @@ namespace Autodesk.Revit.DB
         internal double Determinant { get { return this.BasisX.TripleProduct(this.BasisY, this.BasisZ); } }
         internal bool HasReflection { get { return this.Determinant < 0; } }
         internal bool IsIdentity { get { return this.IsAlmostEqualTo(Identity); } }
-        public double Scale { get { return this.BasisX.GetLength(); } }
-        public bool IsAlmostEqualTo(Transform other)
+        internal bool IsAlmostEqualTo(Transform other)
         {
             return this.Origin.IsAlmostEqualTo(other.Origin) && this.BasisX.IsAlmostEqualTo(other.BasisX) && this.BasisY.IsAlmostEqualTo(other.BasisY) && this.BasisZ.IsAlmostEqualTo(other.BasisZ);
         }
-        public Transform Inverse
+        internal Transform Inverse
         {
             get
             {
@@ -147,27 +126,25 @@ namespace Autodesk.Revit.DB
     /// <summary>A box aligned to its transform.</summary>
     public partial class BoundingBoxXYZ : APIObject
     {
-        public BoundingBoxXYZ() { }
-        public XYZ Min { get; set; } = XYZ.Zero;
-        public XYZ Max { get; set; } = XYZ.Zero;
-        public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
+        internal BoundingBoxXYZ() { }
+        public XYZ Min { get; internal set; } = XYZ.Zero;
+        public XYZ Max { get; internal set; } = XYZ.Zero;
+        public Transform Transform { get; } = Transform.Identity;
     }
 
     public partial class BoundingBoxUV : APIObject
     {
-        public BoundingBoxUV() { }
-        public BoundingBoxUV(double minU, double minV, double maxU, double maxV) { this.Min = new UV(minU, minV); this.Max = new UV(maxU, maxV); }
-        public UV Min { get; set; } = UV.Zero;
-        public UV Max { get; set; } = UV.Zero;
+        internal BoundingBoxUV(double minU, double minV, double maxU, double maxV) { this.Min = new UV(minU, minV); this.Max = new UV(maxU, maxV); }
+        public UV Min { get; } = UV.Zero;
+        public UV Max { get; } = UV.Zero;
     }
 
     /// <summary>An RGB colour.</summary>
     public partial class Color : APIObject
     {
         public Color(byte red, byte green, byte blue) { this.Red = red; this.Green = green; this.Blue = blue; }
-        public byte Red { get; set; }
-        public byte Green { get; set; }
-        public byte Blue { get; set; }
+        public byte Red { get; }
+        public byte Green { get; }
+        public byte Blue { get; }
     }
 }
