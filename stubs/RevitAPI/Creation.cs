@@ -199,7 +199,7 @@ namespace Autodesk.Revit.Creation
         /// <summary>The fitting's connector facing the given run connector (the symbol's own, else one made there).</summary>
         private Connector FittingConnector(FamilyInstance fitting, int index, Connector target)
         {
-            if (fitting.connectorManager == null) fitting.connectorManager = new ConnectorManager(fitting);
+            if (fitting.connectorManager == null) fitting.connectorManager = new ConnectorManager();
             var own = fitting.connectorManager.connectors.Where(c => !c.IsConnected).OrderBy(c => c.Origin.DistanceTo(target.Origin)).FirstOrDefault();
             if (own != null && own.Origin.DistanceTo(target.Origin) < 1e-3) return own;
             var c = fitting.connectorManager.Lookup(index) ?? fitting.connectorManager.Add(new Connector(fitting, index, target.Domain, ConnectorType.End));

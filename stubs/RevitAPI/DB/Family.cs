@@ -173,7 +173,7 @@ namespace Autodesk.Revit.DB
         {
             var symbol = this.Symbol;
             if (symbol == null || symbol.connectorDefinitions.Count == 0) return;
-            if (this.connectorManager == null) this.connectorManager = new ConnectorManager(this);
+            if (this.connectorManager == null) this.connectorManager = new ConnectorManager();
             var t = this.GetTransform();
             for (int i = 0; i < symbol.connectorDefinitions.Count; i++)
             {

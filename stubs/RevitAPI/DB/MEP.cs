@@ -24,10 +24,9 @@ namespace Autodesk.Revit.DB
 
         public int Id { get { return this.id; } }
         public Element Owner { get { return this.owner; } }
-        public ConnectorManager ConnectorManager { get { return this.owner.connectorManager; } }
         public Domain Domain { get { return this.domain; } }
         public ConnectorType ConnectorType { get { return this.connectorType; } }
-        public XYZ Origin { get { return this.origin; } set { var o = this.origin; this.owner.Document?.RecordUndo(() => this.origin = o); this.origin = value; } }
+        public XYZ Origin { get { return this.origin; } }
         public Transform CoordinateSystem
         {
             get
@@ -38,13 +37,11 @@ namespace Autodesk.Revit.DB
             }
         }
         public ConnectorProfileType Shape { get { return this.shape; } }
-        public double Radius { get { if (this.shape != ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is not round."); return this.radius; } set { this.radius = value; } }
-        public double Width { get { if (this.shape == ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is round."); return this.width; } set { this.width = value; } }
-        public double Height { get { if (this.shape == ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is round."); return this.height; } set { this.height = value; } }
-        public double Angle { get { return this.angle; } }
+        public double Radius { get { if (this.shape != ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is not round."); return this.radius; } }
+        public double Width { get { if (this.shape == ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is round."); return this.width; } }
+        public double Height { get { if (this.shape == ConnectorProfileType.Round) throw new Exceptions.InvalidOperationException("The connector is round."); return this.height; } }
         public double Flow { get { return this.flow; } }
         public FlowDirectionType Direction { get { return this.flow_direction; } }
-        public string Description { get { return this.description; } }
         public bool IsConnected { get { return this.refs.Any(r => r.connectorType != ConnectorType.Logical); } }
         public ConnectorSet AllRefs { get { var s = new ConnectorSet(); foreach (var r in this.refs) s.Insert(r); return s; } }
         public MEPSystem MEPSystem { get { return this.owner.Document?.GetElement(this.systemId) as MEPSystem ?? (this.owner as MEPCurve)?.MEPSystem; } }
@@ -74,17 +71,14 @@ namespace Autodesk.Revit.DB
         public override string ToString() { return "Connector " + this.id + " of " + this.owner.Id + " at " + this.origin; }
     }
 
-    public interface IConnector { }
+    internal interface IConnector { }
 
     public partial class ConnectorSet : APIObject, System.Collections.IEnumerable
     {
         private readonly List<Connector> items = new List<Connector>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Insert(Connector item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        public bool Contains(Connector item) { return this.items.Contains(item); }
+        internal ConnectorSet() { }
+        internal bool Insert(Connector item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         internal void Erase(Connector item) { this.items.Remove(item); }
-        public void Clear() { this.items.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -93,10 +87,9 @@ namespace Autodesk.Revit.DB
     public partial class ConnectorManager : APIObject
     {
         internal readonly List<Connector> connectors = new List<Connector>();
-        internal ConnectorManager(Element owner) { this.Owner = owner; }
-        public Element Owner { get; }
+        internal ConnectorManager() { }
         public ConnectorSet Connectors { get { var s = new ConnectorSet(); foreach (var c in this.connectors) s.Insert(c); return s; } }
-        public Connector Lookup(int index) { return this.connectors.FirstOrDefault(c => c.id == index); }
+        internal Connector Lookup(int index) { return this.connectors.FirstOrDefault(c => c.id == index); }
         internal Connector Add(Connector c) { this.connectors.Add(c); return c; }
     }
 
@@ -149,9 +142,6 @@ namespace Autodesk.Revit.DB
         public MEPSystem MEPSystem { get { return this.document?.GetElement(this.systemId) as MEPSystem; } }
         public ConnectorManager ConnectorManager { get { if (this.connectorManager == null) this.BuildConnectors(); return this.connectorManager; } }
         internal Level ReferenceLevel { get { return this.document?.GetElement(this.levelId) as Level; } set { this.levelId = value.Id; } }
-        public double Diameter { get { return this.GetDouble(this.DiameterParameter); } }
-        public double Width { get { return this.GetDouble(this.WidthParameter); } }
-        public double Height { get { return this.GetDouble(this.HeightParameter); } }
         internal virtual Domain ConnectorDomain { get { return Domain.DomainHvac; } }
         internal virtual BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_CURVE_DIAMETER_PARAM; } }
         internal virtual BuiltInParameter WidthParameter { get { return BuiltInParameter.RBS_CURVE_WIDTH_PARAM; } }
@@ -179,7 +169,7 @@ namespace Autodesk.Revit.DB
         {
             var path = this.Path();
             if (path.Count < 2) return;
-            if (this.connectorManager == null) this.connectorManager = new ConnectorManager(this);
+            if (this.connectorManager == null) this.connectorManager = new ConnectorManager();
             var dirStart = (path[0] - path[1]).Normalize();
             var dirEnd = (path[path.Count - 1] - path[path.Count - 2]).Normalize();
             var up = XYZ.BasisZ;
@@ -275,7 +265,6 @@ namespace Autodesk.Revit.DB
         internal RoutingPreferenceManager routing;
         internal MEPCurveType() { }
 
-        public ConnectorProfileType Shape { get { return this.shape; } }
         public RoutingPreferenceManager RoutingPreferenceManager { get { return this.routing ?? (this.routing = new RoutingPreferenceManager(this)); } }
         public FamilySymbol Elbow { get { return this.Fitting("Elbow"); } set { this.SetFitting("Elbow", value); } }
         public FamilySymbol Tee { get { return this.Fitting("Tee"); } set { this.SetFitting("Tee", value); } }
@@ -300,7 +289,6 @@ namespace Autodesk.Revit.DB
         internal RoutingPreferenceManager(MEPCurveType owner) { this.owner = owner; }
         internal List<RoutingPreferenceRule> Group(RoutingPreferenceRuleGroupType g) { if (!this.rules.TryGetValue(g, out var l)) this.rules[g] = l = new List<RoutingPreferenceRule>(); return l; }
         public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) { return this.Group(groupType).Count; }
-        public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule) { this.AddRule(groupType, rule, this.Group(groupType).Count); }
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index)
         {
             var list = this.Group(groupType);
@@ -323,7 +311,7 @@ namespace Autodesk.Revit.DB
     {
         public RoutingPreferenceRule(ElementId MEPPartId, string description) { this.MEPPartId = MEPPartId; this.Description = description; }
         internal ElementId MEPPartId { get; set; }
-        public string Description { get; set; }
+        internal string Description { get; }
     }
 
     /// <summary>A type of MEP system (classification, e.g. supply air).</summary>
@@ -348,8 +336,6 @@ namespace Autodesk.Revit.DB
                 return s;
             }
         }
-        public bool IsEmpty { get { return this.Elements.IsEmpty; } }
-        public ConnectorManager ConnectorManager { get { return this.connectorManager ?? (this.connectorManager = new ConnectorManager(this)); } }
 
         /// <summary>The system of that type that the run joins (made when there is none).</summary>
         internal static MEPSystem SystemFor(Document document, ElementId systemTypeId, Element member)
@@ -368,12 +354,8 @@ namespace Autodesk.Revit.DB
     public partial class ElementSet : APIObject, System.Collections.IEnumerable
     {
         private readonly List<Element> items = new List<Element>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Insert(Element item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        public bool Contains(Element item) { return this.items.Contains(item); }
+        internal bool Insert(Element item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         internal int Erase(Element item) { return this.items.Remove(item) ? 1 : 0; }
-        public void Clear() { this.items.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -382,10 +364,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Element> items = new List<Element>();
         public ElementArray() { }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public void Append(Element item) { this.items.Add(item); }
-        public Element get_Item(int index) { return this.items[index]; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -393,10 +372,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Category> items = new List<Category>();
         public CategorySet() { }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public bool Insert(Category item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        public bool Contains(Category item) { return this.items.Contains(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -405,20 +381,16 @@ namespace Autodesk.Revit.DB
         private readonly List<CombinableElement> items = new List<CombinableElement>();
         public CombinableElementArray() { }
         public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public void Append(CombinableElement item) { this.items.Add(item); }
-        public CombinableElement get_Item(int index) { return this.items[index]; }
+        internal CombinableElement get_Item(int index) { return this.items[index]; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
     public partial class ModelCurveArray : APIObject, System.Collections.IEnumerable
     {
         private readonly List<ModelCurve> items = new List<ModelCurve>();
-        public ModelCurveArray() { }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public void Append(ModelCurve item) { this.items.Add(item); }
-        public ModelCurve get_Item(int index) { return this.items[index]; }
+        internal ModelCurveArray() { }
+        internal void Append(ModelCurve item) { this.items.Add(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -437,25 +409,10 @@ namespace Autodesk.Revit.DB
                 return new Transform(this.definition.Origin, x, z.CrossProduct(x), z);
             }
         }
-        public XYZ Origin { get { return this.definition.Origin; } }
-        public XYZ Direction { get { return this.definition.Direction; } }
-        public Domain Domain { get { return this.definition.Domain; } }
-        public ConnectorProfileType Shape { get { return this.definition.Shape; } }
-        public FlowDirectionType FlowDirection { get { return this.definition.Flow; } }
-        public MEPSystemClassification SystemClassification { get { return this.definition.Classification; } set { this.definition.Classification = value; } }
         public void AssignAsPrimary()
         {
             foreach (var c in this.document.AllElements().OfType<ConnectorElement>().Where(c => c.definition.Domain == this.definition.Domain)) c.isPrimary = false;
             this.isPrimary = true;
-        }
-        public double Radius { get { return this.definition.Radius; } set { this.definition.Radius = value; this.Sync(); } }
-        public double Width { get { return this.definition.Width; } set { this.definition.Width = value; this.Sync(); } }
-        public double Height { get { return this.definition.Height; } set { this.definition.Height = value; this.Sync(); } }
-        private void Sync()
-        {
-            this.get_Parameter(BuiltInParameter.CONNECTOR_RADIUS)?.SetValue(this.definition.Radius);
-            this.get_Parameter(BuiltInParameter.CONNECTOR_WIDTH)?.SetValue(this.definition.Width);
-            this.get_Parameter(BuiltInParameter.CONNECTOR_HEIGHT)?.SetValue(this.definition.Height);
         }
         internal override void OnParameterChanged(Parameter parameter)
         {
@@ -469,10 +426,6 @@ namespace Autodesk.Revit.DB
         public static ConnectorElement CreateDuctConnector(Document document, Mechanical.DuctSystemType ductSystemType, ConnectorProfileType profileShape, Reference planarFace)
         {
             return Create(document, Domain.DomainHvac, profileShape, planarFace, (MEPSystemClassification)ductSystemType);
-        }
-        public static ConnectorElement CreateDuctConnector(Document document, Mechanical.DuctSystemType ductSystemType, ConnectorProfileType profileShape, Reference planarFace, Edge edge)
-        {
-            return CreateDuctConnector(document, ductSystemType, profileShape, planarFace);
         }
         public static ConnectorElement CreatePipeConnector(Document document, Plumbing.PipeSystemType pipeSystemType, Reference planarFace)
         {

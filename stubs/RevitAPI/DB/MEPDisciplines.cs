@@ -10,16 +10,10 @@ namespace Autodesk.Revit.DB.Mechanical
     public partial class Duct : MEPCurve
     {
         public Duct() { }
-        public DuctType DuctType { get { return this.document?.GetElement(this.typeId) as DuctType; } set { this.ChangeTypeId(value.Id); } }
+        public DuctType DuctType { get { return this.document?.GetElement(this.typeId) as DuctType; } }
         public static Duct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint)
         {
             return CreateRun<Duct>(document, systemTypeId, ductTypeId, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_DuctCurves);
-        }
-        public static Duct Create(Document document, ElementId ductTypeId, ElementId levelId, Connector startConnector, XYZ endPoint)
-        {
-            var duct = CreateRun<Duct>(document, startConnector.MEPSystem?.GetTypeId() ?? ElementId.InvalidElementId, ductTypeId, levelId, new List<XYZ> { startConnector.Origin, endPoint }, BuiltInCategory.OST_DuctCurves);
-            duct.ConnectorManager.Lookup(0).ConnectTo(startConnector);
-            return duct;
         }
     }
 
@@ -28,7 +22,7 @@ namespace Autodesk.Revit.DB.Mechanical
         internal List<XYZ> points = new List<XYZ>();
         public FlexDuct() { }
         public FlexDuctType FlexDuctType { get { return this.document?.GetElement(this.typeId) as FlexDuctType; } }
-        public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
+        public IList<XYZ> Points { get { return this.points.ToList(); } }
         internal XYZ StartTangent { get; set; }
         internal XYZ EndTangent { get; set; }
         internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
@@ -44,25 +38,23 @@ namespace Autodesk.Revit.DB.Mechanical
         }
     }
 
-    public partial class DuctType : MEPCurveType { public DuctType() { } }
-    public partial class FlexDuctType : MEPCurveType { public FlexDuctType() { } }
-    public partial class MechanicalSystemType : MEPSystemType { public MechanicalSystemType() { } }
+    public partial class DuctType : MEPCurveType { internal DuctType() { } }
+    public partial class FlexDuctType : MEPCurveType { internal FlexDuctType() { } }
+    public partial class MechanicalSystemType : MEPSystemType { internal MechanicalSystemType() { } }
     public partial class MechanicalSystem : MEPSystem
     {
-        public MechanicalSystem() { }
-        public DuctSystemType SystemType { get { return (DuctSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
+        internal MechanicalSystem() { }
     }
 
     /// <summary>An MEP space.</summary>
     public partial class Space : SpatialElement
     {
-        public Space() { }
-        public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_LOWER_OFFSET, value); } }
-        public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } set { this.AddOrSet(BuiltInParameter.ROOM_UPPER_OFFSET, value); } }
-        public double UnboundedHeight { get { return this.Height(); } }
+        internal Space() { }
+        public double BaseOffset { set { this.AddOrSet(BuiltInParameter.ROOM_LOWER_OFFSET, value); } }
+        public double LimitOffset { set { this.AddOrSet(BuiltInParameter.ROOM_UPPER_OFFSET, value); } }
     }
 
-    public partial class Zone : Element { public Zone() { } }
+    public partial class Zone : Element { internal Zone() { } }
 }
 
 namespace Autodesk.Revit.DB.Plumbing
@@ -72,7 +64,7 @@ namespace Autodesk.Revit.DB.Plumbing
     public partial class Pipe : MEPCurve
     {
         public Pipe() { }
-        public PipeType PipeType { get { return this.document?.GetElement(this.typeId) as PipeType; } set { this.ChangeTypeId(value.Id); } }
+        public PipeType PipeType { get { return this.document?.GetElement(this.typeId) as PipeType; } }
         internal override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
         internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
         internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
@@ -81,38 +73,27 @@ namespace Autodesk.Revit.DB.Plumbing
         {
             return CreateRun<Pipe>(document, systemTypeId, pipeTypeId, levelId, new List<XYZ> { startPoint, endPoint }, BuiltInCategory.OST_PipeCurves);
         }
-        public static Pipe Create(Document document, ElementId pipeTypeId, ElementId levelId, Connector startConnector, XYZ endPoint)
-        {
-            var pipe = CreateRun<Pipe>(document, startConnector.MEPSystem?.GetTypeId() ?? ElementId.InvalidElementId, pipeTypeId, levelId, new List<XYZ> { startConnector.Origin, endPoint }, BuiltInCategory.OST_PipeCurves);
-            pipe.ConnectorManager.Lookup(0).ConnectTo(startConnector);
-            return pipe;
-        }
     }
 
     public partial class FlexPipe : MEPCurve
     {
         internal List<XYZ> points = new List<XYZ>();
-        public FlexPipe() { }
+        internal FlexPipe() { }
         public FlexPipeType FlexPipeType { get { return this.document?.GetElement(this.typeId) as FlexPipeType; } }
-        public IList<XYZ> Points { get { return this.points.ToList(); } set { var old = this.points; this.document?.RecordUndo(() => this.points = old); this.points = value.ToList(); this.BuildConnectors(); } }
+        public IList<XYZ> Points { get { return this.points.ToList(); } }
         internal override Domain ConnectorDomain { get { return Domain.DomainPiping; } }
         internal override BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_PIPE_DIAMETER_PARAM; } }
         internal override BuiltInParameter OuterDiameterParameter { get { return BuiltInParameter.RBS_PIPE_OUTER_DIAMETER; } }
         internal override ConnectorProfileType Shape { get { return ConnectorProfileType.Round; } }
         internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
-        public static FlexPipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, IList<XYZ> points)
-        {
-            return CreateRun<FlexPipe>(document, systemTypeId, pipeTypeId, levelId, points, BuiltInCategory.OST_FlexPipeCurves);
-        }
     }
 
-    public partial class PipeType : MEPCurveType { public PipeType() { } }
-    public partial class FlexPipeType : MEPCurveType { public FlexPipeType() { } }
-    public partial class PipingSystemType : MEPSystemType { public PipingSystemType() { } }
+    public partial class PipeType : MEPCurveType { internal PipeType() { } }
+    public partial class FlexPipeType : MEPCurveType { internal FlexPipeType() { } }
+    public partial class PipingSystemType : MEPSystemType { internal PipingSystemType() { } }
     public partial class PipingSystem : MEPSystem
     {
-        public PipingSystem() { }
-        public PipeSystemType SystemType { get { return (PipeSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
+        internal PipingSystem() { }
     }
 }
 
@@ -123,7 +104,7 @@ namespace Autodesk.Revit.DB.Electrical
 
     public partial class CableTrayConduitBase : MEPCurve
     {
-        public CableTrayConduitBase() { }
+        internal CableTrayConduitBase() { }
         internal override Domain ConnectorDomain { get { return Domain.DomainCableTrayConduit; } }
     }
 
@@ -154,14 +135,14 @@ namespace Autodesk.Revit.DB.Electrical
     public partial class CableTrayType : MEPCurveType
     {
         internal bool withFitting = true;
-        public CableTrayType() { }
+        internal CableTrayType() { }
         public bool IsWithFitting { get { return this.withFitting; } }
     }
 
     public partial class ConduitType : MEPCurveType
     {
         internal bool withFitting = true;
-        public ConduitType() { }
+        internal ConduitType() { }
         public bool IsWithFitting { get { return this.withFitting; } }
     }
 
@@ -170,7 +151,7 @@ namespace Autodesk.Revit.DB.Electrical
     {
         internal List<XYZ> vertices = new List<XYZ>();
         internal WiringType wiringType = WiringType.Arc;
-        public Wire() { }
+        internal Wire() { }
         internal override Domain ConnectorDomain { get { return Domain.DomainElectrical; } }
         public int NumberOfVertices { get { return this.vertices.Count; } }
         public XYZ GetVertex(int index) { return this.vertices[index]; }
@@ -184,11 +165,11 @@ namespace Autodesk.Revit.DB.Electrical
         }
     }
 
-    public partial class WireType : ElementType { public WireType() { } }
+    public partial class WireType : ElementType { internal WireType() { } }
 
     public partial class ElectricalSystem : MEPSystem
     {
-        public ElectricalSystem() { }
+        internal ElectricalSystem() { }
         public ElectricalSystemType SystemType { get { return (ElectricalSystemType)(int)((this.document?.GetElement(this.typeId) as MEPSystemType)?.SystemClassification ?? 0); } }
     }
 }
@@ -203,16 +184,15 @@ namespace Autodesk.Revit.DB.Structure
         private readonly Element member;
         internal AnalyticalModel(Element member) { this.member = member; this.document = member.Document; this.id = member.Id; }
         public ElementId GetElementId() { return this.member.Id; }
-        public Curve GetCurve() { return (this.member.Location as LocationCurve)?.Curve; }
     }
 
     public partial class Rebar : Element
     {
-        public Rebar() { }
+        internal Rebar() { }
         public GeometryElement GetFullGeometryForView(View view) { return this.get_Geometry(new Options { View = view }); }
     }
 
-    public partial class StructuralConnectionHandler : Element { public StructuralConnectionHandler() { } }
+    public partial class StructuralConnectionHandler : Element { internal StructuralConnectionHandler() { } }
 }
 
 namespace Autodesk.Revit.DB.Architecture
@@ -220,33 +200,18 @@ namespace Autodesk.Revit.DB.Architecture
     /// <summary>A room: a spatial element with a height above its level.</summary>
     public partial class Room : SpatialElement
     {
-        public Room() { }
+        internal Room() { }
         public double BaseOffset { get { return this.GetDouble(BuiltInParameter.ROOM_LOWER_OFFSET); } }
-        public double LimitOffset { get { return this.GetDouble(BuiltInParameter.ROOM_UPPER_OFFSET); } }
         public double UnboundedHeight { get { return this.Height(); } }
-        /// <summary>The room's volume as a solid: its boundary extruded by its height.</summary>
-        public GeometryElement ClosedShell
-        {
-            get
-            {
-                var g = new GeometryElement();
-                var loops = this.boundary;
-                if (loops.Count == 0) return g;
-                var baseZ = (this.Level?.Elevation ?? 0) + this.BaseOffset;
-                var profile = loops.Select(l => l.Select(p => new XYZ(p.X, p.Y, baseZ)).ToList()).ToList();
-                g.Add(Solid.Extrusion(profile, XYZ.BasisZ * this.Height(), ElementId.InvalidElementId));
-                return g;
-            }
-        }
     }
 
     public partial class Railing : Element
     {
         internal ElementId hostId = ElementId.InvalidElementId;
-        public Railing() { }
+        internal Railing() { }
         public ElementId HostId { get { return this.hostId; } }
         internal override bool DependsOn(ElementId other) { return base.DependsOn(other) || other == this.hostId; }
     }
 
-    public partial class Stairs : Element { public Stairs() { } }
+    internal partial class Stairs : Element { internal Stairs() { } }
 }

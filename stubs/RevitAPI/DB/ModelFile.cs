@@ -170,7 +170,7 @@ namespace Autodesk.Revit.DB
             var connectors = x.Elements("Connector").ToList();
             if (connectors.Count > 0)
             {
-                e.connectorManager = new ConnectorManager(e);
+                e.connectorManager = new ConnectorManager();
                 foreach (var cx in connectors)
                 {
                     var c = e.connectorManager.Add(new Connector(e, int.Parse(A(cx, "id")), EA(cx, "domain", Domain.DomainHvac), EA(cx, "type", ConnectorType.End)));
