@@ -52,25 +52,13 @@ namespace Autodesk.Revit.Creation
         }
 
 
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType)
-        {
-            return this.Place(symbol, location, XYZ.BasisX, null, null, structuralType);
-        }
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
             return this.Place(symbol, location, XYZ.BasisX, null, level, structuralType);
         }
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType)
-        {
-            return this.Place(symbol, location, XYZ.BasisX, host, host as Level ?? this.document.GetElement(host?.LevelId) as Level, structuralType);
-        }
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType)
         {
             return this.Place(symbol, location, XYZ.BasisX, host, level, structuralType);
-        }
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, XYZ referenceDirection, Element host, StructuralType structuralType)
-        {
-            return this.Place(symbol, location, referenceDirection, host, this.document.GetElement(host?.LevelId) as Level, structuralType);
         }
         public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
         {
@@ -82,35 +70,6 @@ namespace Autodesk.Revit.Creation
             instance.handOrientation = referenceDirection.Normalize();
             instance.facingOrientation = frame.BasisZ.CrossProduct(instance.handOrientation).Normalize();
             instance.BuildConnectors();
-            return instance;
-        }
-        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
-        {
-            var instance = this.Place(symbol, location, referenceDirection, null, null, StructuralType.NonStructural);
-            instance.upOrientation = face.ComputeNormal(new UV(0, 0));
-            instance.handOrientation = referenceDirection.Normalize();
-            instance.facingOrientation = instance.upOrientation.CrossProduct(instance.handOrientation).Normalize();
-            instance.BuildConnectors();
-            return instance;
-        }
-        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType)
-        {
-            var instance = this.Place(symbol, curve.GetEndPoint(0), XYZ.BasisX, null, level, structuralType);
-            instance.location = new LocationCurve(curve) { owner = instance };
-            instance.BuildConnectors();
-            return instance;
-        }
-        public FamilyInstance NewFamilyInstance(Line line, FamilySymbol symbol, View specView)
-        {
-            var instance = this.Place(symbol, line.GetEndPoint(0), XYZ.BasisX, null, null, StructuralType.NonStructural);
-            instance.location = new LocationCurve(line) { owner = instance };
-            instance.ownerViewId = specView?.Id ?? ElementId.InvalidElementId;
-            return instance;
-        }
-        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView)
-        {
-            var instance = this.Place(symbol, origin, XYZ.BasisX, null, null, StructuralType.NonStructural);
-            instance.ownerViewId = specView?.Id ?? ElementId.InvalidElementId;
             return instance;
         }
 

@@ -96,7 +96,6 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Symbol
         {
             get { return this.document?.GetElement(this.typeId) as FamilySymbol; }
-            set { this.ChangeTypeId(value.Id); this.BuildConnectors(); }
         }
         public Element Host { get { return this.document?.GetElement(this.hostId); } }
         public Element SuperComponent { get { return this.document?.GetElement(this.superComponentId); } }
@@ -109,9 +108,6 @@ namespace Autodesk.Revit.DB
         public bool HandFlipped { get { return this.handFlipped; } }
         public bool FacingFlipped { get { return this.facingFlipped; } }
         public bool IsSlantedColumn { get { return this.isSlantedColumn; } }
-        public Structure.StructuralType StructuralType { get { return this.structuralType; } }
-        public Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
-        public Architecture.Room Room { get { return this.document?.GetElement(this.roomId) as Architecture.Room; } }
 
         private void Flip(bool hand)
         {
@@ -190,19 +186,17 @@ namespace Autodesk.Revit.DB
     /// <summary>Per-view visibility of family geometry.</summary>
     public partial class FamilyElementVisibility : APIObject
     {
-        public FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
+        internal FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
         internal FamilyElementVisibilityType VisibilityType { get; }
-        public bool IsShownInCoarse { get; set; } = true;
-        public bool IsShownInMedium { get; set; } = true;
-        public bool IsShownInFine { get; set; } = true;
-        public bool IsShownInFrontBack { get; set; } = true;
-        public bool IsShownInLeftRight { get; set; } = true;
-        public bool IsShownInPlanRCPCut { get; set; } = true;
-        public bool IsShownInTopBottom { get; set; } = true;
-        public bool IsShownOnlyWhenCut { get; set; }
+        public bool IsShownInCoarse { internal get; set; } = true;
+        public bool IsShownInMedium { internal get; set; } = true;
+        public bool IsShownInFine { internal get; set; } = true;
+        public bool IsShownInFrontBack { internal get; set; } = true;
+        public bool IsShownInLeftRight { internal get; set; } = true;
+        public bool IsShownInPlanRCPCut { internal get; set; } = true;
         internal FamilyElementVisibility Copy() { return (FamilyElementVisibility)this.MemberwiseClone(); }
     }
-    public enum FamilyElementVisibilityType { Model = 0, ViewSpecific = 1 }
+    internal enum FamilyElementVisibilityType { Model = 0, ViewSpecific = 1 }
 
     /// <summary>Elements that can be combined (family forms).</summary>
     public partial class CombinableElement : Element
@@ -235,12 +229,10 @@ namespace Autodesk.Revit.DB
             var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old);
             this.visibility = visibility.Copy();
         }
-        public Category Subcategory
+        internal Category Subcategory
         {
             get { return this.document?.Settings.Categories.Find(this.subcategoryId); }
-            set { var old = this.subcategoryId; this.document?.RecordUndo(() => this.subcategoryId = old); this.subcategoryId = value?.Id ?? ElementId.InvalidElementId; }
         }
-        public bool Visible { get; set; } = true;
     }
 
     public partial class Extrusion : GenericForm
@@ -249,8 +241,8 @@ namespace Autodesk.Revit.DB
         internal List<List<XYZ>> profile = new List<List<XYZ>>();
         internal XYZ normal = XYZ.BasisZ;
         internal Extrusion() { }
-        public double StartOffset { get { return this.startOffset; } set { var o = this.startOffset; this.document?.RecordUndo(() => { this.startOffset = o; this.Rebuild(); }); this.startOffset = value; this.Rebuild(); } }
-        public double EndOffset { get { return this.endOffset; } set { var o = this.endOffset; this.document?.RecordUndo(() => { this.endOffset = o; this.Rebuild(); }); this.endOffset = value; this.Rebuild(); } }
+        public double StartOffset { set { var o = this.startOffset; this.document?.RecordUndo(() => { this.startOffset = o; this.Rebuild(); }); this.startOffset = value; this.Rebuild(); } }
+        public double EndOffset { set { var o = this.endOffset; this.document?.RecordUndo(() => { this.endOffset = o; this.Rebuild(); }); this.endOffset = value; this.Rebuild(); } }
         /// <summary>The solid between the two offsets along the sketch plane normal.</summary>
         internal void Rebuild()
         {
@@ -267,11 +259,11 @@ namespace Autodesk.Revit.DB
     public partial class SweptBlend : GenericForm { internal SweptBlend() { } }
 
     /// <summary>A sweep profile given by curve loops.</summary>
-    public partial class SweepProfile : APIObject { }
+    public partial class SweepProfile : APIObject { internal SweepProfile() { } }
     public partial class CurveLoopsProfile : SweepProfile
     {
         internal CurveLoopsProfile(CurveArrArray profile) { this.Profile = profile; }
-        public CurveArrArray Profile { get; set; }
+        internal CurveArrArray Profile { get; }
     }
 
     /// <summary>Curve elements (model lines, symbolic lines).</summary>
@@ -279,12 +271,10 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId sketchPlaneId = ElementId.InvalidElementId;
         internal CurveElement() { }
-        public Curve GeometryCurve
+        internal Curve GeometryCurve
         {
             get { return (this.location as LocationCurve)?.Curve; }
-            set { ((LocationCurve)this.location).Curve = value; }
         }
-        public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } }
         internal override GeometryElement BuildGeometry(Options options)
         {
             var g = new GeometryElement();
@@ -300,16 +290,15 @@ namespace Autodesk.Revit.DB
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
         public void SetVisibility(FamilyElementVisibility visibility) { var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old); this.visibility = visibility.Copy(); }
     }
-    public partial class ModelLine : ModelCurve { internal ModelLine() { } }
-    public partial class ModelArc : ModelCurve { internal ModelArc() { } }
+    internal partial class ModelLine : ModelCurve { internal ModelLine() { } }
+    internal partial class ModelArc : ModelCurve { internal ModelArc() { } }
 
     public partial class ModelText : GenericForm
     {
         internal string text = string.Empty;
         internal ModelText() { }
-        public string Text { get { return this.text; } set { var o = this.text; this.document?.RecordUndo(() => this.text = o); this.text = value; } }
-        public double Depth { get; set; }
-        public HorizontalAlign HorizontalAlignment { get; set; }
+        internal double Depth { get; set; }
+        internal HorizontalAlign HorizontalAlignment { get; set; }
     }
     public partial class ModelTextType : ElementType { internal ModelTextType() { } }
 
@@ -317,10 +306,9 @@ namespace Autodesk.Revit.DB
     {
         internal string text = string.Empty;
         internal TextElement() { }
-        public string Text { get { return this.text; } set { this.text = value; } }
     }
 
-    public partial class NestedFamilyTypeReference : Element
+    internal partial class NestedFamilyTypeReference : Element
     {
         internal ElementId categoryId = ElementId.InvalidElementId;
         internal NestedFamilyTypeReference() { }
@@ -338,17 +326,12 @@ namespace Autodesk.Revit.DB
         internal FamilyType currentType;
         internal FamilyManager(Document document) { this.document = document; }
 
-        public FamilyParameterSet Parameters { get { var s = new FamilyParameterSet(); foreach (var p in this.parameters) s.Insert(p); return s; } }
-        public IList<FamilyParameter> GetParameters() { return this.parameters.ToList(); }
         public FamilyTypeSet Types { get { var s = new FamilyTypeSet(); foreach (var t in this.types) s.Insert(t); return s; } }
         public FamilyType CurrentType
         {
-            get { return this.currentType; }
             set { var old = this.currentType; this.document.RecordUndo(() => this.currentType = old); this.currentType = value; }
         }
         public FamilyParameter get_Parameter(string name) { return this.parameters.FirstOrDefault(p => p.Definition.Name == name); }
-        public FamilyParameter get_Parameter(BuiltInParameter builtIn) { return this.parameters.FirstOrDefault(p => (p.Definition as InternalDefinition)?.BuiltInParameter == builtIn && builtIn != BuiltInParameter.INVALID); }
-        public FamilyParameter get_Parameter(Guid guid) { return this.parameters.FirstOrDefault(p => p.guid == guid); }
 
         public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance)
         {
@@ -358,40 +341,6 @@ namespace Autodesk.Revit.DB
             this.parameters.Add(parameter);
             this.document.RecordUndo(() => this.parameters.Remove(parameter));
             return parameter;
-        }
-        public FamilyParameter AddParameter(ExternalDefinition familyDefinition, ForgeTypeId groupTypeId, bool isInstance)
-        {
-            var p = this.AddParameter(familyDefinition.Name, groupTypeId, familyDefinition.GetDataType(), isInstance);
-            p.guid = familyDefinition.GUID;
-            return p;
-        }
-
-        internal FamilyType NewType(string typeName)
-        {
-            if (this.types.Any(t => t.Name == typeName)) throw new Exceptions.ArgumentException("The type name is already in use.");
-            var type = new FamilyType(typeName);
-            if (this.currentType != null) foreach (var pair in this.currentType.values) type.values[pair.Key] = pair.Value;
-            this.types.Add(type);
-            var old = this.currentType;
-            this.document.RecordUndo(() => { this.types.Remove(type); this.currentType = old; });
-            this.currentType = type;
-            return type;
-        }
-
-        public void Set(FamilyParameter familyParameter, double value) { this.SetValue(familyParameter, value); }
-        public void Set(FamilyParameter familyParameter, int value) { this.SetValue(familyParameter, value); }
-        public void Set(FamilyParameter familyParameter, string value) { this.SetValue(familyParameter, value); }
-        public void Set(FamilyParameter familyParameter, ElementId value) { this.SetValue(familyParameter, value); }
-
-        private void SetValue(FamilyParameter parameter, object value)
-        {
-            if (this.currentType == null) this.NewType(this.document.Title);
-            var type = this.currentType;
-            type.values.TryGetValue(parameter, out var old);
-            bool had = type.values.ContainsKey(parameter);
-            this.document.RecordUndo(() => { if (had) type.values[parameter] = old; else type.values.Remove(parameter); });
-            type.values[parameter] = value;
-            foreach (var p in parameter.associated) p.SetValue(value);
         }
 
         public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
@@ -410,21 +359,9 @@ namespace Autodesk.Revit.DB
         internal Guid guid;
         internal string formula;
         internal FamilyParameter(Definition definition, StorageType storageType, bool isInstance) { this.Definition = definition; this.StorageType = storageType; this.IsInstance = isInstance; }
-        public Definition Definition { get; }
-        public StorageType StorageType { get; }
+        internal Definition Definition { get; }
+        internal StorageType StorageType { get; }
         internal bool IsInstance { get; }
-        public bool IsShared { get { return this.guid != Guid.Empty; } }
-        public Guid GUID { get { return this.guid; } }
-        public ElementId Id { get { return new ElementId(-(long)Math.Abs(this.Definition.Name.GetHashCode() % 1000000) - 5000000); } }
-    }
-
-    public partial class FamilyParameterSet : APIObject, System.Collections.IEnumerable
-    {
-        private readonly List<FamilyParameter> items = new List<FamilyParameter>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Insert(FamilyParameter item) { this.items.Add(item); return true; }
-        public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
     public partial class FamilyType : APIObject
@@ -432,25 +369,13 @@ namespace Autodesk.Revit.DB
         internal readonly Dictionary<FamilyParameter, object> values = new Dictionary<FamilyParameter, object>();
         internal FamilyType(string name) { this.Name = name; }
         public string Name { get; internal set; }
-        public bool HasValue(FamilyParameter familyParameter) { return this.values.ContainsKey(familyParameter); }
-        public double? AsDouble(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) && v is double d ? d : (double?)null; }
-        public int? AsInteger(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) && v is int i ? i : (int?)null; }
-        public string AsString(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) ? v as string : null; }
-        public ElementId AsElementId(FamilyParameter familyParameter) { return this.values.TryGetValue(familyParameter, out var v) ? v as ElementId : null; }
-        public string AsValueString(FamilyParameter familyParameter)
-        {
-            if (!this.values.TryGetValue(familyParameter, out var v) || v == null) return null;
-            if (v is double d && familyParameter.Definition.GetDataType() == SpecTypeId.Length) return Math.Round(d * 304.8, 1).ToString(System.Globalization.CultureInfo.InvariantCulture) + " mm";
-            return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
-        }
     }
 
     public partial class FamilyTypeSet : APIObject, System.Collections.IEnumerable
     {
         private readonly List<FamilyType> items = new List<FamilyType>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Insert(FamilyType item) { this.items.Add(item); return true; }
+        internal FamilyTypeSet() { }
+        internal bool Insert(FamilyType item) { this.items.Add(item); return true; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 }
