@@ -24,9 +24,8 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionNumber { get { return "2025"; } }
         public string VersionName { get { return "Stand-in Revit 2025"; } }
         public string VersionBuild { get { return "25.0.0.0"; } }
-        public LanguageType Language { get; set; } = LanguageType.English_USA;
+        public LanguageType Language { get; } = LanguageType.English_USA;
         public string SharedParametersFilename { get; set; } = string.Empty;
-        public double ShortCurveTolerance { get { return 1.0 / 256; } }
 
         public event EventHandler<DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
         internal void RaiseFailuresProcessing(DB.Events.FailuresProcessingEventArgs args) { this.FailuresProcessing?.Invoke(this, args); }
@@ -46,13 +45,6 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public Document NewProjectDocument(UnitSystem unitSystem) { return this.NewDefaultProjectDocument(); }
-        public Document NewProjectDocument(string templateFileName)
-        {
-            if (string.IsNullOrEmpty(templateFileName) || !File.Exists(templateFileName)) return new Document(this, false);
-            var doc = ModelFile.Read(this, templateFileName);
-            doc.PathName = string.Empty;
-            return doc;
-        }
 
         public Document NewFamilyDocument(string templateFileName)
         {
@@ -120,8 +112,6 @@ namespace Autodesk.Revit.DB
         private readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
         internal DefinitionGroups(DefinitionFile file) { this.file = file; }
         internal void Add(DefinitionGroup g) { this.items.Add(g); }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public DefinitionGroup Create(string name)
         {
             if (this.items.Any(g => g.Name == name)) throw new Exceptions.ArgumentException("The group exists.");
@@ -130,14 +120,13 @@ namespace Autodesk.Revit.DB
             this.file.Write();
             return g;
         }
-        public DefinitionGroup get_Item(string name) { return this.items.FirstOrDefault(g => g.Name == name); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
     public partial class DefinitionGroup : APIObject
     {
         internal DefinitionGroup(DefinitionFile file, string name) { this.Name = name; this.Definitions = new Definitions(file, this); }
-        public string Name { get; }
+        internal string Name { get; }
         public Definitions Definitions { get; }
     }
 
@@ -147,8 +136,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Definition> items = new List<Definition>();
         internal Definitions(DefinitionFile file, DefinitionGroup group) { this.file = file; this.group = group; }
         internal void Add(Definition d) { this.items.Add(d); }
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
         public Definition Create(ExternalDefinitionCreationOptions options)
         {
             if (this.items.Any(d => d.Name == options.Name)) throw new Exceptions.ArgumentException("The definition exists.");
@@ -157,11 +144,10 @@ namespace Autodesk.Revit.DB
             this.file.Write();
             return d;
         }
-        public Definition get_Item(string name) { return this.items.FirstOrDefault(d => d.Name == name); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
-    public partial class ExternalDefinition
+    internal partial class ExternalDefinition
     {
         internal DefinitionGroup OwnerGroup { get; set; }
     }
@@ -170,21 +156,21 @@ namespace Autodesk.Revit.DB
     {
         private readonly ForgeTypeId spec;
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { this.Name = name; this.spec = dataType; }
-        public string Name { get; set; }
-        public Guid GUID { get; set; }
-        public bool Visible { get; set; } = true;
-        public string Description { get; set; } = string.Empty;
-        public ForgeTypeId GetDataType() { return this.spec; }
+        internal string Name { get; }
+        public Guid GUID { internal get; set; }
+        internal bool Visible { get; } = true;
+        internal string Description { get; } = string.Empty;
+        internal ForgeTypeId GetDataType() { return this.spec; }
     }
 
-    public partial class Binding : APIObject { }
+    public partial class Binding : APIObject { internal Binding() { } }
     public partial class ElementBinding : Binding
     {
         internal ElementBinding(CategorySet categories) { this.Categories = categories; }
-        public CategorySet Categories { get; set; }
+        internal CategorySet Categories { get; }
     }
-    public partial class InstanceBinding : ElementBinding { public InstanceBinding(CategorySet categories) : base(categories) { } }
-    public partial class TypeBinding : ElementBinding { public TypeBinding(CategorySet categories) : base(categories) { } }
+    public partial class InstanceBinding : ElementBinding { internal InstanceBinding(CategorySet categories) : base(categories) { } }
+    public partial class TypeBinding : ElementBinding { internal TypeBinding(CategorySet categories) : base(categories) { } }
 
     /// <summary>Project parameters: a bound definition adds the parameter to the elements (or types) of its categories.</summary>
     public partial class BindingMap : APIObject
@@ -192,10 +178,7 @@ namespace Autodesk.Revit.DB
         private readonly Document document;
         internal readonly List<Tuple<Definition, ElementBinding, ForgeTypeId>> bindings = new List<Tuple<Definition, ElementBinding, ForgeTypeId>>();
         internal BindingMap(Document document) { this.document = document; }
-        public int Size { get { return this.bindings.Count; } }
-        public bool Contains(Definition key) { return this.bindings.Any(b => b.Item1.Name == key.Name); }
-        public Binding get_Item(Definition key) { return this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name)?.Item2; }
-        public bool Insert(Definition key, Binding item) { return this.Insert(key, item, GroupTypeId.Data); }
+        internal bool Contains(Definition key) { return this.bindings.Any(b => b.Item1.Name == key.Name); }
         public bool Insert(Definition key, Binding item, ForgeTypeId parameterGroup)
         {
             if (this.Contains(key)) return false;
@@ -205,7 +188,6 @@ namespace Autodesk.Revit.DB
             this.Apply(entry);
             return true;
         }
-        public bool ReInsert(Definition key, Binding item) { return this.ReInsert(key, item, GroupTypeId.Data); }
         public bool ReInsert(Definition key, Binding item, ForgeTypeId parameterGroup)
         {
             var old = this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name);
@@ -217,20 +199,12 @@ namespace Autodesk.Revit.DB
             this.Apply(entry);
             return true;
         }
-        public bool Remove(Definition key)
-        {
-            var old = this.bindings.FirstOrDefault(b => b.Item1.Name == key.Name);
-            if (old == null) return false;
-            this.bindings.Remove(old);
-            this.document.RecordUndo(() => this.bindings.Add(old));
-            return true;
-        }
 
         internal void Apply(Tuple<Definition, ElementBinding, ForgeTypeId> entry)
         {
             // a bound shared parameter has its parameter element in the document
             if (entry.Item1 is ExternalDefinition external && SharedParameterElement.Lookup(this.document, external.GUID) == null)
-                this.document.AddNew(new SharedParameterElement { guid = external.GUID, name = external.Name, definition = external });
+                this.document.AddNew(new SharedParameterElement { guid = external.GUID, name = external.Name });
             foreach (var e in this.document.AllElements().ToList()) Apply(entry, e);
         }
 

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document document;
         private readonly List<Func<Element, bool>> filters = new List<Func<Element, bool>>();
-        private readonly ICollection<ElementId> scope;
         private readonly View view;
 
         public FilteredElementCollector(Document document)
@@ -23,11 +22,6 @@ namespace Autodesk.Revit.DB
             this.view = document.GetElement(viewId) as View;
             if (this.view == null) throw new Exceptions.ArgumentException("The id is not a view.");
         }
-        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
-        {
-            if (elementIds == null || elementIds.Count == 0) throw new Exceptions.ArgumentException("The id collection is empty.");
-            this.scope = elementIds;
-        }
 
         private FilteredElementCollector Add(Func<Element, bool> filter) { this.filters.Add(filter); return this; }
         public FilteredElementCollector OfClass(Type type)
@@ -39,7 +33,7 @@ namespace Autodesk.Revit.DB
 
         private IEnumerable<Element> Elements()
         {
-            IEnumerable<Element> source = this.scope != null ? this.scope.Select(this.document.GetElement).Where(e => e != null) : this.document.AllElements();
+            IEnumerable<Element> source = this.document.AllElements();
             if (this.view != null) source = source.Where(this.view.Shows);
             foreach (var e in source.ToList())
                 if (this.filters.All(f => f(e))) yield return e;
@@ -54,6 +48,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Element filters.</summary>
     public abstract partial class ElementFilter : IDisposable
     {
+        private ElementFilter() { }
         internal bool inverted;
         internal bool PassesFilter(Element element) { return this.Test(element) != this.inverted; }
         internal bool PassesFilter(Document document, ElementId elementId) { return this.PassesFilter(document.GetElement(elementId)); }

@@ -41,7 +41,6 @@ namespace Autodesk.Revit.DB
         public virtual Location Location { get { return this.location; } }
 
         public ElementId GetTypeId() { return this.typeId; }
-        internal Element ChangeTypeId(ElementId typeId) { var old = this.typeId; this.document?.RecordUndo(() => this.typeId = old); this.typeId = typeId; return this; }
 
         public ParameterSet Parameters { get { var set = new ParameterSet(); foreach (var p in this.parameters) set.Insert(p); return set; } }
         public IList<Parameter> GetOrderedParameters() { return this.parameters.ToList(); }
@@ -49,7 +48,6 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(BuiltInParameter parameterId) { return this.parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId && parameterId != BuiltInParameter.INVALID); }
         public Parameter get_Parameter(Guid guid) { return this.parameters.FirstOrDefault(p => p.guid == guid); }
         public Parameter get_Parameter(Definition definition) { return definition == null ? null : this.parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition.Name); }
-        public Parameter get_Parameter(string name) { return this.LookupParameter(name); }
         public Parameter LookupParameter(string name) { return this.parameters.FirstOrDefault(p => p.Definition.Name == name); }
 
         /// <summary>Adds (or finds) a parameter on this element; used by the model reader and the creation calls.</summary>
@@ -204,10 +202,9 @@ namespace Autodesk.Revit.DB
     public partial class ParameterSet : APIObject, System.Collections.IEnumerable
     {
         private readonly List<Parameter> items = new List<Parameter>();
+        internal ParameterSet() { }
         public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Insert(Parameter item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        public bool Contains(Parameter item) { return this.items.Contains(item); }
+        internal bool Insert(Parameter item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -230,11 +227,9 @@ namespace Autodesk.Revit.DB
         }
 
         public Definition Definition { get { return this.definition; } }
-        public Element Element { get { return this.element; } }
+        internal Element Element { get { return this.element; } }
         public StorageType StorageType { get { return this.storageType; } }
         public override bool IsReadOnly { get { return this.readOnly; } }
-        public bool IsShared { get { return this.guid != Guid.Empty; } }
-        public Guid GUID { get { if (!this.IsShared) throw new Exceptions.InvalidOperationException("The parameter is not shared."); return this.guid; } }
         public bool HasValue { get { return this.value != null; } }
         public ElementId Id
         {
@@ -335,6 +330,7 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class Definition : APIObject
     {
+        internal Definition() { }
         internal string name;
         internal ForgeTypeId spec;
         internal BuiltInParameterGroup group;
@@ -353,7 +349,7 @@ namespace Autodesk.Revit.DB
         public BuiltInParameter BuiltInParameter { get; }
     }
 
-    public partial class ExternalDefinition : Definition
+    internal partial class ExternalDefinition : Definition
     {
         internal ExternalDefinition(string name, ForgeTypeId spec, Guid guid) { this.name = name; this.spec = spec; this.GUID = guid; }
         public Guid GUID { get; }
@@ -370,13 +366,12 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId Id { get; }
-        public string Name { get; set; }
+        public string Name { get; }
         public Category Parent { get; }
         public CategoryType CategoryType { get; }
-        public Material Material { get; set; }
+        public Material Material { get; }
         public bool HasMaterialQuantities { get { return this.CategoryType == CategoryType.Model; } }
         public bool AllowsBoundParameters { get { return this.CategoryType == CategoryType.Model; } }
-        public BuiltInCategory BuiltInCategory { get { return Enum.IsDefined(typeof(BuiltInCategory), (int)this.Id.Value) ? (BuiltInCategory)(int)this.Id.Value : BuiltInCategory.INVALID; } }
         internal readonly CategoryNameMap subCategories = new CategoryNameMap();
         public CategoryNameMap SubCategories { get { return this.subCategories; } }
 
@@ -384,10 +379,8 @@ namespace Autodesk.Revit.DB
         public bool get_AllowsVisibilityControl(View view) { return this.CategoryType != CategoryType.Internal; }
         public bool get_Visible(View view) { return view == null || !view.GetCategoryHidden(this.Id); }
 
-        public static bool IsBuiltInCategory(ElementId categoryId) { return categoryId != null && categoryId.Value < 0 && Enum.IsDefined(typeof(BuiltInCategory), (int)categoryId.Value); }
         public static bool IsBuiltInCategory(ForgeTypeId categoryTypeId) { return categoryTypeId != null && categoryTypeId.TypeId.StartsWith("autodesk.revit.category.family:"); }
         public static Category GetCategory(Document document, BuiltInCategory categoryId) { return document.Settings.Categories.get_Item(categoryId); }
-        public static Category GetCategory(Document document, ElementId categoryId) { return document.Settings.Categories.Find(categoryId); }
         public override string ToString() { return this.Name; }
     }
 
@@ -395,13 +388,12 @@ namespace Autodesk.Revit.DB
     public partial class CategoryNameMap : APIObject, System.Collections.IEnumerable
     {
         internal readonly List<Category> items = new List<Category>();
-        public int Size { get { return this.items.Count; } }
-        public bool IsEmpty { get { return this.items.Count == 0; } }
-        public bool Contains(string name) { return this.items.Any(c => c.Name == name); }
+        internal CategoryNameMap() { }
+        internal bool Contains(string name) { return this.items.Any(c => c.Name == name); }
         [System.Runtime.CompilerServices.IndexerName("Items")]
-        public Category this[string name] { get { return this.items.FirstOrDefault(c => c.Name == name); } }
-        public Category get_Item(string name) { return this[name]; }
-        public bool Insert(string name, Category category) { if (this.Contains(name)) return false; this.items.Add(category); return true; }
+        internal Category this[string name] { get { return this.items.FirstOrDefault(c => c.Name == name); } }
+        internal Category get_Item(string name) { return this[name]; }
+        internal bool Insert(string name, Category category) { if (this.Contains(name)) return false; this.items.Add(category); return true; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 

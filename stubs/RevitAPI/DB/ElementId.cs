@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Base of the API's plain objects.</summary>
     public partial class APIObject : IDisposable
     {
+        internal APIObject() { }
         public virtual bool IsReadOnly { get { return false; } }
         public void Dispose() { }
     }
@@ -19,14 +20,13 @@ namespace Autodesk.Revit.DB
 
         public ElementId(int id) { this.value = id; }
         public ElementId(long id) { this.value = id; }
-        public ElementId(BuiltInCategory id) { this.value = (long)id; }
-        public ElementId(BuiltInParameter id) { this.value = (long)id; }
+        internal ElementId(BuiltInCategory id) { this.value = (long)id; }
+        internal ElementId(BuiltInParameter id) { this.value = (long)id; }
 
         public static ElementId InvalidElementId { get { return new ElementId(-1); } }
         public int IntegerValue { get { return (int)this.value; } }
         public long Value { get { return this.value; } }
 
-        public int Compare(ElementId other) { return this.CompareTo(other); }
         public int CompareTo(ElementId other) { return other is null ? 1 : this.value.CompareTo(other.value); }
         public bool Equals(ElementId other) { return !(other is null) && other.value == this.value; }
         public override bool Equals(object obj) { return this.Equals(obj as ElementId); }
@@ -35,10 +35,6 @@ namespace Autodesk.Revit.DB
 
         public static bool operator ==(ElementId a, ElementId b) { return a is null ? b is null : a.Equals(b); }
         public static bool operator !=(ElementId a, ElementId b) { return !(a == b); }
-        public static bool operator <(ElementId a, ElementId b) { return a.value < b.value; }
-        public static bool operator >(ElementId a, ElementId b) { return a.value > b.value; }
-        public static bool operator <=(ElementId a, ElementId b) { return a.value <= b.value; }
-        public static bool operator >=(ElementId a, ElementId b) { return a.value >= b.value; }
     }
 
     /// <summary>A forge type id (spec, group, unit) as a plain string.</summary>
@@ -47,7 +43,6 @@ namespace Autodesk.Revit.DB
         public ForgeTypeId() { this.TypeId = string.Empty; }
         public ForgeTypeId(string typeId) { this.TypeId = typeId ?? string.Empty; }
         public string TypeId { get; }
-        public bool Empty() { return string.IsNullOrEmpty(this.TypeId); }
         public bool Equals(ForgeTypeId other) { return !(other is null) && other.TypeId == this.TypeId; }
         public override bool Equals(object obj) { return this.Equals(obj as ForgeTypeId); }
         public override int GetHashCode() { return this.TypeId.GetHashCode(); }
@@ -59,11 +54,11 @@ namespace Autodesk.Revit.DB
     public static partial class SpecTypeId
     {
         public static ForgeTypeId Length { get; } = new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
-        public static ForgeTypeId Angle { get; } = new ForgeTypeId("autodesk.spec.aec:angle-2.0.0");
-        public static ForgeTypeId Area { get; } = new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
-        public static ForgeTypeId Volume { get; } = new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
-        public static ForgeTypeId Number { get; } = new ForgeTypeId("autodesk.spec.aec:number-2.0.0");
-        public static ForgeTypeId Int { get; } = new ForgeTypeId("autodesk.spec.aec:integer-2.0.0");
+        internal static ForgeTypeId Angle { get; } = new ForgeTypeId("autodesk.spec.aec:angle-2.0.0");
+        internal static ForgeTypeId Area { get; } = new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
+        internal static ForgeTypeId Volume { get; } = new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
+        internal static ForgeTypeId Number { get; } = new ForgeTypeId("autodesk.spec.aec:number-2.0.0");
+        internal static ForgeTypeId Int { get; } = new ForgeTypeId("autodesk.spec.aec:integer-2.0.0");
 
         public static partial class String
         {
@@ -76,7 +71,7 @@ namespace Autodesk.Revit.DB
             public static ForgeTypeId YesNo { get; } = new ForgeTypeId("autodesk.spec:spec.bool-1.0.0");
         }
 
-        public static partial class Reference
+        internal static partial class Reference
         {
             public static ForgeTypeId Material { get; } = new ForgeTypeId("autodesk.spec.aec:material-1.0.0");
         }
@@ -90,9 +85,6 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId IdentityData { get { return Of(BuiltInParameterGroup.PG_IDENTITY_DATA); } }
         public static ForgeTypeId Visibility { get { return Of(BuiltInParameterGroup.PG_VISIBILITY); } }
         public static ForgeTypeId AdskModelProperties { get { return Of(BuiltInParameterGroup.PG_ADSK_MODEL_PROPERTIES); } }
-        public static ForgeTypeId Mechanical { get { return Of(BuiltInParameterGroup.PG_MECHANICAL); } }
-        public static ForgeTypeId Text { get { return Of(BuiltInParameterGroup.PG_TEXT); } }
-        public static ForgeTypeId General { get { return Of(BuiltInParameterGroup.PG_GENERAL); } }
 
         /// <summary>The group's forge id: "autodesk.parameter.group:" and the group name in camel case.</summary>
         internal static ForgeTypeId Of(BuiltInParameterGroup group)

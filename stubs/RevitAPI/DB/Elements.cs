@@ -12,11 +12,10 @@ namespace Autodesk.Revit.DB
     public partial class Level : DatumPlane
     {
         internal double elevation;
-        public Level() { }
+        internal Level() { }
         public double Elevation
         {
             get { return this.elevation; }
-            set { var old = this.elevation; this.document?.RecordUndo(() => this.elevation = old); this.elevation = value; }
         }
         public static Level Create(Document document, double elevation)
         {
@@ -30,7 +29,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A grid line.</summary>
     public partial class Grid : DatumPlane
     {
-        public Grid() { }
+        internal Grid() { }
         public Curve Curve { get { return (this.location as LocationCurve)?.Curve; } }
         internal override GeometryElement BuildGeometry(Options options)
         {
@@ -38,21 +37,14 @@ namespace Autodesk.Revit.DB
             if (this.shapes.Count == 0 && this.Curve != null) g.Add(this.Curve);
             return g;
         }
-        public static Grid Create(Document document, Line line)
-        {
-            var grid = new Grid { category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Grids), name = (document.AllElements().OfType<Grid>().Count() + 1).ToString() };
-            grid.location = new LocationCurve(line) { owner = grid };
-            return document.AddNew(grid);
-        }
     }
 
     /// <summary>A reference plane through a bubble end and a free end.</summary>
     public partial class ReferencePlane : DatumPlane
     {
         internal XYZ bubbleEnd = XYZ.Zero, freeEnd = XYZ.BasisX, cutVector = XYZ.BasisZ;
-        public ReferencePlane() { }
+        internal ReferencePlane() { }
         public XYZ Direction { get { return (this.freeEnd - this.bubbleEnd).Normalize(); } }
-        public XYZ Normal { get { return this.Direction.CrossProduct(this.cutVector).Normalize(); } }
         internal Plane GetPlane() { return new Plane(this.Direction, this.cutVector.Normalize(), this.bubbleEnd); }
         public Reference GetReference() { return new Reference(this); }
     }
@@ -61,24 +53,12 @@ namespace Autodesk.Revit.DB
     public partial class SketchPlane : Element
     {
         internal Plane plane;
-        public SketchPlane() { }
+        internal SketchPlane() { }
         internal Plane GetPlane() { return this.plane; }
         public static SketchPlane Create(Document document, Plane plane)
         {
             var sp = new SketchPlane { plane = plane, name = "Sketch Plane" };
             return document.AddNew(sp);
-        }
-        public static SketchPlane Create(Document document, Reference planarFace)
-        {
-            var frame = ConnectorElement.ReferenceFrame(document, planarFace);
-            return Create(document, new Plane(frame.BasisX, frame.BasisY, frame.Origin));
-        }
-        public static SketchPlane Create(Document document, ElementId datumId)
-        {
-            var e = document.GetElement(datumId);
-            if (e is Level l) return Create(document, new Plane(XYZ.BasisX, XYZ.BasisY, new XYZ(0, 0, l.Elevation)));
-            if (e is ReferencePlane rp) return Create(document, rp.GetPlane());
-            throw new Exceptions.ArgumentException("The id is no datum.");
         }
     }
 
@@ -87,10 +67,9 @@ namespace Autodesk.Revit.DB
     public partial class Wall : HostObject
     {
         internal bool flipped;
-        public Wall() { }
-        public double Width { get { return (this.document?.GetElement(this.typeId) as WallType)?.Width ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
-        public WallType WallType { get { return this.document?.GetElement(this.typeId) as WallType; } }
-        public XYZ Orientation
+        internal Wall() { }
+        internal double Width { get { return (this.document?.GetElement(this.typeId) as WallType)?.Width ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
+        internal XYZ Orientation
         {
             get
             {
@@ -119,18 +98,18 @@ namespace Autodesk.Revit.DB
     }
 
     public partial class CeilingAndFloor : HostObject { internal CeilingAndFloor() { } }
-    public partial class Floor : CeilingAndFloor { public Floor() { } public FloorType FloorType { get { return this.document?.GetElement(this.typeId) as FloorType; } } }
-    public partial class Ceiling : CeilingAndFloor { public Ceiling() { } }
-    public partial class RoofBase : HostObject { internal RoofBase() { } public RoofType RoofType { get { return this.document?.GetElement(this.typeId) as RoofType; } } }
+    public partial class Floor : CeilingAndFloor { internal Floor() { } }
+    public partial class Ceiling : CeilingAndFloor { internal Ceiling() { } }
+    public partial class RoofBase : HostObject { internal RoofBase() { } }
 
     public partial class WallType : HostObjAttributes
     {
-        public WallType() { }
-        public double Width { get { return this.compoundStructure?.GetWidth() ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
+        internal WallType() { }
+        internal double Width { get { return this.compoundStructure?.GetWidth() ?? this.GetDouble(BuiltInParameter.WALL_ATTR_WIDTH_PARAM); } }
     }
-    public partial class FloorType : HostObjAttributes { public FloorType() { } }
-    public partial class CeilingType : HostObjAttributes { public CeilingType() { } }
-    public partial class RoofType : HostObjAttributes { public RoofType() { } }
+    public partial class FloorType : HostObjAttributes { internal FloorType() { } }
+    public partial class CeilingType : HostObjAttributes { internal CeilingType() { } }
+    public partial class RoofType : HostObjAttributes { internal RoofType() { } }
 
     /// <summary>The layers of a wall, floor, ceiling or roof type.</summary>
     public partial class CompoundStructure : APIObject
@@ -145,7 +124,7 @@ namespace Autodesk.Revit.DB
     public partial class Opening : Element
     {
         internal ElementId hostId = ElementId.InvalidElementId;
-        public Opening() { }
+        internal Opening() { }
         public Element Host { get { return this.document?.GetElement(this.hostId); } }
         internal override bool DependsOn(ElementId other) { return other == this.hostId; }
     }
@@ -154,17 +133,16 @@ namespace Autodesk.Revit.DB
     {
         internal List<ElementId> hostIds = new List<ElementId>();
         internal bool cutsWall;
-        public WallSweep() { }
+        internal WallSweep() { }
         public IList<ElementId> GetHostIds() { return this.hostIds.ToList(); }
-        public WallSweepInfo GetWallSweepInfo() { return new WallSweepInfo(WallSweepType.Sweep, false) { CutsWall = this.cutsWall }; }
+        public WallSweepInfo GetWallSweepInfo() { return new WallSweepInfo(WallSweepType.Sweep) { CutsWall = this.cutsWall }; }
     }
-    public enum WallSweepType { Sweep = 0, Reveal = 1 }
+    internal enum WallSweepType { Sweep = 0, Reveal = 1 }
     public partial class WallSweepInfo : APIObject
     {
-        public WallSweepInfo(WallSweepType wallSweepType, bool isVertical) { this.WallSweepType = wallSweepType; this.IsVertical = isVertical; }
+        internal WallSweepInfo(WallSweepType wallSweepType) { this.WallSweepType = wallSweepType; }
         internal WallSweepType WallSweepType { get; }
-        public bool IsVertical { get; }
-        public bool CutsWall { get; set; }
+        public bool CutsWall { get; internal set; }
     }
 
 
@@ -182,14 +160,11 @@ namespace Autodesk.Revit.DB
             get { var n = this.get_Parameter(BuiltInParameter.ROOM_NAME)?.AsString() ?? this.name; var number = this.Number; return string.IsNullOrEmpty(number) ? n : n + " " + number; }
             set { var p = this.get_Parameter(BuiltInParameter.ROOM_NAME); if (p != null) p.Set(value); else base.Name = value; }
         }
-        public string Number
+        internal string Number
         {
             get { return this.get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? string.Empty; }
-            set { this.AddOrSet(BuiltInParameter.ROOM_NUMBER, value); }
         }
-        public Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
-        public double Area { get { return this.boundary.Count == 0 ? 0 : PolygonMath.Area(this.boundary[0]) - this.boundary.Skip(1).Sum(l => PolygonMath.Area(l)); } }
-        public SpatialElementType SpatialElementType { get { return this is Architecture.Room ? SpatialElementType.Room : this is Mechanical.Space ? SpatialElementType.Space : SpatialElementType.Area; } }
+        internal Level Level { get { return this.document?.GetElement(this.levelId) as Level; } }
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
@@ -201,7 +176,7 @@ namespace Autodesk.Revit.DB
                 for (int i = 0; i < loop.Count; i++)
                 {
                     var a = new XYZ(loop[i].X, loop[i].Y, z); var b = new XYZ(loop[(i + 1) % loop.Count].X, loop[(i + 1) % loop.Count].Y, z);
-                    if (a.DistanceTo(b) > 1e-6) segs.Add(new BoundarySegment(Line.CreateBound(a, b), ElementId.InvalidElementId));
+                    if (a.DistanceTo(b) > 1e-6) segs.Add(new BoundarySegment(Line.CreateBound(a, b)));
                 }
                 result.Add(segs);
             }
@@ -235,27 +210,26 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class Area : SpatialElement { public Area() { } }
+    public partial class Area : SpatialElement { internal Area() { } }
 
     public partial class BoundarySegment : IDisposable
     {
         private readonly Curve curve;
-        internal BoundarySegment(Curve curve, ElementId elementId) { this.curve = curve; this.ElementId = elementId; }
+        internal BoundarySegment(Curve curve) { this.curve = curve; }
         public Curve GetCurve() { return this.curve; }
-        public ElementId ElementId { get; }
         public void Dispose() { }
     }
 
     public partial class SpatialElementBoundaryOptions : APIObject
     {
         public SpatialElementBoundaryOptions() { }
-        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; } = SpatialElementBoundaryLocation.Finish;
+        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { private get; set; } = SpatialElementBoundaryLocation.Finish;
     }
 
     public partial class AreaVolumeSettings : Element
     {
         internal readonly Dictionary<SpatialElementType, SpatialElementBoundaryLocation> locations = new Dictionary<SpatialElementType, SpatialElementBoundaryLocation>();
-        public AreaVolumeSettings() { }
+        internal AreaVolumeSettings() { }
         public static AreaVolumeSettings GetAreaVolumeSettings(Document document)
         {
             return document.AllElements().OfType<AreaVolumeSettings>().FirstOrDefault() ?? document.AddNew(new AreaVolumeSettings { name = "Area and Volume Computations" });
@@ -274,36 +248,30 @@ namespace Autodesk.Revit.DB
     {
         internal Color color = new Color(128, 128, 128);
         internal int transparency;
-        public Material() { }
-        public Color Color { get { return this.color; } set { var o = this.color; this.document?.RecordUndo(() => this.color = o); this.color = value; } }
+        internal Material() { }
+        public Color Color { get { return this.color; } }
         internal int Transparency { get { return this.transparency; } set { var o = this.transparency; this.document?.RecordUndo(() => this.transparency = o); this.transparency = value; } }
-        public static ElementId Create(Document document, string name)
-        {
-            return document.AddNew(new Material { name = name, category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Materials) }).Id;
-        }
     }
 
     public partial class GraphicsStyle : Element
     {
         internal ElementId styleCategoryId = ElementId.InvalidElementId;
-        public GraphicsStyle() { }
+        internal GraphicsStyle() { }
         public Category GraphicsStyleCategory { get { return this.document?.Settings.Categories.Find(this.styleCategoryId); } }
     }
 
     public partial class ProjectInfo : Element
     {
-        public ProjectInfo() { }
-        public string Number { get { return this.LookupParameter("Project Number")?.AsString() ?? string.Empty; } set { this.AddParameter("Project Number", BuiltInParameter.INVALID, StorageType.String, value); } }
+        internal ProjectInfo() { }
     }
 
     /// <summary>The project's position relative to the survey point.</summary>
     public partial class ProjectLocation : Instance
     {
         internal ProjectPosition position = new ProjectPosition(0, 0, 0, 0);
-        public ProjectLocation() { }
+        internal ProjectLocation() { }
         /// <summary>The shared position at a project point: the stored origin's position moved by the rotated point.</summary>
         public ProjectPosition GetProjectPosition(XYZ point) { var p = this.GetTransform().OfPoint(point); return new ProjectPosition(p.X, p.Y, p.Z, this.position.Angle); }
-        public SiteLocation SiteLocation { get { return this.document.SiteLocation; } }
         public override Transform GetTransform()
         {
             var p = this.position;
@@ -313,19 +281,19 @@ namespace Autodesk.Revit.DB
 
     public partial class ProjectPosition : APIObject
     {
-        public ProjectPosition(double ew, double ns, double elevation, double angle) { this.EastWest = ew; this.NorthSouth = ns; this.Elevation = elevation; this.Angle = angle; }
-        public double EastWest { get; set; }
-        public double NorthSouth { get; set; }
-        public double Elevation { get; set; }
-        public double Angle { get; set; }
+        internal ProjectPosition(double ew, double ns, double elevation, double angle) { this.EastWest = ew; this.NorthSouth = ns; this.Elevation = elevation; this.Angle = angle; }
+        public double EastWest { get; }
+        public double NorthSouth { get; }
+        public double Elevation { get; }
+        public double Angle { get; }
     }
 
     public partial class SiteLocation : ElementType
     {
-        public SiteLocation() { }
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public double Elevation { get; set; }
+        internal SiteLocation() { }
+        public double Latitude { get; internal set; }
+        public double Longitude { get; internal set; }
+        public double Elevation { get; internal set; }
         internal string PlaceName { get; set; } = string.Empty;
     }
 
@@ -337,7 +305,7 @@ namespace Autodesk.Revit.DB
     {
         internal ExternalFileReference externalReference;
         internal ElementId parentId = ElementId.InvalidElementId;
-        public RevitLinkType() { }
+        internal RevitLinkType() { }
         public void Unload(ISaveSharedCoordinatesCallback callback) { this.SetStatus(LinkedFileStatus.Unloaded); }
         public bool UnloadLocally(ISaveSharedCoordinatesCallbackForUnloadLocally callback) { this.SetStatus(LinkedFileStatus.LocallyUnloaded); return true; }
         public RevitLinkLoadResult Load()
@@ -356,9 +324,8 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public interface ISaveSharedCoordinatesCallback { SaveModifiedLinksOptions GetSaveModifiedLinksOption(RevitLinkType link); }
-    public interface ISaveSharedCoordinatesCallbackForUnloadLocally { SaveModifiedLinksOptions GetSaveModifiedLinksOption(RevitLinkType link); }
-    public enum SaveModifiedLinksOptions { SaveLinks = 0, DoNotSaveLinks = 1, SaveLinksAndContinue = 2 }
+    public interface ISaveSharedCoordinatesCallback { }
+    public interface ISaveSharedCoordinatesCallbackForUnloadLocally { }
 
     public partial class RevitLinkLoadResult : APIObject
     {
@@ -371,7 +338,7 @@ namespace Autodesk.Revit.DB
     {
         internal Transform transform = Transform.Identity;
         internal Document linkDocument;
-        public RevitLinkInstance() { }
+        internal RevitLinkInstance() { }
         public override Transform GetTransform() { return new Transform(this.transform); }
     }
 
@@ -388,34 +355,26 @@ namespace Autodesk.Revit.DB
 
     #region shared parameters, direct shapes
 
-    public partial class ParameterElement : Element { internal ParameterElement() { } public Definition GetDefinition() { return this.definition; } internal Definition definition; }
+    public partial class ParameterElement : Element { internal ParameterElement() { } }
 
     public partial class SharedParameterElement : ParameterElement
     {
         internal Guid guid;
-        public SharedParameterElement() { }
+        internal SharedParameterElement() { }
         public Guid GuidValue { get { return this.guid; } }
         public static SharedParameterElement Lookup(Document document, Guid guid) { return document.AllElements().OfType<SharedParameterElement>().FirstOrDefault(s => s.guid == guid); }
-        public static SharedParameterElement Create(Document document, ExternalDefinition definition)
-        {
-            return document.AddNew(new SharedParameterElement { guid = definition.GUID, name = definition.Name, definition = definition });
-        }
     }
 
     /// <summary>An element holding free geometry.</summary>
     public partial class DirectShape : Element
     {
         internal string applicationId = string.Empty, applicationDataId = string.Empty;
-        public DirectShape() { }
+        internal DirectShape() { }
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
             var category = document.Settings.Categories.Find(categoryId);
             if (category == null) throw new Exceptions.ArgumentException("The category id is not valid.");
             return document.AddNew(new DirectShape { category = category, name = "Direct Shape" });
-        }
-        public static DirectShape CreateElement(Document document, ElementId categoryId, string applicationId, string applicationDataId)
-        {
-            var ds = CreateElement(document, categoryId); ds.applicationId = applicationId; ds.applicationDataId = applicationDataId; return ds;
         }
         public void AppendShape(IList<GeometryObject> pGeomArr)
         {
@@ -426,7 +385,7 @@ namespace Autodesk.Revit.DB
     }
 
 
-    public partial class ShapeBuilder : IDisposable { public void Dispose() { } }
+    public partial class ShapeBuilder : IDisposable { internal ShapeBuilder() { } public void Dispose() { } }
 
     /// <summary>Builds a solid or mesh from faces given as vertex loops.</summary>
     public partial class TessellatedShapeBuilder : ShapeBuilder
@@ -435,9 +394,9 @@ namespace Autodesk.Revit.DB
         private List<TessellatedFace> open;
         private TessellatedShapeBuilderResult result;
         public TessellatedShapeBuilder() { }
-        public TessellatedShapeBuilderTarget Target { get; set; } = TessellatedShapeBuilderTarget.AnyGeometry;
-        public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
-        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
+        public TessellatedShapeBuilderTarget Target { internal get; set; } = TessellatedShapeBuilderTarget.AnyGeometry;
+        public TessellatedShapeBuilderFallback Fallback { internal get; set; } = TessellatedShapeBuilderFallback.Mesh;
+        internal ElementId GraphicsStyleId { get; } = ElementId.InvalidElementId;
         public void OpenConnectedFaceSet(bool isSolid) { if (this.open != null) throw new Exceptions.InvalidOperationException("A face set is already open."); this.open = new List<TessellatedFace>(); this.isSolid = isSolid; }
         private bool isSolid;
         public void AddFace(TessellatedFace face) { if (this.open == null) throw new Exceptions.InvalidOperationException("No face set is open."); this.open.Add(face); }
@@ -483,7 +442,6 @@ namespace Autodesk.Revit.DB
             return edges.Count > 0 && edges.All(e => e.Value == 1 && edges.ContainsKey(e.Key.Split('>')[1] + ">" + e.Key.Split('>')[0]));
         }
         public TessellatedShapeBuilderResult GetBuildResult() { if (this.result == null) throw new Exceptions.InvalidOperationException("Build has not run."); return this.result; }
-        public void Clear() { this.faceSets.Clear(); this.open = null; this.result = null; }
     }
 
     public partial class TessellatedFace : APIObject

@@ -199,7 +199,7 @@ namespace Autodesk.Revit.DB
 
     public enum ViewFamily { Invalid = 0, ThreeDimensional = 102, Walkthrough = 103, ImageView = 104, Schedule = 106, CostReport = 107, Legend = 110, FloorPlan = 109, CeilingPlan = 111, AreaPlan = 112, StructuralPlan = 113, Section = 114, Detail = 115, Elevation = 116, Drafting = 117, Sheet = 118 }
 
-    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, ProjectBrowser = 7, Report = 8, DraftingView = 10, Legend = 11, EngineeringPlan = 115, AreaPlan = 116, Section = 117, Detail = 118, CostReport = 119, LoadsReport = 120, PresureLossReport = 121, ColumnSchedule = 122, PanelSchedule = 123, Walkthrough = 124, Rendering = 125, SystemBrowser = 126, Internal = 214 }
+    internal enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, ProjectBrowser = 7, Report = 8, DraftingView = 10, Legend = 11, EngineeringPlan = 115, AreaPlan = 116, Section = 117, Detail = 118, CostReport = 119, LoadsReport = 120, PresureLossReport = 121, ColumnSchedule = 122, PanelSchedule = 123, Walkthrough = 124, Rendering = 125, SystemBrowser = 126, Internal = 214 }
 
     public enum FamilyPlacementType { OneLevelBased = 0, OneLevelBasedHosted = 1, TwoLevelsBased = 2, ViewBased = 3, WorkPlaneBased = 4, CurveBased = 5, CurveBasedDetail = 6, CurveDrivenStructural = 7, Adaptive = 8, Invalid = 9 }
 
@@ -211,7 +211,7 @@ namespace Autodesk.Revit.DB
 
     public enum FailureResolutionType { Invalid = 0, Default = 1, MoveElements = 2, DeleteElements = 3, DeleteAndMoveElements = 4, FixElements = 5, UnlockConstraints = 6, DetachElements = 7, QuitEditMode = 8, CreateElements = 9, SetValue = 10, SaveDocument = 11, ShowElements = 12, Others = 13 }
 
-    public enum FailureSeverity { None = 0, Warning = 1, Error = 2, DocumentCorruption = 3 }
+    internal enum FailureSeverity { None = 0, Warning = 1, Error = 2, DocumentCorruption = 3 }
 
     public enum PlanViewPlane { TopClipPlane = 0, CutPlane = 1, BottomClipPlane = 2, UnderlayBottom = 3, ViewDepthPlane = 4 }
 
@@ -236,7 +236,7 @@ namespace Autodesk.Revit.DB
 
     public enum TessellatedShapeBuilderFallback { Abort = 0, Mesh = 1, Salvage = 2 }
 
-    public enum TessellatedShapeBuilderOutcome { Nothing = 0, Mesh = 1, Sheet = 2, Solid = 3 }
+    internal enum TessellatedShapeBuilderOutcome { Nothing = 0, Mesh = 1, Sheet = 2, Solid = 3 }
 
     public enum ProfilePlaneLocation { Start = 0, Middle = 1, End = 2 }
 
@@ -245,7 +245,7 @@ namespace Autodesk.Revit.DB
     public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments = 0, Elbows = 1, Junctions = 2, Crosses = 3, Transitions = 4, Unions = 5, MechanicalJoints = 6, TransitionsRectangularToRound = 7, TransitionsRectangularToOval = 8, TransitionsOvalToRound = 9, Caps = 10 }
 
 
-    public enum RevitLinkLoadResultType { LinkLoaded = 0, LinkNotFound = 1, LinkNotLoaded = 2 }
+    internal enum RevitLinkLoadResultType { LinkLoaded = 0, LinkNotFound = 1, LinkNotLoaded = 2 }
 
 
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
-    public enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
+    internal enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
 
     /// <summary>A schema of named fields (held for the session).</summary>
     public partial class Schema : IDisposable
@@ -14,9 +14,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal readonly List<Field> fields = new List<Field>();
         internal Schema(Guid guid, string name) { this.GUID = guid; this.SchemaName = name; }
 
-        public Guid GUID { get; }
+        internal Guid GUID { get; }
         internal string SchemaName { get; }
-        internal string Documentation { get; set; } = string.Empty;
         internal string VendorId { get; set; } = string.Empty;
         internal AccessLevel ReadAccessLevel { get; set; } = AccessLevel.Public;
         internal AccessLevel WriteAccessLevel { get; set; } = AccessLevel.Public;
@@ -31,7 +30,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Guid guid;
         private string name = string.Empty;
-        private string documentation = string.Empty;
         private string vendorId = string.Empty;
         private AccessLevel read = AccessLevel.Public, write = AccessLevel.Public;
         private readonly List<FieldBuilder> fields = new List<FieldBuilder>();
@@ -47,7 +45,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             if (string.IsNullOrEmpty(schemaName) || !char.IsLetter(schemaName[0]) || !schemaName.All(c => char.IsLetterOrDigit(c) || c == '_')) throw new Exceptions.ArgumentException("The schema name is not valid.");
             this.name = schemaName; return this;
         }
-        public SchemaBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
             if (this.fields.Any(f => f.name == fieldName)) throw new Exceptions.ArgumentException("The field already exists.");
@@ -59,8 +56,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Finish()
         {
             if (!this.Ready()) throw new Exceptions.InvalidOperationException("The schema has no name or is finished.");
-            var schema = new Schema(this.guid, this.name) { Documentation = this.documentation, VendorId = this.vendorId, ReadAccessLevel = this.read, WriteAccessLevel = this.write };
-            foreach (var f in this.fields) schema.fields.Add(new Field(schema, f.name, f.type, f.documentation));
+            var schema = new Schema(this.guid, this.name) { VendorId = this.vendorId, ReadAccessLevel = this.read, WriteAccessLevel = this.write };
+            foreach (var f in this.fields) schema.fields.Add(new Field(f.name, f.type, f.documentation));
             Schema.Register(schema);
             this.finished = true;
             return schema;
@@ -78,10 +75,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
     public partial class Field : IDisposable
     {
-        internal Field(Schema schema, string name, Type type, string documentation) { this.Schema = schema; this.FieldName = name; this.ValueType = type; this.Documentation = documentation; }
-        public Schema Schema { get; }
+        internal Field(string name, Type type, string documentation) { this.FieldName = name; this.ValueType = type; this.Documentation = documentation; }
         internal string FieldName { get; }
-        public Type ValueType { get; }
+        internal Type ValueType { get; }
         internal string Documentation { get; }
         public void Dispose() { }
     }
@@ -90,27 +86,23 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public partial class Entity : IDisposable
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public Entity() { }
+        internal Entity() { }
         public Entity(Schema schema) { this.Schema = schema; }
-        public Entity(Guid guid) { this.Schema = Schema.Lookup(guid); }
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
         public bool IsValid() { return this.Schema != null; }
 
         public FieldType Get<FieldType>(string fieldName) { return this.Get<FieldType>(this.FieldOf(fieldName)); }
-        public FieldType Get<FieldType>(Field field)
+        internal FieldType Get<FieldType>(Field field)
         {
             if (field.ValueType != typeof(FieldType)) throw new Exceptions.ArgumentException("The field is of another type.");
             return this.values.TryGetValue(field.FieldName, out var v) ? (FieldType)v : default(FieldType);
         }
-        public FieldType Get<FieldType>(string fieldName, ForgeTypeId unitTypeId) { return this.Get<FieldType>(fieldName); }
         public void Set<FieldType>(string fieldName, FieldType value) { this.Set(this.FieldOf(fieldName), value); }
-        public void Set<FieldType>(Field field, FieldType value)
+        internal void Set<FieldType>(Field field, FieldType value)
         {
             if (field.ValueType != typeof(FieldType)) throw new Exceptions.ArgumentException("The field is of another type.");
             this.values[field.FieldName] = value;
         }
-        public void Set<FieldType>(string fieldName, FieldType value, ForgeTypeId unitTypeId) { this.Set(fieldName, value); }
-        public void Clear(string fieldName) { this.values.Remove(fieldName); }
 
         private Field FieldOf(string fieldName)
         {

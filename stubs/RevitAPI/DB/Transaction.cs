@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB
             this.document = document; this.name = name;
         }
 
-        public string GetName() { return this.name; }
         public TransactionStatus GetStatus() { return this.status; }
         public bool HasStarted() { return this.status == TransactionStatus.Started; }
         public FailureHandlingOptions GetFailureHandlingOptions() { return this.options.Copy(); }
@@ -53,7 +52,7 @@ namespace Autodesk.Revit.DB
         }
 
         public TransactionStatus RollBack() { return this.RollBack(this.options); }
-        public TransactionStatus RollBack(FailureHandlingOptions options)
+        internal TransactionStatus RollBack(FailureHandlingOptions options)
         {
             if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
             return this.End(true);
@@ -88,9 +87,6 @@ namespace Autodesk.Revit.DB
             if (document == null) throw new Exceptions.ArgumentNullException("document");
             this.document = document;
         }
-
-        public TransactionStatus GetStatus() { return this.status; }
-        public bool HasStarted() { return this.status == TransactionStatus.Started; }
 
         public TransactionStatus Start()
         {
@@ -128,7 +124,6 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private int mark;
 
-        public TransactionGroup(Document document) : this(document, "Group") { }
         public TransactionGroup(Document document, string name)
         {
             if (document == null) throw new Exceptions.ArgumentNullException("document");
@@ -136,12 +131,8 @@ namespace Autodesk.Revit.DB
             this.document = document; this.name = name;
         }
 
-        public string GetName() { return this.name; }
-        public TransactionStatus GetStatus() { return this.status; }
-        public bool HasStarted() { return this.status == TransactionStatus.Started; }
-
         public TransactionStatus Start() { return this.Start(this.name); }
-        public TransactionStatus Start(string name)
+        internal TransactionStatus Start(string name)
         {
             if (this.document.openTransaction != null) throw new Exceptions.InvalidOperationException("A transaction is open in the document.");
             this.name = name;
@@ -151,7 +142,6 @@ namespace Autodesk.Revit.DB
             return this.status;
         }
 
-        public TransactionStatus Commit() { return this.End(false); }
         public TransactionStatus Assimilate() { return this.End(false); }
         public TransactionStatus RollBack() { return this.End(true); }
 
@@ -177,7 +167,6 @@ namespace Autodesk.Revit.DB
         internal bool clearAfterRollback;
         internal bool delayedMiniWarnings;
         internal bool forcedModalHandling = true;
-        internal ITransactionFinalizer finalizer;
 
         internal FailureHandlingOptions() { }
         internal FailureHandlingOptions Copy() { return (FailureHandlingOptions)this.MemberwiseClone(); }
@@ -193,30 +182,13 @@ namespace Autodesk.Revit.DB
         FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
     }
 
-    public interface ITransactionFinalizer
-    {
-        void OnCommitted(Document document, string strTransactionName);
-        void OnRolledBack(Document document, string strTransactionName);
-    }
-
-    public partial class FailureDefinitionId : IEquatable<FailureDefinitionId>
-    {
-        public FailureDefinitionId(Guid guid) { this.Guid = guid; }
-        public Guid Guid { get; }
-        public bool Equals(FailureDefinitionId other) { return other != null && other.Guid == this.Guid; }
-        public override bool Equals(object obj) { return this.Equals(obj as FailureDefinitionId); }
-        public override int GetHashCode() { return this.Guid.GetHashCode(); }
-    }
-
     /// <summary>A failure posted to a document during a transaction.</summary>
-    public partial class FailureMessage : IDisposable
+    internal partial class FailureMessage : IDisposable
     {
         internal readonly List<ElementId> failingIds = new List<ElementId>();
         internal readonly List<FailureResolutionType> resolutions = new List<FailureResolutionType>();
         internal string description = string.Empty;
 
-        public FailureMessage(FailureDefinitionId id) { this.FailureDefinitionId = id; }
-        internal FailureDefinitionId FailureDefinitionId { get; }
         internal FailureSeverity Severity { get; set; } = FailureSeverity.Warning;
         public void Dispose() { }
     }
@@ -251,9 +223,6 @@ namespace Autodesk.Revit.DB
         public Document GetDocument() { return this.document; }
         internal FailureSeverity GetSeverity() { return this.messages.Count == 0 ? FailureSeverity.None : this.messages.Max(m => m.GetSeverity()); }
         public IList<FailureMessageAccessor> GetFailureMessages() { return this.messages.ToList(); }
-        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) { return this.messages.Where(m => m.GetSeverity() == severity).ToList(); }
-        public FailureHandlingOptions GetFailureHandlingOptions() { return this.document.openTransaction?.GetFailureHandlingOptions() ?? new FailureHandlingOptions(); }
-        public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.document.openTransaction?.SetFailureHandlingOptions(options); }
 
 
         public void DeleteAllWarnings()
@@ -315,9 +284,10 @@ namespace Autodesk.Revit.DB.Events
 {
     public partial class RevitAPIEventArgs : EventArgs
     {
+        internal RevitAPIEventArgs() { }
     }
-    public partial class RevitAPISingleEventArgs : RevitAPIEventArgs { }
-    public partial class RevitAPIPreEventArgs : RevitAPIEventArgs { }
+    public partial class RevitAPISingleEventArgs : RevitAPIEventArgs { internal RevitAPISingleEventArgs() { } }
+    public partial class RevitAPIPreEventArgs : RevitAPIEventArgs { internal RevitAPIPreEventArgs() { } }
 
     public partial class FailuresProcessingEventArgs : RevitAPISingleEventArgs
     {

@@ -25,13 +25,12 @@ namespace Autodesk.Revit.DB
 
         internal bool IsTemplate { get { return this.isTemplate; } }
         internal Level GenLevel { get { return this.document?.GetElement(this.genLevelId) as Level; } }
-        public ViewDetailLevel DetailLevel { get { return this.detailLevel; } set { var o = this.detailLevel; this.document?.RecordUndo(() => this.detailLevel = o); this.detailLevel = value; } }
-        public DisplayStyle DisplayStyle { get { return this.displayStyle; } set { var o = this.displayStyle; this.document?.RecordUndo(() => this.displayStyle = o); this.displayStyle = value; } }
-        public int Scale { get { return this.scale; } set { var o = this.scale; this.document?.RecordUndo(() => this.scale = o); this.scale = value; } }
-        public ElementId ViewTemplateId { get { return this.templateId; } set { var o = this.templateId; this.document?.RecordUndo(() => this.templateId = o); this.templateId = value; } }
-        public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } set { this.sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; } }
+        public ViewDetailLevel DetailLevel { set { var o = this.detailLevel; this.document?.RecordUndo(() => this.detailLevel = o); this.detailLevel = value; } }
+        public DisplayStyle DisplayStyle { set { var o = this.displayStyle; this.document?.RecordUndo(() => this.displayStyle = o); this.displayStyle = value; } }
+        public int Scale { set { var o = this.scale; this.document?.RecordUndo(() => this.scale = o); this.scale = value; } }
+        public ElementId ViewTemplateId { set { var o = this.templateId; this.document?.RecordUndo(() => this.templateId = o); this.templateId = value; } }
+        public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } internal set { this.sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; } }
         internal XYZ ViewDirection { get; set; } = XYZ.BasisZ;
-        public XYZ Origin { get; internal set; } = XYZ.Zero;
 
         public bool GetCategoryHidden(ElementId categoryId) { return this.hiddenCategories.Contains(categoryId); }
         public void SetCategoryHidden(ElementId categoryId, bool hide)
@@ -95,13 +94,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum TemporaryViewMode { TemporaryHideIsolate = 0, RevealHiddenElements = 1, RevealConstraints = 2, WorksharingDisplay = 3 }
+    internal enum TemporaryViewMode { TemporaryHideIsolate = 0, RevealHiddenElements = 1, RevealConstraints = 2, WorksharingDisplay = 3 }
 
     public partial class View3D : View
     {
         internal BoundingBoxXYZ sectionBox;
         internal bool isSectionBoxActive;
-        public View3D() { this.viewType = ViewType.ThreeD; }
+        internal View3D() { this.viewType = ViewType.ThreeD; }
         public BoundingBoxXYZ GetSectionBox() { return this.sectionBox ?? this.ModelBox(); }
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
@@ -137,7 +136,7 @@ namespace Autodesk.Revit.DB
     public partial class ViewPlan : View
     {
         internal PlanViewRange range;
-        public ViewPlan() { this.viewType = ViewType.FloorPlan; }
+        internal ViewPlan() { this.viewType = ViewType.FloorPlan; }
         public PlanViewRange GetViewRange()
         {
             if (this.range == null) this.range = new PlanViewRange(this.genLevelId);
@@ -180,13 +179,14 @@ namespace Autodesk.Revit.DB
     {
         internal string keyScheduleParameterName = string.Empty;
         internal ScheduleDefinition definition = new ScheduleDefinition();
-        public ViewSchedule() { this.viewType = ViewType.Schedule; }
+        internal ViewSchedule() { this.viewType = ViewType.Schedule; }
         public string KeyScheduleParameterName { get { return this.keyScheduleParameterName; } }
         public ScheduleDefinition Definition { get { return this.definition; } }
     }
 
     public partial class ScheduleDefinition : APIObject
     {
+        internal ScheduleDefinition() { }
         internal ElementId categoryId = ElementId.InvalidElementId;
         public ElementId CategoryId { get { return this.categoryId; } }
     }
@@ -203,7 +203,7 @@ namespace Autodesk.Revit.DB
     public partial class ViewFamilyType : ElementType
     {
         internal ViewFamily viewFamily;
-        public ViewFamilyType() { }
+        internal ViewFamilyType() { }
         public ViewFamily ViewFamily { get { return this.viewFamily; } }
     }
 
@@ -220,7 +220,6 @@ namespace Autodesk.Revit.DB
         }
         private PlanViewRange() { }
         public static ElementId Unlimited { get { return new ElementId(-4); } }
-        public static ElementId Current { get { return new ElementId(-1); } }
         public ElementId GetLevelId(PlanViewPlane planViewPlane) { return this.levels[planViewPlane]; }
         public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId) { this.levels[planViewPlane] = levelId; }
         public double GetOffset(PlanViewPlane planViewPlane) { return this.offsets[planViewPlane]; }
@@ -236,7 +235,7 @@ namespace Autodesk.Revit.DB
 
     public partial class OverrideGraphicSettings : APIObject
     {
-        public OverrideGraphicSettings() { }
+        internal OverrideGraphicSettings() { }
         internal int Transparency { get; private set; }
         internal bool Halftone { get; private set; }
         internal Color ProjectionLineColor { get; private set; }
@@ -250,11 +249,13 @@ namespace Autodesk.Revit.DB
 
     public partial class BaseExportOptions : APIObject
     {
+        internal BaseExportOptions() { }
     }
 
     public partial class ACADExportOptions : BaseExportOptions
     {
-        public ACADVersion FileVersion { get; set; } = ACADVersion.Default;
+        internal ACADExportOptions() { }
+        public ACADVersion FileVersion { private get; set; } = ACADVersion.Default;
     }
 
     public partial class DWGExportOptions : ACADExportOptions
