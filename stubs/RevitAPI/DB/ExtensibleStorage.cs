@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
-    internal enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
 
     /// <summary>A schema of named fields (held for the session).</summary>
     public partial class Schema : IDisposable
@@ -16,9 +15,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         internal Guid GUID { get; }
         internal string SchemaName { get; }
-        internal string VendorId { get; set; } = string.Empty;
-        internal AccessLevel ReadAccessLevel { get; set; } = AccessLevel.Public;
-        internal AccessLevel WriteAccessLevel { get; set; } = AccessLevel.Public;
         public Field GetField(string fieldName) { return this.fields.FirstOrDefault(f => f.FieldName == fieldName); }
 
         public static Schema Lookup(Guid guid) { return registry.TryGetValue(guid, out var s) ? s : null; }
@@ -30,8 +26,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Guid guid;
         private string name = string.Empty;
-        private string vendorId = string.Empty;
-        private AccessLevel read = AccessLevel.Public, write = AccessLevel.Public;
         private readonly List<FieldBuilder> fields = new List<FieldBuilder>();
         private bool finished;
 
@@ -56,7 +50,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Finish()
         {
             if (!this.Ready()) throw new Exceptions.InvalidOperationException("The schema has no name or is finished.");
-            var schema = new Schema(this.guid, this.name) { VendorId = this.vendorId, ReadAccessLevel = this.read, WriteAccessLevel = this.write };
+            var schema = new Schema(this.guid, this.name);
             foreach (var f in this.fields) schema.fields.Add(new Field(f.name, f.type, f.documentation));
             Schema.Register(schema);
             this.finished = true;

@@ -109,15 +109,6 @@ namespace Autodesk.Revit.DB
         public bool FacingFlipped { get { return this.facingFlipped; } }
         public bool IsSlantedColumn { get { return this.isSlantedColumn; } }
 
-        private void Flip(bool hand)
-        {
-            var h = this.handOrientation; var f = this.facingOrientation; var hf = this.handFlipped; var ff = this.facingFlipped;
-            this.document?.RecordUndo(() => { this.handOrientation = h; this.facingOrientation = f; this.handFlipped = hf; this.facingFlipped = ff; this.BuildConnectors(); });
-            if (hand) { this.handOrientation = -h; this.handFlipped = !hf; }
-            else { this.facingOrientation = -f; this.facingFlipped = !ff; }
-            this.BuildConnectors();
-        }
-
         internal void RotateBasis(Transform rotation)
         {
             var h = this.handOrientation; var f = this.facingOrientation; var u = this.upOrientation;

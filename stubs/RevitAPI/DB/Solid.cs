@@ -144,7 +144,6 @@ namespace Autodesk.Revit.DB
             var uvs = this.loops[0].Select(p => this.ToUV(p)).ToList();
             return new BoundingBoxUV(uvs.Min(u => u.U), uvs.Min(u => u.V), uvs.Max(u => u.U), uvs.Max(u => u.V));
         }
-        internal bool IsInside(UV point) { return this.Contains(this.Evaluate(point)); }
         internal UV ToUV(XYZ p) { var d = p - this.PlaneOrigin; return new UV(d.DotProduct(this.XAxis), d.DotProduct(this.YAxis)); }
 
         /// <summary>Whether a point of the face's plane lies inside the face (even-odd over all loops).</summary>
@@ -290,21 +289,6 @@ namespace Autodesk.Revit.DB
             return Math.Abs(v) < 1e-12 ? XYZ.Zero : c / v;
         }
 
-
-        /// <summary>Ray parity test along a slightly skewed direction.</summary>
-        internal bool IsInside(XYZ point)
-        {
-            var dir = new XYZ(0.5773, 0.5774, 0.5775).Normalize();
-            int count = 0;
-            foreach (var f in this.faces)
-            {
-                var n = f.NormalVector; var denom = n.DotProduct(dir);
-                if (Math.Abs(denom) < 1e-12) continue;
-                var t = n.DotProduct(f.PlaneOrigin - point) / denom;
-                if (t > 1e-9 && f.Contains(point + dir * t)) count++;
-            }
-            return count % 2 == 1;
-        }
 
         internal override GeometryObject Transformed(Transform t) { return new Solid(this.faces.Select(f => f.TransformedFace(t))) { graphicsStyleId = this.graphicsStyleId }; }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { foreach (var f in this.faces) f.CollectPoints(points, transform); }

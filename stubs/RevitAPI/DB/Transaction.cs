@@ -166,7 +166,6 @@ namespace Autodesk.Revit.DB
         internal IFailuresPreprocessor preprocessor;
         internal bool clearAfterRollback;
         internal bool delayedMiniWarnings;
-        internal bool forcedModalHandling = true;
 
         internal FailureHandlingOptions() { }
         internal FailureHandlingOptions Copy() { return (FailureHandlingOptions)this.MemberwiseClone(); }
