@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using SelveFen.Documents;
@@ -9,8 +8,6 @@ namespace SelveFen.UI.Import
 {
     /// <summary>
     /// マッピングダイアログの部材タブ
-    /// The parts tab of the mapping dialog: one row per Syrario family (and mirror), mapped to a
-    /// loaded Revit family and type; an empty family means the family is generated.
     /// </summary>
     public class ImportMappingPartsPanel : UserControl
     {
@@ -18,37 +15,56 @@ namespace SelveFen.UI.Import
         private Document document;
         private ElementId viewId;
         private LoadFamilyCollection loadFamilies;
-        private DataGridView dataGridView;
+
+        private SelveFen.Forms.DataGridView dataGridView;
+        private System.Windows.Forms.DataGridViewTextBoxColumn syrarioGroupColumn;
+        private System.Windows.Forms.DataGridViewTextBoxColumn syrarioPartsColumn;
+        private System.Windows.Forms.DataGridViewCheckBoxColumn mirroredColumn;
+        private System.Windows.Forms.DataGridViewComboBoxColumn revitFamilyColumn;
+        private System.Windows.Forms.DataGridViewTextBoxColumn revitTypeColumn;
+        private System.ComponentModel.IContainer components = null;
 
         public ImportMappingPartsPanel(ImportDocumentContents syrarioContents, Document document, ElementId viewId, LoadFamilyCollection loadFamilies)
         {
+            InitializeComponent();
+            // 高解像度モニタ対応
+            foreach (DataGridViewColumn column in this.dataGridView.Columns)
+            {
+                column.Width = (int)DotCAD.Math.Calc.Round(column.Width * SelveFen.Forms.FormAttribute.DefaultAutoScaleFactor.Width, 0);
+            }
+
             this.syrarioContents = syrarioContents;
             this.document = document;
             this.viewId = viewId;
             this.loadFamilies = loadFamilies;
-            this.dataGridView = new DataGridView() { Name = "dataGridView", Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
-            this.dataGridView.Columns.Add(new DataGridViewTextBoxColumn() { Name = "BunruiGroupKey", ReadOnly = true, Width = 160 });
-            this.dataGridView.Columns.Add(new DataGridViewTextBoxColumn() { Name = "Parts", ReadOnly = true, Width = 160 });
-            this.dataGridView.Columns.Add(new DataGridViewCheckBoxColumn() { Name = "Mirrored", ReadOnly = true, Width = 60 });
-            DataGridViewComboBoxColumn familyColumn = new DataGridViewComboBoxColumn() { Name = "FamilyName", Width = 200 };
-            familyColumn.Items.Add("");
+
+            // 空欄は作成するファミリ
+            this.revitFamilyColumn.Items.Add("");
             foreach (BuiltInCategory category in loadFamilies.Categories)
             {
-                foreach (Family family in loadFamilies.GetFamilies(category)) if (familyColumn.Items.Contains(family.Name) == false) familyColumn.Items.Add(family.Name);
+                foreach (Family family in loadFamilies.GetFamilies(category))
+                {
+                    if (this.revitFamilyColumn.Items.Contains(family.Name) == false)
+                    {
+                        this.revitFamilyColumn.Items.Add(family.Name);
+                    }
+                }
             }
-            this.dataGridView.Columns.Add(familyColumn);
-            this.dataGridView.Columns.Add(new DataGridViewTextBoxColumn() { Name = "TypeName", Width = 160 });
-            this.dataGridView.CellDoubleClick += this.DataGridView_CellDoubleClick;
-            this.Controls.Add(this.dataGridView);
         }
 
-        /// <summary>行のダブルクリック：ファミリ マッピング ダイアログで選ぶ(プレビュー付き)</summary>
+        /// <summary>行のダブルクリック：ファミリ マッピング ダイアログで選ぶ</summary>
         private void DataGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.RowIndex < 0) return;
             DataGridViewRow row = this.dataGridView.Rows[e.RowIndex];
             RevitMEPFamily mepFamily = null;
-            foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values) if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value) mepFamily = f;
+            foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values)
+            {
+                if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value)
+                {
+                    mepFamily = f;
+                }
+            }
             if (mepFamily == null) return;
             bool mirrored = (bool)row.Cells[2].Value;
             // 部材のインスタンスを型式ごとに
@@ -78,10 +94,23 @@ namespace SelveFen.UI.Import
 
         public void AcquireParameters()
         {
+            string paramKeyPrefix = "MappingParts.";
+            for (int columnIndex = 0; columnIndex < this.dataGridView.Columns.Count; columnIndex++)
+            {
+                this.dataGridView.Columns[columnIndex].Width = ImportSettings.GetInt32(
+                    paramKeyPrefix + "Columns." + columnIndex.ToString() + ".Width",
+                    this.dataGridView.Columns[columnIndex].Width);
+            }
         }
 
         public void UpdateParameters()
         {
+            string paramKeyPrefix = "MappingParts.";
+            for (int columnIndex = 0; columnIndex < this.dataGridView.Columns.Count; columnIndex++)
+            {
+                ImportSettings.SetValue(paramKeyPrefix + "Columns." + columnIndex.ToString() + ".Width",
+                    this.dataGridView.Columns[columnIndex].Width.ToString());
+            }
         }
 
         /// <summary>マッピングを表に出す：部材を使うファミリごとに1行</summary>
@@ -96,7 +125,7 @@ namespace SelveFen.UI.Import
                     if (mirrored && this.IsUsedMirrored(mepFamily) == false) continue;
                     if (keys.Add(mepFamily.BunruiGroupKey + "\\" + mepFamily.Name + "\\" + mirrored) == false) continue;
                     ImportMappingPartsItem item = importMapping != null ? importMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.Name, mirrored) : null;
-                    string familyName = item != null && ((DataGridViewComboBoxColumn)this.dataGridView.Columns["FamilyName"]).Items.Contains(item.FamilyName) ? item.FamilyName : "";
+                    string familyName = item != null && this.revitFamilyColumn.Items.Contains(item.FamilyName) ? item.FamilyName : "";
                     int row = this.dataGridView.Rows.Add(mepFamily.BunruiGroupKey, mepFamily.Name, mirrored, familyName, item != null ? item.TypeName : "");
                     this.dataGridView.Rows[row].Tag = item;
                 }
@@ -157,6 +186,86 @@ namespace SelveFen.UI.Import
             {
                 row.Selected = keys.Add(row.Cells[0].Value + "\\" + row.Cells[1].Value + "\\" + row.Cells[2].Value) == false;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ImportMappingPartsPanel));
+            this.dataGridView = new SelveFen.Forms.DataGridView();
+            this.syrarioGroupColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.syrarioPartsColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.mirroredColumn = new System.Windows.Forms.DataGridViewCheckBoxColumn();
+            this.revitFamilyColumn = new System.Windows.Forms.DataGridViewComboBoxColumn();
+            this.revitTypeColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // dataGridView
+            // 
+            this.dataGridView.AllowUserToAddRows = false;
+            this.dataGridView.AllowUserToDeleteRows = false;
+            this.dataGridView.AllowUserToResizeRows = false;
+            resources.ApplyResources(this.dataGridView, "dataGridView");
+            this.dataGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dataGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.syrarioGroupColumn,
+            this.syrarioPartsColumn,
+            this.mirroredColumn,
+            this.revitFamilyColumn,
+            this.revitTypeColumn});
+            this.dataGridView.Name = "dataGridView";
+            this.dataGridView.NotSelectColumns = null;
+            this.dataGridView.RowHeadersVisible = false;
+            this.dataGridView.RowsDownButton = null;
+            this.dataGridView.RowsUpButton = null;
+            this.dataGridView.RowTemplate.Height = 21;
+            this.dataGridView.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.DataGridView_CellDoubleClick);
+            // 
+            // syrarioGroupColumn
+            // 
+            resources.ApplyResources(this.syrarioGroupColumn, "syrarioGroupColumn");
+            this.syrarioGroupColumn.Name = "syrarioGroupColumn";
+            this.syrarioGroupColumn.ReadOnly = true;
+            // 
+            // syrarioPartsColumn
+            // 
+            resources.ApplyResources(this.syrarioPartsColumn, "syrarioPartsColumn");
+            this.syrarioPartsColumn.Name = "syrarioPartsColumn";
+            this.syrarioPartsColumn.ReadOnly = true;
+            // 
+            // mirroredColumn
+            // 
+            resources.ApplyResources(this.mirroredColumn, "mirroredColumn");
+            this.mirroredColumn.Name = "mirroredColumn";
+            this.mirroredColumn.ReadOnly = true;
+            // 
+            // revitFamilyColumn
+            // 
+            resources.ApplyResources(this.revitFamilyColumn, "revitFamilyColumn");
+            this.revitFamilyColumn.Name = "revitFamilyColumn";
+            // 
+            // revitTypeColumn
+            // 
+            resources.ApplyResources(this.revitTypeColumn, "revitTypeColumn");
+            this.revitTypeColumn.Name = "revitTypeColumn";
+            // 
+            // ImportMappingPartsPanel
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.Controls.Add(this.dataGridView);
+            this.Name = "ImportMappingPartsPanel";
+            ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).EndInit();
+            this.ResumeLayout(false);
         }
     }
 }
