@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using SelveFen.Documents;
@@ -11,17 +10,29 @@ namespace SelveFen.UI.Import
 {
     /// <summary>
     /// 取り込み設定ダイアログ
-    /// The settings shown before the import: the file, the level mapping, the import options
-    /// (ImportSettings "Settings.*") and the buttons that open the mapping dialogs.
     /// </summary>
     public class ImportSettingsDialog : Form
     {
         private ImportDocumentContents contents;
         private Document document;
-        private DataGridView levelGridView;
-        private Dictionary<string, CheckBox> settingCheckBoxes = new Dictionary<string, CheckBox>();
-        private Label fileLabel;
         private LoadLevelCollection loadLevels;
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.Label fileLabel;
+        private SelveFen.Forms.DataGridView levelGridView;
+        private System.Windows.Forms.DataGridViewTextBoxColumn syrarioLevelColumn;
+        private System.Windows.Forms.DataGridViewComboBoxColumn revitLevelColumn;
+        private System.Windows.Forms.CheckBox loadProjectLocationCheckBox;
+        private System.Windows.Forms.CheckBox loadDirectionCheckBox;
+        private System.Windows.Forms.CheckBox createViewCheckBox;
+        private System.Windows.Forms.CheckBox paintElectricalRouteCheckBox;
+        private System.Windows.Forms.CheckBox summaryLevelCheckBox;
+        private System.Windows.Forms.CheckBox readSpaceOnFamilyInstanceCheckBox;
+        private System.Windows.Forms.CheckBox autoFamilyNameWithModelNumberCheckBox;
+        private System.Windows.Forms.Button mappingButton;
+        private System.Windows.Forms.Button scheduleButton;
+        private System.Windows.Forms.Button okButton;
+        private System.Windows.Forms.Button cancelButton;
 
         /// <summary>取り込むファイル</summary>
         public string FilePath { get { return this.fileLabel.Text; } set { this.fileLabel.Text = value; } }
@@ -34,71 +45,53 @@ namespace SelveFen.UI.Import
 
         public ImportSettingsDialog(ImportDocumentContents contents, Document document)
         {
+            this.InitializeComponent();
+            SelveFen.Forms.LanguageText.SetupDefaultFont(this);
+            this.Text = Properties.LanguageText.ResourceManager.GetString("Import.Title01");
+            this.ActiveControl = this.okButton;
+
             this.contents = contents;
             this.document = document;
             this.loadLevels = new LoadLevelCollection(document);
-            this.Text = Properties.LanguageText.ResourceManager.GetString("Import.Title01");
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(520, 440);
-
-            this.fileLabel = new Label() { Location = new System.Drawing.Point(12, 12), Size = new Size(496, 20), AutoEllipsis = true };
-            this.Controls.Add(this.fileLabel);
 
             // レベルの対応：Syrarioのレベルごとに既存のレベルか新規
-            this.levelGridView = new DataGridView() { Name = "levelGridView", Location = new System.Drawing.Point(12, 36), Size = new Size(496, 150), AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
-            this.levelGridView.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Syrario", ReadOnly = true, Width = 240 });
-            DataGridViewComboBoxColumn revitColumn = new DataGridViewComboBoxColumn() { HeaderText = "Revit", Width = 240 };
-            revitColumn.Items.Add("");
-            foreach (Level level in this.loadLevels.LoadLevels) revitColumn.Items.Add(level.Name);
-            this.levelGridView.Columns.Add(revitColumn);
+            this.revitLevelColumn.Items.Add("");
+            foreach (Level level in this.loadLevels.LoadLevels)
+            {
+                this.revitLevelColumn.Items.Add(level.Name);
+            }
             foreach (RevitLevel revitLevel in contents.Contents.Levels.Values)
             {
                 Level same = this.loadLevels.GetSameElevationAndNameLevel(revitLevel.Name, revitLevel.Elevation);
                 int row = this.levelGridView.Rows.Add(revitLevel.Name, same != null ? same.Name : "");
                 this.levelGridView.Rows[row].Tag = revitLevel;
             }
-            this.Controls.Add(this.levelGridView);
-
-            // Unsaved settings show RefreshStaticSettings' defaults: every one on but the last.
-            string[] keys = { "LoadProjectLocation", "LoadDirection", "CreateView", "PaintElectricalRoute", "SummaryLevel", "ReadSpaceOnFamilyInstance", "AutoFamilyNameWithModelNumber" };
-            for (int i = 0; i < keys.Length; i++)
-            {
-                CheckBox checkBox = new CheckBox() { Name = keys[i], Text = System.Text.RegularExpressions.Regex.Replace(keys[i], "(\\B[A-Z])", " $1"), Location = new System.Drawing.Point(12 + (i % 2) * 250, 196 + (i / 2) * 26), Size = new Size(240, 24), Checked = i < keys.Length - 1 };
-                this.settingCheckBoxes[keys[i]] = checkBox;
-                this.Controls.Add(checkBox);
-            }
-
-            Button mappingButton = new Button() { Name = "mappingButton", Text = "Mapping...", Location = new System.Drawing.Point(12, 310), Size = new Size(160, 28) };
-            mappingButton.Click += this.MappingButton_Click;
-            Button scheduleButton = new Button() { Name = "scheduleButton", Text = "Schedule parameters...", Location = new System.Drawing.Point(180, 310), Size = new Size(160, 28) };
-            scheduleButton.Click += this.ScheduleButton_Click;
-            Button okButton = new Button() { Name = "okButton", Text = "OK", DialogResult = DialogResult.OK, Location = new System.Drawing.Point(340, 400), Size = new Size(80, 28) };
-            Button cancelButton = new Button() { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(428, 400), Size = new Size(80, 28) };
-            this.Controls.AddRange(new Control[] { mappingButton, scheduleButton, okButton, cancelButton });
-            this.AcceptButton = okButton;
-            this.CancelButton = cancelButton;
-            this.ActiveControl = okButton;
         }
 
         /// <summary>設定を画面に読み込む</summary>
         public void AcquireParameters()
         {
-            foreach (KeyValuePair<string, CheckBox> pair in this.settingCheckBoxes)
-            {
-                pair.Value.Checked = ImportSettings.GetBoolean("Settings." + pair.Key, pair.Value.Checked);
-            }
+            string prefix = "Settings.";
+            this.loadProjectLocationCheckBox.Checked = ImportSettings.GetBoolean(prefix + "LoadProjectLocation", this.loadProjectLocationCheckBox.Checked);
+            this.loadDirectionCheckBox.Checked = ImportSettings.GetBoolean(prefix + "LoadDirection", this.loadDirectionCheckBox.Checked);
+            this.createViewCheckBox.Checked = ImportSettings.GetBoolean(prefix + "CreateView", this.createViewCheckBox.Checked);
+            this.paintElectricalRouteCheckBox.Checked = ImportSettings.GetBoolean(prefix + "PaintElectricalRoute", this.paintElectricalRouteCheckBox.Checked);
+            this.summaryLevelCheckBox.Checked = ImportSettings.GetBoolean(prefix + "SummaryLevel", this.summaryLevelCheckBox.Checked);
+            this.readSpaceOnFamilyInstanceCheckBox.Checked = ImportSettings.GetBoolean(prefix + "ReadSpaceOnFamilyInstance", this.readSpaceOnFamilyInstanceCheckBox.Checked);
+            this.autoFamilyNameWithModelNumberCheckBox.Checked = ImportSettings.GetBoolean(prefix + "AutoFamilyNameWithModelNumber", this.autoFamilyNameWithModelNumberCheckBox.Checked);
         }
 
         /// <summary>画面の設定を書き戻す</summary>
         public void UpdateParameters()
         {
-            foreach (KeyValuePair<string, CheckBox> pair in this.settingCheckBoxes)
-            {
-                ImportSettings.SetValue("Settings." + pair.Key, pair.Value.Checked.ToString());
-            }
+            string prefix = "Settings.";
+            ImportSettings.SetValue(prefix + "LoadProjectLocation", this.loadProjectLocationCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "LoadDirection", this.loadDirectionCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "CreateView", this.createViewCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "PaintElectricalRoute", this.paintElectricalRouteCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "SummaryLevel", this.summaryLevelCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "ReadSpaceOnFamilyInstance", this.readSpaceOnFamilyInstanceCheckBox.Checked.ToString());
+            ImportSettings.SetValue(prefix + "AutoFamilyNameWithModelNumber", this.autoFamilyNameWithModelNumberCheckBox.Checked.ToString());
         }
 
         /// <summary>SyrarioのレベルIDと、対応するRevitのレベル(新規ならnull)</summary>
@@ -110,7 +103,13 @@ namespace SelveFen.UI.Import
                 RevitLevel revitLevel = row.Tag as RevitLevel;
                 string name = row.Cells[1].Value as string;
                 Level level = null;
-                foreach (Level l in this.loadLevels.LoadLevels) if (l.Name == name) level = l;
+                foreach (Level l in this.loadLevels.LoadLevels)
+                {
+                    if (l.Name == name)
+                    {
+                        level = l;
+                    }
+                }
                 mapLevels[revitLevel.ID] = level;
             }
             return mapLevels;
@@ -134,14 +133,18 @@ namespace SelveFen.UI.Import
             RevitParameters projectParameters = new RevitParameters();
             foreach (RevitParameters parameters in this.contents.Contents.ProjectParameters.Values)
             {
-                foreach (RevitParameter parameter in parameters) projectParameters.Add(parameter);
+                projectParameters.Add(parameters);
             }
             foreach (RevitElement element in this.contents.Contents.Elements)
             {
                 foreach (RevitParameter parameter in element.Parameters)
                 {
                     HashSet<string> values;
-                    if (parameterValuesOfKeys.TryGetValue(parameter.ParameterKey, out values) == false) parameterValuesOfKeys[parameter.ParameterKey] = values = new HashSet<string>();
+                    if (parameterValuesOfKeys.TryGetValue(parameter.ParameterKey, out values) == false)
+                    {
+                        values = new HashSet<string>();
+                        parameterValuesOfKeys[parameter.ParameterKey] = values;
+                    }
                     if (parameter.Value != null) values.Add(parameter.Value.ToString());
                 }
             }
@@ -152,5 +155,172 @@ namespace SelveFen.UI.Import
                 this.IsChangedScheduleParameterSettingsDialog = true;
             }
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows フォーム デザイナーで生成されたコード
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ImportSettingsDialog));
+            this.fileLabel = new System.Windows.Forms.Label();
+            this.levelGridView = new SelveFen.Forms.DataGridView();
+            this.syrarioLevelColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.revitLevelColumn = new System.Windows.Forms.DataGridViewComboBoxColumn();
+            this.loadProjectLocationCheckBox = new System.Windows.Forms.CheckBox();
+            this.loadDirectionCheckBox = new System.Windows.Forms.CheckBox();
+            this.createViewCheckBox = new System.Windows.Forms.CheckBox();
+            this.paintElectricalRouteCheckBox = new System.Windows.Forms.CheckBox();
+            this.summaryLevelCheckBox = new System.Windows.Forms.CheckBox();
+            this.readSpaceOnFamilyInstanceCheckBox = new System.Windows.Forms.CheckBox();
+            this.autoFamilyNameWithModelNumberCheckBox = new System.Windows.Forms.CheckBox();
+            this.mappingButton = new System.Windows.Forms.Button();
+            this.scheduleButton = new System.Windows.Forms.Button();
+            this.okButton = new System.Windows.Forms.Button();
+            this.cancelButton = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this.levelGridView)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // fileLabel
+            // 
+            resources.ApplyResources(this.fileLabel, "fileLabel");
+            this.fileLabel.AutoEllipsis = true;
+            this.fileLabel.Name = "fileLabel";
+            // 
+            // levelGridView
+            // 
+            this.levelGridView.AllowUserToAddRows = false;
+            this.levelGridView.AllowUserToDeleteRows = false;
+            this.levelGridView.AllowUserToResizeRows = false;
+            resources.ApplyResources(this.levelGridView, "levelGridView");
+            this.levelGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.levelGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.syrarioLevelColumn,
+            this.revitLevelColumn});
+            this.levelGridView.Name = "levelGridView";
+            this.levelGridView.NotSelectColumns = null;
+            this.levelGridView.RowHeadersVisible = false;
+            this.levelGridView.RowsDownButton = null;
+            this.levelGridView.RowsUpButton = null;
+            this.levelGridView.RowTemplate.Height = 21;
+            // 
+            // syrarioLevelColumn
+            // 
+            resources.ApplyResources(this.syrarioLevelColumn, "syrarioLevelColumn");
+            this.syrarioLevelColumn.Name = "syrarioLevelColumn";
+            this.syrarioLevelColumn.ReadOnly = true;
+            // 
+            // revitLevelColumn
+            // 
+            resources.ApplyResources(this.revitLevelColumn, "revitLevelColumn");
+            this.revitLevelColumn.Name = "revitLevelColumn";
+            // 
+            // loadProjectLocationCheckBox
+            // 
+            resources.ApplyResources(this.loadProjectLocationCheckBox, "loadProjectLocationCheckBox");
+            this.loadProjectLocationCheckBox.Checked = true;
+            this.loadProjectLocationCheckBox.Name = "loadProjectLocationCheckBox";
+            // 
+            // loadDirectionCheckBox
+            // 
+            resources.ApplyResources(this.loadDirectionCheckBox, "loadDirectionCheckBox");
+            this.loadDirectionCheckBox.Checked = true;
+            this.loadDirectionCheckBox.Name = "loadDirectionCheckBox";
+            // 
+            // createViewCheckBox
+            // 
+            resources.ApplyResources(this.createViewCheckBox, "createViewCheckBox");
+            this.createViewCheckBox.Checked = true;
+            this.createViewCheckBox.Name = "createViewCheckBox";
+            // 
+            // paintElectricalRouteCheckBox
+            // 
+            resources.ApplyResources(this.paintElectricalRouteCheckBox, "paintElectricalRouteCheckBox");
+            this.paintElectricalRouteCheckBox.Checked = true;
+            this.paintElectricalRouteCheckBox.Name = "paintElectricalRouteCheckBox";
+            // 
+            // summaryLevelCheckBox
+            // 
+            resources.ApplyResources(this.summaryLevelCheckBox, "summaryLevelCheckBox");
+            this.summaryLevelCheckBox.Checked = true;
+            this.summaryLevelCheckBox.Name = "summaryLevelCheckBox";
+            // 
+            // readSpaceOnFamilyInstanceCheckBox
+            // 
+            resources.ApplyResources(this.readSpaceOnFamilyInstanceCheckBox, "readSpaceOnFamilyInstanceCheckBox");
+            this.readSpaceOnFamilyInstanceCheckBox.Checked = true;
+            this.readSpaceOnFamilyInstanceCheckBox.Name = "readSpaceOnFamilyInstanceCheckBox";
+            // 
+            // autoFamilyNameWithModelNumberCheckBox
+            // 
+            resources.ApplyResources(this.autoFamilyNameWithModelNumberCheckBox, "autoFamilyNameWithModelNumberCheckBox");
+            this.autoFamilyNameWithModelNumberCheckBox.Name = "autoFamilyNameWithModelNumberCheckBox";
+            // 
+            // mappingButton
+            // 
+            resources.ApplyResources(this.mappingButton, "mappingButton");
+            this.mappingButton.Name = "mappingButton";
+            this.mappingButton.UseVisualStyleBackColor = true;
+            this.mappingButton.Click += new System.EventHandler(this.MappingButton_Click);
+            // 
+            // scheduleButton
+            // 
+            resources.ApplyResources(this.scheduleButton, "scheduleButton");
+            this.scheduleButton.Name = "scheduleButton";
+            this.scheduleButton.UseVisualStyleBackColor = true;
+            this.scheduleButton.Click += new System.EventHandler(this.ScheduleButton_Click);
+            // 
+            // okButton
+            // 
+            resources.ApplyResources(this.okButton, "okButton");
+            this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.okButton.Name = "okButton";
+            this.okButton.UseVisualStyleBackColor = true;
+            // 
+            // cancelButton
+            // 
+            resources.ApplyResources(this.cancelButton, "cancelButton");
+            this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.cancelButton.Name = "cancelButton";
+            this.cancelButton.UseVisualStyleBackColor = true;
+            // 
+            // ImportSettingsDialog
+            // 
+            this.AcceptButton = this.okButton;
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.CancelButton = this.cancelButton;
+            this.Controls.Add(this.fileLabel);
+            this.Controls.Add(this.levelGridView);
+            this.Controls.Add(this.loadProjectLocationCheckBox);
+            this.Controls.Add(this.loadDirectionCheckBox);
+            this.Controls.Add(this.createViewCheckBox);
+            this.Controls.Add(this.paintElectricalRouteCheckBox);
+            this.Controls.Add(this.summaryLevelCheckBox);
+            this.Controls.Add(this.readSpaceOnFamilyInstanceCheckBox);
+            this.Controls.Add(this.autoFamilyNameWithModelNumberCheckBox);
+            this.Controls.Add(this.mappingButton);
+            this.Controls.Add(this.scheduleButton);
+            this.Controls.Add(this.okButton);
+            this.Controls.Add(this.cancelButton);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "ImportSettingsDialog";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            ((System.ComponentModel.ISupportInitialize)(this.levelGridView)).EndInit();
+            this.ResumeLayout(false);
+        }
+
+        #endregion
     }
 }
