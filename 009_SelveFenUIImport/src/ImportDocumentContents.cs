@@ -12,9 +12,6 @@ namespace SelveFen.UI.Import
 {
     /// <summary>
     /// 取り込むファイルの内容：Revitの要素を作成する
-    /// The contents read from a SyrarioLink file and the work of turning them into Revit
-    /// elements: levels, routes, parts (fittings and generated families) and spaces, each given
-    /// the SyrarioGUID of its Syrario element, inside the group that Import opens.
     /// </summary>
     public class ImportDocumentContents
     {
@@ -40,10 +37,6 @@ namespace SelveFen.UI.Import
         }
 
         public RevitContents Contents { get { return this.contents; } }
-        public RevitElements Elements { get { return this.contents.Elements; } }
-        public Dictionary<int, RevitMEPFamily> MEPFamilies { get { return this.contents.MEPFamilies; } }
-        public RevitConnectorLinkages ConnectorLinkages { get { return this.contents.ConnectorLinkages; } }
-        public RevitParts GetParts(int partsID) { return this.contents.GetParts(partsID); }
 
         /// <summary>
         /// 取り込む要素を準備する：要素ごとに進捗を1つ進める
@@ -87,14 +80,24 @@ namespace SelveFen.UI.Import
                     level.Name = revitLevel.Name;
                 }
                 this.levels[revitLevel.ID] = level;
-                if (ProgressDialog.SetValue(progressHandle, ++position) == true) { transaction.RollBack(); return Result.Cancelled; }
+                if (ProgressDialog.SetValue(progressHandle, ++position) == true)
+                {
+                    transaction.RollBack();
+                    return Result.Cancelled;
+                }
             }
             transaction.Commit();
 
             // ルートを先に作り、部材(継手)はその端に接続する
             List<ImportElement> ordered = new List<ImportElement>();
-            foreach (ImportElement e in this.importElements) if (e is ImportElementMEPRouteInstance || e is ImportElementMEPFlexRouteInstance) ordered.Add(e);
-            foreach (ImportElement e in this.importElements) if (e is ImportElementPartsInstance) ordered.Add(e);
+            foreach (ImportElement e in this.importElements)
+            {
+                if (e is ImportElementMEPRouteInstance || e is ImportElementMEPFlexRouteInstance) ordered.Add(e);
+            }
+            foreach (ImportElement e in this.importElements)
+            {
+                if (e is ImportElementPartsInstance) ordered.Add(e);
+            }
             ProgressDialog.SetSection(progressHandle, 1, Math.Max(1, ordered.Count));
             position = 0;
             this.familyManufacturerManager = new ImportFamilyManufacturerManager(SelveFen.UI.Import.Import.UIApplication, SelveFen.UI.Import.Import.Composer, SelveFen.UI.Import.Import.Manufacturer);
@@ -127,7 +130,6 @@ namespace SelveFen.UI.Import
             {
                 Element element = importElement.CreateRevitElement(this, document);
                 if (element == null) return;
-                // 部材は作成時に自分で登録する (MEP parts register themselves when they are made)
                 if (this.createdElements.ContainsKey(importElement.ID) == false) this.AddElementCreatedDictionary(importElement.Get(), element, true);
                 // 作成済みの隣の要素と接続
                 this.ConnectToCreatedElements(document, importElement);
@@ -215,7 +217,10 @@ namespace SelveFen.UI.Import
         {
             Level level;
             if (this.levels.TryGetValue(levelID, out level)) return level;
-            foreach (Level l in this.levels.Values) return l;
+            foreach (Level l in this.levels.Values)
+            {
+                return l;
+            }
             return null;
         }
 
@@ -304,7 +309,10 @@ namespace SelveFen.UI.Import
                 this.loadFamilies.Add(family);
             }
             familySetting = setting;
-            foreach (ElementId id in family.GetFamilySymbolIds()) return document.GetElement(id) as FamilySymbol;
+            foreach (ElementId id in family.GetFamilySymbolIds())
+            {
+                return document.GetElement(id) as FamilySymbol;
+            }
             return null;
         }
 
@@ -353,7 +361,6 @@ namespace SelveFen.UI.Import
 
     /// <summary>
     /// マッピングで指定されたパラメータを要素とタイプに書く
-    /// Writes the parameters a parts mapping item names onto the instance or the type.
     /// </summary>
     public class ImportParametersManager
     {
@@ -375,9 +382,15 @@ namespace SelveFen.UI.Import
                 double d;
                 switch (parameter.StorageType)
                 {
-                    case StorageType.Double: if (double.TryParse(item.Value, out d)) parameter.Set(d); break;
-                    case StorageType.Integer: if (double.TryParse(item.Value, out d)) parameter.Set((int)d); break;
-                    case StorageType.String: parameter.Set(item.Value); break;
+                    case StorageType.Double:
+                        if (double.TryParse(item.Value, out d)) parameter.Set(d);
+                        break;
+                    case StorageType.Integer:
+                        if (double.TryParse(item.Value, out d)) parameter.Set((int)d);
+                        break;
+                    case StorageType.String:
+                        parameter.Set(item.Value);
+                        break;
                 }
             }
         }
