@@ -67,7 +67,7 @@ namespace SelveFen.UI.Import
 				var pd = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
 				if (pd != null)
 				{
-					// The outer diameter is set from the source's inside size, converted from
+					// The diameter is set from the source's inside size, converted from
 					// millimetres to feet.
 					pd.Set(this.revitMEPRouteInstance.ConnectorS.Size.Inside * Constants.MmToFeet);
 				}
