@@ -23,7 +23,6 @@ namespace SelveFen.UI.Import
         private LoadMEPSystemTypeCollection loadMEPSystemTypes;
         private LoadFamilyCollectionWithGuid loadFamilies;
         private ImportFamilyManufacturerManager familyManufacturerManager;
-        private ProgressHandle progressHandle;
 
         /// <summary>パラメータの設定</summary>
         public ImportParametersManager ParametersManager = new ImportParametersManager();
@@ -59,7 +58,6 @@ namespace SelveFen.UI.Import
         /// </summary>
         public Result Import(ProgressHandle progressHandle, Document document, Dictionary<int, object> mapLevels)
         {
-            this.progressHandle = progressHandle;
             this.loadMEPCurveTypes = new LoadMEPCurveTypeCollection(document);
             this.loadMEPSystemTypes = new LoadMEPSystemTypeCollection(document);
             this.loadFamilies = new LoadFamilyCollectionWithGuid(document);
