@@ -14,7 +14,6 @@ namespace Autodesk.Revit.ApplicationServices
     public partial class Application : IDisposable
     {
         internal readonly DocumentSet documents = new DocumentSet();
-        internal UI.UIApplication uiApplication;
         private readonly Creation.Application create = new Creation.Application();
 
         public Application() { }
@@ -88,7 +87,7 @@ namespace Autodesk.Revit.DB
                 if (f.Length >= 6 && f[0] == "PARAM")
                 {
                     var group = this.Groups.Cast<DefinitionGroup>().ElementAtOrDefault(int.Parse(f[5]) - 1);
-                    group?.Definitions.Add(new ExternalDefinition(f[2], new ForgeTypeId(f[3]), Guid.Parse(f[1])) { OwnerGroup = group });
+                    group?.Definitions.Add(new ExternalDefinition(f[2], new ForgeTypeId(f[3]), Guid.Parse(f[1])));
                 }
             }
         }
@@ -125,31 +124,26 @@ namespace Autodesk.Revit.DB
 
     public partial class DefinitionGroup : APIObject
     {
-        internal DefinitionGroup(DefinitionFile file, string name) { this.Name = name; this.Definitions = new Definitions(file, this); }
+        internal DefinitionGroup(DefinitionFile file, string name) { this.Name = name; this.Definitions = new Definitions(file); }
         internal string Name { get; }
         public Definitions Definitions { get; }
     }
 
     public partial class Definitions : APIObject, System.Collections.IEnumerable
     {
-        private readonly DefinitionFile file; private readonly DefinitionGroup group;
+        private readonly DefinitionFile file;
         private readonly List<Definition> items = new List<Definition>();
-        internal Definitions(DefinitionFile file, DefinitionGroup group) { this.file = file; this.group = group; }
+        internal Definitions(DefinitionFile file) { this.file = file; }
         internal void Add(Definition d) { this.items.Add(d); }
         public Definition Create(ExternalDefinitionCreationOptions options)
         {
             if (this.items.Any(d => d.Name == options.Name)) throw new Exceptions.ArgumentException("The definition exists.");
-            var d = new ExternalDefinition(options.Name, options.GetDataType(), options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID) { OwnerGroup = this.group, Description = options.Description, Visible = options.Visible };
+            var d = new ExternalDefinition(options.Name, options.GetDataType(), options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID);
             this.items.Add(d);
             this.file.Write();
             return d;
         }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
-    }
-
-    internal partial class ExternalDefinition
-    {
-        internal DefinitionGroup OwnerGroup { get; set; }
     }
 
     public partial class ExternalDefinitionCreationOptions : APIObject
@@ -158,8 +152,6 @@ namespace Autodesk.Revit.DB
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { this.Name = name; this.spec = dataType; }
         internal string Name { get; }
         public Guid GUID { internal get; set; }
-        internal bool Visible { get; } = true;
-        internal string Description { get; } = string.Empty;
         internal ForgeTypeId GetDataType() { return this.spec; }
     }
 

@@ -8,11 +8,9 @@ namespace Autodesk.Revit.Exceptions
     public partial class ArgumentException : ApplicationException
     {
         internal ArgumentException(string message) : base(message) { }
-        internal ArgumentException(string message, string paramName) : base(message) { this.ParamName = paramName; }
-        internal string ParamName { get; }
     }
-    internal partial class ArgumentNullException : ArgumentException { public ArgumentNullException(string paramName) : base("The argument " + paramName + " is null.", paramName) { } }
-    internal partial class ArgumentOutOfRangeException : ArgumentException { public ArgumentOutOfRangeException(string paramName) : base("The argument " + paramName + " is out of range.", paramName) { } }
+    internal partial class ArgumentNullException : ArgumentException { public ArgumentNullException(string paramName) : base("The argument " + paramName + " is null.") { } }
+    internal partial class ArgumentOutOfRangeException : ArgumentException { public ArgumentOutOfRangeException(string paramName) : base("The argument " + paramName + " is out of range.") { } }
     internal partial class ArgumentsInconsistentException : ArgumentException { public ArgumentsInconsistentException(string message) : base(message) { } }
     internal partial class InvalidOperationException : ApplicationException { public InvalidOperationException(string message) : base(message) { } }
     public partial class InternalException : ApplicationException { private InternalException() : base(null) { } }
@@ -29,21 +27,18 @@ namespace Autodesk.Revit.Attributes
     [System.AttributeUsage(System.AttributeTargets.Class, Inherited = false)]
     public partial class TransactionAttribute : System.Attribute
     {
-        public TransactionAttribute(TransactionMode mode) { this.Mode = mode; }
-        internal TransactionMode Mode { get; }
+        public TransactionAttribute(TransactionMode mode) { }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, Inherited = false)]
     public partial class RegenerationAttribute : System.Attribute
     {
-        public RegenerationAttribute(RegenerationOption option) { this.Option = option; }
-        internal RegenerationOption Option { get; }
+        public RegenerationAttribute(RegenerationOption option) { }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, Inherited = false)]
     public partial class JournalingAttribute : System.Attribute
     {
-        public JournalingAttribute(JournalingMode mode) { this.Mode = mode; }
-        internal JournalingMode Mode { get; }
+        public JournalingAttribute(JournalingMode mode) { }
     }
 }

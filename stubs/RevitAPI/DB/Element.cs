@@ -218,7 +218,6 @@ namespace Autodesk.Revit.DB
         internal object value;
         internal bool readOnly;
         internal Guid guid;
-        internal Parameter linked;
 
         internal Parameter(Element element, Definition definition, StorageType storageType)
         {
@@ -286,7 +285,6 @@ namespace Autodesk.Revit.DB
             this.element?.Document?.RecordUndo(() => this.value = old);
             this.value = value;
             this.element?.OnParameterChanged(this);
-            if (this.linked != null && this.linked != this && !Equals(this.linked.value, value)) this.linked.Assign(value);
             return true;
         }
 
@@ -353,8 +351,6 @@ namespace Autodesk.Revit.DB
     {
         internal ExternalDefinition(string name, ForgeTypeId spec, Guid guid) { this.name = name; this.spec = spec; this.GUID = guid; }
         public Guid GUID { get; }
-        public bool Visible { get; internal set; } = true;
-        public string Description { get; internal set; } = string.Empty;
     }
 
     /// <summary>A category of elements.</summary>

@@ -35,7 +35,6 @@ namespace Autodesk.Revit.UI
         public UIApplication(ApplicationServices.Application application)
         {
             this.Application = application;
-            application.uiApplication = this;
             TaskDialog.current = this;
         }
 
@@ -52,7 +51,6 @@ namespace Autodesk.Revit.UI
             this.active = new UIDocument(document);
             return this.active;
         }
-        internal void Activate(UIDocument uiDocument) { this.active = uiDocument; }
 
         /// <summary>Shows a dialog: handlers may answer it; else its default result stands.</summary>
         internal int RaiseDialog(Events.DialogBoxShowingEventArgs args, int defaultResult)
@@ -80,11 +78,9 @@ namespace Autodesk.Revit.UI
 
     public partial class UIView : IDisposable
     {
-        internal UIView(ElementId viewId) { this.ViewId = viewId; }
-        internal ElementId ViewId { get; }
-        internal double ZoomFactor { get; private set; } = 1;
+        internal UIView() { }
         /// <summary>Zooms to the view's contents.</summary>
-        public void ZoomToFit() { this.ZoomFactor = 1; }
+        public void ZoomToFit() { }
         public void Dispose() { }
     }
 
@@ -94,10 +90,8 @@ namespace Autodesk.Revit.UI
         public PreviewControl(Document document, ElementId viewId)
         {
             if (!(document.GetElement(viewId) is View)) throw new Exceptions.ArgumentException("The id is not a view.");
-            this.ViewId = viewId;
-            this.UIView = new UIView(viewId);
+            this.UIView = new UIView();
         }
-        internal ElementId ViewId { get; }
         public UIView UIView { get; }
         public void Dispose() { }
     }
@@ -133,7 +127,6 @@ namespace Autodesk.Revit.UI
         public string MainInstruction { internal get; set; } = string.Empty;
         public string MainContent { internal get; set; } = string.Empty;
         public string ExpandedContent { internal get; set; } = string.Empty;
-        internal string FooterText { get; set; } = string.Empty;
         public TaskDialogIcon MainIcon { private get; set; } = TaskDialogIcon.TaskDialogIconNone;
         public TaskDialogCommonButtons CommonButtons { internal get; set; } = TaskDialogCommonButtons.None;
         public TaskDialogResult DefaultButton { internal get; set; } = TaskDialogResult.None;
@@ -155,7 +148,6 @@ namespace Autodesk.Revit.UI
             if (!string.IsNullOrEmpty(this.MainContent)) Console.WriteLine("  " + this.MainContent);
             if (!string.IsNullOrEmpty(this.ExpandedContent)) Console.WriteLine("  " + this.ExpandedContent);
             foreach (var l in this.links) Console.WriteLine("  [" + l.Item1 + "] " + l.Item2 + (string.IsNullOrEmpty(l.Item3) ? string.Empty : " - " + l.Item3));
-            if (!string.IsNullOrEmpty(this.FooterText)) Console.WriteLine("  " + this.FooterText);
             var answer = this.DefaultAnswer();
             var ui = current;
             if (ui != null)
