@@ -262,7 +262,7 @@ namespace Autodesk.Revit.Creation
 
         public ModelText NewModelText(string text, ModelTextType modelTextType, SketchPlane sketchPlane, XYZ position, HorizontalAlign horizontalAlign, double depth)
         {
-            var t = new ModelText { text = text, typeId = modelTextType?.Id ?? ElementId.InvalidElementId, name = text, Depth = depth, HorizontalAlignment = horizontalAlign };
+            var t = new ModelText { text = text, typeId = modelTextType?.Id ?? ElementId.InvalidElementId, name = text, Depth = depth };
             t.location = new LocationPoint(position, 0) { owner = t };
             return this.Form(t);
         }

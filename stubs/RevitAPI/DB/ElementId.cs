@@ -120,7 +120,6 @@ namespace Autodesk.Revit.DB
     /// <summary>User-visible labels of enums and groups.</summary>
     public static partial class LabelUtils
     {
-        internal static string GetLabelFor(BuiltInParameterGroup group) { return Words(group.ToString().Replace("PG_", "")); }
         internal static string GetLabelFor(BuiltInParameter parameter) { return Words(parameter.ToString()); }
         internal static string GetLabelFor(BuiltInCategory category) { return Words(category.ToString().Replace("OST_", "")); }
         public static string GetLabelForGroup(ForgeTypeId groupTypeId)

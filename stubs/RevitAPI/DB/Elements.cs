@@ -135,13 +135,12 @@ namespace Autodesk.Revit.DB
         internal bool cutsWall;
         internal WallSweep() { }
         public IList<ElementId> GetHostIds() { return this.hostIds.ToList(); }
-        public WallSweepInfo GetWallSweepInfo() { return new WallSweepInfo(WallSweepType.Sweep) { CutsWall = this.cutsWall }; }
+        public WallSweepInfo GetWallSweepInfo() { return new WallSweepInfo { CutsWall = this.cutsWall }; }
     }
     internal enum WallSweepType { Sweep = 0, Reveal = 1 }
     public partial class WallSweepInfo : APIObject
     {
-        internal WallSweepInfo(WallSweepType wallSweepType) { this.WallSweepType = wallSweepType; }
-        internal WallSweepType WallSweepType { get; }
+        internal WallSweepInfo() { }
         public bool CutsWall { get; internal set; }
     }
 
@@ -250,7 +249,6 @@ namespace Autodesk.Revit.DB
         internal int transparency;
         internal Material() { }
         public Color Color { get { return this.color; } }
-        internal int Transparency { get { return this.transparency; } set { var o = this.transparency; this.document?.RecordUndo(() => this.transparency = o); this.transparency = value; } }
     }
 
     public partial class GraphicsStyle : Element
@@ -311,16 +309,14 @@ namespace Autodesk.Revit.DB
         public RevitLinkLoadResult Load()
         {
             var path = this.externalReference?.path;
-            if (path == null || !File.Exists(path)) { this.SetStatus(LinkedFileStatus.NotFound); return new RevitLinkLoadResult(RevitLinkLoadResultType.LinkNotFound); }
+            if (path == null || !File.Exists(path)) { this.SetStatus(LinkedFileStatus.NotFound); return new RevitLinkLoadResult(); }
             this.SetStatus(LinkedFileStatus.Loaded);
-            return new RevitLinkLoadResult(RevitLinkLoadResultType.LinkLoaded);
+            return new RevitLinkLoadResult();
         }
         private void SetStatus(LinkedFileStatus status)
         {
             if (this.externalReference == null) return;
-            var old = this.externalReference.status;
             this.externalReference.status = status;
-            foreach (var instance in this.document.AllElements().OfType<RevitLinkInstance>().Where(i => i.typeId == this.id)) instance.linkDocument = null;
         }
     }
 
@@ -329,15 +325,13 @@ namespace Autodesk.Revit.DB
 
     public partial class RevitLinkLoadResult : APIObject
     {
-        internal RevitLinkLoadResult(RevitLinkLoadResultType type) { this.LoadResult = type; }
-        internal RevitLinkLoadResultType LoadResult { get; }
+        internal RevitLinkLoadResult() { }
     }
 
     /// <summary>A placed link: the linked model and its transform.</summary>
     public partial class RevitLinkInstance : Instance
     {
         internal Transform transform = Transform.Identity;
-        internal Document linkDocument;
         internal RevitLinkInstance() { }
         public override Transform GetTransform() { return new Transform(this.transform); }
     }
@@ -397,8 +391,7 @@ namespace Autodesk.Revit.DB
         public TessellatedShapeBuilderTarget Target { internal get; set; } = TessellatedShapeBuilderTarget.AnyGeometry;
         public TessellatedShapeBuilderFallback Fallback { internal get; set; } = TessellatedShapeBuilderFallback.Mesh;
         internal ElementId GraphicsStyleId { get; } = ElementId.InvalidElementId;
-        public void OpenConnectedFaceSet(bool isSolid) { if (this.open != null) throw new Exceptions.InvalidOperationException("A face set is already open."); this.open = new List<TessellatedFace>(); this.isSolid = isSolid; }
-        private bool isSolid;
+        public void OpenConnectedFaceSet(bool isSolid) { if (this.open != null) throw new Exceptions.InvalidOperationException("A face set is already open."); this.open = new List<TessellatedFace>(); }
         public void AddFace(TessellatedFace face) { if (this.open == null) throw new Exceptions.InvalidOperationException("No face set is open."); this.open.Add(face); }
         public void CloseConnectedFaceSet() { if (this.open == null) throw new Exceptions.InvalidOperationException("No face set is open."); this.faceSets.Add(this.open); this.open = null; }
         public void Build()
@@ -425,7 +418,7 @@ namespace Autodesk.Revit.DB
                     objects.Add(new Mesh(vertices, tris) { graphicsStyleId = this.GraphicsStyleId, materialId = set.Count > 0 ? set[0].MaterialId : ElementId.InvalidElementId });
                 }
             }
-            this.result = new TessellatedShapeBuilderResult(objects, objects.Any(o => o is Solid) ? TessellatedShapeBuilderOutcome.Solid : objects.Count > 0 ? TessellatedShapeBuilderOutcome.Mesh : TessellatedShapeBuilderOutcome.Nothing);
+            this.result = new TessellatedShapeBuilderResult(objects);
         }
         /// <summary>A face set is closed when every edge is shared by exactly two faces in opposite directions.</summary>
         private static bool IsClosed(List<TessellatedFace> set)
@@ -455,8 +448,7 @@ namespace Autodesk.Revit.DB
     public partial class TessellatedShapeBuilderResult : APIObject
     {
         private readonly List<GeometryObject> objects;
-        internal TessellatedShapeBuilderResult(List<GeometryObject> objects, TessellatedShapeBuilderOutcome outcome) { this.objects = objects; this.Outcome = outcome; }
-        internal TessellatedShapeBuilderOutcome Outcome { get; }
+        internal TessellatedShapeBuilderResult(List<GeometryObject> objects) { this.objects = objects; }
         public IList<GeometryObject> GetGeometricalObjects() { return this.objects.ToList(); }
     }
 

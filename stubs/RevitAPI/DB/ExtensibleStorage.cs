@@ -51,7 +51,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
             if (!this.Ready()) throw new Exceptions.InvalidOperationException("The schema has no name or is finished.");
             var schema = new Schema(this.guid, this.name);
-            foreach (var f in this.fields) schema.fields.Add(new Field(f.name, f.type, f.documentation));
+            foreach (var f in this.fields) schema.fields.Add(new Field(f.name, f.type));
             Schema.Register(schema);
             this.finished = true;
             return schema;
@@ -61,18 +61,17 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
     public partial class FieldBuilder : IDisposable
     {
-        internal readonly string name; internal readonly Type type; internal string documentation = string.Empty;
+        internal readonly string name; internal readonly Type type;
         internal FieldBuilder(string name, Type type) { this.name = name; this.type = type; }
-        public FieldBuilder SetDocumentation(string documentation) { this.documentation = documentation; return this; }
+        public FieldBuilder SetDocumentation(string documentation) { return this; }
         public void Dispose() { }
     }
 
     public partial class Field : IDisposable
     {
-        internal Field(string name, Type type, string documentation) { this.FieldName = name; this.ValueType = type; this.Documentation = documentation; }
+        internal Field(string name, Type type) { this.FieldName = name; this.ValueType = type; }
         internal string FieldName { get; }
         internal Type ValueType { get; }
-        internal string Documentation { get; }
         public void Dispose() { }
     }
 

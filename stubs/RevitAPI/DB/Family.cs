@@ -177,8 +177,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Per-view visibility of family geometry.</summary>
     public partial class FamilyElementVisibility : APIObject
     {
-        internal FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
-        internal FamilyElementVisibilityType VisibilityType { get; }
+        internal FamilyElementVisibility() { }
         public bool IsShownInCoarse { internal get; set; } = true;
         public bool IsShownInMedium { internal get; set; } = true;
         public bool IsShownInFine { internal get; set; } = true;
@@ -211,7 +210,7 @@ namespace Autodesk.Revit.DB
     public partial class GenericForm : CombinableElement
     {
         internal bool isSolid = true;
-        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility();
         internal ElementId subcategoryId = ElementId.InvalidElementId;
         internal GenericForm() { }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
@@ -276,7 +275,7 @@ namespace Autodesk.Revit.DB
 
     public partial class ModelCurve : CurveElement
     {
-        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility();
         internal ModelCurve() { }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
         public void SetVisibility(FamilyElementVisibility visibility) { var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old); this.visibility = visibility.Copy(); }
@@ -289,7 +288,6 @@ namespace Autodesk.Revit.DB
         internal string text = string.Empty;
         internal ModelText() { }
         internal double Depth { get; set; }
-        internal HorizontalAlign HorizontalAlignment { get; set; }
     }
     public partial class ModelTextType : ElementType { internal ModelTextType() { } }
 
@@ -303,8 +301,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId categoryId = ElementId.InvalidElementId;
         internal NestedFamilyTypeReference() { }
-        public ElementId CategoryId { get { return this.categoryId; } }
-        public string TypeName { get { return this.name; } }
         public string FamilyName { get; internal set; } = string.Empty;
     }
 

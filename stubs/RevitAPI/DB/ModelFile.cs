@@ -66,14 +66,11 @@ namespace Autodesk.Revit.DB
 
         #region read
 
-        internal static Document Read(ApplicationServices.Application application, string path) { return Read(application, path, false); }
-
-        internal static Document Read(ApplicationServices.Application application, string path, bool linked)
+        internal static Document Read(ApplicationServices.Application application, string path)
         {
             var root = XDocument.Load(path).Root;
             var doc = FromXml(application, root);
             doc.PathName = Path.GetFullPath(path);
-            doc.IsLinked = linked;
             doc.IsModified = false;
             return doc;
         }
@@ -369,7 +366,7 @@ namespace Autodesk.Revit.DB
 
         private static FamilyElementVisibility ReadVisibility(XElement s)
         {
-            var v = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+            var v = new FamilyElementVisibility();
             var hidden = (A(s, "hiddenIn") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             v.IsShownInCoarse = !hidden.Contains("Coarse"); v.IsShownInMedium = !hidden.Contains("Medium"); v.IsShownInFine = !hidden.Contains("Fine");
             v.IsShownInFrontBack = !hidden.Contains("FrontBack"); v.IsShownInLeftRight = !hidden.Contains("LeftRight"); v.IsShownInPlanRCPCut = !hidden.Contains("PlanRCPCut");

@@ -30,7 +30,6 @@ namespace Autodesk.Revit.DB
         public int Scale { set { var o = this.scale; this.document?.RecordUndo(() => this.scale = o); this.scale = value; } }
         public ElementId ViewTemplateId { set { var o = this.templateId; this.document?.RecordUndo(() => this.templateId = o); this.templateId = value; } }
         public SketchPlane SketchPlane { get { return this.document?.GetElement(this.sketchPlaneId) as SketchPlane; } internal set { this.sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; } }
-        internal XYZ ViewDirection { get; set; } = XYZ.BasisZ;
 
         public bool GetCategoryHidden(ElementId categoryId) { return this.hiddenCategories.Contains(categoryId); }
         public void SetCategoryHidden(ElementId categoryId, bool hide)
@@ -107,7 +106,6 @@ namespace Autodesk.Revit.DB
             var type = document.GetElement(viewFamilyTypeId) as ViewFamilyType;
             if (type == null || type.viewFamily != ViewFamily.ThreeDimensional) throw new Exceptions.ArgumentException("The view family type is not 3D.");
             var view = new View3D { typeId = viewFamilyTypeId, name = "{3D} " + (document.AllElements().OfType<View3D>().Count() + 1), detailLevel = ViewDetailLevel.Coarse };
-            view.ViewDirection = new XYZ(-1, 1, -1).Normalize() * -1;
             return document.AddNew(view);
         }
         private BoundingBoxXYZ ModelBox()
@@ -236,12 +234,9 @@ namespace Autodesk.Revit.DB
     public partial class OverrideGraphicSettings : APIObject
     {
         internal OverrideGraphicSettings() { }
-        internal int Transparency { get; private set; }
-        internal bool Halftone { get; private set; }
-        internal Color ProjectionLineColor { get; private set; }
-        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { this.Transparency = transparency; return this; }
-        public OverrideGraphicSettings SetHalftone(bool halftone) { this.Halftone = halftone; return this; }
-        public OverrideGraphicSettings SetProjectionLineColor(Color color) { this.ProjectionLineColor = color; return this; }
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { return this; }
+        public OverrideGraphicSettings SetHalftone(bool halftone) { return this; }
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { return this; }
         internal OverrideGraphicSettings Copy() { return (OverrideGraphicSettings)this.MemberwiseClone(); }
     }
 
