@@ -49,9 +49,7 @@ namespace Autodesk.Revit.DB
     public abstract partial class ElementFilter : IDisposable
     {
         private ElementFilter() { }
-        internal bool inverted;
-        internal bool PassesFilter(Element element) { return this.Test(element) != this.inverted; }
-        internal bool PassesFilter(Document document, ElementId elementId) { return this.PassesFilter(document.GetElement(elementId)); }
+        internal bool PassesFilter(Element element) { return this.Test(element); }
         internal abstract bool Test(Element element);
         public void Dispose() { }
     }

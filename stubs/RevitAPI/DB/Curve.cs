@@ -35,7 +35,6 @@ namespace Autodesk.Revit.DB
             if (!this.bound) throw new Exceptions.InvalidOperationException("The curve is unbound.");
             return this.PointAt(index == 0 ? this.start : this.end);
         }
-        internal XYZ Evaluate(double parameter, bool normalized) { return this.PointAt(normalized ? this.start + (this.end - this.start) * parameter : parameter); }
 
         public virtual IList<XYZ> Tessellate()
         {
@@ -243,7 +242,6 @@ namespace Autodesk.Revit.DB
             this.curves.Add(curve);
         }
         internal bool IsOpen() { return this.curves.Count == 0 || !this.curves[this.curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(this.curves[0].GetEndPoint(0), 1e-4); }
-        internal Plane GetPlane() { return PolygonMath.PlaneOf(this.Points()); }
         public IEnumerator<Curve> GetEnumerator() { return this.curves.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return this.curves.GetEnumerator(); }
         /// <summary>The loop's points (each curve tessellated, end points shared).</summary>

@@ -62,10 +62,8 @@ namespace Autodesk.Revit.DB
     /// <summary>A local frame (origin and axes).</summary>
     public partial class Frame : APIObject
     {
-        public Frame(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ) { this.Origin = origin; this.BasisX = basisX; this.BasisY = basisY; this.BasisZ = basisZ; }
+        public Frame(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ) { this.Origin = origin; this.BasisZ = basisZ; }
         internal XYZ Origin { get; }
-        internal XYZ BasisX { get; }
-        internal XYZ BasisY { get; }
         internal XYZ BasisZ { get; }
     }
 

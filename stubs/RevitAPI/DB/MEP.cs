@@ -78,7 +78,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Connector> items = new List<Connector>();
         internal ConnectorSet() { }
         internal bool Insert(Connector item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        internal void Erase(Connector item) { this.items.Remove(item); }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -141,7 +140,7 @@ namespace Autodesk.Revit.DB
 
         public MEPSystem MEPSystem { get { return this.document?.GetElement(this.systemId) as MEPSystem; } }
         public ConnectorManager ConnectorManager { get { if (this.connectorManager == null) this.BuildConnectors(); return this.connectorManager; } }
-        internal Level ReferenceLevel { get { return this.document?.GetElement(this.levelId) as Level; } set { this.levelId = value.Id; } }
+        internal Level ReferenceLevel { get { return this.document?.GetElement(this.levelId) as Level; } }
         internal virtual Domain ConnectorDomain { get { return Domain.DomainHvac; } }
         internal virtual BuiltInParameter DiameterParameter { get { return BuiltInParameter.RBS_CURVE_DIAMETER_PARAM; } }
         internal virtual BuiltInParameter WidthParameter { get { return BuiltInParameter.RBS_CURVE_WIDTH_PARAM; } }
@@ -355,7 +354,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Element> items = new List<Element>();
         internal bool Insert(Element item) { if (this.items.Contains(item)) return false; this.items.Add(item); return true; }
-        internal int Erase(Element item) { return this.items.Remove(item) ? 1 : 0; }
         public System.Collections.IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
     }
 
@@ -473,7 +471,6 @@ namespace Autodesk.Revit.DB
                             return new Transform(centre, f.XAxis, f.YAxis, f.NormalVector);
                         }
             }
-            if (reference?.GlobalPoint != null) return new Transform(reference.GlobalPoint, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
             return Transform.Identity;
         }
     }

@@ -23,8 +23,6 @@ namespace Autodesk.Revit.DB.Mechanical
         public FlexDuct() { }
         public FlexDuctType FlexDuctType { get { return this.document?.GetElement(this.typeId) as FlexDuctType; } }
         public IList<XYZ> Points { get { return this.points.ToList(); } }
-        internal XYZ StartTangent { get; set; }
-        internal XYZ EndTangent { get; set; }
         internal override List<XYZ> Path() { return this.points.Count >= 2 ? this.points.ToList() : base.Path(); }
         public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, IList<XYZ> points)
         {
@@ -32,9 +30,7 @@ namespace Autodesk.Revit.DB.Mechanical
         }
         public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startTangent, XYZ endTangent, IList<XYZ> points)
         {
-            var flex = Create(document, systemTypeId, ductTypeId, levelId, points);
-            flex.StartTangent = startTangent; flex.EndTangent = endTangent;
-            return flex;
+            return Create(document, systemTypeId, ductTypeId, levelId, points);
         }
     }
 

@@ -100,7 +100,6 @@ namespace Autodesk.Revit.DB
     {
         internal List<List<XYZ>> loops = new List<List<XYZ>>();
         internal ElementId materialId = ElementId.InvalidElementId;
-        internal List<Edge> edgeCache;
         private static int nextFaceId;
         internal Face() { this.Id = ++nextFaceId; }
 
@@ -138,7 +137,6 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ ComputeNormal(UV point) { return this.NormalVector; }
-        internal XYZ Evaluate(UV parameters) { return this.PlaneOrigin + this.XAxis * parameters.U + this.YAxis * parameters.V; }
         public BoundingBoxUV GetBoundingBox()
         {
             var uvs = this.loops[0].Select(p => this.ToUV(p)).ToList();
@@ -166,7 +164,6 @@ namespace Autodesk.Revit.DB
             var face = (Face)this.MemberwiseClone();
             face.loops = this.loops.Select(l => l.Select(t.OfPoint).ToList()).ToList();
             if (t.HasReflection) foreach (var l in face.loops) l.Reverse();
-            face.edgeCache = null;
             return face;
         }
         internal override GeometryObject Transformed(Transform t) { return this.TransformedFace(t); }
@@ -198,7 +195,6 @@ namespace Autodesk.Revit.DB
         internal Edge(Curve curve) { this.curve = curve; }
         public Curve AsCurve() { return this.curve; }
         public IList<XYZ> Tessellate() { return this.curve.Tessellate(); }
-        internal XYZ Evaluate(double param) { return this.curve.Evaluate(param, true); }
         internal override GeometryObject Transformed(Transform t) { return new Edge(this.curve.CreateTransformed(t)); }
         internal override void CollectPoints(List<XYZ> points, Transform transform) { this.curve.CollectPoints(points, transform); }
     }
@@ -453,7 +449,6 @@ namespace Autodesk.Revit.DB
         internal Reference(Element element) { this.ElementId = element.Id; }
         internal Reference(ElementId id) { this.ElementId = id; }
         internal ElementId ElementId { get; }
-        internal XYZ GlobalPoint { get; set; }
     }
 
     public static partial class SolidUtils
@@ -478,6 +473,5 @@ namespace Autodesk.Revit.DB
             return parts.Select(p => new Solid(p)).ToList();
         }
         private static bool SharesVertex(Face a, Face b) { return a.loops.SelectMany(l => l).Any(p => b.loops.SelectMany(l => l).Any(q => q.IsAlmostEqualTo(p, 1e-6))); }
-        internal static Solid CreateTransformed(Solid solid, Transform transform) { return (Solid)solid.Transformed(transform); }
     }
 }

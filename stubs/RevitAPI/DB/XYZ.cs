@@ -24,7 +24,6 @@ namespace Autodesk.Revit.DB
         internal double DotProduct(XYZ source) { return this.X * source.X + this.Y * source.Y + this.Z * source.Z; }
         internal XYZ CrossProduct(XYZ source) { return new XYZ(this.Y * source.Z - this.Z * source.Y, this.Z * source.X - this.X * source.Z, this.X * source.Y - this.Y * source.X); }
         internal double TripleProduct(XYZ middle, XYZ right) { return this.DotProduct(middle.CrossProduct(right)); }
-        internal XYZ Multiply(double value) { return this * value; }
         public double DistanceTo(XYZ source) { return (this - source).GetLength(); }
         internal double AngleTo(XYZ source)
         {
