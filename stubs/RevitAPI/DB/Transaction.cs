@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         {
             if (this.status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
             if (this.document.openSubTransactions.Count > 0) throw new Exceptions.InvalidOperationException("A sub-transaction is still open.");
-            var result = FailuresAccessor.Process(this.document, options ?? this.options, this.name, true);
+            var result = FailuresAccessor.Process(this.document, options ?? this.options);
             if (result == FailureProcessingResult.ProceedWithRollBack) return this.End(true);
             return this.End(false);
         }
@@ -164,15 +164,13 @@ namespace Autodesk.Revit.DB
     public partial class FailureHandlingOptions : IDisposable
     {
         internal IFailuresPreprocessor preprocessor;
-        internal bool clearAfterRollback;
-        internal bool delayedMiniWarnings;
 
         internal FailureHandlingOptions() { }
         internal FailureHandlingOptions Copy() { return (FailureHandlingOptions)this.MemberwiseClone(); }
 
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { this.preprocessor = preprocessor; return this; }
-        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) { this.clearAfterRollback = clearAfterRollback; return this; }
-        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayedMiniWarnings) { this.delayedMiniWarnings = delayedMiniWarnings; return this; }
+        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) { return this; }
+        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayedMiniWarnings) { return this; }
         public void Dispose() { }
     }
 
@@ -188,7 +186,7 @@ namespace Autodesk.Revit.DB
         internal readonly List<FailureResolutionType> resolutions = new List<FailureResolutionType>();
         internal string description = string.Empty;
 
-        internal FailureSeverity Severity { get; set; } = FailureSeverity.Warning;
+        internal FailureSeverity Severity { get; } = FailureSeverity.Warning;
         public void Dispose() { }
     }
 
@@ -201,7 +199,6 @@ namespace Autodesk.Revit.DB
         public string GetDescriptionText() { return this.message.description; }
         public ICollection<ElementId> GetFailingElementIds() { return this.message.failingIds.ToList(); }
         public bool HasResolutionOfType(FailureResolutionType type) { return this.message.resolutions.Contains(type); }
-        internal FailureResolutionType CurrentResolutionType { get; set; } = FailureResolutionType.Invalid;
         public void Dispose() { }
     }
 
@@ -209,18 +206,15 @@ namespace Autodesk.Revit.DB
     public partial class FailuresAccessor : IDisposable
     {
         private readonly Document document;
-        private readonly string transactionName;
         private readonly List<FailureMessageAccessor> messages;
-        private FailureProcessingResult? forced;
 
-        internal FailuresAccessor(Document document, string transactionName)
+        internal FailuresAccessor(Document document)
         {
-            this.document = document; this.transactionName = transactionName;
+            this.document = document;
             this.messages = document.postedFailures.Select(m => new FailureMessageAccessor(m)).ToList();
         }
 
         public Document GetDocument() { return this.document; }
-        internal FailureSeverity GetSeverity() { return this.messages.Count == 0 ? FailureSeverity.None : this.messages.Max(m => m.GetSeverity()); }
         public IList<FailureMessageAccessor> GetFailureMessages() { return this.messages.ToList(); }
 
 
@@ -231,7 +225,7 @@ namespace Autodesk.Revit.DB
 
         internal void ResolveFailure(FailureMessageAccessor failure)
         {
-            var type = failure.CurrentResolutionType != FailureResolutionType.Invalid ? failure.CurrentResolutionType : failure.message.resolutions.FirstOrDefault();
+            var type = failure.message.resolutions.FirstOrDefault();
             if (type == FailureResolutionType.DeleteElements || type == FailureResolutionType.DeleteAndMoveElements)
                 this.DeleteElements(failure.GetFailingElementIds().Where(id => this.document.GetElement(id) != null).ToList());
             this.Forget(failure);
@@ -255,9 +249,9 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
 
         /// <summary>End of a transaction: preprocessor, then FailuresProcessing handlers; errors left over roll back.</summary>
-        internal static FailureProcessingResult Process(Document document, FailureHandlingOptions options, string name, bool committing)
+        internal static FailureProcessingResult Process(Document document, FailureHandlingOptions options)
         {
-            var accessor = new FailuresAccessor(document, name);
+            var accessor = new FailuresAccessor(document);
             var result = FailureProcessingResult.Continue;
             if (options.preprocessor != null) result = options.preprocessor.PreprocessFailures(accessor);
             if (result == FailureProcessingResult.ProceedWithRollBack) return result;
@@ -268,7 +262,6 @@ namespace Autodesk.Revit.DB
                 app.RaiseFailuresProcessing(args);
                 if (args.result == FailureProcessingResult.ProceedWithRollBack) return args.result;
             }
-            if (accessor.forced.HasValue) return accessor.forced.Value;
             if (accessor.messages.Any(m => m.GetSeverity() >= FailureSeverity.Error)) return FailureProcessingResult.ProceedWithRollBack;
             return FailureProcessingResult.Continue;
         }
