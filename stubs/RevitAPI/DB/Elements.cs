@@ -137,7 +137,6 @@ namespace Autodesk.Revit.DB
         public IList<ElementId> GetHostIds() { return this.hostIds.ToList(); }
         public WallSweepInfo GetWallSweepInfo() { return new WallSweepInfo { CutsWall = this.cutsWall }; }
     }
-    internal enum WallSweepType { Sweep = 0, Reveal = 1 }
     public partial class WallSweepInfo : APIObject
     {
         internal WallSweepInfo() { }

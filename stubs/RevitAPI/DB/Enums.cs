@@ -236,16 +236,11 @@ namespace Autodesk.Revit.DB
 
     public enum TessellatedShapeBuilderFallback { Abort = 0, Mesh = 1, Salvage = 2 }
 
-    internal enum TessellatedShapeBuilderOutcome { Nothing = 0, Mesh = 1, Sheet = 2, Solid = 3 }
-
     public enum ProfilePlaneLocation { Start = 0, Middle = 1, End = 2 }
 
     public enum HorizontalAlign { Left = 1, Center = 2, Right = 4 }
 
     public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments = 0, Elbows = 1, Junctions = 2, Crosses = 3, Transitions = 4, Unions = 5, MechanicalJoints = 6, TransitionsRectangularToRound = 7, TransitionsRectangularToOval = 8, TransitionsOvalToRound = 9, Caps = 10 }
-
-
-    internal enum RevitLinkLoadResultType { LinkLoaded = 0, LinkNotFound = 1, LinkNotLoaded = 2 }
 
 
 

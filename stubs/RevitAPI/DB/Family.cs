@@ -186,7 +186,6 @@ namespace Autodesk.Revit.DB
         public bool IsShownInPlanRCPCut { internal get; set; } = true;
         internal FamilyElementVisibility Copy() { return (FamilyElementVisibility)this.MemberwiseClone(); }
     }
-    internal enum FamilyElementVisibilityType { Model = 0, ViewSpecific = 1 }
 
     /// <summary>Elements that can be combined (family forms).</summary>
     public partial class CombinableElement : Element
