@@ -177,8 +177,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Per-view visibility of family geometry.</summary>
     public partial class FamilyElementVisibility : APIObject
     {
-        internal FamilyElementVisibility(FamilyElementVisibilityType type) { this.VisibilityType = type; }
-        internal FamilyElementVisibilityType VisibilityType { get; }
+        internal FamilyElementVisibility() { }
         public bool IsShownInCoarse { internal get; set; } = true;
         public bool IsShownInMedium { internal get; set; } = true;
         public bool IsShownInFine { internal get; set; } = true;
@@ -187,7 +186,6 @@ namespace Autodesk.Revit.DB
         public bool IsShownInPlanRCPCut { internal get; set; } = true;
         internal FamilyElementVisibility Copy() { return (FamilyElementVisibility)this.MemberwiseClone(); }
     }
-    internal enum FamilyElementVisibilityType { Model = 0, ViewSpecific = 1 }
 
     /// <summary>Elements that can be combined (family forms).</summary>
     public partial class CombinableElement : Element
@@ -211,7 +209,7 @@ namespace Autodesk.Revit.DB
     public partial class GenericForm : CombinableElement
     {
         internal bool isSolid = true;
-        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility();
         internal ElementId subcategoryId = ElementId.InvalidElementId;
         internal GenericForm() { }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
@@ -276,7 +274,7 @@ namespace Autodesk.Revit.DB
 
     public partial class ModelCurve : CurveElement
     {
-        internal FamilyElementVisibility visibility = new FamilyElementVisibility(FamilyElementVisibilityType.Model);
+        internal FamilyElementVisibility visibility = new FamilyElementVisibility();
         internal ModelCurve() { }
         public FamilyElementVisibility GetVisibility() { return this.visibility.Copy(); }
         public void SetVisibility(FamilyElementVisibility visibility) { var old = this.visibility; this.document?.RecordUndo(() => this.visibility = old); this.visibility = visibility.Copy(); }
@@ -289,7 +287,6 @@ namespace Autodesk.Revit.DB
         internal string text = string.Empty;
         internal ModelText() { }
         internal double Depth { get; set; }
-        internal HorizontalAlign HorizontalAlignment { get; set; }
     }
     public partial class ModelTextType : ElementType { internal ModelTextType() { } }
 
@@ -303,8 +300,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId categoryId = ElementId.InvalidElementId;
         internal NestedFamilyTypeReference() { }
-        public ElementId CategoryId { get { return this.categoryId; } }
-        public string TypeName { get { return this.name; } }
         public string FamilyName { get; internal set; } = string.Empty;
     }
 
