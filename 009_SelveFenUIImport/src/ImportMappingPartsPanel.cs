@@ -122,7 +122,7 @@ namespace SelveFen.UI.Import
             {
                 foreach (bool mirrored in new bool[] { false, true })
                 {
-                    if (mirrored && this.IsUsedMirrored(mepFamily) == false) continue;
+                    if (this.IsUsed(mepFamily, mirrored) == false) continue;
                     if (keys.Add(mepFamily.BunruiGroupKey + "\\" + mepFamily.Name + "\\" + mirrored) == false) continue;
                     ImportMappingPartsItem item = importMapping != null ? importMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.Name, mirrored) : null;
                     string familyName = item != null && this.revitFamilyColumn.Items.Contains(item.FamilyName) ? item.FamilyName : "";
@@ -132,12 +132,13 @@ namespace SelveFen.UI.Import
             }
         }
 
-        private bool IsUsedMirrored(RevitMEPFamily mepFamily)
+        /// <summary>そのファミリを鏡像の指定どおりに使う部材があるか</summary>
+        private bool IsUsed(RevitMEPFamily mepFamily, bool mirrored)
         {
             foreach (object element in this.syrarioContents.Contents.Elements)
             {
                 SelveFen.Elements.RevitMEPPartsInstance partsInstance = element as SelveFen.Elements.RevitMEPPartsInstance;
-                if (partsInstance != null && partsInstance.MEPFamilyID == mepFamily.ID && partsInstance.Mirrored) return true;
+                if (partsInstance != null && partsInstance.MEPFamilyID == mepFamily.ID && partsInstance.Mirrored == mirrored) return true;
             }
             return false;
         }

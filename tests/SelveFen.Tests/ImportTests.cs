@@ -292,6 +292,18 @@ namespace SelveFen.Tests
             Assert.Equal(300, Sleeve(document, sleeve.Id.Value, ImportSyrarioFamilySettings.NominalCubeSizeWGUID), 6);
         }
 
+        [Fact]
+        public void ThePartsMappingListsTheFamiliesThePartsUse()
+        {
+            RevitFile sample = new RevitFile(Path.Combine(folder, "read"));
+            Assert.Equal(RevitFileLoadErrorNo.Success, sample.Load(Sample("sample.SyrarioLinkToRevit"), RevitFileType.Import));
+            Document document = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(Sample("sample.rvt.xml")).Document;
+            var panel = new ImportMappingPartsPanel(new ImportDocumentContents(sample.GetContents(0)), document, ElementId.InvalidElementId, new LoadFamilyCollection(document));
+            panel.SetMappingsToDataTable(null);
+            // The route type families (Rectangular Duct, Pipe Types, ...) hold no part, so they get no row.
+            Assert.Equal(new[] { "Rectangular Elbow - Radius", "Elbow - Generic", "Fan Unit" }, Controls<SelveFen.Forms.DataGridView>(panel).Single().Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value));
+        }
+
         #endregion
     }
 }
