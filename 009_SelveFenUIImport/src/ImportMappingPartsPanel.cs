@@ -80,8 +80,10 @@ namespace SelveFen.UI.Import
             }
             ImportMappingPartsItem item = row.Tag as ImportMappingPartsItem;
             Category category = Category.GetCategory(this.document, item != null ? item.FamilyCategory : (BuiltInCategory)mepFamily.CategoryID);
+            Dictionary<string, string> propertyKeys = new Dictionary<string, string>();
             ImportMappingFamilyDialog dialog = new ImportMappingFamilyDialog(this.document, this.viewId, this.loadFamilies, this.syrarioContents, category, mepFamily, mirrored, null,
-                new Dictionary<string, string>(), instances, new SelveFen.Forms.ParameterValuesCollection());
+                propertyKeys, instances, new SelveFen.Forms.ParameterValuesCollection());
+            dialog.SetFamilySqueeze(null, propertyKeys);
             dialog.SetSelectedFamily(item != null ? this.loadFamilies.GetFamily(item.FamilyName) : null, item != null ? item.TypeName : null);
             dialog.AcquireParameters();
             DialogResult result = dialog.ShowDialog(this);
