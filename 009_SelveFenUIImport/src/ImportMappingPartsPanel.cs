@@ -88,10 +88,11 @@ namespace SelveFen.UI.Import
             dialog.AcquireParameters();
             DialogResult result = dialog.ShowDialog(this);
             dialog.UpdateParameters();
-            if (result != DialogResult.OK || dialog.SelectedFamily == null) return;
-            row.Tag = dialog.SelectedMappingPartsItem;
-            row.Cells[3].Value = dialog.SelectedFamily.Name;
-            row.Cells[4].Value = dialog.SelectedTypeName;
+            if (result != DialogResult.OK) return;
+            item = dialog.SelectedMappingPartsItem;
+            row.Tag = item;
+            row.Cells[3].Value = item.FamilyName;
+            row.Cells[4].Value = item.TypeName;
         }
 
         public void AcquireParameters()
