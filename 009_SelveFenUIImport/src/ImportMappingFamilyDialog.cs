@@ -546,7 +546,7 @@ namespace SelveFen.UI.Import
 			}
 			else
 			{
-				foreach (int key in modelInstances.Keys)
+				foreach (int key in this.syrarioParts.TypeNames.Keys)
 				{
 					if (modelInstances.ContainsKey(key))
 					{
