@@ -276,7 +276,7 @@ namespace SelveFen.UI.Import
             RevitMEPFamily mepFamily = null;
             ImportElementMEPPartsInstance mepPartsInstance = partsInstance as ImportElementMEPPartsInstance;
             if (mepPartsInstance == null || this.contents.MEPFamilies.TryGetValue(mepPartsInstance.MEPFamilyID, out mepFamily) == false) return null;
-            mappingPartsItem = ImportSettings.ImportMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.Name, mepPartsInstance.Mirrored);
+            mappingPartsItem = ImportSettings.ImportMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.FullName, mepPartsInstance.Mirrored);
             if (mappingPartsItem == null) return null;
             Family family = this.loadFamilies.GetFamily(mappingPartsItem);
             if (family == null) return null;

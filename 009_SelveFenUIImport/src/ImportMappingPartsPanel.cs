@@ -57,14 +57,7 @@ namespace SelveFen.UI.Import
         {
             if (e.RowIndex < 0) return;
             DataGridViewRow row = this.dataGridView.Rows[e.RowIndex];
-            RevitMEPFamily mepFamily = null;
-            foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values)
-            {
-                if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value)
-                {
-                    mepFamily = f;
-                }
-            }
+            RevitMEPFamily mepFamily = this.GetMEPFamily(row);
             if (mepFamily == null) return;
             bool mirrored = (bool)row.Cells[2].Value;
             // 部材のインスタンスを型式ごとに
@@ -127,7 +120,7 @@ namespace SelveFen.UI.Import
                 {
                     if (this.IsUsed(mepFamily, mirrored) == false) continue;
                     if (keys.Add(mepFamily.BunruiGroupKey + "\\" + mepFamily.Name + "\\" + mirrored) == false) continue;
-                    ImportMappingPartsItem item = importMapping != null ? importMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.Name, mirrored) : null;
+                    ImportMappingPartsItem item = importMapping != null ? importMapping.GetPartsMappingItem(mepFamily.BunruiGroupKey, mepFamily.FullName, mirrored) : null;
                     string familyName = item != null && this.revitFamilyColumn.Items.Contains(item.FamilyName) ? item.FamilyName : "";
                     int row = this.dataGridView.Rows.Add(mepFamily.BunruiGroupKey, mepFamily.Name, mirrored, familyName, item != null ? item.TypeName : "");
                     this.dataGridView.Rows[row].Tag = item;
@@ -146,13 +139,27 @@ namespace SelveFen.UI.Import
             return false;
         }
 
+        /// <summary>行の部材のファミリ</summary>
+        private RevitMEPFamily GetMEPFamily(DataGridViewRow row)
+        {
+            RevitMEPFamily mepFamily = null;
+            foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values)
+            {
+                if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value)
+                {
+                    mepFamily = f;
+                }
+            }
+            return mepFamily;
+        }
+
         /// <summary>表からマッピングに書き戻す</summary>
         public void GetMappingsFromDataTable(ImportMapping importMapping)
         {
             foreach (DataGridViewRow row in this.dataGridView.Rows)
             {
                 string bunruiGroupKey = row.Cells[0].Value as string;
-                string partsName = row.Cells[1].Value as string;
+                string partsName = this.GetMEPFamily(row).FullName;
                 bool mirrored = (bool)row.Cells[2].Value;
                 string familyName = row.Cells[3].Value as string;
                 importMapping.RemovePartsMappingItems(bunruiGroupKey, partsName, mirrored, null);

@@ -293,7 +293,7 @@ namespace SelveFen.Tests
         }
 
         [Fact]
-        public void ThePartsMappingListsTheFamiliesThePartsUse()
+        public void ThePartsMappingListsTheFamiliesThePartsUseAndKeepsTheirMappingInItsFile()
         {
             RevitFile sample = new RevitFile(Path.Combine(folder, "read"));
             Assert.Equal(RevitFileLoadErrorNo.Success, sample.Load(Sample("sample.SyrarioLinkToRevit"), RevitFileType.Import));
@@ -301,7 +301,19 @@ namespace SelveFen.Tests
             var panel = new ImportMappingPartsPanel(new ImportDocumentContents(sample.GetContents(0)), document, ElementId.InvalidElementId, new LoadFamilyCollection(document));
             panel.SetMappingsToDataTable(null);
             // The route type families (Rectangular Duct, Pipe Types, ...) hold no part, so they get no row.
-            Assert.Equal(new[] { "Rectangular Elbow - Radius", "Elbow - Generic", "Fan Unit" }, Controls<SelveFen.Forms.DataGridView>(panel).Single().Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value));
+            var rows = Controls<SelveFen.Forms.DataGridView>(panel).Single().Rows.Cast<DataGridViewRow>().ToList();
+            Assert.Equal(new[] { "Rectangular Elbow - Radius", "Elbow - Generic", "Fan Unit" }, rows.Select(r => (string)r.Cells[1].Value));
+
+            // A part's mapping is written under its full name (name\sheet\folder) and read back by the import.
+            rows[1].Cells[3].Value = "Elbow - Generic";
+            rows[1].Cells[4].Value = "Standard";
+            ImportMapping mapping = new ImportMapping();
+            panel.GetMappingsFromDataTable(mapping);
+            string file = Path.Combine(folder, "ImportMapping.xml");
+            Assert.True(mapping.SaveXMLFile(file));
+            mapping = new ImportMapping();
+            Assert.True(mapping.OpenXMLFile(file));
+            Assert.Equal("Standard", mapping.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName);
         }
 
         #endregion
