@@ -71,13 +71,13 @@ namespace SelveFen.UI.Import
                 if (!instances[key].ContainsKey(partsInstance.MEPTypeID)) instances[key][partsInstance.MEPTypeID] = new List<ImportElementMEPPartsInstance>();
                 instances[key][partsInstance.MEPTypeID].Add(partsInstance);
             }
-            ImportMappingPartsItem item = row.Tag as ImportMappingPartsItem;
-            Category category = Category.GetCategory(this.document, item != null ? item.FamilyCategory : (BuiltInCategory)mepFamily.CategoryID);
             Dictionary<string, string> propertyKeys = new Dictionary<string, string>();
+            ImportMappingPartsItem item = row.Tag as ImportMappingPartsItem ?? new ImportMappingPartsItem((BuiltInCategory)mepFamily.CategoryID, "", "", propertyKeys);
+            Category category = Category.GetCategory(this.document, item.FamilyCategory);
             ImportMappingFamilyDialog dialog = new ImportMappingFamilyDialog(this.document, this.viewId, this.loadFamilies, this.syrarioContents, category, mepFamily, mirrored, null,
                 propertyKeys, instances, new SelveFen.Forms.ParameterValuesCollection());
             dialog.SetFamilySqueeze(null, propertyKeys);
-            dialog.SetSelectedFamily(item != null ? this.loadFamilies.GetFamily(item.FamilyName) : null, item != null ? item.TypeName : null);
+            dialog.SelectedMappingPartsItem = item;
             dialog.AcquireParameters();
             DialogResult result = dialog.ShowDialog(this);
             dialog.UpdateParameters();
