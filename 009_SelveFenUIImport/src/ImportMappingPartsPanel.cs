@@ -142,15 +142,14 @@ namespace SelveFen.UI.Import
         /// <summary>行の部材のファミリ</summary>
         private RevitMEPFamily GetMEPFamily(DataGridViewRow row)
         {
-            RevitMEPFamily mepFamily = null;
             foreach (RevitMEPFamily f in this.syrarioContents.Contents.MEPFamilies.Values)
             {
                 if (f.BunruiGroupKey == (string)row.Cells[0].Value && f.Name == (string)row.Cells[1].Value)
                 {
-                    mepFamily = f;
+                    return f;
                 }
             }
-            return mepFamily;
+            return null;
         }
 
         /// <summary>表からマッピングに書き戻す</summary>
