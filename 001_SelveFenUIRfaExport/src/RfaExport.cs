@@ -112,9 +112,16 @@ namespace SelveFen.UI.RfaExport
 			EventHandler<DialogBoxShowingEventArgs> dialogBoxShowing = new EventHandler<DialogBoxShowingEventArgs>(this.DialogBoxShowing);
 			uiApplication.DialogBoxShowing += dialogBoxShowing;
 
-			Result result = ExportMain(temporaryDocument, isometricViewForExport, planViewForSymbolicCurve, ref message);
-			uiApplication.Application.FailuresProcessing -= failures;
-			uiApplication.DialogBoxShowing -= dialogBoxShowing;
+			Result result;
+			try
+			{
+				result = ExportMain(temporaryDocument, isometricViewForExport, planViewForSymbolicCurve, ref message);
+			}
+			finally
+			{
+				uiApplication.Application.FailuresProcessing -= failures;
+				uiApplication.DialogBoxShowing -= dialogBoxShowing;
+			}
 
 			return result;
         }
@@ -313,7 +320,7 @@ namespace SelveFen.UI.RfaExport
 			if (resolveFailureMessages.Count != 0)
 			{
 				failuresAccessor.ResolveFailures(resolveFailureMessages);
-				failureProcessingResult = FailureProcessingResult.ProceedWithRollBack;
+				failureProcessingResult = FailureProcessingResult.ProceedWithCommit;
 			}
 
 			// Remove all warnings
