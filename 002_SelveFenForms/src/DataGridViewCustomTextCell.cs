@@ -229,6 +229,10 @@ namespace SelveFen.Forms
 		{
 			var bounds = cellBounds;
 			var buttonWidth = ButtonWidth;
+			if (buttonWidth == 0)
+			{
+				buttonWidth = cellBounds.Height - 1;
+			}
 			if (ShowDropDownButton)
 			{
 				bounds.Width -= buttonWidth;
@@ -238,8 +242,8 @@ namespace SelveFen.Forms
 				bounds.Width -= buttonWidth;
 			}
 			// The reduced bounds go in as both the bounds and the clip, so the editing control
-			// stops at the buttons. ButtonWidth is used as it stands here, so a width of 0 leaves
-			// the full width, whereas painting falls back to the row height.
+			// stops at the buttons. A ButtonWidth of 0 falls back to the row height minus one, as
+			// in painting.
 			return base.PositionEditingPanel(bounds, bounds, cellStyle, singleVerticalBorderAdded, singleHorizontalBorderAdded, isFirstDisplayedColumn, isFirstDisplayedRow);
 		}
 
