@@ -111,6 +111,7 @@ namespace SelveFen.Forms
       set
       {
         this.buttonImageKey = value;
+        this.imageCache = null;
         this.Invalidate();
       }
     }
@@ -196,6 +197,7 @@ namespace SelveFen.Forms
       set
       {
         this.largeImage = value;
+        this.imageCache = null;
         this.Invalidate();
       }
     }
@@ -646,9 +648,9 @@ namespace SelveFen.Forms
 
     protected override bool ProcessMnemonic(char charCode)
     {
-      // A mnemonic fires a click without the mouse. It matches against Text, not ButtonText, and
+      // A mnemonic fires a click without the mouse. It matches against the drawn ButtonText, and
       // needs a parent form.
-      if (!this.UseMnemonic || !this.Enabled || (this.TopLevelControl == null || !Control.IsMnemonic(charCode, this.Text)))
+      if (!this.UseMnemonic || !this.Enabled || (this.TopLevelControl == null || !Control.IsMnemonic(charCode, this.GetButtonText())))
         return false;
       this.OnButtonClick(EventArgs.Empty);
       return true;

@@ -606,9 +606,9 @@ public class FlatButton : Label
         Image image = this.Image;
         if (image is null)
         {
-            // The cache is filled only while it is null, so the first successful lookup fixes the
-            // image. Later changes to ButtonImageKey, LargeImage or the scale factor do not
-            // rebuild it. An Image property that is set always takes precedence over the cache.
+            // The cache is filled only while it is null. ButtonImageKey and LargeImage clear it,
+            // but a later change of the scale factor does not rebuild it. An Image property that
+            // is set always takes precedence over the cache.
             if (this.imageCache is null && !string.IsNullOrEmpty(this.buttonImageKey))
             {
                 // ボタンのイメージキー
