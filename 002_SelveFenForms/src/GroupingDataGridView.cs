@@ -358,7 +358,7 @@ namespace SelveFen.Forms
                     }
                     // Child rows shift up after each RemoveAt, so removal always uses the same
                     // index just after the header.
-                    removeIndex = row.Index + 1;
+                    removeIndex = headerIndex > row.Index + 1 ? row.Index + 1 : row.Index;
                     // The loop count is headerIndex - 1 - (index + 1), and the last child falls to
                     // the final RemoveAt below. For a header at 2 with the next header at 6, rows
                     // 3 to 5 go: two in the loop, then the header at 2 is removed.
@@ -375,7 +375,7 @@ namespace SelveFen.Forms
                 }
                 // After a header's children are gone, removeIndex points at the row after the
                 // header, so this removes the last child; the header itself is left in place with
-                // no rows.
+                // no rows. A header that had no rows is itself removed here.
                 Rows.RemoveAt(removeIndex);
                 ClearSelection();
                 // When the removed row was last, a trailing header that is now left with no rows
@@ -701,7 +701,7 @@ namespace SelveFen.Forms
                 return;
             }
 
-            if (enabledGroupingExpend)
+            if (enabledGroupingExpend || enabledGroupingCheckBox)
             {
                 // e.Location is relative to the clicked cell; adding the widths of the columns to
                 // its left turns it into an x offset from the row's start.
@@ -759,7 +759,7 @@ namespace SelveFen.Forms
                             return;
                         }
                     }
-                    else if (location.X < ExpendButtonWidth + rowRect.Height)
+                    else if (enabledGroupingExpend && location.X < ExpendButtonWidth + rowRect.Height)
                     {
                         // 展開ボタン押下
                     }
@@ -987,8 +987,12 @@ namespace SelveFen.Forms
                             ControlPaint.DrawTextItem(e.Graphics, text, e.CellStyle.Font, cellBounds, foreColor);
                         }
                     }                    
-                    // Child rows are drawn entirely here when indenting is on, which covers only
-                    // string values; cells with other values show only the background.
+                    if (e.Value is bool)
+                    {
+                        e.Paint(e.CellBounds, DataGridViewPaintParts.ContentForeground);
+                    }
+                    // Child rows are drawn entirely here when indenting is on, which covers
+                    // string and bool values; cells with other values show only the background.
                     e.Handled = true;
                 }
 

@@ -714,9 +714,9 @@ namespace SelveFen.UI.Forms
                 base.OnCellMouseDown(e);
                 return;
             }
-            // When expand is disabled, clicks on a bar are swallowed completely, and even the
-            // checkbox does not respond.
-            if (!enabledGroupingExpend)
+            // When neither expand nor the checkbox is enabled, clicks on a bar are swallowed
+            // completely.
+            if (!enabledGroupingExpend && !enabledGroupingCheckBox)
             {
                 return;
             }
@@ -745,7 +745,7 @@ namespace SelveFen.UI.Forms
                 if (mouseLocation.X >= rowRect.Height)
                 {
                     int w = ExpendButtonWidth + rowRect.Height;
-                    if (mouseLocation.X >= w)
+                    if (!enabledGroupingExpend || mouseLocation.X >= w)
                     {
                         return;
                     }
@@ -969,6 +969,10 @@ namespace SelveFen.UI.Forms
                             var foreColor = e.CellStyle.ForeColor;
                             ControlPaint.DrawTextItem(e.Graphics, str, e.CellStyle.Font, cellBounds, foreColor);
                         }
+                    }
+                    if (e.Value is bool)
+                    {
+                        e.Paint(e.CellBounds, DataGridViewPaintParts.ContentForeground);
                     }
                     e.Handled = true;
                 }
