@@ -346,6 +346,7 @@ namespace SelveFen.Forms
 				// allowed.
 				messageLabel.Text = "Section (" + currentSection + ") ...";
 				cancelButton.Enabled = true;
+				sectionRangeValue = 0;
 			}
 
 			int sectionBaseValue = 0;
@@ -369,7 +370,7 @@ namespace SelveFen.Forms
 		{
 			sectionCurrentValue = value;
 
-			if( sectionRangeValue != 0 )
+			if( sectionRangeValue != 0 && sectionMaxValue != 0 )
 				progressBar.Value = sectionRangeValue * value / sectionMaxValue + sectionBaseValue;
 
 			// CountText is a format string that receives the current value as {0} and the section
