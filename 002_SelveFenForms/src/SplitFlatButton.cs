@@ -212,8 +212,7 @@ namespace SelveFen.Forms
 		{
 			get
 			{
-				double height = scaleFactor.Height;
-				return (int)Calc.Round((float)verticalSplitSize * height);
+				return verticalSplitSize;
 			}
 			set
 			{
@@ -230,8 +229,7 @@ namespace SelveFen.Forms
 		{
 			get
 			{
-				double width = scaleFactor.Width;
-				return (int)Calc.Round((float)horizontalSplitSize * width);
+				return horizontalSplitSize;
 			}
 			set
 			{
