@@ -150,7 +150,11 @@ namespace SelveFen.Forms
 		public string FormatString
 		{
 			get{ return this.formatString; }
-			set{ this.formatString = value; }
+			set
+			{
+				this.formatString = value;
+				RefreshDisplayText();
+			}
 		}
 
 		//####################
@@ -245,6 +249,7 @@ namespace SelveFen.Forms
 					ImeMode = ImeMode.Inherit;
 					break;
 				}
+				RefreshDisplayText();
 			}
 		}
 
@@ -467,6 +472,22 @@ namespace SelveFen.Forms
 			}
 			GC.KeepAlive( this );
 			return text;
+		}
+
+		/// <summary>
+		///		フォーカスが無い場合、表示テキストを現在の書式で更新します。
+		/// </summary>
+		private void RefreshDisplayText()
+		{
+			if( backupText != null )
+			{
+				string text = backupText;
+				backupText = null;
+				afterNotifyTextChanged = true;
+				base.Text = this.GetDisplayText( text );
+				backupText = text;
+				afterNotifyTextChanged = false;
+			}
 		}
 
 		//####################
