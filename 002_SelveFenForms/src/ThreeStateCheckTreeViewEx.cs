@@ -1325,12 +1325,6 @@ namespace SelveFen.Forms
                 }
 
                 dragTimer.Stop();
-
-                // base.OnDragDrop runs a second time when no row move happened.
-                if (!rowsMoved)
-                {
-                    base.OnDragDrop(drgevent);
-                }
             }
         }
 
