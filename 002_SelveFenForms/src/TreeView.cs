@@ -1080,7 +1080,7 @@ namespace SelveFen.Forms
             Point relPoint = this.PointToClient(new Point(drgevent.X, drgevent.Y));
             SetDropTreeNode(GetNodeAt(relPoint));
 
-            base.OnDragOver(drgevent);
+            base.OnDragEnter(drgevent);
         }
 
         #endregion
@@ -1302,9 +1302,6 @@ namespace SelveFen.Forms
 
                 // Stops any pending scroll delay so the next drag starts scrolling at once.
                 dragTimer.Stop();
-
-                if (!handled)
-                    base.OnDragDrop(drgevent);
             }
         }
 
@@ -1391,7 +1388,7 @@ namespace SelveFen.Forms
                     TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform);
 
                 // 下線引きしたフォント破棄
-                if (hotMouse)
+                if (hotMouse && font != this.Font)
                     if (font != null)
                         font.Dispose();
 
