@@ -300,7 +300,10 @@ namespace SelveFen
 
         public static void Enter(Autodesk.Revit.DB.Element element)
         {
-            Enter(null, element);
+            if (!isActive)
+                return;
+            string addtional = " : " + element.Name + "(" + element.GetType().ToString() + ")";
+            Enter(addtional, ElementIdUtils.ToIntValue(element.Id), 2);
         }
 
         public static void Enter(string ext, Autodesk.Revit.DB.Element element)
