@@ -171,7 +171,7 @@ namespace SelveFen
         /// 失敗時のハンドラー
         /// </summary>
         /// <param name="failuresAccessor">失敗の対象</param>
-        /// <returns>処理結果。削除対象の要素があるときはProceedWithCommitを返却する</returns>
+        /// <returns>処理結果。削除対象の要素があるときはProceedWithRollBackを返却する</returns>
         public virtual FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
         {
             // Inside event handler, get all warnings
@@ -196,9 +196,8 @@ namespace SelveFen
                     var enumerable = msg.GetFailingElementIds() as IList<ElementId>;
                     if (enumerable != null && enumerable.Count > 0)
                     {
-                        // This result is returned without any change to the document or any
-                        // failure being resolved.
-                        processResult = FailureProcessingResult.ProceedWithCommit;
+                        // The transaction is rolled back instead of resolving the failure.
+                        processResult = FailureProcessingResult.ProceedWithRollBack;
                     }
                 }
 
