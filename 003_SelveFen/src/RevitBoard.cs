@@ -350,9 +350,9 @@ namespace SelveFen {
 						point2D4.X = Point.Dot( value - surfaceCenter, surfaceVector );
 						point2D4.Y = Point.Dot( value - surfaceCenter, oy );
 						SpatialResult spatials = openingPoints.Spatial( point2D4 );
-						// The outline is claimed by the first insert whose centre tests as Edge or
-						// Vertex against it.
-						if ( ( spatials & ( SpatialResult.Edge | SpatialResult.Vertex ) ) != 0 ) {
+						// The outline is claimed by the first insert whose centre tests as Inside,
+						// Edge or Vertex against it.
+						if ( ( spatials & ( SpatialResult.Inside | SpatialResult.Edge | SpatialResult.Vertex ) ) != 0 ) {
 							dictionary[element2.Id.IntegerValue] = list2[l];
 							// Removing the item and then stepping back keeps the index on the next
 							// outline.
