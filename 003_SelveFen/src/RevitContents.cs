@@ -429,8 +429,7 @@ namespace SelveFen
 
         /// <summary>
         /// Only categories whose visibility the view controls and which are hidden in it are
-        /// recorded. Subcategory keys here are "&lt;parent enum name&gt;\&lt;category name&gt;",
-        /// and top-level keys are the enum name alone.
+        /// recorded. Keys are built in the same form that IsHiddenCategory uses for its lookup.
         /// </summary>
         public void InitializeHiddenCategories(View exportView, List<Category> categories)
         {
@@ -441,11 +440,12 @@ namespace SelveFen
                     string parentCategoryName;
                     if (category.Parent != null)
                     {
-                        parentCategoryName = ((BuiltInCategory)category.Parent.Id.IntegerValue).ToString() + "\\" + category.Name;
+                        parentCategoryName = (category.Parent.Id.IntegerValue < 0 ? ((BuiltInCategory)category.Parent.Id.IntegerValue).ToString() : "(" + category.Parent.Name + ")")
+                            + "\\" + (category.Id.IntegerValue < 0 ? ((BuiltInCategory)category.Id.IntegerValue).ToString() : "(" + category.Name + ")");
                     }
                     else
                     {
-                        parentCategoryName = ((BuiltInCategory)category.Id.IntegerValue).ToString();
+                        parentCategoryName = category.Id.IntegerValue < 0 ? ((BuiltInCategory)category.Id.IntegerValue).ToString() : "(" + category.Name + ")";
                     }
                     this.hiddenCategories[parentCategoryName] = true;
                 }
