@@ -109,8 +109,8 @@ namespace SelveFen
 
                 if (structure)
                 {
-                    // BasePoint is set here, after the mapping call. Any offset the mapping added
-                    // to BasePoint is overwritten by this assignment.
+                    // BasePoint is set here, after the mapping call, which overwrites any offset
+                    // it added; the mapping is applied again below once Normal and Vector are set.
                     Autodesk.Revit.DB.LocationPoint locationPoint = sourceElement.Location as Autodesk.Revit.DB.LocationPoint;
                     if (locationPoint == null)
                         return false;
@@ -126,6 +126,9 @@ namespace SelveFen
                         { Vector = RevitPrimitive.CreatePoint(totalTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisX)); }
                     else
                         { Vector = Point.XVector; }
+
+                    // Apply the mapped offsets again now that BasePoint, Normal and Vector are set.
+                    this.InitializeStructure_Mapping(familyInstance);
 
                     //---------------------------------------------
 
@@ -238,9 +241,9 @@ namespace SelveFen
                         case FamilyMapping.MappingParameter.WidthOfExtDoor:
                             WidthOfExtDoor = (double)mappingValue;
                             break;
-                        // These offsets are added along Vector and Normal as they were before
-                        // Initialize assigns them. This makes them depend on the object's prior
-                        // state.
+                        // These offsets are added along the current Vector and Normal, so
+                        // Initialize calls this again after it has set BasePoint, Normal and
+                        // Vector.
                         case FamilyMapping.MappingParameter.BasePointVector:
                             Point bpv = Vector * (double)mappingValue;
                             BasePoint += bpv;
