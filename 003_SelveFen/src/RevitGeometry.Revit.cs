@@ -375,6 +375,7 @@ namespace SelveFen
         public void Copy(Mesh source)
         {
             vertexs.Copy(source.vertexs);
+            MaterialColor = source.MaterialColor;
             foreach (var face in source.faces)
             {
                 var newFace = new Face();
