@@ -222,7 +222,7 @@ namespace SelveFen
                 // Outer and inner rectangles must share center and direction, the wall must be
                 // equal on width and height, and both ends must match. For example, outer 200 by
                 // 100 with inner 180 by 80 gives a wall of 20 each way, so FlangeThickness is 10.
-                if (clockWiseList2d[0].TryGetRectangle(ref innerRectangle) && clockWiseList2d[0].TryGetRectangle(ref oppositeInnerRectangle)
+                if (clockWiseList2d[0].TryGetRectangle(ref innerRectangle) && oppositeClockWiseList2d[0].TryGetRectangle(ref oppositeInnerRectangle)
                   && outerRectangle.Center.IsNearXY(innerRectangle.Center)
                   && oppositeOuterRectangle.Center.IsNearXY(oppositeInnerRectangle.Center)
                   && outerRectangle.Center.IsNearXY(oppositeOuterRectangle.Center)
@@ -668,6 +668,14 @@ namespace SelveFen
                     }
                     shapeOfOType.BasePoint += (Point)(vector * ((double)value));
                     break;
+
+                  case FamilyMapping.MappingParameter.SetbackOfCrossDirection:
+                    {
+                      Point moveVector = (Point)(vectorE * ((double)value));
+                      sweepCurve.Move(moveVector);
+                      shapeOfOType.BasePoint += (Point)(vectorE * ((double)value));
+                      break;
+                    }
                 }
               }
               if ((shapeOfOType.Width != 0.0) && (shapeOfOType.Height != 0.0))
