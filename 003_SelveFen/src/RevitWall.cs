@@ -341,8 +341,8 @@ namespace SelveFen
                     }
 
                     var regions = new List<DotCAD.Math.Point2DArray>();
-                    RevitPrimitive.CreateEdge2DArrays(minFace, center, yaxis, zaxis, regions, null);
-                    RevitPrimitive.CreateEdge2DArrays(maxFace, center, yaxis, zaxis, regions, null);
+                    RevitPrimitive.CreateEdge2DArrays(minFace, center, yaxis, xaxis, regions, null);
+                    RevitPrimitive.CreateEdge2DArrays(maxFace, center, yaxis, xaxis, regions, null);
 
                     if (regions.Count == 0)
                     {
