@@ -917,11 +917,16 @@ namespace SelveFen
 				{
 					return 0;
 				}
-				if (Point.Dot(y.Point - x.Point, vector) < 0.0)
+				double dot = Point.Dot(y.Point - x.Point, vector);
+				if (dot > 0.0)
 				{
 					return -1;
 				}
-				return 1;
+				if (dot < 0.0)
+				{
+					return 1;
+				}
+				return 0;
 			}
 
 			private Point vector;
