@@ -49,8 +49,8 @@ namespace SelveFen
 		{
 			writer.Write(this.ID);
 			writer.Write(this.CategoryID);
-			writer.Write(this.Name);
-			writer.Write(this.SystemClassification);
+			writer.Write(this.Name ?? string.Empty);
+			writer.Write(this.SystemClassification ?? string.Empty);
 			this.parameters.Write(writer, version);
 		}
 
