@@ -720,11 +720,13 @@ namespace SelveFen.Documents
                 if (vector.IsEmpty())
                     return 0;
                 // Connectors are ordered along the reference vector: x comes first when y lies
-                // ahead of it. Ties never return 0, so the comparer is not symmetric for points at
-                // the same place.
-                if (Point.Dot(y.Point - x.Point, vector) < 0.0)
+                // ahead of it; connectors at the same place compare equal.
+                double dot = Point.Dot(y.Point - x.Point, vector);
+                if (dot > 0.0)
                     return -1;
-                return 1;
+                if (dot < 0.0)
+                    return 1;
+                return 0;
             }
         }
 

@@ -91,6 +91,10 @@ namespace SelveFen.Tests
             RevitElement duct = elements.Single(e => e.ID == 830);
             Assert.Equal(ElementTypes.DuctCurve, duct.ElementType);
             Assert.Equal(2, duct.Connectors.Count);
+            // A route's start connector lies at its curve's start.
+            var route = (SelveFen.Elements.RevitMEPRouteInstance)duct;
+            Assert.True(route.ConnectorS.Point.IsNear(route.Curve.PointS));
+            Assert.True(route.ConnectorE.Point.IsNear(route.Curve.PointE));
             Assert.Contains(elements, e => e.Geometries.Count > 0 || e.Structures.Cast<object>().Any());
             Assert.All(elements, e => Assert.True(e.Parameters.Count > 0));
             // The settings chosen are saved ...
