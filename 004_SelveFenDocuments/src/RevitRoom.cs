@@ -79,7 +79,7 @@ namespace SelveFen.Documents
             // ルーム情報を保存します。
             writer.Write(this.ID);
             writer.Write(this.CategoryID);
-            writer.Write(this.Name);
+            writer.Write(this.Name ?? string.Empty);
             writer.Write(this.LevelID);
             Calc.WritePoint(writer, this.Point);
 
