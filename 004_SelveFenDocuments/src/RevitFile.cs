@@ -1191,7 +1191,7 @@ namespace SelveFen.Documents
         /// <param name="baseFolder">展開先フォルダ</param>
         /// <param name="entryName">エントリ名</param>
         /// <returns>フォルダ内に収まる場合true</returns>
-        private static bool IsEntryInsideFolder(string baseFolder, string entryName)
+        internal static bool IsEntryInsideFolder(string baseFolder, string entryName)
         {
             // Both paths are made absolute, so relative segments such as ".." in an entry name are
             // resolved before the prefix test.

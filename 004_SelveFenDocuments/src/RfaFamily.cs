@@ -527,6 +527,10 @@ namespace SelveFen.Documents
                     // The same password is used for extraction and saving.
                     if (!string.IsNullOrEmpty(filePassword)) package.Password = filePassword;
                     package.ExtractProgress += OnExtractProgressEvent;
+                    foreach (ZipEntry entry in package)
+                    {
+                        if (!RevitFile.IsEntryInsideFolder(this.temporaryFolder, entry.FileName)) throw new IOException();
+                    }
                     package.ExtractAll(this.temporaryFolder, ExtractExistingFileAction.OverwriteSilently);
                 }
             }
@@ -636,6 +640,11 @@ namespace SelveFen.Documents
         {
             // The header result is ignored, so a failed header write still produces an archive.
             WriteHeader(temporaryFolder, version);
+            // Family files left by an earlier load or save are removed first.
+            foreach (var staleFile in Directory.GetFiles(temporaryFolder, "*.dat"))
+            {
+                File.Delete(staleFile);
+            }
             int count = 1;
             foreach (var family in this.families)
             {
@@ -651,8 +660,8 @@ namespace SelveFen.Documents
             {
                 // 常にZip64拡張を使用する.
                 package.UseZip64WhenSaving = Zip64Option.Always;
-                // The whole temporary folder is archived, including any leftover files from
-                // earlier runs.
+                // The whole temporary folder is archived, including any leftover non-family files
+                // from earlier runs.
                 if (!string.IsNullOrEmpty(filePassword)) package.Password = filePassword;
                 package.AddDirectory(temporaryFolder);
                 package.SaveProgress += OnSaveProgressEvent;
