@@ -36,14 +36,14 @@ namespace SelveFen.Geometries
             }
         }
         /// <summary>
-        /// Tangent at the start: normal crossed with the center-to-start radius gives the direction
-        /// perpendicular to that radius in the arc plane, turning by the normal's right-hand rule.
+        /// Tangent at the start: normal crossed with the ellipse's in-plane gradient at the start
+        /// point gives the tangent direction in the arc plane, turning by the normal's right-hand rule.
         /// </summary>
         public override Point VectorS
         {
             get
             {
-                Point Xaxis = Shape.S - Shape.Center;
+                Point Xaxis = EllipseGradient(Shape.S);
                 Point Yaxis = Point.Cross(Shape.Normal, Xaxis);
                 Point uaxis = Yaxis.UnitVector();
                 return uaxis;
@@ -56,7 +56,7 @@ namespace SelveFen.Geometries
         {
             get
             {
-                Point Xaxis = Shape.E - Shape.Center;
+                Point Xaxis = EllipseGradient(Shape.E);
                 Point Yaxis = Point.Cross(Shape.Normal, Xaxis);
                 Point uaxis = Yaxis.UnitVector();
                 return uaxis;
@@ -160,6 +160,15 @@ namespace SelveFen.Geometries
                 return false;
             }
             return true;
+        }
+        private Point EllipseGradient(Point point)
+        {
+            Point xdir = Shape.Vector.UnitVector();
+            Point ydir = Point.Cross(Shape.Normal, xdir).UnitVector();
+            Point offset = point - Shape.Center;
+            double x = Point.Dot(offset, xdir) / (Shape.XRadius * Shape.XRadius);
+            double y = Point.Dot(offset, ydir) / (Shape.YRadius * Shape.YRadius);
+            return xdir * x + ydir * y;
         }
         public override Point Project(Point point)
         {
