@@ -18,7 +18,7 @@ using TaskDialogIcon = Autodesk.Revit.UI.TaskDialogIcon;
 
 namespace SelveFen.UI.Export
 {
-    [TransactionAttribute(TransactionMode.ReadOnly)]
+    [TransactionAttribute(TransactionMode.Manual)]
     [RegenerationAttribute(RegenerationOption.Manual)]
     [JournalingAttribute(JournalingMode.NoCommandData)]
     public class Export : IExternalCommand
@@ -141,6 +141,8 @@ namespace SelveFen.UI.Export
             }
             finally
             {
+                // Detached here too, in case the symbol export threw while it was attached.
+                uiApplication.DialogBoxShowing -= OnDialogBoxShowing;
                 // All export transactions are rolled back before any link document is closed, so
                 // no started transaction is left on a document being closed.
                 foreach (LinkTypeInfo linkTypeInfo in linkTypeInfos.Values)
@@ -212,7 +214,10 @@ namespace SelveFen.UI.Export
                     {
                         System.IO.Directory.Delete(temporaryFolderPath, true);
                     }
-                    finally { }
+                    catch (Exception e)
+                    {
+                        Debugger.AddException(e);
+                    }
                 }
                 // A user cancel reported at the end downgrades only a success. A failure result
                 // stays Failed so its message is still shown.
@@ -383,6 +388,7 @@ namespace SelveFen.UI.Export
                     {
                         continue;
                     }
+                    ExportDocumentContents.SetCurrentContents(contentsDictionary[linkInstanceId]);
                     exportDocuments[linkInstanceId] = linkTypeInfo.Document;
                     exportElements[linkInstanceId] = GetExportElementsFromModel(exportDocuments[linkInstanceId]);
                 }
