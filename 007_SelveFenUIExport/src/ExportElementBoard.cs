@@ -162,7 +162,7 @@ namespace SelveFen.UI.Export
                         }
                         //下地が見つからないときは、その下地の存在は無視する
                         if (!hit)
-                            return false;
+                            continue;
                     }
                 }
             }
