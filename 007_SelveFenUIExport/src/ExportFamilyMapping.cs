@@ -700,22 +700,26 @@ namespace SelveFen.UI.Export
                             }
 							// Older opening entries with no SleeveType get one from the profile. A
 							// circle copies Width into SleeveDiameter. A square copies Width and
-							// Height into SleeveSizeW and SleeveSizeH. This throws if the Width or
-							// Height the copy needs was not loaded from the file.
+							// Height into SleeveSizeW and SleeveSizeH, over any sleeve size already
+							// loaded. The entry is skipped if the Width or Height the copy needs was
+							// not loaded from the file.
 							if(elementTypes == ElementTypes.Opninng)
                             {
 								if(!newitem.MappingParameters.ContainsKey(MappingParameter.SleeveType))
                                 {
 									if(profileType==GeometryTypes.Circle)
                                     {
+										if(!newitem.MappingParameters.TryGetValue(MappingParameter.Width, out var circleWidth)) continue;
 										newitem.MappingParameters.Add(MappingParameter.SleeveType, "SleeveTypesKami");
-										newitem.MappingParameters.Add(MappingParameter.SleeveDiameter, newitem.MappingParameters[MappingParameter.Width]);
+										newitem.MappingParameters[MappingParameter.SleeveDiameter] = circleWidth;
 									}
 									else if (profileType == GeometryTypes.Square)
 									{
+										if(!newitem.MappingParameters.TryGetValue(MappingParameter.Width, out var squareWidth)
+											|| !newitem.MappingParameters.TryGetValue(MappingParameter.Height, out var squareHeight)) continue;
 										newitem.MappingParameters.Add(MappingParameter.SleeveType, "SleeveTypesCorner");
-										newitem.MappingParameters.Add(MappingParameter.SleeveSizeW, newitem.MappingParameters[MappingParameter.Width]);
-										newitem.MappingParameters.Add(MappingParameter.SleeveSizeH, newitem.MappingParameters[MappingParameter.Height]);
+										newitem.MappingParameters[MappingParameter.SleeveSizeW] = squareWidth;
+										newitem.MappingParameters[MappingParameter.SleeveSizeH] = squareHeight;
 									}
                                 }
                             }
