@@ -114,12 +114,13 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 
     public override object Clone()
     {
-        // Only ButtonStyle is copied to the clone. EnabledTextEdit, the button state and event
+        // Only ButtonStyle and EnabledTextEdit are copied to the clone. The button state and event
         // handlers are not carried over.
         DataGridViewCustomComboBoxCell? dataGridViewCustomComboBoxCell = base.Clone() as DataGridViewCustomComboBoxCell;
         if (dataGridViewCustomComboBoxCell != null)
         {
             dataGridViewCustomComboBoxCell.ButtonStyle = ButtonStyle;
+            dataGridViewCustomComboBoxCell.EnabledTextEdit = EnabledTextEdit;
         }
         GC.KeepAlive(this);
         return dataGridViewCustomComboBoxCell!;
