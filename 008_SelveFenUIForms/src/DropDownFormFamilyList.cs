@@ -21,7 +21,7 @@ namespace SelveFen.UI.Forms
         /// <summary>
         /// スケールファクタ
         /// </summary>
-        private System.Drawing.SizeF scaleFactor;
+        private System.Drawing.SizeF scaleFactor = new System.Drawing.SizeF(1.0f, 1.0f);
 
         /// <summary>
         /// ファミリの辞書
@@ -73,7 +73,7 @@ namespace SelveFen.UI.Forms
 
                 this.enabledAllCategoryCheck = enabledAllCategoryCheck;
                 // scaleFactor is only filled in by ScaleControl. If no scaling has run yet it is
-                // zero and the minimum becomes 0. With a factor of 1.5 the checkbox panel keeps at
+                // 1 and the minimum becomes 22. With a factor of 1.5 the checkbox panel keeps at
                 // least 33 pixels (1.5 × 22).
                 this.splitContainer1.Panel2MinSize = (int)DotCAD.Math.Calc.Round((double)this.scaleFactor.Height * 22.0, 0);
                 // Pushing the splitter to the full height leaves Panel2 at its minimum size, so
