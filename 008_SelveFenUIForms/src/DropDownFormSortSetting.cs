@@ -421,6 +421,7 @@ namespace SelveFen.UI.Forms
                 cellrect.Location = loc;
                 cellrect.Y -= 1;
                 cellrect.Width -= 1;
+                object oldValue = cell.Value;
                 if ((string)cell.Value == "ASC")
                 {
                     cell.Value = "DESC";
@@ -436,10 +437,15 @@ namespace SelveFen.UI.Forms
                 // Repaints at once because the cell is drawn by SortDirectionCell_DrawItem rather
                 // than by the grid's default painting.
                 this.sortDataGridView.InvalidateCell(cell);
-                // This change is reported after it is applied, and the Cancel flag is not checked,
-                // so a handler cannot undo a direction cycle.
+                // This change is reported after it is applied; a handler that cancels restores
+                // the previous direction.
                 DropDownFormSortChangingEventArgs e2 = new DropDownFormSortChangingEventArgs(this.SortDirections);
                 this.OnSortChanging(this, e2);
+                if (e2.Cancel)
+                {
+                    cell.Value = oldValue;
+                    this.sortDataGridView.InvalidateCell(cell);
+                }
             }
         }
         /// <summary>
