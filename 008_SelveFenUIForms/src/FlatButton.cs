@@ -210,8 +210,8 @@ public class FlatButton : Label
         {
             this.buttonImageKey = value;
 
-            // The image cache is not cleared here, so a new key has no effect once an image has
-            // been cached.
+            // The image cache is cleared so the image is looked up again with the new key.
+            this.imageCache = null;
             Invalidate();
         }
     }
@@ -307,8 +307,8 @@ public class FlatButton : Label
         {
             this.largeImage = value;
 
-            // Layout uses the new size only when no image is cached; a cached image keeps its
-            // earlier size.
+            // The image cache is cleared so the image is looked up again in the new size.
+            this.imageCache = null;
             Invalidate();
         }
     }
@@ -968,7 +968,7 @@ public class FlatButton : Label
         if (UseMnemonic && Enabled && TopLevelControl is not null)
         {
             // ファンクション キーを処理します
-            if (IsMnemonic(charCode, Text))
+            if (IsMnemonic(charCode, GetButtonText()))
             {
                 // ボタンがクリックされた
                 OnButtonClick(EventArgs.Empty);
