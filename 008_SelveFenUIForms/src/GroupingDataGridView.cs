@@ -314,7 +314,7 @@ namespace SelveFen.UI.Forms
                     // but the last are removed here, always at the same index because the rows
                     // shift up after each removal. The remaining child is removed at line 300, and
                     // then the bar itself moves to that index.
-                    removeIndex = row.Index + 1;
+                    removeIndex = groupEndIndex > row.Index + 1 ? row.Index + 1 : row.Index;
                     int removeEndIndex = groupEndIndex - 1;
                     int removeTimes = row.Index + 1;
                     // For example, with the bar at 2 and the next bar at 6, the children are 3 to
