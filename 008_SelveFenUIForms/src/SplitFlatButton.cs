@@ -323,9 +323,9 @@ namespace SelveFen.UI.Forms
       {
          get
          {
-            // The getter returns the value scaled by the stored factor, while the setter stores
-            // the unscaled value. At a scale of 2, setting 15 reads back as 30.
-            return (int)DotCAD.Math.Calc.Round(verticalSplitSize * (double)scaleFactor.Height);
+            // The getter and the setter both use the unscaled value. The factor is applied when
+            // the parts are laid out.
+            return verticalSplitSize;
          }
          set
          {
@@ -345,7 +345,7 @@ namespace SelveFen.UI.Forms
       {
          get
          {
-            return (int)DotCAD.Math.Calc.Round(horizontalSplitSize * (double)scaleFactor.Width);
+            return horizontalSplitSize;
          }
          set
          {
