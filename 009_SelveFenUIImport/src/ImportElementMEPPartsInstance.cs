@@ -966,10 +966,10 @@ namespace SelveFen.UI.Import
 			Point normal0 = ImportDocumentConnector.GetNormal(routeConnectors[0]); // 始点
 			Point normal1 = ImportDocumentConnector.GetNormal(routeConnectors[1]); // 終点
 
-			// The value -2008126 is taken as the duct curves category. Ducts whose connector
+			// The category is compared with the duct curves category. Ducts whose connector
 			// normals are not parallel go through the duct elbow type parameters instead of
 			// routing preferences.
-			bool ductElbow = ElementIdUtils.ToIntValue(mepCurveType.Category.Id) == -2008126 // BuiltInCategory.OST_DuctCurves
+			bool ductElbow = ElementIdUtils.ToIntValue(mepCurveType.Category.Id) == (int)DB.BuiltInCategory.OST_DuctCurves
 							&& (!Calc.IsNearValue(Math.Abs(Point.Dot(normal0, normal1)), 1));
 
 			if (ductElbow)
