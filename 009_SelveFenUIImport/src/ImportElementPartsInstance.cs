@@ -236,8 +236,8 @@ namespace SelveFen.UI.Import
 
             if (!found)
             {
-                // The test is on FamilyName but the value used is Name.
-                if (!string.IsNullOrEmpty(parts.FamilyName))
+                // Falls back to the part name.
+                if (!string.IsNullOrEmpty(parts.Name))
                     name = parts.Name;
             }
 

@@ -293,6 +293,14 @@ namespace SelveFen.Tests
         }
 
         [Fact]
+        public void AGeneratedFamilyIsNamedAfterItsPartWhenThePartHasNoFamilyName()
+        {
+            var contents = new RevitContents();
+            contents.PartsCollection.Add(new RevitParts { ID = 1, Name = "Box", FamilyName = "" });
+            Assert.Equal("Box", ImportElementPartsInstance.GetFamilyName(contents, new SelveFen.Elements.RevitPartsInstance { PartsID = 1 }));
+        }
+
+        [Fact]
         public void ThePartsMappingListsTheFamiliesThePartsUseAndKeepsTheirMappingInItsFile()
         {
             RevitFile sample = new RevitFile(Path.Combine(folder, "read"));
