@@ -222,6 +222,15 @@ namespace SelveFen.UI.Import {
                         if (result == false) {
                             familyManufacturerBimRvEngine.CancelBimRv();
                             familyManufacturerBimRvEngine.Dispose();
+                            // Parts routed to this helper go to the Revit API from now on.
+                            System.Collections.Generic.List<string> failedPartsGuids = new System.Collections.Generic.List<string>();
+                            foreach (System.Collections.Generic.KeyValuePair<string, int> pair in this.engineIndexOfPartsGuids) {
+                                if (pair.Value == engineIndex) failedPartsGuids.Add(pair.Key);
+                            }
+                            foreach (string s in failedPartsGuids) this.engineIndexOfPartsGuids.Remove(s);
+                            familySymbol = this.familyManufacturerRevitApiEngine.Create(document, category, partType, familyName, typeName, revitParts, parameterInfos, loadFamilies);
+                            this.createdPartsGuids.Add(partsGuid);
+                            return familySymbol;
                         }
                         this.StartProgress(Properties.LanguageText.ResourceManager.GetString("ImportFamilyManufacturer.ProgressMessage02"), true);
                     }
