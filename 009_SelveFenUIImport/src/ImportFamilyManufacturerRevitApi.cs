@@ -19,21 +19,25 @@ namespace SelveFen.UI.Import
 
 		/// <summary>
 		/// Steps run in a fixed order: geometry, then connectors, then the damper parameter, then
-		/// the cached parameters. Each step resets isErrorFamily, so after this call it holds only
-		/// the last step's result.
+		/// the cached parameters. Each step's error is kept, so after this call isErrorFamily is
+		/// true if any step failed.
 		/// </summary>
 		protected override bool CreateFamily(Document familyDocument, PartType partType, RevitParts revitParts, List<ImportFamilyManufacturerCacheParameterInfo> parameterInfos, ref bool isErrorFamily)
 		{
 			isErrorFamily = false;
 			//--
 			StopWatch.Start("Create family");
-			CreateGeometries(familyDocument, revitParts, out isErrorFamily);
-			CreateConnectors(familyDocument, revitParts, out isErrorFamily);
+			CreateGeometries(familyDocument, revitParts, out bool isErrorStep);
+			isErrorFamily |= isErrorStep;
+			CreateConnectors(familyDocument, revitParts, out isErrorStep);
+			isErrorFamily |= isErrorStep;
 			if (partType == PartType.Damper)
 			{
-				CreateVisibleNoteParameterForDamper(familyDocument, out isErrorFamily);
+				CreateVisibleNoteParameterForDamper(familyDocument, out isErrorStep);
+				isErrorFamily |= isErrorStep;
 			}
-			CreateParameters(familyDocument, parameterInfos, false, out isErrorFamily);
+			CreateParameters(familyDocument, parameterInfos, false, out isErrorStep);
+			isErrorFamily |= isErrorStep;
 			StopWatch.Stop("Create family");
 			//--
 			return true;
@@ -41,9 +45,9 @@ namespace SelveFen.UI.Import
 
 		/// <summary>
 		/// Builds every non-mesh geometry in one transaction. Shapes that throw or are removed by
-		/// the failure preprocessor are rebuilt one by one, and whatever still fails goes into a
-		/// separate mesh family. Progress covers 0–300 here, 300–600 in the retry pass, 600–800 for
-		/// the mesh family and 800–1000 for connectors.
+		/// the failure preprocessor go into a separate mesh family; when that transaction is not
+		/// committed, the other shapes are first rebuilt one by one. Progress covers 0–300 here,
+		/// 300–600 in the retry pass, 600–800 for the mesh family and 800–1000 for connectors.
 		/// </summary>
 		private void CreateGeometries(Document familyDocument, RevitParts revitParts, out bool isErrorFamily)
 		{
@@ -54,6 +58,7 @@ namespace SelveFen.UI.Import
 			// the preprocessor deleted can then be traced back to their source geometry.
 			var elementsGeometriesList = new Dictionary<Int32, RevitGeometry>();
 			var errorGeometries = new List<RevitGeometry>();
+			var isCommitted = false;
 			//--
 			var trans = new Transaction(familyDocument);
 			// Records the ids of elements it deletes while resolving failures. These ids are read
@@ -160,6 +165,10 @@ namespace SelveFen.UI.Import
 				if (trans.Commit(failureHandlingOptions.SetDelayedMiniWarnings(true)) != TransactionStatus.Committed)
 				{
 				}
+				else
+				{
+					isCommitted = true;
+				}
 				trans = null;
 			}
 			catch (Exception exception)
@@ -194,11 +203,12 @@ namespace SelveFen.UI.Import
 				};
 			}
 			//----
-			if (errorGeometries.Count != 0)
+			if (errorGeometries.Count != 0 && !isCommitted)
 			{
-				// Runs only when some shape failed. It reuses the document state left by the outer
-				// transaction.
-				CreateNonErrorGeometries(familyDocument, revitParts, errorGeometries, out isErrorFamily);
+				// Runs only when some shape failed and the outer transaction was not committed. It
+				// reuses the document state left by the outer transaction.
+				CreateNonErrorGeometries(familyDocument, revitParts, errorGeometries, out bool isErrorRetry);
+				if (isErrorRetry) isErrorFamily = true;
 			}
 			if (OnUpdateProgress(600))
 			{
@@ -210,7 +220,8 @@ namespace SelveFen.UI.Import
 			//--
 			polygonMeshGeometries.AddRange(errorGeometries);
 			string polygonMeshFamilyFileName = null;
-			CreatePolygonMeshsInstance(familyDocument, polygonMeshGeometries, out polygonMeshFamilyFileName, out isErrorFamily);
+			CreatePolygonMeshsInstance(familyDocument, polygonMeshGeometries, out polygonMeshFamilyFileName, out bool isErrorMesh);
+			if (isErrorMesh) isErrorFamily = true;
 			if (!String.IsNullOrEmpty(polygonMeshFamilyFileName))
 			{
 				int index = polygonMeshFamilyFileName.LastIndexOf(".rfa");
@@ -404,6 +415,9 @@ namespace SelveFen.UI.Import
 					if (OnUpdateProgress(600 + (int)(200.0 * ((double)numberOfParts / (double)polygonMeshGeometries.Count))))
 					{
 						isErrorFamily = true;
+						trans.RollBack();
+						trans = null;
+						polygonMeshFamilyDocument.Close(false);
 						return false;
 					}
 
