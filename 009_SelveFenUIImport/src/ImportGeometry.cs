@@ -194,6 +194,11 @@ namespace SelveFen.UI.Import
                     return false;
                 return true;
             }
+            public override int GetHashCode()
+            {
+                // Equals is tolerant, so every key shares one hash and Equals decides grouping.
+                return 0;
+            }
         }
 
         /// <summary>
