@@ -27,9 +27,8 @@ namespace SelveFen.UI.Import
             }
         }
         /// <summary>
-        /// Returns false only when either profile is missing. If a profile does not convert to a
-        /// loop, its array keeps the value passed in, which may be null, and true is still
-        /// returned.
+        /// Returns false when either profile is missing or either resulting array is null. If a
+        /// profile does not convert to a loop, its array keeps the value passed in.
         /// </summary>
         private bool GetGeometryParameters(ref CurveArray revitBaseProfile, ref CurveArray revitTopProfile)
         {
@@ -47,7 +46,7 @@ namespace SelveFen.UI.Import
             {
                 revitTopProfile = importGeometryLoop2.CreateCurveArray(true);
             }
-            return true;
+            return revitBaseProfile != null && revitTopProfile != null;
         }
         public override GeometryObject CreateGeometryObject()
         {
