@@ -39,13 +39,15 @@ namespace SelveFen.UI.Import
         /// <returns>ジオメトリエレメント</returns>
         public override Element CreateGeometryElement(Autodesk.Revit.DB.Document document, bool isSolid)
         {
-            // Reuses the type named "DamperTextType" if it exists. Otherwise it duplicates the
-            // first ModelTextType found and sets that type's size and font from this text.
+            // Reuses the type named "DamperTextType_<size>_<font>" for this text if it exists.
+            // Otherwise it duplicates the first ModelTextType found under that name and sets the
+            // new type's size and font from this text.
             FilteredElementCollector collector = new FilteredElementCollector(document);
             ModelTextType revitModelTextType = null;
+            string typeName = "DamperTextType_" + revitText.Size + "_" + revitText.Font;
             foreach (ModelTextType value in collector.OfClass(typeof(ModelTextType)))
             {
-                if (value.Name == "DamperTextType")
+                if (value.Name == typeName)
                 {
                     revitModelTextType = value;
                     break;
@@ -54,11 +56,11 @@ namespace SelveFen.UI.Import
             if (revitModelTextType is null)
             {
                 // The loop always breaks after the first type, so at most one duplicate is made.
-                // When a new type is created, it takes the size of the first text that needs it;
-                // later texts reuse that type even if their size differs.
+                // Each new type takes the size and font of the text that needs it; later texts
+                // reuse it only when their size and font match.
                 foreach (ModelTextType value in collector.OfClass(typeof(ModelTextType)))
                 {
-                    revitModelTextType = value.Duplicate("DamperTextType") as ModelTextType;
+                    revitModelTextType = value.Duplicate(typeName) as ModelTextType;
                     if (revitModelTextType is not null)
                     {
                         var parameter = revitModelTextType.get_Parameter(BuiltInParameter.TEXT_SIZE);
