@@ -839,6 +839,8 @@ namespace SelveFen.UI.Import
 
         public void Copy(ImportMapping source)
         {
+            DamperNote = source.DamperNote;
+
             purposeDictionary.Clear();
             foreach (var key in source.purposeDictionary.Keys)
                 purposeDictionary[key] = source.purposeDictionary[key].Clone();
@@ -851,9 +853,9 @@ namespace SelveFen.UI.Import
             foreach (var key in source.partsDictionary.Keys)
             {
                 partsDictionary[key] = new List<ImportMappingPartsItem>();
-                // Copies the lists but not the items, so both mappings share the same part item
-                // objects, while purpose and subset items are cloned.
-                partsDictionary[key].AddRange(source.partsDictionary[key]);
+                // Clones each part item, as purpose and subset items are cloned.
+                foreach (var item in source.partsDictionary[key])
+                    partsDictionary[key].Add(item.Clone());
             }
         }
 

@@ -322,6 +322,14 @@ namespace SelveFen.Tests
             mapping = new ImportMapping();
             Assert.True(mapping.OpenXMLFile(file));
             Assert.Equal("Standard", mapping.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName);
+
+            // The settings dialog edits a clone: it keeps the damper note setting, and its part
+            // mappings are its own.
+            mapping.DamperNote = false;
+            ImportMapping clone = mapping.Clone();
+            Assert.False(clone.DamperNote);
+            clone.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName = "Other";
+            Assert.Equal("Standard", mapping.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName);
         }
 
         #endregion
