@@ -592,6 +592,7 @@ namespace SelveFen.UI.Import {
 				transaction = null;
 
 			} catch( System.Exception ) {
+				familySymbol = null;
 			} finally {
 				if( transaction != null ) transaction.RollBack();
 			}
