@@ -5,6 +5,7 @@ namespace SelveFen.UI.Import
     using System.Collections.Specialized;
     using System.IO;
     using System.IO.Pipes;
+    using Microsoft.Win32.SafeHandles;
     using System.Windows.Forms;
     using System.Xml;
     using System.Threading;
@@ -688,11 +689,20 @@ namespace SelveFen.UI.Import
                 // can derive the same name from the argument it was given. Example:
                 // "C:\tmp\abc.xml" gives the pipe "abc".
                 string name = Path.GetFileNameWithoutExtension(manufacturerTargetFilePath);
-                // Only one client instance is allowed, and WaitForConnection blocks with no
-                // timeout until the converter connects. If the converter exits without connecting,
-                // this call does not return.
-                pipeServer = new NamedPipeServerStream(name, PipeDirection.InOut, 1);
-                pipeServer.WaitForConnection();
+                // Only one client instance is allowed. The wait ends when the converter connects
+                // or when the converter process exits without connecting.
+                pipeServer = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                IAsyncResult connectResult = pipeServer.BeginWaitForConnection(null, null);
+                ManualResetEvent processExited = new ManualResetEvent(false);
+                processExited.SafeWaitHandle = new SafeWaitHandle(converterProcess.Handle, false);
+                int connectIndex = WaitHandle.WaitAny(new WaitHandle[] { connectResult.AsyncWaitHandle, processExited });
+                if (connectIndex != 0)
+                {
+                    pipeServer.Close();
+                    engineAbortedEvent.Set();
+                    return false;
+                }
+                pipeServer.EndWaitForConnection(connectResult);
                 processReader = new StreamReader(pipeServer);
                 processWriter = new StreamWriter(pipeServer);
             }
@@ -750,6 +760,8 @@ namespace SelveFen.UI.Import
         {
             // Messages are one line each, in the form "Command|arg". Every message gets exactly
             // one reply, "OK" or "Cancel", so the converter proceeds in lockstep with this loop.
+            try
+            {
             while (pipeServer.IsConnected)
             {
                 string recvMessage = processReader.ReadLine();
@@ -805,6 +817,10 @@ namespace SelveFen.UI.Import
                 if (serverCancelTokenSource.IsCancellationRequested) processWriter.WriteLine("Cancel");
                 else processWriter.WriteLine("OK");
                 processWriter.Flush();
+            }
+            }
+            catch (IOException)
+            {
             }
 
             //キャンセルとかエラーで終了したらエラーフラグを立てる。
