@@ -317,7 +317,7 @@ namespace SelveFen.UI.Forms
 			this.sectionMaxValue = maxValue;
 			this.sectionCurrentValue = 0;
 			// A section index beyond the list still works: a generic message is shown, cancel is
-			// enabled, and the previous section's range is kept.
+			// enabled, and the main bar is left unchanged.
 			bool flag = this.currentSection < this.sectionInfos.Count;
 			if (flag)
 			{
@@ -333,6 +333,7 @@ namespace SelveFen.UI.Forms
 			{
 				this.messageLabel.Text = "Section (" + this.currentSection.ToString() + ") ...";
 				this.cancelButton.Enabled = true;
+				this.sectionRangeValue = 0;
 			}
 			// Sums the ratios of all sections before the current one to get the bar offset.
 			// Example: ratios 200, 300, 500 and section 2 give base 500.
@@ -361,12 +362,12 @@ namespace SelveFen.UI.Forms
 		{
 			this.sectionCurrentValue = value;
 			int num = this.sectionRangeValue;
-			bool flag = num != 0;
+			bool flag = num != 0 && this.sectionMaxValue != 0;
 			if (flag)
 			{
 				// Maps the section value into this section's slice of the 0 to 1000 bar. Example:
-				// ratio 300, base 200, value 5 of 10 gives 350. A zero sectionMaxValue throws
-				// divide-by-zero, and a result outside 0 to 1000 makes ProgressBar throw.
+				// ratio 300, base 200, value 5 of 10 gives 350. A zero sectionMaxValue leaves the
+				// bar unchanged, and a result outside 0 to 1000 makes ProgressBar throw.
 				this.progressBar.Value = num * value / this.sectionMaxValue + this.sectionBaseValue;
 			}
 			int num2 = this.currentSection;
