@@ -107,8 +107,8 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 	}
 
 	/// <summary>
-	/// Only ButtonStyle is copied; EnabledTextEdit and the button state start at their defaults in
-	/// the clone.
+	/// ButtonStyle and EnabledTextEdit are copied; the button state starts at its default in the
+	/// clone.
 	/// </summary>
 	public override object Clone()
 	{
@@ -116,6 +116,7 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 		if (result != null)
 		{
 			result.ButtonStyle = ButtonStyle;
+			result.EnabledTextEdit = EnabledTextEdit;
 		}
 		return result;
 	}
