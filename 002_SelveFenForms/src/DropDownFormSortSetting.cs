@@ -489,7 +489,9 @@ namespace SelveFen.Forms
                 cellBounds.Width -= 1;
 
                 // Cycles ASC, then DESC, then NONE, then back to ASC. Any other value is left as
-                // it is, but the change event still fires.
+                // it is, but the change event still fires; a handler that cancels restores the
+                // previous direction.
+                var oldValue = cell.Value;
                 if ((string)cell.Value == "ASC")
                 {
                     cell.Value = "DESC";
@@ -506,6 +508,12 @@ namespace SelveFen.Forms
 
                 var eventArgs = new DropDownFormSortChangingEventArgs(this.SortDirections);
                 raise_SortChanging(this, eventArgs);
+
+                if (eventArgs.Cancel)
+                {
+                    cell.Value = oldValue;
+                    this.sortDataGridView.InvalidateCell(cell);
+                }
             }
         }
 
