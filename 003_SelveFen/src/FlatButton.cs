@@ -611,9 +611,9 @@ namespace SelveFen
         /// ニーモニック比較の処理
         /// </summary>
         protected override bool ProcessMnemonic([MarshalAs(UnmanagedType.U2)]char charCode) {
-            // The mnemonic is matched against the Text property. It fires the same click path as a
+            // The mnemonic is matched against the drawn button text. It fires the same click path as a
             // mouse click, including the CheckOnClick toggle.
-            if(this.UseMnemonic && this.Enabled && this.TopLevelControl != null && Label.IsMnemonic(charCode, this.Text)) {
+            if(this.UseMnemonic && this.Enabled && this.TopLevelControl != null && Label.IsMnemonic(charCode, this.GetButtonText())) {
                 this.OnButtonClick(EventArgs.Empty);
                 return true;
             }
