@@ -305,6 +305,7 @@ namespace SelveFen
                         continue;
                     }
 
+                    RevitContents.SetCurrentContents(contentsByIDs[documentId]);
                     exportDocuments[documentId] = documentInfos[documentId].Document;
                     List<ElementId> exportElementIDs = this.GetExportElementsFromActiveView(exportDocuments[documentId], null);
                     exportElementIDLists[documentId] = exportElementIDs;
