@@ -51,7 +51,7 @@ namespace SelveFen
 		{
 			writer.Write(this.ID);
 			writer.Write(this.CategoryID);
-			writer.Write(this.Name);
+			writer.Write(this.Name ?? string.Empty);
 			writer.Write(this.LevelID);
 			RevitPrimitive.WritePoint(writer, this.Point);
 
