@@ -124,8 +124,15 @@ namespace SelveFen.UI.Import
             {
                 // The temporary folder is deleted whether Load succeeds or throws, so every read
                 // leaves no extracted files behind; Load must therefore have finished with them
-                // before it returns.
-                System.IO.Directory.Delete(revitFile.TemporaryFolder, true);
+                // before it returns. A folder that cannot be deleted is left behind.
+                try
+                {
+                    System.IO.Directory.Delete(revitFile.TemporaryFolder, true);
+                }
+                catch (Exception e)
+                {
+                    Debugger.AddException(e);
+                }
             }
             // The format version is recorded before the load result is checked, so it is set even
             // when the load is rejected below.
