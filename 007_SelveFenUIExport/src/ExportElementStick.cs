@@ -243,7 +243,7 @@ namespace SelveFen.UI.Export
 
                 DotCAD.Math.Rectangle rectangle4;
                 rectangle4 = default(DotCAD.Math.Rectangle);
-                if (!(inner1[0].TryGetRectangle(ref rectangle4)))
+                if (!(inner2[0].TryGetRectangle(ref rectangle4)))
                 {
                     return null;
                 }
@@ -733,6 +733,12 @@ namespace SelveFen.UI.Export
                         // FlangeThickness. The mapped FlangeThickness parameter is ignored.
                         shapeOfOType.FlangeThickness = (double)value;
                         break;
+                    case ExportFamilyMapping.MappingParameter.OffsetOfVertical:
+                        {
+                            sweepCurve.Move(baseVector * (double)value);
+                            shapeOfOType.BasePoint += baseVector * (double)value;
+                            break;
+                        }
                     case ExportFamilyMapping.MappingParameter.OffsetOfHorizontal:
                         {
                             if (sweepCurve is SelveFen.Geometries.RevitArc)
