@@ -45,7 +45,7 @@ namespace SelveFen.UI.Import
         private bool GetGeometryParameters(ref CurveArray revitBottomProfile, ref CurveArray revitTopProfile, ref Curve revitSweepPath, bool isProfileToPlane)
         {
             // Fills the three out values from the swept blend. Any that cannot be converted keep
-            // their incoming value, and the result is always true.
+            // their incoming value; the result is false when either profile is still null.
             RevitLoop revitProfileOfLower = revitSweptBlend.ProfileOfLower;
             if (isProfileToPlane)
             {
@@ -107,7 +107,7 @@ namespace SelveFen.UI.Import
                 revitSweepPath = importSweepPath.CreateCurve(true);
             }
 
-            return true;
+            return revitBottomProfile != null && revitTopProfile != null;
         }
         /// <summary>
         /// ジオメトリオブジェクトの生成
@@ -126,7 +126,6 @@ namespace SelveFen.UI.Import
                 List<CurveLoop> listProfiles = new List<CurveLoop>();
 
                 var loop = new CurveLoop();
-                // This throws if a profile could not be converted and is still null.
                 foreach (Curve curve in revitBottomProfile)
                 {
                     loop.Append(curve);
