@@ -314,7 +314,7 @@ namespace SelveFen.UI.Forms
                     // but the last are removed here, always at the same index because the rows
                     // shift up after each removal. The remaining child is removed at line 300, and
                     // then the bar itself moves to that index.
-                    removeIndex = row.Index + 1;
+                    removeIndex = groupEndIndex > row.Index + 1 ? row.Index + 1 : row.Index;
                     int removeEndIndex = groupEndIndex - 1;
                     int removeTimes = row.Index + 1;
                     // For example, with the bar at 2 and the next bar at 6, the children are 3 to
@@ -714,9 +714,9 @@ namespace SelveFen.UI.Forms
                 base.OnCellMouseDown(e);
                 return;
             }
-            // When expand is disabled, clicks on a bar are swallowed completely, and even the
-            // checkbox does not respond.
-            if (!enabledGroupingExpend)
+            // When neither expand nor the checkbox is enabled, clicks on a bar are swallowed
+            // completely.
+            if (!enabledGroupingExpend && !enabledGroupingCheckBox)
             {
                 return;
             }
@@ -745,7 +745,7 @@ namespace SelveFen.UI.Forms
                 if (mouseLocation.X >= rowRect.Height)
                 {
                     int w = ExpendButtonWidth + rowRect.Height;
-                    if (mouseLocation.X >= w)
+                    if (!enabledGroupingExpend || mouseLocation.X >= w)
                     {
                         return;
                     }
@@ -969,6 +969,10 @@ namespace SelveFen.UI.Forms
                             var foreColor = e.CellStyle.ForeColor;
                             ControlPaint.DrawTextItem(e.Graphics, str, e.CellStyle.Font, cellBounds, foreColor);
                         }
+                    }
+                    if (e.Value is bool)
+                    {
+                        e.Paint(e.CellBounds, DataGridViewPaintParts.ContentForeground);
                     }
                     e.Handled = true;
                 }

@@ -293,6 +293,14 @@ namespace SelveFen.Tests
         }
 
         [Fact]
+        public void AGeneratedFamilyIsNamedAfterItsPartWhenThePartHasNoFamilyName()
+        {
+            var contents = new RevitContents();
+            contents.PartsCollection.Add(new RevitParts { ID = 1, Name = "Box", FamilyName = "" });
+            Assert.Equal("Box", ImportElementPartsInstance.GetFamilyName(contents, new SelveFen.Elements.RevitPartsInstance { PartsID = 1 }));
+        }
+
+        [Fact]
         public void ThePartsMappingListsTheFamiliesThePartsUseAndKeepsTheirMappingInItsFile()
         {
             RevitFile sample = new RevitFile(Path.Combine(folder, "read"));
@@ -313,6 +321,14 @@ namespace SelveFen.Tests
             Assert.True(mapping.SaveXMLFile(file));
             mapping = new ImportMapping();
             Assert.True(mapping.OpenXMLFile(file));
+            Assert.Equal("Standard", mapping.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName);
+
+            // The settings dialog edits a clone: it keeps the damper note setting, and its part
+            // mappings are its own.
+            mapping.DamperNote = false;
+            ImportMapping clone = mapping.Clone();
+            Assert.False(clone.DamperNote);
+            clone.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName = "Other";
             Assert.Equal("Standard", mapping.GetPartsMappingItem("配管材料\\鋼管", "Elbow - Generic\\Pipe\\OST_PipeFitting", false).TypeName);
         }
 
