@@ -87,17 +87,17 @@ namespace SelveFen.UI.RfaExport
             // Fase 2 is the parallel to Face 1.
             //----------------------------------------------------------
             PlanarFace faceA = planarFaces[0];
-            DotCAD.Math.Point faceA_Nromal = GeometryUtils.CreatePoint(faceA.FaceNormal);
+            DotCAD.Math.Point faceA_Normal = GeometryUtils.CreatePoint(faceA.FaceNormal);
             // Face A is taken off the list so the searches below only see the remaining five
             // faces.
             planarFaces.RemoveAt(0);
             PlanarFace faceB = null;
             foreach (PlanarFace planarFace in planarFaces)
             {
-                bool areInTheSameDirection = false;
-                if (faceA_Nromal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInTheSameDirection))
+                bool areInOppositeDirections = false;
+                if (faceA_Normal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInOppositeDirections))
                 {
-                    if (areInTheSameDirection)
+                    if (areInOppositeDirections)
                     {
                         faceB = planarFace;
                         // Removing inside the foreach is allowed only because the loop breaks
@@ -116,11 +116,11 @@ namespace SelveFen.UI.RfaExport
             // Face 3 is the horizontal plane to Face 1.
             // Fase 4 is the parallel to Face 3.
             //----------------------------------------------------------
-            DotCAD.Math.Point faceB_Nromal = GeometryUtils.CreatePoint(faceB.FaceNormal);
+            DotCAD.Math.Point faceB_Normal = GeometryUtils.CreatePoint(faceB.FaceNormal);
             PlanarFace faceC = null;
             foreach (PlanarFace planarFace in planarFaces)
             {
-                if (faceA_Nromal.IsVertical(GeometryUtils.CreatePoint(planarFace.FaceNormal)))
+                if (faceA_Normal.IsVertical(GeometryUtils.CreatePoint(planarFace.FaceNormal)))
                 {
                     faceC = planarFace;
                     planarFaces.Remove(planarFace);
@@ -130,14 +130,14 @@ namespace SelveFen.UI.RfaExport
             if (faceC == null)
                 return false;
 
-            DotCAD.Math.Point faceC_Nromal = GeometryUtils.CreatePoint(faceC.FaceNormal);
+            DotCAD.Math.Point faceC_Normal = GeometryUtils.CreatePoint(faceC.FaceNormal);
             PlanarFace faceD = null;
             foreach (PlanarFace planarFace in planarFaces)
             {
-                bool areInTheSameDirection = false;
-                if (faceC_Nromal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInTheSameDirection))
+                bool areInOppositeDirections = false;
+                if (faceC_Normal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInOppositeDirections))
                 {
-                    if (areInTheSameDirection)
+                    if (areInOppositeDirections)
                     {
                         faceD = planarFace;
                         planarFaces.Remove(planarFace);
@@ -156,7 +156,7 @@ namespace SelveFen.UI.RfaExport
             PlanarFace faceE = null;
             foreach (PlanarFace planarFace in planarFaces)
             {
-                if (faceA_Nromal.IsVertical(GeometryUtils.CreatePoint(planarFace.FaceNormal)))
+                if (faceA_Normal.IsVertical(GeometryUtils.CreatePoint(planarFace.FaceNormal)))
                 {
                     faceE = planarFace;
                     planarFaces.Remove(planarFace);
@@ -170,10 +170,10 @@ namespace SelveFen.UI.RfaExport
             PlanarFace faceF = null;
             foreach (PlanarFace planarFace in planarFaces)
             {
-                bool areInTheSameDirection = false;
-                if (faceE_Normal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInTheSameDirection))
+                bool areInOppositeDirections = false;
+                if (faceE_Normal.IsParallel(GeometryUtils.CreatePoint(planarFace.FaceNormal), ref areInOppositeDirections))
                 {
-                    if (areInTheSameDirection)
+                    if (areInOppositeDirections)
                     {
                         faceF = planarFace;
                         planarFaces.Remove(planarFace);
@@ -205,7 +205,7 @@ namespace SelveFen.UI.RfaExport
                 return false;
 
             revitExtrusion = new RevitExtrusion();
-            revitExtrusion.Normal = faceB_Nromal;
+            revitExtrusion.Normal = faceB_Normal;
             // The first side of the profile sets the in-plane direction of the rectangle.
             revitExtrusion.Vector = (pointArray[1] - pointArray[0]).UnitVector();
 
