@@ -70,14 +70,14 @@ namespace SelveFen.Forms
             }
         }
 
-        protected void raise_DropDown(object value0, EventArgs value1)
+        protected void raise_DropDown(object sender, EventArgs e)
         {
             // The delegate is copied to a local so a concurrent unsubscribe cannot null it between
             // the check and the call.
             EventHandler __DropDown = this.__DropDown;
             if (__DropDown != null)
             {
-                __DropDown(value0, value1);
+                __DropDown(sender, e);
             }
             return;
         }
@@ -104,12 +104,12 @@ namespace SelveFen.Forms
             }
         }
 
-        protected void raise_NextItem(object value0, EventArgs value1)
+        protected void raise_NextItem(object sender, EventArgs e)
         {
             EventHandler __NextItem = this.__NextItem;
             if (__NextItem != null)
             {
-                __NextItem(value0, value1);
+                __NextItem(sender, e);
             }
             return;
         }
@@ -136,12 +136,12 @@ namespace SelveFen.Forms
             }
         }
 
-        protected void raise_PrevItem(object value0, EventArgs value1)
+        protected void raise_PrevItem(object sender, EventArgs e)
         {
             EventHandler __PrevItem = this.__PrevItem;
             if (__PrevItem != null)
             {
-                __PrevItem(value0, value1);
+                __PrevItem(sender, e);
             }
             return;
         }
@@ -168,12 +168,12 @@ namespace SelveFen.Forms
                 }
         }
 
-        protected void raise_DrawItem(object value0, DrawItemEventArgs value1)
+        protected void raise_DrawItem(object sender, DrawItemEventArgs e)
         {
             DrawItemEventHandler __DrawItem = this.__DrawItem;
             if (__DrawItem != null)
             {
-                __DrawItem(value0, value1);
+                __DrawItem(sender, e);
             }
             return;
         }

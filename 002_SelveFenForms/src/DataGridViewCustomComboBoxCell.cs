@@ -37,10 +37,10 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 	/// Copies the delegate first so a handler removed on another thread between the check and the
 	/// call cannot cause a null invocation.
 	/// </summary>
-	protected void raise_DropDown(object value0, EventArgs value1)
+	protected void raise_DropDown(object sender, EventArgs e)
 	{
 		var dropDown = DropDown;
-		dropDown?.Invoke(value0, value1);
+		dropDown?.Invoke(sender, e);
 	}
 
 	[Browsable(true)]
@@ -48,10 +48,10 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 	[Category("DataGridViewCustomComboBoxCell")]
 	public event DataGridViewCellPaintingEventHandler DrawItem;
 
-	protected void raise_DrawItem(object value0, DataGridViewCellPaintingEventArgs value1)
+	protected void raise_DrawItem(object sender, DataGridViewCellPaintingEventArgs e)
 	{
 		var drawItem = DrawItem;
-		drawItem?.Invoke(value0, value1);
+		drawItem?.Invoke(sender, e);
 	}
 
 	internal bool ButtonClicking => buttonClicking;

@@ -21,34 +21,34 @@ public class DataGridViewCustomTextColumn : DataGridViewTextBoxColumn
 
 	public event DataGridViewCellEventHandler DropDownButtonClicked;
 
-	protected void raise_DropDownButtonClicked(object value0, DataGridViewCellEventArgs value1)
+	protected void raise_DropDownButtonClicked(object sender, DataGridViewCellEventArgs e)
 	{
 		var dropDownButtonClicked = DropDownButtonClicked;
-		dropDownButtonClicked?.Invoke(value0, value1);
+		dropDownButtonClicked?.Invoke(sender, e);
 	}
 
 	public event DataGridViewCellEventHandler ImageButtonClicked;
 
-	protected void raise_ImageButtonClicked(object value0, DataGridViewCellEventArgs value1)
+	protected void raise_ImageButtonClicked(object sender, DataGridViewCellEventArgs e)
 	{
 		var imageButtonClicked = ImageButtonClicked;
-		imageButtonClicked?.Invoke(value0, value1);
+		imageButtonClicked?.Invoke(sender, e);
 	}
 
 	public event DataGridViewCellEventHandler TextButtonClicked;
 
-	protected void raise_TextButtonClicked(object value0, DataGridViewCellEventArgs value1)
+	protected void raise_TextButtonClicked(object sender, DataGridViewCellEventArgs e)
 	{
 		var textButtonClicked = TextButtonClicked;
-		textButtonClicked?.Invoke(value0, value1);
+		textButtonClicked?.Invoke(sender, e);
 	}
 
 	public event SelectingIndexEventHandler ValueListSelecting;
 
-	protected void raise_ValueListSelecting(object value0, SelectingIndexEventArgs value1)
+	protected void raise_ValueListSelecting(object sender, SelectingIndexEventArgs e)
 	{
 		var valueListSelecting = ValueListSelecting;
-		valueListSelecting?.Invoke(value0, value1);
+		valueListSelecting?.Invoke(sender, e);
 	}
 
 	public override DataGridViewCell CellTemplate

@@ -355,14 +355,14 @@ namespace SelveFen.Forms
 		/// <summary>
 		/// CalculateOpeningイベントを発生させます。
 		/// </summary>
-		/// <param name="value0">イベントの発生元。</param>
-		/// <param name="value1">イベントに関連のあるデータです。</param>
-		protected void raise_CalculateOpening(object value0, EventArgs value1)
+		/// <param name="sender">イベントの発生元。</param>
+		/// <param name="e">イベントに関連のあるデータです。</param>
+		protected void raise_CalculateOpening(object sender, EventArgs e)
 		{
 			EventHandler handler = this.EventHandlerCalculateOpening;
 			if( handler != null )
 			{
-				handler( value0 , value1 );
+				handler( sender , e );
 			}
 		}//end raise_CalculateOpening
 
@@ -399,14 +399,14 @@ namespace SelveFen.Forms
 		/// <summary>
 		/// CalculateClosedイベントを発生させます。
 		/// </summary>
-		/// <param name="value0">イベントの発生元。</param>
-		/// <param name="value1">イベントに関連のあるデータです。</param>
-		protected void raise_CalculateClosed(object value0, EventArgs value1)
+		/// <param name="sender">イベントの発生元。</param>
+		/// <param name="e">イベントに関連のあるデータです。</param>
+		protected void raise_CalculateClosed(object sender, EventArgs e)
 		{
 			EventHandler handler = this.EventHandlerCalculateClosed;
 			if( handler != null )
 			{
-				handler( value0, value1);
+				handler( sender, e);
 			}
 		}//end raise_CalculateClosed
 

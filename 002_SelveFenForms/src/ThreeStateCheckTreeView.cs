@@ -59,12 +59,12 @@ namespace SelveFen.Forms
         [Description("チェックボックスがクリックされた時に呼ばれます。")]
         public event TreeNodeMouseClickEventHandler CheckBoxClick;
 
-        protected void raise_CheckBoxClick(object value0, global::System.Windows.Forms.TreeNodeMouseClickEventArgs value1)
+        protected void raise_CheckBoxClick(object sender, global::System.Windows.Forms.TreeNodeMouseClickEventArgs e)
         {
             TreeNodeMouseClickEventHandler ev = CheckBoxClick;
             if (ev != null)
             {
-                ev.Invoke(value0, value1);
+                ev.Invoke(sender, e);
             }
         }
 
@@ -73,12 +73,12 @@ namespace SelveFen.Forms
         [Description("すべて選択ボタンがクリックされた時に呼ばれます。")]
         public event EventHandler CheckAllButtonClick;
 
-        protected void raise_CheckAllButtonClick(object value0, global::System.EventArgs value1)
+        protected void raise_CheckAllButtonClick(object sender, global::System.EventArgs e)
         {
             EventHandler ev = CheckAllButtonClick;
             if (ev != null)
             {
-                ev.Invoke(value0, value1);
+                ev.Invoke(sender, e);
             }
         }
 
@@ -87,12 +87,12 @@ namespace SelveFen.Forms
         [Description("すべて解除ボタンがクリックされた時に呼ばれます。")]
         public event EventHandler UnCheckAllButtonClick;
 
-        protected void raise_UnCheckAllButtonClick(object value0, global::System.EventArgs value1)
+        protected void raise_UnCheckAllButtonClick(object sender, global::System.EventArgs e)
         {
             EventHandler ev = UnCheckAllButtonClick;
             if (ev != null)
             {
-                ev.Invoke(value0, value1);
+                ev.Invoke(sender, e);
             }
         }
 

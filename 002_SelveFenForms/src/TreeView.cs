@@ -133,9 +133,9 @@ namespace SelveFen.Forms
         public event TreeViewRowsMoveEventHandler RowsMove;
 
         // イベント発生
-        protected void raise_RowsMove(object sendor, TreeViewRowsMoveEventArgs e)
+        protected void raise_RowsMove(object sender, TreeViewRowsMoveEventArgs e)
         {
-            if (RowsMove != null) RowsMove(sendor, e);
+            if (RowsMove != null) RowsMove(sender, e);
         }
 
         #endregion
@@ -148,9 +148,9 @@ namespace SelveFen.Forms
         public event TreeViewRowsMovingEventHandler RowsMoving;
 
         // イベント発生
-        protected void raise_RowsMoving(object sendor, TreeViewRowsMovingEventArgs e)
+        protected void raise_RowsMoving(object sender, TreeViewRowsMovingEventArgs e)
         {
-            if (RowsMoving != null) RowsMoving(sendor, e);
+            if (RowsMoving != null) RowsMoving(sender, e);
         }
 
         #endregion
@@ -163,9 +163,9 @@ namespace SelveFen.Forms
         public event TreeViewRowsMoveStartEventHandler RowsMoveStart;
 
         // イベント発生
-        protected void raise_RowsMoveStart(object sendor, TreeViewRowsMoveStartEventArgs e)
+        protected void raise_RowsMoveStart(object sender, TreeViewRowsMoveStartEventArgs e)
         {
-            if (RowsMoveStart != null) RowsMoveStart(sendor, e);
+            if (RowsMoveStart != null) RowsMoveStart(sender, e);
         }
 
         #endregion
@@ -178,9 +178,9 @@ namespace SelveFen.Forms
         public event TreeViewRowsMoveInsertEventHandler RowsMoveInsert;
 
         // イベント発生
-        protected void raise_RowsMoveInsert(object sendor, TreeViewRowsMoveInsertEventArgs e)
+        protected void raise_RowsMoveInsert(object sender, TreeViewRowsMoveInsertEventArgs e)
         {
-            if (RowsMoveInsert != null) RowsMoveInsert(sendor, e);
+            if (RowsMoveInsert != null) RowsMoveInsert(sender, e);
         }
 
         #endregion
@@ -193,9 +193,9 @@ namespace SelveFen.Forms
         public event TreeViewRowsMoveInsertEventHandler RowsMoveInserted;
 
         // イベント発生
-        protected void raise_RowsMoveInserted(object sendor, TreeViewRowsMoveInsertEventArgs e)
+        protected void raise_RowsMoveInserted(object sender, TreeViewRowsMoveInsertEventArgs e)
         {
-            if (RowsMoveInserted != null) RowsMoveInserted(sendor, e);
+            if (RowsMoveInserted != null) RowsMoveInserted(sender, e);
         }
 
         #endregion
@@ -208,9 +208,9 @@ namespace SelveFen.Forms
         public event TreeViewScrollableEventHandler Scrolled;
 
         // イベント発生
-        protected void raise_Scrolled(object sendor, TreeViewScrollableEventArgs e)
+        protected void raise_Scrolled(object sender, TreeViewScrollableEventArgs e)
         {
-            if (Scrolled != null) Scrolled(sendor, e);
+            if (Scrolled != null) Scrolled(sender, e);
         }
 
         #endregion

@@ -76,11 +76,11 @@ namespace SelveFen.Documents
         /// Returns the handler's cancel request, or false when no handler is attached, so loading
         /// without a subscriber never cancels.
         /// </summary>
-        protected bool raise_UpdateProgress( int value0 )
+        protected bool raise_UpdateProgress( int value )
         {
             RevitContentsUpdateProgressHandler handler = UpdateProgress;
             if( handler != null ){
-                bool result = handler( value0 );
+                bool result = handler( value );
                 GC.KeepAlive( this );
                 return result;
             }

@@ -398,10 +398,10 @@ namespace SelveFen.Documents
                 GC.KeepAlive(this);
             }
         }
-        protected bool raise_UpdateProgress(int value0) {
+        protected bool raise_UpdateProgress(int value) {
             if (RevitContentsUpdateProgress != null) {
                 // With several handlers, only the last handler's return value is returned.
-                var resultValue = RevitContentsUpdateProgress.Invoke(value0);
+                var resultValue = RevitContentsUpdateProgress.Invoke(value);
                 GC.KeepAlive(this);
                 return resultValue;
             }
