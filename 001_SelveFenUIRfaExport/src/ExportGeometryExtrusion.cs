@@ -293,7 +293,7 @@ namespace SelveFen.UI.RfaExport
                 revitCircle.Shape.Vector = revitExtrusion.Vector;
                 // Revit reports lengths in feet; 304.8 converts them to millimetres. For example,
                 // a 0.5 ft radius becomes 152.4.
-                revitCircle.Shape.Radius = cylindricalFaces[0].get_Radius(0).GetLength() * 304.8;
+                revitCircle.Shape.Radius = cylindricalFaces[0].get_Radius(0).GetLength() * DesignContents.UnitInMillimeter;
                 revitExtrusion.Profiles.Add(revitCircle);
             }
             // Length is the distance between the two cap origins along the axis, with the sign

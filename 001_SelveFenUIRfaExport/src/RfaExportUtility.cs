@@ -563,7 +563,7 @@ namespace SelveFen.UI.RfaExport
 				// Revit lengths are in feet; 304.8 mm per foot, so cubing converts cubic feet to
 				// cubic millimetres (1 ft³ ≈ 28,316,846.6 mm³). The zero test is therefore made on
 				// a millimetre-scaled volume, not on the raw value.
-				volumeInCubicInches *= System.Math.Pow(304.8, 3);
+				volumeInCubicInches *= System.Math.Pow(DesignContents.UnitInMillimeter, 3);
 				if (volumeInCubicInches.IsNearZero())
 				{
 					// A solid with no volume is treated as a filled region and exported face by

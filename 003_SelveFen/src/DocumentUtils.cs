@@ -56,9 +56,9 @@ namespace SelveFen
             if (toMillimeterScale)
             {
                 // Revit internal length is feet; 1 ft = 304.8 mm, so 10 ft becomes 3048 mm.
-                eastWest *= 304.8;
-                northSouth *= 304.8;
-                elevation *= 304.8;
+                eastWest *= DesignContents.UnitInMillimeter;
+                northSouth *= DesignContents.UnitInMillimeter;
+                elevation *= DesignContents.UnitInMillimeter;
             }
             projectLocation = new Point(eastWest, northSouth, elevation);
 

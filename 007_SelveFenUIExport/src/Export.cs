@@ -1121,7 +1121,7 @@ namespace SelveFen.UI.Export
                 {
                     // Revit lengths are in feet, and the offset is stored in millimetres. For
                     // example, an origin X of 10 ft becomes 3048 mm.
-                    linkInstanceInfo.ExternalOffset = GeometryUtils.CreatePoint(transform.Origin) * 304.8;
+                    linkInstanceInfo.ExternalOffset = GeometryUtils.CreatePoint(transform.Origin) * DesignContents.UnitInMillimeter;
                     linkInstanceInfo.ExternalMatrix = Matrix.FromPlane(GeometryUtils.CreatePoint(transform.BasisZ), GeometryUtils.CreatePoint(transform.BasisX));
                 }
             }
@@ -1719,14 +1719,14 @@ namespace SelveFen.UI.Export
                             // ft plus offset -2 ft gives 8 ft, which is 2438.4 mm.
                             lowerLevel += lowerLevelElement.Elevation;
                             lowerLevel += viewRange.GetOffset(PlanViewPlane.ViewDepthPlane);
-                            lowerLevel = lowerLevel * 304.8;
+                            lowerLevel = lowerLevel * DesignContents.UnitInMillimeter;
                         }
                         Autodesk.Revit.DB.Level upperLevelElement = mainDocument.GetElement(viewRange.GetLevelId(PlanViewPlane.TopClipPlane)) as Autodesk.Revit.DB.Level;
                         if (upperLevelElement != null)
                         {
                             upperLevel += upperLevelElement.Elevation;
                             upperLevel += viewRange.GetOffset(PlanViewPlane.TopClipPlane);
-                            upperLevel = upperLevel * 304.8;
+                            upperLevel = upperLevel * DesignContents.UnitInMillimeter;
                         }
                     }
                     // When the underlay orientation parameter reads 1, the two limits are swapped.
@@ -1757,8 +1757,8 @@ namespace SelveFen.UI.Export
                     Autodesk.Revit.DB.BoundingBoxXYZ view3DSectionBox = localView3D.GetSectionBox();
                     if (view3DSectionBox != null)
                     {
-                        DotCAD.Math.Point min = GeometryUtils.CreatePoint(view3DSectionBox.Min * 304.8);
-                        DotCAD.Math.Point max = GeometryUtils.CreatePoint(view3DSectionBox.Max * 304.8);
+                        DotCAD.Math.Point min = GeometryUtils.CreatePoint(view3DSectionBox.Min * DesignContents.UnitInMillimeter);
+                        DotCAD.Math.Point max = GeometryUtils.CreatePoint(view3DSectionBox.Max * DesignContents.UnitInMillimeter);
                         DotCAD.Math.Point zVector = GeometryUtils.CreatePoint(view3DSectionBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisZ));
                         DotCAD.Math.Point xVector = GeometryUtils.CreatePoint(view3DSectionBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisX));
                         DotCAD.Math.Point yVector = GeometryUtils.CreatePoint(view3DSectionBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisY));
@@ -1769,7 +1769,7 @@ namespace SelveFen.UI.Export
                         // the bottom face, and Depth then measures upward along Normal. Min and
                         // Max are in the box's local frame, so they are pushed through the
                         // transform's axes rather than used as world coordinates.
-                        DotCAD.Math.Point center = GeometryUtils.CreatePoint(view3DSectionBox.Transform.Origin * 304.8) + xVector * (min.X + width * 0.5) + yVector * (min.Y + depth * 0.5) + zVector * (min.Z);
+                        DotCAD.Math.Point center = GeometryUtils.CreatePoint(view3DSectionBox.Transform.Origin * DesignContents.UnitInMillimeter) + xVector * (min.X + width * 0.5) + yVector * (min.Y + depth * 0.5) + zVector * (min.Z);
                         sectionBox.Center = center;
                         sectionBox.Normal = zVector;
                         sectionBox.Vector = xVector;
@@ -1803,8 +1803,8 @@ namespace SelveFen.UI.Export
                             // An element without a bounding box is tested with a default Box.
                             if (elementBoundingBox != null)
                             {
-                                DotCAD.Math.Point min = GeometryUtils.CreatePoint(elementBoundingBox.Min * 304.8);
-                                DotCAD.Math.Point max = GeometryUtils.CreatePoint(elementBoundingBox.Max * 304.8);
+                                DotCAD.Math.Point min = GeometryUtils.CreatePoint(elementBoundingBox.Min * DesignContents.UnitInMillimeter);
+                                DotCAD.Math.Point max = GeometryUtils.CreatePoint(elementBoundingBox.Max * DesignContents.UnitInMillimeter);
                                 DotCAD.Math.Point zVector = GeometryUtils.CreatePoint(elementBoundingBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisZ));
                                 DotCAD.Math.Point xVector = GeometryUtils.CreatePoint(elementBoundingBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisX));
                                 DotCAD.Math.Point yVector = GeometryUtils.CreatePoint(elementBoundingBox.Transform.OfVector(Autodesk.Revit.DB.XYZ.BasisY));
@@ -1815,7 +1815,7 @@ namespace SelveFen.UI.Export
                                 // box, so both boxes are compared in one frame. For example, a Min
                                 // Z of 1 ft gives a centre Z of 304.8 mm above the transform
                                 // origin.
-                                DotCAD.Math.Point center = GeometryUtils.CreatePoint(elementBoundingBox.Transform.Origin * 304.8) + xVector * (min.X + width * 0.5) + yVector * (min.Y + depth * 0.5) + zVector * (min.Z);
+                                DotCAD.Math.Point center = GeometryUtils.CreatePoint(elementBoundingBox.Transform.Origin * DesignContents.UnitInMillimeter) + xVector * (min.X + width * 0.5) + yVector * (min.Y + depth * 0.5) + zVector * (min.Z);
                                 // Only the link's translation is added to move link coordinates
                                 // into host coordinates. The link's rotation, ExternalMatrix, is
                                 // not applied here, so the range test assumes an unrotated link.

@@ -70,7 +70,7 @@ namespace SelveFen.UI.Export
             revitConnector.OwnerElementID = connector.Owner.Id.ToIntValue();
             // Revit internal units are feet; 304.8 converts to millimetres, e.g. 1.5 ft becomes
             // 457.2 mm.
-            revitConnector.Point = GeometryUtils.CreatePoint(connector.Origin) * 304.8;
+            revitConnector.Point = GeometryUtils.CreatePoint(connector.Origin) * DesignContents.UnitInMillimeter;
             revitConnector.Size = new RevitConnectorSize();
             revitConnector.Normal = GetNormal(connector);
             revitConnector.Vector = GetVector(connector);
@@ -87,17 +87,17 @@ namespace SelveFen.UI.Export
                                 revitConnector.Type = RevitConnectorTypes.RoundDuct;
                                 // Radius doubled to a diameter, then converted: 0.25 ft gives
                                 // 152.4 mm.
-                                revitConnector.Size.Inside = connector.Radius * 2 * 304.8;
+                                revitConnector.Size.Inside = connector.Radius * 2 * DesignContents.UnitInMillimeter;
                                 break;
                             case Autodesk.Revit.DB.ConnectorProfileType.Rectangular:
                                 revitConnector.Type = RevitConnectorTypes.Rectangle;
-                                revitConnector.Size.W = connector.Width * 304.8;
-                                revitConnector.Size.H = connector.Height * 304.8;
+                                revitConnector.Size.W = connector.Width * DesignContents.UnitInMillimeter;
+                                revitConnector.Size.H = connector.Height * DesignContents.UnitInMillimeter;
                                 break;
                             case Autodesk.Revit.DB.ConnectorProfileType.Oval:
                                 revitConnector.Type = RevitConnectorTypes.Oval;
-                                revitConnector.Size.W = connector.Width * 304.8;
-                                revitConnector.Size.H = connector.Height * 304.8;
+                                revitConnector.Size.W = connector.Width * DesignContents.UnitInMillimeter;
+                                revitConnector.Size.H = connector.Height * DesignContents.UnitInMillimeter;
                                 break;
                         }
                         revitConnector.Flow = connector.Flow;
@@ -109,7 +109,7 @@ namespace SelveFen.UI.Export
                 case Autodesk.Revit.DB.Domain.DomainPiping:
                     {
                         revitConnector.Type = RevitConnectorTypes.Round;
-                        revitConnector.Size.Inside = connector.Radius * 2 * 304.8;
+                        revitConnector.Size.Inside = connector.Radius * 2 * DesignContents.UnitInMillimeter;
                         revitConnector.Flow = connector.Flow;
                         revitConnector.MEPSystemClassification = DotCAD.Math.StringConvert.ToEnum<RevitMEPSystemClassification>(connector.PipeSystemType.ToString());
                         break;
@@ -126,12 +126,12 @@ namespace SelveFen.UI.Export
                         {
                             case Autodesk.Revit.DB.ConnectorProfileType.Round:
                                 revitConnector.Type = RevitConnectorTypes.RoundConduit;
-                                revitConnector.Size.Inside = connector.Radius * 2 * 304.8;
+                                revitConnector.Size.Inside = connector.Radius * 2 * DesignContents.UnitInMillimeter;
                                 break;
                             case Autodesk.Revit.DB.ConnectorProfileType.Rectangular:
                                 revitConnector.Type = RevitConnectorTypes.CableTray;
-                                revitConnector.Size.W = connector.Width * 304.8;
-                                revitConnector.Size.H = connector.Height * 304.8;
+                                revitConnector.Size.W = connector.Width * DesignContents.UnitInMillimeter;
+                                revitConnector.Size.H = connector.Height * DesignContents.UnitInMillimeter;
                                 break;
                         }
                         // Cable tray and conduit carry no system type here, so they are always

@@ -156,7 +156,7 @@ namespace SelveFen.UI.Export
             revitLevel.Name = level.Name;
             // フィートからミリへ (10 ft -> 3048 mm); リンクのオフセットはミリ
             // Feet to millimetres (10 ft gives 3048 mm); the link offset is already in millimetres.
-            revitLevel.Elevation = level.Elevation * 304.8;
+            revitLevel.Elevation = level.Elevation * DesignContents.UnitInMillimeter;
             if (!this.ExternalOffset.IsEmpty())
             {
                 revitLevel.Elevation = this.ExternalOffset.Z + revitLevel.Elevation;
@@ -240,7 +240,7 @@ namespace SelveFen.UI.Export
             LocationPoint lp = room.Location as LocationPoint;
             if (lp != null)
             {
-                revitRoom.Point = GeometryUtils.CreatePoint(lp.Point) * 304.8;
+                revitRoom.Point = GeometryUtils.CreatePoint(lp.Point) * DesignContents.UnitInMillimeter;
             }
 
             Parameter param = room.get_Parameter(BuiltInParameter.ROOM_NAME);
@@ -255,12 +255,12 @@ namespace SelveFen.UI.Export
             {
                 foreach (BoundarySegment segment in loops[0])
                 {
-                    revitRoom.EdgeLoop.Add(GeometryUtils.CreatePoint(segment.GetCurve().GetEndPoint(0)) * 304.8);
+                    revitRoom.EdgeLoop.Add(GeometryUtils.CreatePoint(segment.GetCurve().GetEndPoint(0)) * DesignContents.UnitInMillimeter);
                 }
             }
 
-            revitRoom.Height = room.UnboundedHeight * 304.8;
-            revitRoom.Point.Z = revitRoom.Point.Z + room.BaseOffset * 304.8;
+            revitRoom.Height = room.UnboundedHeight * DesignContents.UnitInMillimeter;
+            revitRoom.Point.Z = revitRoom.Point.Z + room.BaseOffset * DesignContents.UnitInMillimeter;
 
             if (IsExternal)
             {

@@ -64,14 +64,14 @@ namespace SelveFen.UI.Export
             ProjectPosition projectPos = document.ActiveProjectLocation.GetProjectPosition(XYZ.Zero);
             if (projectPos == null) return;
 
-            file.ProjectLocation = new Point(projectPos.EastWest * 304.8, projectPos.NorthSouth * 304.8, projectPos.Elevation * 304.8);
+            file.ProjectLocation = new Point(projectPos.EastWest * DesignContents.UnitInMillimeter, projectPos.NorthSouth * DesignContents.UnitInMillimeter, projectPos.Elevation * DesignContents.UnitInMillimeter);
             file.Direction = Angle.ToDegree(projectPos.Angle);
             SiteLocation siteLocation = document.SiteLocation;
             if (siteLocation != null)
             {
                 file.Latitude = Angle.Revise(Angle.ToDegree(siteLocation.Latitude));
                 file.Longitude = Angle.Revise(Angle.ToDegree(siteLocation.Longitude));
-                file.Elevation = siteLocation.Elevation * 304.8;
+                file.Elevation = siteLocation.Elevation * DesignContents.UnitInMillimeter;
             }
         }
 

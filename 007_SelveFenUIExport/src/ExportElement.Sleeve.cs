@@ -179,7 +179,7 @@ namespace SelveFen.UI.Export
                 var xAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisX);
                 var yAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisY);
                 var zAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisZ);
-                basePoint = GeometryUtils.CreatePoint(origin) * 304.8;
+                basePoint = GeometryUtils.CreatePoint(origin) * DesignContents.UnitInMillimeter;
                 xVec = GeometryUtils.CreatePoint(xAxis);
                 yVec = GeometryUtils.CreatePoint(yAxis);
                 zVec = GeometryUtils.CreatePoint(zAxis);
@@ -200,7 +200,7 @@ namespace SelveFen.UI.Export
             var locationPoint = familyInstance.Location as Autodesk.Revit.DB.LocationPoint;
             if (locationPoint != null)
             {
-                revitSleeve.Extrusion.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * 304.8;
+                revitSleeve.Extrusion.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * DesignContents.UnitInMillimeter;
             }
 
             var values = ExportFamilyMapping.GetMappingValues(mappingValue, familyInstance, familySymbol);
@@ -307,15 +307,15 @@ namespace SelveFen.UI.Export
                     if (parameter.StorageType == Autodesk.Revit.DB.StorageType.Double)
                     {
                         if (parameter.Definition.Name == "外形サイズ(W)")
-                            ir.Shape.Width = parameter.AsDouble() * 304.8;
+                            ir.Shape.Width = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                         else if (parameter.Definition.Name == "外形サイズ(H)")
-                            ir.Shape.Height = parameter.AsDouble() * 304.8;
+                            ir.Shape.Height = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                         else if (parameter.Definition.Name == "長さ")
-                            revitSleeve.Extrusion.Length = parameter.AsDouble() * 304.8;
+                            revitSleeve.Extrusion.Length = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                         else if (parameter.Definition.Name == "サイズ(W)")
-                            revitSleeve.NominalSizes[0] = parameter.AsDouble() * 304.8;
+                            revitSleeve.NominalSizes[0] = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                         else if (parameter.Definition.Name == "サイズ(H)")
-                            revitSleeve.NominalSizes[1] = parameter.AsDouble() * 304.8;
+                            revitSleeve.NominalSizes[1] = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                     }
                     else if (parameter.StorageType == Autodesk.Revit.DB.StorageType.String)
                     {
@@ -364,11 +364,11 @@ namespace SelveFen.UI.Export
                     {
                         var name = parameter.Definition.Name;
                         if (name == "外径")
-                            ic.Shape.Radius = parameter.AsDouble() * 0.5 * 304.8;
+                            ic.Shape.Radius = parameter.AsDouble() * 0.5 * DesignContents.UnitInMillimeter;
                         else if (name == "長さ")
-                            revitSleeve.Extrusion.Length = parameter.AsDouble() * 304.8;
+                            revitSleeve.Extrusion.Length = parameter.AsDouble() * DesignContents.UnitInMillimeter;
                         else if (parameter.Definition.Name == "サイズ")
-                            revitSleeve.NominalSizes.Add(parameter.AsDouble() * 304.8);
+                            revitSleeve.NominalSizes.Add(parameter.AsDouble() * DesignContents.UnitInMillimeter);
                     }
                     else if (parameter.StorageType == Autodesk.Revit.DB.StorageType.String)
                     {
@@ -426,7 +426,7 @@ namespace SelveFen.UI.Export
                 var xAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisX);
                 var yAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisY);
                 var zAxis = instanceTransform.OfVector(Autodesk.Revit.DB.XYZ.BasisZ);
-                basePoint = GeometryUtils.CreatePoint(origin) * 304.8;
+                basePoint = GeometryUtils.CreatePoint(origin) * DesignContents.UnitInMillimeter;
                 xVec = GeometryUtils.CreatePoint(xAxis);
                 yVec = GeometryUtils.CreatePoint(yAxis);
                 zVec = GeometryUtils.CreatePoint(zAxis);
@@ -447,7 +447,7 @@ namespace SelveFen.UI.Export
             var locationPoint = familyInstance.Location as Autodesk.Revit.DB.LocationPoint;
             if (locationPoint != null)
             {
-                revitSleeve.Extrusion.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * 304.8;
+                revitSleeve.Extrusion.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * DesignContents.UnitInMillimeter;
             }
 
             return true;

@@ -967,7 +967,7 @@ namespace SelveFen.UI.Export
             // Scales the pivot by 0.0032808398950131233, which is 1/304.8 (feet per millimetre),
             // turning the pivot from millimetres into internal feet. For example, 3048 becomes
             // 10.0.
-            DotCAD.Math.Point point1 = point * 0.0032808398950131233;
+            DotCAD.Math.Point point1 = point * Constants.MmToFeet;
 
             XYZ translation1 = GeometryUtils.CreateXYZ(point1);
 

@@ -44,7 +44,7 @@ namespace SelveFen.UI.Export
             if (null != parameter)
             {
                 // Internal feet become millimetres: 1 ft gives 304.8 mm.
-                var y = parameter.AsDouble() * 304.8;
+                var y = parameter.AsDouble() * DesignContents.UnitInMillimeter;
 
                 if (result is RevitLine)
                 {
@@ -71,7 +71,7 @@ namespace SelveFen.UI.Export
                 Autodesk.Revit.DB.BuiltInParameter.Z_OFFSET_VALUE);
             if (null != parameterZ)
             {
-                var z = parameterZ.AsDouble() * 304.8;
+                var z = parameterZ.AsDouble() * DesignContents.UnitInMillimeter;
                 result.Move(DotCAD.Math.Point.ZVector * z);
             }
 

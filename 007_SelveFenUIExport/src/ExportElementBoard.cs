@@ -625,7 +625,7 @@ namespace SelveFen.UI.Export
                         BoundingBoxXYZ bounding = fi.get_BoundingBox(null);
                         // Bounding-box centre of the insert, converted from feet to millimetres
                         // (×304.8) so it matches the surface coordinates.
-                        Point p = GeometryUtils.CreatePoint(bounding.Min + bounding.Max) * 0.5 * 304.8;
+                        Point p = GeometryUtils.CreatePoint(bounding.Min + bounding.Max) * 0.5 * DesignContents.UnitInMillimeter;
                         Point2D v;
                         v.X = Point.Dot(p - surfaceCenter, surfaceVector);
                         v.Y = Point.Dot(p - surfaceCenter, axisY1);

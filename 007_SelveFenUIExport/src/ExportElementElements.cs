@@ -66,7 +66,7 @@ namespace SelveFen.UI.Export
                             // 304.8 mm per foot. For example, layers of 0.5 ft and 0.25 ft give
                             // 0.75 ft, which is 228.6 mm. Without a type or compound structure the
                             // thickness stays 0.
-                            leafThickness *= 304.8;
+                            leafThickness *= DesignContents.UnitInMillimeter;
                         }
                     }
                     List<Solid> solids = new List<Solid>();
@@ -109,7 +109,7 @@ namespace SelveFen.UI.Export
                                 // ComputeCentroid can throw InternalException on some solids. The
                                 // bottom face centre is used instead, which still lies on the
                                 // bottom plane for the projection below.
-                                centroid = GeometryUtils.CreatePoint(solid.ComputeCentroid()) * 304.8;
+                                centroid = GeometryUtils.CreatePoint(solid.ComputeCentroid()) * DesignContents.UnitInMillimeter;
                             }
                             catch (InternalException)
                             {
@@ -325,7 +325,7 @@ namespace SelveFen.UI.Export
                     {
                         // Level elevation is converted from feet to millimetres. A level at 3 ft
                         // with a 1 ft offset gives 914.4 + 304.8 = 1219.2 mm.
-                        lowerLevelElevation = level.Elevation * 304.8;
+                        lowerLevelElevation = level.Elevation * DesignContents.UnitInMillimeter;
                     }
                 }
             }
@@ -333,7 +333,7 @@ namespace SelveFen.UI.Export
             param = sourceElement.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
             if (param != null)
             {
-                lowerLevelElevation += param.AsDouble() * 304.8;
+                lowerLevelElevation += param.AsDouble() * DesignContents.UnitInMillimeter;
             }
 
             //顶高标高
@@ -347,7 +347,7 @@ namespace SelveFen.UI.Export
                     Level level = doc.GetElement(elementId) as Level;
                     if (level != null)
                     {
-                        upperLevelElevation = level.Elevation * 304.8;
+                        upperLevelElevation = level.Elevation * DesignContents.UnitInMillimeter;
                     }
                 }
             }
@@ -355,7 +355,7 @@ namespace SelveFen.UI.Export
             param = sourceElement.get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM);
             if (param != null)
             {
-                upperLevelElevation += param.AsDouble() * 304.8;
+                upperLevelElevation += param.AsDouble() * DesignContents.UnitInMillimeter;
             }
 
             RevitLine curve = new RevitLine();
@@ -365,7 +365,7 @@ namespace SelveFen.UI.Export
             {
                 // The location point is scaled to millimetres before conversion, then its Z is
                 // replaced by the base elevation.
-                curve.Shape.S = GeometryUtils.CreatePoint(locationPoint.Point * 304.8);
+                curve.Shape.S = GeometryUtils.CreatePoint(locationPoint.Point * DesignContents.UnitInMillimeter);
                 curve.Shape.S.Z = lowerLevelElevation;
                 // The end is placed straight above the start by the top-minus-base difference. If
                 // the top is below the base, the line points downward.
@@ -483,7 +483,7 @@ namespace SelveFen.UI.Export
                     // Even after a successful mapping, an instance without a point location fails
                     // the whole export.
                     if (locationPoint == null) return false;
-                    revitFixture.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * 304.8;
+                    revitFixture.BasePoint = GeometryUtils.CreatePoint(locationPoint.Point) * DesignContents.UnitInMillimeter;
                     Transform transform = familyInstance.GetTotalTransform();
                     revitFixture.Normal = Point.ZVector;
                     if (transform != null) revitFixture.Vector = GeometryUtils.CreatePoint(transform.OfVector(XYZ.BasisX));
@@ -666,14 +666,14 @@ namespace SelveFen.UI.Export
             {
                 // Bottom and top elevations are read directly in feet and converted to
                 // millimetres, with no level lookup.
-                lowerLevelElevation = param.AsDouble() * 304.8;
+                lowerLevelElevation = param.AsDouble() * DesignContents.UnitInMillimeter;
             }
 
             double upperLevelElevation = 0;
             param = sourceElement.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_HIGHEST_LEVEL_PARAM);
             if (param != null)
             {
-                upperLevelElevation = param.AsDouble() * 304.8;
+                upperLevelElevation = param.AsDouble() * DesignContents.UnitInMillimeter;
             }
 
             RevitLine curve = new RevitLine();
@@ -681,7 +681,7 @@ namespace SelveFen.UI.Export
             LocationPoint locationPoint = location as LocationPoint;
             if (locationPoint != null)
             {
-                curve.Shape.S = GeometryUtils.CreatePoint(locationPoint.Point * 304.8);
+                curve.Shape.S = GeometryUtils.CreatePoint(locationPoint.Point * DesignContents.UnitInMillimeter);
                 curve.Shape.S.Z = lowerLevelElevation;
                 // This equals S + Z × (top − bottom). For example, a bottom at 1000 mm and a top
                 // at 1500 mm gives a 500 mm upward line.

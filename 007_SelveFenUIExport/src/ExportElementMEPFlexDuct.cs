@@ -41,7 +41,7 @@ namespace SelveFen.UI.Export {
 
             // Points are converted from feet to millimetres; for example, 1 ft becomes 304.8 mm.
             foreach(XYZ point in flexDuct.Points) {
-                revitMEPFlexRouteInstance.Points.Add(GeometryUtils.CreatePoint(point) * 304.8);
+                revitMEPFlexRouteInstance.Points.Add(GeometryUtils.CreatePoint(point) * DesignContents.UnitInMillimeter);
             }
 
             // At least two points are needed to have a start point to measure connector distances

@@ -40,7 +40,7 @@ namespace SelveFen.UI.Export {
 
             // Points are converted from feet to millimetres; for example, 2 ft becomes 609.6 mm.
             foreach(XYZ point in flexPipe.Points) {
-                revitMEPFlexRouteInstance.Points.Add(GeometryUtils.CreatePoint(point) * 304.8);
+                revitMEPFlexRouteInstance.Points.Add(GeometryUtils.CreatePoint(point) * DesignContents.UnitInMillimeter);
             }
 
             // Fewer than two points rejects the pipe before any system or type is recorded.

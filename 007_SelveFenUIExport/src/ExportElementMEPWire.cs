@@ -57,7 +57,7 @@ namespace SelveFen.UI.Export {
             // Vertices are converted from feet to millimetres in vertex order; for example, 0.5 ft
             // becomes 152.4 mm.
             for(int i = 0; i < wire.NumberOfVertices; i++) {
-                revitMEPWire.Points.Add(GeometryUtils.CreatePoint(wire.GetVertex(i)) * 304.8);
+                revitMEPWire.Points.Add(GeometryUtils.CreatePoint(wire.GetVertex(i)) * DesignContents.UnitInMillimeter);
             }
 
             WiringType wiringType = wire.WiringType;

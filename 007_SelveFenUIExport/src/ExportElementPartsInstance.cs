@@ -56,7 +56,7 @@ namespace SelveFen.UI.Export {
                 XYZ origin = transform.OfPoint(XYZ.Zero);
                 XYZ xAxis = transform.OfVector(XYZ.BasisX);
                 XYZ zAxis = transform.OfVector(XYZ.BasisZ);
-                revitPartsInstance.Point = GeometryUtils.CreatePoint(origin) * 304.8;
+                revitPartsInstance.Point = GeometryUtils.CreatePoint(origin) * DesignContents.UnitInMillimeter;
                 revitPartsInstance.Normal = GeometryUtils.CreatePoint(zAxis);
                 revitPartsInstance.Vector = GeometryUtils.CreatePoint(xAxis);
             }
@@ -70,7 +70,7 @@ namespace SelveFen.UI.Export {
             // millimetres.
             LocationPoint? locationPoint = instance.Location as LocationPoint;
             if(locationPoint != null) {
-                revitPartsInstance.Point = GeometryUtils.CreatePoint(locationPoint.Point) * 304.8;
+                revitPartsInstance.Point = GeometryUtils.CreatePoint(locationPoint.Point) * DesignContents.UnitInMillimeter;
             }
             // For level-based families, the level elevation plus the offset parameter is added to
             // the height. For example, a 10 ft level with a 1 ft offset adds 11 × 304.8 = 3352.8
@@ -85,7 +85,7 @@ namespace SelveFen.UI.Export {
                 if(parameter != null) {
                     offset += parameter.AsDouble();
                 }
-                revitPartsInstance.Point += Point.ZVector * offset * 304.8;
+                revitPartsInstance.Point += Point.ZVector * offset * DesignContents.UnitInMillimeter;
             }
 
             // This matrix maps geometry into the instance's local frame so the shared part

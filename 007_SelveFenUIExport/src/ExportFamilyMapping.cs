@@ -871,7 +871,7 @@ namespace SelveFen.UI.Export
 								// The number is written with the current culture. Under a culture
 								// that uses a comma as the decimal separator, the text passed to
 								// Calculate contains commas.
-								selectVal = (304.8 * pi.AsDouble()).ToString();
+								selectVal = (DesignContents.UnitInMillimeter * pi.AsDouble()).ToString();
 							}
 						}
 

@@ -235,7 +235,7 @@ namespace SelveFen.UI.Import
 			// Positions arrive in millimetres while the Revit API works in feet, so dividing by
 			// 304.8 converts them. For example, a move of 1000 mm becomes about 3.281 ft. Rotation
 			// and mirroring use the same factor.
-			var point = vector * (1.0 / 304.8);
+			var point = vector * Constants.MmToFeet;
 			var xyz = GeometryUtils.CreateXYZ(point);
 			Autodesk.Revit.DB.ElementTransformUtils.MoveElement(element.Document, element.Id, xyz);
 		}
@@ -258,7 +258,7 @@ namespace SelveFen.UI.Import
 			matrix.AnalyzeRotationZXY(ref vectorZ, ref rotateZ, ref vectorX, ref rotateX, ref vectorY, ref rotateY);
 			
 			// The rotation centre is converted from millimetres to feet, just as in MoveElement.
-			var p = point * (1.0 / 304.8);
+			var p = point * Constants.MmToFeet;
 			var pos = GeometryUtils.CreateXYZ(p);
 			// A rotation smaller than 0.1 in magnitude is skipped entirely. This avoids building
 			// an axis and calling Revit for effectively zero turns. Angles are converted with
@@ -305,7 +305,7 @@ namespace SelveFen.UI.Import
 				var origin = transform.OfPoint(XYZ.Zero);
 				var deltaX = transform.OfVector(XYZ.BasisX);
 				
-				plane.Point = GeometryUtils.CreatePoint(origin) * 304.8;
+				plane.Point = GeometryUtils.CreatePoint(origin) * DesignContents.UnitInMillimeter;
 				plane.Normal = GeometryUtils.CreatePoint(deltaX);
 			}
 			else
@@ -318,7 +318,7 @@ namespace SelveFen.UI.Import
 			var location = familyInstance.Location as LocationPoint;
 			if(location != null)
 			{
-				plane.Point = GeometryUtils.CreatePoint(location.Point) * 304.8;
+				plane.Point = GeometryUtils.CreatePoint(location.Point) * DesignContents.UnitInMillimeter;
 			}
 
 			DB.Plane originPlane = GeometryUtils.CreatePlane(plane.Normal, plane.Point, true);

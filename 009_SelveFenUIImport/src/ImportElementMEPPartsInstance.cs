@@ -198,7 +198,7 @@ namespace SelveFen.UI.Import
 							Point point = revitPartsInstance.Point;
 							// Model coordinates are in millimetres. 0.0032808398950131233 is
 							// 1/304.8, converting to Revit feet: 1000 mm gives about 3.2808 ft.
-							DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * 0.0032808398950131233;
+							DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * Constants.MmToFeet;
 							familyInstance = document.Create.NewFamilyInstance(referencePlane.GetReference(), xyz, referencePlane.Direction, familySymbol);
 						}
 						else if (placementType == DB.FamilyPlacementType.OneLevelBasedHosted)
@@ -208,9 +208,9 @@ namespace SelveFen.UI.Import
 							// (feet times 304.8 = mm) is subtracted and the project location Z
 							// added back. For example, point Z 5000, level 3 m and location 0 give
 							// 2000.
-							point.Z -= level.Elevation * 304.8;
+							point.Z -= level.Elevation * DesignContents.UnitInMillimeter;
 							point.Z += contents.ProjectLocation.Z;
-							DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * 0.0032808398950131233;
+							DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * Constants.MmToFeet;
 							familyInstance = document.Create.NewFamilyInstance(xyz, familySymbol, referencePlane, level, DB.Structure.StructuralType.NonStructural);
 						}
 
@@ -239,9 +239,9 @@ namespace SelveFen.UI.Import
 				else
 				{
 					Point point = revitPartsInstance.Point;
-					point.Z -= level.Elevation * 304.8;
+					point.Z -= level.Elevation * DesignContents.UnitInMillimeter;
 					point.Z += contents.ProjectLocation.Z;
-					DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * 0.0032808398950131233;
+					DB.XYZ xyz = GeometryUtils.CreateXYZ(point) * Constants.MmToFeet;
 					familyInstance = document.Create.NewFamilyInstance(xyz, familySymbol, level, DB.Structure.StructuralType.NonStructural);
 					if (familyInstance != null && familyInstance.Location != null)
 					{
@@ -440,7 +440,7 @@ namespace SelveFen.UI.Import
 
 			Point cross = DotCAD.Math.Point.Cross(normal, vector).UnitVector();
 
-			DB.XYZ xyz0 = GeometryUtils.CreateXYZ(revitPartsInstance.Point) * 0.0032808398950131233;
+			DB.XYZ xyz0 = GeometryUtils.CreateXYZ(revitPartsInstance.Point) * Constants.MmToFeet;
 			// The direction is added unscaled to a point in feet, so the second point is one foot
 			// along the vector.
 			DB.XYZ xyz1 = xyz0 + GeometryUtils.CreateXYZ(vector);
@@ -667,11 +667,11 @@ namespace SelveFen.UI.Import
 								switch (routeConnectors[0].Shape)
 								{
 									case DB.ConnectorProfileType.Round:
-										isTransition = !Calc.IsNearValue(routeConnectors[0].Radius * 304.8, routeConnectors[1].Radius * 304.8);
+										isTransition = !Calc.IsNearValue(routeConnectors[0].Radius * DesignContents.UnitInMillimeter, routeConnectors[1].Radius * DesignContents.UnitInMillimeter);
 										break;
 									case DB.ConnectorProfileType.Rectangular:
 									case DB.ConnectorProfileType.Oval:
-										isTransition = !Calc.IsNearValue(routeConnectors[0].Width * 304.8, routeConnectors[1].Width * 304.8) || !Calc.IsNearValue(routeConnectors[0].Height * 304.8, routeConnectors[1].Height * 304.8);
+										isTransition = !Calc.IsNearValue(routeConnectors[0].Width * DesignContents.UnitInMillimeter, routeConnectors[1].Width * DesignContents.UnitInMillimeter) || !Calc.IsNearValue(routeConnectors[0].Height * DesignContents.UnitInMillimeter, routeConnectors[1].Height * DesignContents.UnitInMillimeter);
 										break;
 								}
 							}

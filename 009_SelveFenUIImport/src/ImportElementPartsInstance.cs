@@ -159,7 +159,7 @@ namespace SelveFen.UI.Import
                     // Makes Z relative to the level. The level elevation is in feet and 304.8
                     // turns it into millimeters. For example, level 3.0 ft and Z 2000 mm gives
                     // 2000 - 914.4 = 1085.6 mm.
-                    location.Z -= level.Elevation * 304.8;
+                    location.Z -= level.Elevation * DesignContents.UnitInMillimeter;
 
                     XYZ point = GeometryUtils.CreateXYZ(location) * Constants.MmToFeet;
 

@@ -134,12 +134,12 @@ namespace SelveFen.UI.Import
 				space = document.Create.NewSpace(level, uv);
 
 				// 上端のオフセット
-				var limitOffset = this.revitSpace.Height + point.Z - level.Elevation * 304.8;
+				var limitOffset = this.revitSpace.Height + point.Z - level.Elevation * DesignContents.UnitInMillimeter;
 				// Offsets within 0.1 mm of zero are snapped to exactly zero.
 				if (Calc.IsNearZero(limitOffset, 0.1)) limitOffset = 0.0;
 
 				// 下端のオフセット
-				var baseOffset = point.Z - level.Elevation * 304.8;
+				var baseOffset = point.Z - level.Elevation * DesignContents.UnitInMillimeter;
 				if (Calc.IsNearZero(baseOffset, 0.1)) baseOffset = 0.0;
 
 				space.Name = this.revitSpace.Name;

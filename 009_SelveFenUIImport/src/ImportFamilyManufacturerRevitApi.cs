@@ -613,7 +613,7 @@ namespace SelveFen.UI.Import
 					// ft is 1 mm and the start offset is −5 mm, so the solid spans from 5 mm
 					// behind the plane to 1 mm in front of it.
 					var extrusion = familyDocument.FamilyCreate.NewExtrusion(true, curveArray, sketchPlane, 2.0 / 609.6);
-					extrusion.StartOffset = -(5.0 / 304.8);
+					extrusion.StartOffset = -(5.0 / DesignContents.UnitInMillimeter);
 					extrusion.EndOffset = 0;
 					//-- Visibility
 					var parameter = extrusion.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
@@ -681,7 +681,7 @@ namespace SelveFen.UI.Import
 							{
 								// Connector parameters are set in feet. For example, Size1 = 100
 								// mm gives a radius of 50 / 304.8 ≈ 0.164 ft.
-								parameter1.Set(connector.Size.Size1 * 0.5 / 304.8);
+								parameter1.Set(connector.Size.Size1 * 0.5 / DesignContents.UnitInMillimeter);
 							}
 						}
 						else
@@ -689,12 +689,12 @@ namespace SelveFen.UI.Import
 							var parameter1 = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_WIDTH);
 							if (parameter1 != null)
 							{
-								parameter1.Set(connector.Size.W / 304.8);
+								parameter1.Set(connector.Size.W / DesignContents.UnitInMillimeter);
 							}
 							var parameter2 = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_HEIGHT);
 							if (parameter2 != null)
 							{
-								parameter2.Set(connector.Size.H / 304.8);
+								parameter2.Set(connector.Size.H / DesignContents.UnitInMillimeter);
 							}
 						}
 
@@ -724,7 +724,7 @@ namespace SelveFen.UI.Import
 						}
 
 						//--
-						var p = connector.Point / (double)304.8;
+						var p = connector.Point / DesignContents.UnitInMillimeter;
 						var point = GeometryUtils.CreateXYZ(p);
 						var line = Autodesk.Revit.DB.Line.CreateBound(point, point + GeometryUtils.CreateXYZ(connector.Vector));
 						ElementTransformUtils.RotateElement(familyDocument, connectorElement.Id, line, Angle.ToRadian(angle));

@@ -66,7 +66,7 @@ namespace SelveFen.UI.Import
                     list.Add(curveLoop);
                 }
                 // 0.0032808398950131233 is feet per millimetre, so 1000 mm becomes about 3.281 ft.
-                result = GeometryCreationUtilities.CreateExtrusionGeometry(list, GeometryUtils.CreateVectorXYZ(this.revitExtrusion.Normal), this.revitExtrusion.Length * 0.0032808398950131233);
+                result = GeometryCreationUtilities.CreateExtrusionGeometry(list, GeometryUtils.CreateVectorXYZ(this.revitExtrusion.Normal), this.revitExtrusion.Length * Constants.MmToFeet);
             }
             return result;
         }
@@ -80,7 +80,7 @@ namespace SelveFen.UI.Import
                 // that plane's normal by the given depth in feet.
                 Plane plane = GeometryUtils.CreatePlane(this.revitExtrusion.Normal, this.revitExtrusion.BasePoint, true);
                 SketchPlane sketchPlane = SketchPlane.Create(document, plane);
-                extrusion = document.FamilyCreate.NewExtrusion(isSolid, curveArrArray, sketchPlane, this.revitExtrusion.Length * 0.0032808398950131233);
+                extrusion = document.FamilyCreate.NewExtrusion(isSolid, curveArrArray, sketchPlane, this.revitExtrusion.Length * Constants.MmToFeet);
             }
             return extrusion;
         }

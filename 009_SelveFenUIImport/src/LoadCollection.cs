@@ -48,8 +48,8 @@ namespace SelveFen.UI.Import
             {
                 // Elevation is in feet. Multiplying by 304.8 gives millimetres, so the tolerance
                 // in Calc.IsNearValue applies in millimetres. Example: 10 ft becomes 3048 mm.
-                double aElevationMillimeter = a.Elevation * 304.8;
-                double bElevationMillimeter = b.Elevation * 304.8;
+                double aElevationMillimeter = a.Elevation * DesignContents.UnitInMillimeter;
+                double bElevationMillimeter = b.Elevation * DesignContents.UnitInMillimeter;
 
                 // Levels at nearly the same elevation are ordered by name. A null name counts as
                 // empty, so the comparison never calls a method on null.
@@ -87,7 +87,7 @@ namespace SelveFen.UI.Import
             {
                 if (targetLevel.Name != name) continue;
 
-                double targetLevelElevation = targetLevel.Elevation * 304.8;
+                double targetLevelElevation = targetLevel.Elevation * DesignContents.UnitInMillimeter;
 
                 if (Calc.IsNearValue(elevation, targetLevelElevation))
                 {
@@ -102,7 +102,7 @@ namespace SelveFen.UI.Import
         {
             foreach (Level targetLevel in loadLevels)
             {
-                double targetLevelElevation = targetLevel.Elevation * 304.8;
+                double targetLevelElevation = targetLevel.Elevation * DesignContents.UnitInMillimeter;
 
                 if (Calc.IsNearValue(elevation, targetLevelElevation))
                 {
