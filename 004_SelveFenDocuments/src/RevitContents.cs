@@ -193,7 +193,7 @@ namespace SelveFen.Documents
 
             // Room compatibles are stored only in versions before 769; Read applies the same
             // bound.
-            if( version < 769u ){
+            if( version < FileFormat.Version_3_1 ){
                 writer.Write( roomCompatibles.Count );
                 foreach( RevitRoomCompatible revitRoomCompatible in roomCompatibles.Values ){
                     revitRoomCompatible.Write( writer, version );
@@ -215,7 +215,7 @@ namespace SelveFen.Documents
                     system.Write( writer, version );
                 }
 
-                if( version >= 768u ){
+                if( version >= FileFormat.Version_3 ){
                     writer.Write( this.mepRouteTypes.Count );
                     foreach( RevitMEPRouteType routeType in this.mepRouteTypes.Values ){
                         // Kind byte: 1 pipe, 2 duct, 3 electric.
@@ -225,7 +225,7 @@ namespace SelveFen.Documents
                     
                     // Versions 768 only carry an extra int here, always written as 0. Read
                     // consumes and discards it for the same range.
-                    if( version < 769u ){
+                    if( version < FileFormat.Version_3_1 ){
                         writer.Write( 0 );
                     }
 
@@ -260,11 +260,11 @@ namespace SelveFen.Documents
                     connectorLinkage.Write( writer, version );
                 }
 
-                if( version >= 768u ){
+                if( version >= FileFormat.Version_3 ){
                     bunruiGroupNameDictionary.Write( writer, version );
                 }
 
-                if( version >= 1026 ){
+                if( version >= FileFormat.Version_4_2 ){
                     writer.Write( boardTypes.Count );
                     foreach( RevitBoardType boardType in boardTypes.Values ){
                         // Kind byte: 1 wall, 2 floor, 3 ceiling, 4 roof.
@@ -356,7 +356,7 @@ namespace SelveFen.Documents
 
             // Must match the version bound in Write, or every later section is read from the wrong
             // offset.
-            if( version < 769u ){
+            if( version < FileFormat.Version_3_1 ){
                 num4 = reader.ReadInt32();
                 if( num4 > 0 ){
                     for( i = 0; i < num4; ++ i ){
@@ -432,7 +432,7 @@ namespace SelveFen.Documents
 
                 // Layers and parameters only exist from version 768, which is why they are read
                 // after the systems and not with the other lookup tables.
-                if( version >= 768u ){
+                if( version >= FileFormat.Version_3 ){
                     if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
                         return RevitFileLoadErrorNo.Cancel;
                     }
@@ -462,7 +462,7 @@ namespace SelveFen.Documents
                     }
 
                     // Discards the spare int that versions 768 write as 0.
-                    if( version < 769u ){
+                    if( version < FileFormat.Version_3_1 ){
                         reader.ReadInt32();
                     }
 
@@ -541,11 +541,11 @@ namespace SelveFen.Documents
                 }
 
                 // Read after the cancel check, matching the position where Write emits it.
-                if( version >= 768u ){
+                if( version >= FileFormat.Version_3 ){
                     bunruiGroupNameDictionary.Read( reader, version );
                 }
 
-                if( version >= 1026 ){
+                if( version >= FileFormat.Version_4_2 ){
                     num4 = reader.ReadInt32();
                     if( num4 > 0 ){
                         for(i=num4; i>0; i -- ){

@@ -147,7 +147,7 @@ namespace SelveFen.Documents
 			LevelID = reader.ReadInt32();
 
 			//レイヤが追加された
-			if (version >= 768)
+			if (version >= FileFormat.Version_3)
 			{
 				LayerID = reader.ReadInt32();
 			}
@@ -155,7 +155,7 @@ namespace SelveFen.Documents
 			MaterialColor = reader.ReadUInt32();
 
 			//ファミリ名、タイプ名、GUIDが追加された
-			if (version >= 1024)
+			if (version >= FileFormat.Version_4)
 			{
 				FamilyName = reader.ReadString();
 				TypeName = reader.ReadString();
@@ -185,7 +185,7 @@ namespace SelveFen.Documents
 			writer.Write(LevelID);
 
 			//レイヤが追加された
-			if (version >= 768)
+			if (version >= FileFormat.Version_3)
 			{
 				writer.Write(LayerID);
 			}
@@ -193,7 +193,7 @@ namespace SelveFen.Documents
 			writer.Write(MaterialColor);
 
 			//ファミリ名、タイプ名、GUIDが追加された
-			if (version >= 1024)
+			if (version >= FileFormat.Version_4)
 			{
 				Calc.WriteString(writer, FamilyName);
 				Calc.WriteString(writer, TypeName);

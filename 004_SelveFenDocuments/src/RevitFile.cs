@@ -38,7 +38,7 @@ namespace SelveFen.Documents
 		/// 読込み可能な記録メディアファイルのバージョン
 		/// Highest version of the recording media file that can be read
 		/// </summary>
-		public const int EnabledReadFileVersion = 0x0405;
+		public const int EnabledReadFileVersion = FileFormat.Version_4_5;
 
         #endregion
 
@@ -364,7 +364,7 @@ namespace SelveFen.Documents
 
             // 1.29.00で追加
             //Added in 1.29.00
-            if (version >= 0x300)
+            if (version >= FileFormat.Version_3)
             {
                 Calc.WriteString( compWriter, GeneratorVersionName );
                 Calc.WriteString( compWriter, AppVersionName );
@@ -374,7 +374,7 @@ namespace SelveFen.Documents
 
             // Ver1.0.2 - 1.28.01で追加
             // Added in Ver1.0.2 - 1.28.01
-            if (version >= 0x201)
+            if (version >= FileFormat.Version_2_1)
             {
                 compWriter.Write(builtInCategoryOfIDs.Count);
                 foreach (int categoryID in builtInCategoryOfIDs.Keys)
@@ -419,7 +419,7 @@ namespace SelveFen.Documents
 
                 // 1.13.00で追加
                 // Added in 1.13.00
-                if (version >= 0x201)
+                if (version >= FileFormat.Version_2_1)
                 {
                     compWriter.Write(contentsId);
                 }
@@ -678,7 +678,7 @@ namespace SelveFen.Documents
         {
             // 0x400 and above use the zip layout in the temporary folder, and lower versions use
             // the single gzip file.
-            if (version >= 0x400)
+            if (version >= FileFormat.Version_4)
             {
                 Save_Over_4(filename, fileType, version);
             }
@@ -738,7 +738,7 @@ namespace SelveFen.Documents
 
                 // 1.29.00で追加
                 // Added in 1.29.00
-                if (version >= 0x300)
+                if (version >= FileFormat.Version_3)
                 {
                     GeneratorVersionName = compReader.ReadString();
                     AppVersionName = compReader.ReadString();
@@ -747,7 +747,7 @@ namespace SelveFen.Documents
                 }
 
                 //特定のビルドで作成されたファイルはベータ版として処理を終了する。
-                if( isToRevitFileType && version == 0x300 )
+                if( isToRevitFileType && version == FileFormat.Version_3 )
                 {
                     if( AppVersionBuild != null )
                     {
@@ -777,7 +777,7 @@ namespace SelveFen.Documents
 
                 // Ver1.0.2 - 1.28.01で追加
                 // Added in Ver1.0.2 - 1.28.01
-                if (version >= 0x201)
+                if (version >= FileFormat.Version_2_1)
                 {
                     int numOfbuiltInCategory = compReader.ReadInt32();
                     for (int i = 0; i < numOfbuiltInCategory; ++i)
@@ -806,7 +806,7 @@ namespace SelveFen.Documents
 
                 //Ver2.0の時
                 int numOfContents = 1;
-                if (version >= 0x201)
+                if (version >= FileFormat.Version_2_1)
                 {
                     numOfContents = compReader.ReadInt32();
                 }
@@ -815,7 +815,7 @@ namespace SelveFen.Documents
                     // 1.13.00で追加
                     // Added in 1.13.00
                     int contentsId = 0;
-                    if (version >= 0x201)
+                    if (version >= FileFormat.Version_2_1)
                     {
                         contentsId = compReader.ReadInt32();
                     }

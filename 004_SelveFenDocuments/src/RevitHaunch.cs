@@ -92,7 +92,7 @@ namespace SelveFen.Documents
             // as the base profile.
             byte geometryTypeP = reader.ReadByte();
             // バージョン 768 未満では幾何学形状タイプを補正する.
-            if (version < (uint)0x300 && geometryTypeP > 0)
+            if (version < FileFormat.Version_3 && geometryTypeP > 0)
             {
                 geometryTypeP += 30;
             }
@@ -108,7 +108,7 @@ namespace SelveFen.Documents
             LengthOfHaunchE = reader.ReadDouble();
             byte geometryTypeC = reader.ReadByte();
             // バージョン 768 未満では幾何学形状タイプを補正する.
-            if (version < (uint)0x300 && geometryTypeC > 0)
+            if (version < FileFormat.Version_3 && geometryTypeC > 0)
             {
                 geometryTypeC += 30;
             }

@@ -210,7 +210,7 @@ namespace SelveFen.Documents
             // From version 768 the stream holds a count-prefixed part-type map followed by the
             // classification key, folder id and mapping flag; older files keep the constructor
             // defaults.
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 int count2 = reader.ReadInt32();
                 // The do-while loop runs at least once, so this guard is what keeps a zero or
@@ -284,7 +284,7 @@ namespace SelveFen.Documents
                     var para = new RevitParameter();
                     // Files older than 768 use the older parameter layout; Write makes the same
                     // choice for the same version.
-                    if (version < 768)
+                    if (version < FileFormat.Version_3)
                     {
                         para.Read_InterchangeablePropertyInfoMode(reader, version);
                     }
@@ -300,7 +300,7 @@ namespace SelveFen.Documents
             }
             // Annotation orientation, symbol geometries and DWG infos exist only from version
             // 1024, and they follow in this order.
-            if (version >= 1024)
+            if (version >= FileFormat.Version_4)
             {
                 this.ElectricalMaintainAnnotationOrientation = reader.ReadBoolean();
                 this.annotationSymbolGeometries.Read(reader, version);
@@ -320,7 +320,7 @@ namespace SelveFen.Documents
             Calc.WriteString(writer, PartType);
             // The layout must mirror Read's version gates and field order exactly, or every later
             // field shifts.
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 writer.Write(this.partTypes.Count);
                 foreach (int key in this.partTypes.Keys)
@@ -365,7 +365,7 @@ namespace SelveFen.Documents
             writer.Write(this.parameters.Count);
             foreach (RevitParameter para in this.parameters)
             {
-                if (version < 768)
+                if (version < FileFormat.Version_3)
                 {
                     para.Write_InterchangeablePropertyInfoMode(writer, version);
                 }
@@ -375,7 +375,7 @@ namespace SelveFen.Documents
                 }
             }
 
-            if (version >= 1024)
+            if (version >= FileFormat.Version_4)
             {
                 writer.Write(this.ElectricalMaintainAnnotationOrientation);
                 this.annotationSymbolGeometries.Write(writer, version);
@@ -491,9 +491,9 @@ namespace SelveFen.Documents
             this.Size.Read(reader, version);
             // The wedge flag exists from version 768 and the system classification from 1030;
             // older files leave the defaults.
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
                 IsWedge = reader.ReadBoolean();
-            if (version >= 1030)
+            if (version >= FileFormat.Version_4_6)
                 MEPSystemClassification = (RevitMEPSystemClassification)reader.ReadByte();
 
             GC.KeepAlive(this);
@@ -516,9 +516,9 @@ namespace SelveFen.Documents
             // Size must be non-null here; Read always creates it, but a connector built in code
             // needs it assigned before Write.
             this.Size.Write(writer, version);
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
                 writer.Write(this.IsWedge);
-            if (version >= 1030)
+            if (version >= FileFormat.Version_4_6)
                 writer.Write((byte)this.MEPSystemClassification);
 
             GC.KeepAlive(this);

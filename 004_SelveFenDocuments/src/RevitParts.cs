@@ -272,7 +272,7 @@ namespace SelveFen.Documents
 
         public void Read(BinaryReader reader, UInt32 version)
         {
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 UniqueID = reader.ReadString();
             }
@@ -290,7 +290,7 @@ namespace SelveFen.Documents
             parameters.Read(reader, version);
 
             //バージョンが上がって境界も入った
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 Point box_center = Calc.ReadPoint(reader);
                 BoundingBox.Center = box_center ;
@@ -308,7 +308,7 @@ namespace SelveFen.Documents
                 connectors.Read(reader, version);
             }
 
-			if (version >= 770)
+			if (version >= FileFormat.Version_3_2)
 			{
 				Int32 numComponents = reader.ReadInt32();
 
@@ -331,7 +331,7 @@ namespace SelveFen.Documents
 
         public void Write(BinaryWriter writer, UInt32 version)
         {
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 Calc.WriteString(writer, UniqueID);
             }
@@ -348,7 +348,7 @@ namespace SelveFen.Documents
             parameters.Write(writer, version);
 
             //バージョンが上がって境界も入った
-            if (version >= 768)
+            if (version >= FileFormat.Version_3)
             {
                 Calc.WritePoint(writer, BoundingBox.Center);
                 Calc.WritePoint(writer, BoundingBox.Normal);
@@ -361,7 +361,7 @@ namespace SelveFen.Documents
                 connectors.Write(writer, version);
             }
 
-			if (version >= 770)
+			if (version >= FileFormat.Version_3_2)
 			{
 				writer.Write(geometriesOfSubComponents.Count);
 

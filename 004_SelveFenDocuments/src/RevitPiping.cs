@@ -176,7 +176,7 @@ namespace SelveFen.Documents
             BunruiGroupKey = reader.ReadString();   // 分類グループ
             // Files older than 1026 carry no parameters, so the list keeps whatever it held before
             // the read.
-            if (version >= 1026)
+            if (version >= FileFormat.Version_4_2)
                 parameters.Read(reader, version);
 
             GC.KeepAlive(this);
@@ -193,7 +193,7 @@ namespace SelveFen.Documents
             Calc.WriteString(writer, BunruiGroupKey);
             // The same 1026 version gate as in Read; if it differs between Read and Write, the
             // fields that follow are read from the wrong offset.
-            if (version >= 1026)
+            if (version >= FileFormat.Version_4_2)
                 parameters.Write(writer, version);
 
             GC.KeepAlive(this);

@@ -61,7 +61,7 @@ namespace SelveFen.Documents
             // reads the bytes that follow.
             byte geometryTypeP = reader.ReadByte();
             // バージョン 768 未満では幾何学形状タイプを補正する.
-            if (version < (uint)0x300 && geometryTypeP > 0)
+            if (version < FileFormat.Version_3 && geometryTypeP > 0)
             {
                 geometryTypeP += 30;
             }

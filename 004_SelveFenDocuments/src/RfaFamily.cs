@@ -416,9 +416,9 @@ namespace SelveFen.Documents
         private const string fileFormat = "SyrarioLink Family FromRevit Format";
 
         // 読み込め可能な族ファイルバージョンの最大値.
-        public const int EnabledReadFamilyFileVersion = 256;
+        public const int EnabledReadFamilyFileVersion = FamilyFileFormat.Version_1;
         // 読み込め可能なファイルバージョンの最大値.
-        public const int EnabledReadFileVersion = 1030;
+        public const int EnabledReadFileVersion = FileFormat.Version_4_6;
 
         // ファイルバージョン.
         private uint version;

@@ -54,7 +54,7 @@ namespace SelveFen.Elements {
 			}
 			// BoardTypeID is stored only from file version 1026; older files leave the field
 			// unchanged.
-			if (1026 <= version) {
+			if (FileFormat.Version_4_2 <= version) {
 				this.BoardTypeID = reader.ReadInt32();
 			}
 			// The trailing string list is read and discarded; Write always emits an empty one.
@@ -81,7 +81,7 @@ namespace SelveFen.Elements {
 					Calc.WritePoint(writer, p0);
 				}
 			}
-			if (1026 <= version) {
+			if (FileFormat.Version_4_2 <= version) {
 				writer.Write(this.BoardTypeID);
 			}
 			writer.Write(0);

@@ -105,7 +105,7 @@ namespace SelveFen.Elements
             MEPTypeID = reader.ReadInt32();
             // Streams older than version 769 have no Mirrored byte, so it keeps its default of
             // false.
-            if (769 <= version)
+            if (FileFormat.Version_3_1 <= version)
                 Mirrored = reader.ReadBoolean();
             System.GC.KeepAlive(this);
         }
@@ -117,7 +117,7 @@ namespace SelveFen.Elements
             writer.Write(MEPTypeID);
             // This must use the same version test as Read, or every later field shifts by one
             // byte.
-            if (769 <= version)
+            if (FileFormat.Version_3_1 <= version)
                 writer.Write(Mirrored);
             System.GC.KeepAlive(this);
         }

@@ -89,7 +89,7 @@ namespace SelveFen.Elements
             IsVertical = reader.ReadBoolean();
             // Sizes exist only from version 1027. Read appends to the list rather than clearing
             // it, so a new sleeve read from an older stream keeps an empty list.
-            if (1027 <= version)
+            if (FileFormat.Version_4_3 <= version)
             {
                 int n = reader.ReadInt32();
                 if (0 < n)
@@ -111,7 +111,7 @@ namespace SelveFen.Elements
             Calc.WriteString(writer, PurposeFullKey);
             writer.Write(IsVertical);
             // Uses the same 1027 gate as Read. The count precedes the values.
-            if (1027 <= version)
+            if (FileFormat.Version_4_3 <= version)
             {
                 writer.Write(nominalSizes.Count);
                 for (int i = 0; i < nominalSizes.Count; i++)

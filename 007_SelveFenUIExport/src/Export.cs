@@ -122,7 +122,7 @@ namespace SelveFen.UI.Export
             // above. Rooms use the older writer below 769. DWG symbols need 1024 or above. Board
             // and route types need 1026 or above. In debug builds ExportMain replaces the value
             // with a setting.
-            uint exportFileVersion = 1027u;
+            uint exportFileVersion = FileFormat.Version_4_3;
             List<Autodesk.Revit.DB.Document> needCloseFamilyDocuments = null;
             string temporaryFolderPath = "";
             string messageFilePath = "";
@@ -187,7 +187,7 @@ namespace SelveFen.UI.Export
                     // With the DWG section present (version 1024 or above), the sections are 0
                     // elements, 1 families, 2 DWG, 3 save, 4 close. Without it, every later index
                     // shifts down by one.
-                    ProgressDialog.SetSection(progressHandle, exportFileVersion >= 1024u ? 4 : 3, needCloseFamilyDocuments.Count);
+                    ProgressDialog.SetSection(progressHandle, exportFileVersion >= FileFormat.Version_4 ? 4 : 3, needCloseFamilyDocuments.Count);
                     foreach (Autodesk.Revit.DB.Document document in needCloseFamilyDocuments)
                     {
                         ProgressDialog.PerformStep(progressHandle);
@@ -422,9 +422,9 @@ namespace SelveFen.UI.Export
             // The section order here fixes the indexes used by SetSection: elements, families, DWG
             // only from version 1024, save, close families. The two no-cancel sections are save
             // and close.
-            progressSections.Add(new ProgressDialog.SectionInfo(Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Message02"), Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Text01"), version >= 1024u ? 600 : 700, ProgressDialog.SectionInfo.CancelModes.AfterResponse));
+            progressSections.Add(new ProgressDialog.SectionInfo(Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Message02"), Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Text01"), version >= FileFormat.Version_4 ? 600 : 700, ProgressDialog.SectionInfo.CancelModes.AfterResponse));
             progressSections.Add(new ProgressDialog.SectionInfo(Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Message03"), Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Text01"), 200, ProgressDialog.SectionInfo.CancelModes.AfterResponse));
-            if (version >= 1024u)
+            if (version >= FileFormat.Version_4)
             {
                 progressSections.Add(new ProgressDialog.SectionInfo(Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Message04"), Properties.LanguageText.ResourceManager.GetString("Export.ProgressDialog.Text01"), 100, ProgressDialog.SectionInfo.CancelModes.AfterResponse));
             }
@@ -457,7 +457,7 @@ namespace SelveFen.UI.Export
                 return result;
             // DWG symbols are exported only for file versions from 1024 and only when the symbol
             // setting is on.
-            if ((version >= 1024u) && ExportSettings.IsSaveSymbol)
+            if ((version >= FileFormat.Version_4) && ExportSettings.IsSaveSymbol)
             {
                 StopWatch.Start("Export DWG");
                 result = ExportMain_ExportDWG(revitFile, linkTypeInfos, contentsDictionary, exportDocuments, exportElements, containsAnnotationTextOfMEPFamilyes);
@@ -465,7 +465,7 @@ namespace SelveFen.UI.Export
                 if (result != Autodesk.Revit.UI.Result.Succeeded)
                     return result;
             }
-            ProgressDialog.SetSection(progressHandle, (version >= 1024u) ? 3 : 2, 100);
+            ProgressDialog.SetSection(progressHandle, (version >= FileFormat.Version_4) ? 3 : 2, 100);
             StopWatch.Start("Save file");
             BottleNeckChecker.SelectCategory("SaveFile");
             BottleNeckChecker.Enter("-[Save]");
@@ -563,7 +563,7 @@ namespace SelveFen.UI.Export
                     elementCount += exportMEPSystemTypes[linkInstanceId].Count;
                     elementCount += exportMEPElementTypes[linkInstanceId].Count;
                 }
-                if (version >= 1026u)
+                if (version >= FileFormat.Version_4_2)
                 {
                     elementCount += exportBoardTypes[linkInstanceId].Count;
                     elementCount += exportMEPRouteTypes[linkInstanceId].Count;
@@ -668,7 +668,7 @@ namespace SelveFen.UI.Export
                     contents.AddGrid(document.GetElement(elementId) as Autodesk.Revit.DB.Grid);
                 }
                 // Rooms are written here only for versions below 769.
-                if (version < 769u)
+                if (version < FileFormat.Version_3_1)
                 {
                     BottleNeckChecker.SelectCategory("OutputAttribute\\部屋(旧式)");
                     foreach (ElementId elementId in exportRooms[linkInstanceId])
@@ -717,7 +717,7 @@ namespace SelveFen.UI.Export
                         }
                     }
                 }
-                if (version >= 1026u)
+                if (version >= FileFormat.Version_4_2)
                 {
                     if (exportBoardTypes != null)
                     {

@@ -26,21 +26,21 @@ namespace SelveFen.UI.Export
             {
                 switch (Format)
                 {
-                    case 1:
+                    case FileFormat.Version_1:
                         return "Version 1.0 - Syrario2015";
-                    case 2:
+                    case FileFormat.Version_2:
                         return "Version 2.0 - Syrario2016";
-                    case 513:
+                    case FileFormat.Version_2_1:
                         return "Version 2.1 - Syrario2016 (Rev.2)";
-                    case 768:
+                    case FileFormat.Version_3:
                         return "Version 3.0 - Syrario2018";
-                    case 769:
+                    case FileFormat.Version_3_1:
                         return "Version 3.1 - Syrario2018";
-                    case 770:
+                    case FileFormat.Version_3_2:
                         return "Version 3.2 - Syrario2018 SP1 (Rev.1)";
-                    case 1024:
+                    case FileFormat.Version_4:
                         return "Version 4.0 - Syrario2020";
-                    case 1026:
+                    case FileFormat.Version_4_2:
                         return "Version 4.2 - Syrario2021";
                 }
 
@@ -52,13 +52,13 @@ namespace SelveFen.UI.Export
         {
             InitializeComponent();
         
-            versionComboBox.Items.Add(new TagVersion(1u));
-            versionComboBox.Items.Add(new TagVersion(2u));
-            versionComboBox.Items.Add(new TagVersion(513u));
-            versionComboBox.Items.Add(new TagVersion(769u));
-            versionComboBox.Items.Add(new TagVersion(770u));
-            versionComboBox.Items.Add(new TagVersion(1024u));
-            versionComboBox.Items.Add(new TagVersion(1026u));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_1));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_2));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_2_1));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_3_1));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_3_2));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_4));
+            versionComboBox.Items.Add(new TagVersion(FileFormat.Version_4_2));
         }
 
         public uint DebugSaveVersion

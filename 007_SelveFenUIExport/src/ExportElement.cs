@@ -802,7 +802,7 @@ namespace SelveFen.UI.Export
                         // For a document version below 1024, a mapped Sleeve is downgraded to
                         // GeneralInstance. The category fallback below likewise only produces
                         // Sleeve from version 1024 on.
-                        if (version < 1024u && elementType == Documents.ElementTypes.Sleeve) elementType = Documents.ElementTypes.GeneralInstance;
+                        if (version < FileFormat.Version_4 && elementType == Documents.ElementTypes.Sleeve) elementType = Documents.ElementTypes.GeneralInstance;
                     }
                     else
                     {
@@ -821,7 +821,7 @@ namespace SelveFen.UI.Export
                                 elementType = Documents.ElementTypes.Foundation;
                                 break;
                             default:
-                                if (version >= 1024u &&
+                                if (version >= FileFormat.Version_4 &&
                                     ExportElementSleeve.IsSyrarioSleeveFamily(familyInstance))
                                 {
                                     elementType = Documents.ElementTypes.Sleeve;
@@ -858,7 +858,7 @@ namespace SelveFen.UI.Export
             {
                 // Rooms, areas and spaces are only exported from version 769. Earlier versions get
                 // None, so CreateRevitElement returns null and the element is skipped.
-                if (version >= 769u)
+                if (version >= FileFormat.Version_3_1)
                 {
                     SpatialElement spatialElement = element as SpatialElement;
                     if (spatialElement is Autodesk.Revit.DB.Architecture.Room) elementType = Documents.ElementTypes.Room;
@@ -873,7 +873,7 @@ namespace SelveFen.UI.Export
             else if (element is Autodesk.Revit.DB.Mechanical.Zone)
             {
                 // Zones follow the same version 769 gate as spatial elements.
-                if (version >= 769u)
+                if (version >= FileFormat.Version_3_1)
                 {
                     elementType = Documents.ElementTypes.Zone;
                 }

@@ -71,7 +71,7 @@ public class ExportSettings
     /// <summary>
     /// デバッグ設定／保存バージョン
     /// </summary>
-    private static uint debugSaveVersion = 1024;
+    private static uint debugSaveVersion = FileFormat.Version_4;
 
     /// <summary>
     /// デバッグ設定／警告ログ出力
@@ -242,7 +242,7 @@ public class ExportSettings
         isUnjoinFrame = ValueToBoolean(values, "IsUnjoinFrame", false);
         isSaveLink = ValueToBoolean(values, "IsSaveLink", true);
         isSaveSymbol = ValueToBoolean(values, "IsSaveSymbol", true);
-        debugSaveVersion = ValueToUInt32(values, "DebugSaveVersion", 1024u);
+        debugSaveVersion = ValueToUInt32(values, "DebugSaveVersion", FileFormat.Version_4);
         debugWarningLog = ValueToBoolean(values, "DebugWarningLog", false);
         debugMustExportSolids = ValueToBoolean(values, "DebugMustExportSolids", false);
         debugExportAllFamilies = ValueToBoolean(values, "DebugExportAllFamilies", false);
@@ -277,7 +277,7 @@ public class ExportSettings
         // always load with the frame unjoin option off.
         if (TryGetGeneratorVersionNumber(lastGeneratorVersion, out uint version))
         {
-            if (version < 1027u)
+            if (version < FileFormat.Version_4_3)
             {
                 isUnjoinFrame = false;
             }

@@ -489,7 +489,7 @@ namespace SelveFen.UI.Import
                 // From format 0x0400 on, the SyrarioGUID shared parameter is created first in its
                 // own transaction, so it also exists on categories where no element can be
                 // created.
-                if (revitFile.LoadFileFormatVersion >= 0x0400)
+                if (revitFile.LoadFileFormatVersion >= FileFormat.Version_4)
                 {
                     // 先にRebroGUIDを作成する(作成できないカテゴリ向け)
                     List<BuiltInCategory> builtInCategories = new List<Autodesk.Revit.DB.BuiltInCategory>();

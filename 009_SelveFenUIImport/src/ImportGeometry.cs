@@ -520,7 +520,7 @@ namespace SelveFen.UI.Import
             SelveFen.Geometries.RevitPolygonMesh revitPolyMesh = revitPolygonMesh;
             // Face merging applies only to files of format version 1028 and later. Older files
             // keep their faces as stored.
-            if (1028 <= ImportSettings.LoadFileFormatVersion)
+            if (FileFormat.Version_4_4 <= ImportSettings.LoadFileFormatVersion)
             {
                 revitPolyMesh = CreateRevisedPolygonMeshForSyrarioLinkAfter04040000();
             }

@@ -215,7 +215,7 @@ namespace SelveFen.Geometries
 		/// </summary>
 		public override bool IsSupportedClass(uint version)
 		{
-			if (version < 1024u)
+			if (version < FileFormat.Version_4)
 			{
 				return false;
 			}
