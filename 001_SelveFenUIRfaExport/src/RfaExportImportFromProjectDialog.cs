@@ -85,14 +85,14 @@ namespace SelveFen.UI.RfaExport
 				BuiltInCategory builtInCategory = (BuiltInCategory)family.FamilyCategoryId.ToIntValue();
 				if (! (ExportElement.IsMEPPartsInstanceCategory(builtInCategory) || ExportElement.IsGeneralPartsInstanceCategory(builtInCategory)))
 					continue;
-				// These six category values are skipped even though they pass the MEP or general
+				// These six categories are skipped even though they pass the MEP or general
 				// parts check above.
-				if ((long)builtInCategory == -2008126 ||
-					(long)builtInCategory == -2008128 ||
-					(long)builtInCategory == -2008010 ||
-					(long)builtInCategory == -2008049 ||
-					(long)builtInCategory == -2008055 ||
-					(long)builtInCategory == -2008016)
+				if (builtInCategory == BuiltInCategory.OST_CableTrayFitting ||
+					builtInCategory == BuiltInCategory.OST_ConduitFitting ||
+					builtInCategory == BuiltInCategory.OST_DuctFitting ||
+					builtInCategory == BuiltInCategory.OST_PipeFitting ||
+					builtInCategory == BuiltInCategory.OST_PipeAccessory ||
+					builtInCategory == BuiltInCategory.OST_DuctAccessory)
 				{
 					continue;
 				}

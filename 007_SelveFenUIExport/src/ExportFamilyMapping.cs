@@ -590,14 +590,14 @@ namespace SelveFen.UI.Export
 				var catKey = catElement.GetAttribute("Key");
 				if(string.IsNullOrEmpty(catKey)) continue;
 					
-				BuiltInCategory builtInCategory = (BuiltInCategory)(-1); 
+				BuiltInCategory builtInCategory = BuiltInCategory.INVALID; 
 				try
 				{
 					builtInCategory = catKey.ToEnum<BuiltInCategory>();
 				}
 				catch(Exception)
 				{
-					builtInCategory = (BuiltInCategory)(-1); 
+					builtInCategory = BuiltInCategory.INVALID; 
 				}
 					
 				// Keys that do not parse to a BuiltInCategory are marked -1 and their whole

@@ -58,27 +58,27 @@ namespace SelveFen.UI.Export
       // The order of this list is the display order of the category blocks. The full reload and
       // the insertion of a new category row both follow it.
       this.categoryFilter = new List<int>();
-      this.categoryFilter.Add(-2001320);		// Roofs
-      this.categoryFilter.Add(-2000100);		// Stairs
-      this.categoryFilter.Add(-2001330);		// Basic Walls
-      this.categoryFilter.Add(-2001300);		// Floors
-      this.categoryFilter.Add(-2000023);		// Furniture
-      this.categoryFilter.Add(-2000014);		// Casework
-      this.categoryFilter.Add(-2008013);		// Specialty Equipment
-      this.categoryFilter.Add(-2001140);		// Windows
-      this.categoryFilter.Add(-2001160);		// Doors
-      this.categoryFilter.Add(-2008099);		// Furniture Systems
-      this.categoryFilter.Add(-2001040);		// Columns
-      this.categoryFilter.Add(-2001060);		// Curtain Wall Mullions
-      this.categoryFilter.Add(-2008081);		// Structural Rebar
-      this.categoryFilter.Add(-2008083);		// Structural Path Reinforcement
-      this.categoryFilter.Add(-2008085);		// Structural Fabric Reinforcement
-      this.categoryFilter.Add(-2008087);		// Structural Fabric Area Reinforcement
-      this.categoryFilter.Add(-2008077);		// Structural Framing
-      this.categoryFilter.Add(-2008079);		// Structural Columns
-      this.categoryFilter.Add(-2008075);		// Structural Foundations
-      this.categoryFilter.Add(-2001120);		// Stairs Runs
-      this.categoryFilter.Add(-2000151);		// Topography
+      this.categoryFilter.Add((int)BuiltInCategory.OST_StructuralFraming);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_Columns);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_StructuralColumns);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_StructuralFoundation);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_Doors);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_Windows);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_DuctTerminal);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_MechanicalEquipment);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_PlumbingFixtures);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_Sprinklers);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_ElectricalEquipment);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_ElectricalFixtures);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_CommunicationDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_DataDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_FireAlarmDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_LightingDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_NurseCallDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_SecurityDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_TelephoneDevices);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_LightingFixtures);
+      this.categoryFilter.Add((int)BuiltInCategory.OST_GenericModel);
 
       this.familyElements = new Dictionary<int, Family>();
 
@@ -264,9 +264,9 @@ namespace SelveFen.UI.Export
             // This is the number of conflicts after the current one. With 3 conflicts the first
             // dialog shows 2 and the last shows 0.
             informationDialog.RestCount = overrides.Count - count - 1;
-            // The sweep type is passed only for stick items in category -2001320. All others get
-            // the enum default.
-            if (item is ExportFamilyMapping.ItemOfStick && item.CategoryID == -2001320) {
+            // The sweep type is passed only for stick items of the structural framing. All others
+            // get the enum default.
+            if (item is ExportFamilyMapping.ItemOfStick && item.CategoryID == (int)BuiltInCategory.OST_StructuralFraming) {
               informationDialog.SweepType = (item as ExportFamilyMapping.ItemOfStick).SweepType;
             } else {
               informationDialog.SweepType = default(Geometries.GeometryTypes);
