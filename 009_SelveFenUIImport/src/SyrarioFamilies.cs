@@ -217,29 +217,29 @@ namespace SelveFen.UI.Import
                     }
                     else if (ImportSyrarioFamilySettings.IsSyrarioFamilyCylinderSleeve(familyInstance.Symbol.FamilyName))
                     {
-                        Parameter parameter1 = element.get_Parameter(new Guid("72f1f3b2-9d58-4938-be9f-4790749a6d50"));
-                        Parameter parameter2 = element.get_Parameter(new Guid("8b54973f-970b-45b3-b803-c419741bd62b"));
-                        if (parameter1 is null || parameter2 is null)
+                        Parameter nominalDiameter = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCylinderSizeGUID));
+                        Parameter outerDiameter = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.OuterCylinderSizeGUID));
+                        if (nominalDiameter is null || outerDiameter is null)
                         {
                             continue;
                         }
                         // Only the numeric value is copied, so both parameters must store doubles
                         // in the same units.
-                        parameter2.Set(parameter1.AsDouble());
+                        outerDiameter.Set(nominalDiameter.AsDouble());
                     }
                     else if (ImportSyrarioFamilySettings.IsSyrarioFamilyCubeSleeve(familyInstance.Symbol.FamilyName))
                     {
-                        Parameter parameter1 = element.get_Parameter(new Guid("c250dda8-fa69-4d24-b056-8c23d9a7c652"));
-                        Parameter parameter2 = element.get_Parameter(new Guid("3bde3837-56ff-4dac-83f2-4980176e82f7"));
-                        Parameter parameter3 = element.get_Parameter(new Guid("98c4db27-b453-4e6f-960e-32613ec44d27"));
-                        Parameter parameter4 = element.get_Parameter(new Guid("98ed2f6b-5a33-4d15-8dbb-c45976e0c953"));
-                        if (parameter1 is null || parameter2 is null || parameter3 is null || parameter4 is null)
+                        Parameter nominalWidth = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCubeSizeWGUID));
+                        Parameter nominalHeight = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.NominalCubeSizeHGUID));
+                        Parameter outerWidth = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.OuterCubeSizeWGUID));
+                        Parameter outerHeight = element.get_Parameter(new Guid(ImportSyrarioFamilySettings.OuterCubeSizeHGUID));
+                        if (nominalWidth is null || nominalHeight is null || outerWidth is null || outerHeight is null)
                         {
                             continue;
                         }
-                        // Cube sleeves copy two values: parameter 1 to 3, and 2 to 4.
-                        parameter3.Set(parameter1.AsDouble());
-                        parameter4.Set(parameter2.AsDouble());
+                        // Cube sleeves copy two values: the nominal width and height to the outer ones.
+                        outerWidth.Set(nominalWidth.AsDouble());
+                        outerHeight.Set(nominalHeight.AsDouble());
                     }
                     else
                     {
