@@ -1,9 +1,7 @@
 namespace SelveFen.UI.Forms
 {
-	// Token: 0x02000040 RID: 64
 	public class ProgressDialog : global::System.Windows.Forms.Form
 	{
-		// Token: 0x0600045E RID: 1118 RVA: 0x00033E30 File Offset: 0x00032030
 		public ProgressDialog(global::SelveFen.ProgressHandle handle)
 		{
 			// Set only after construction completes; if any step throws, the finally block
@@ -35,7 +33,6 @@ namespace SelveFen.UI.Forms
 			}
 		}
 
-		// Token: 0x0600045F RID: 1119 RVA: 0x00033EB8 File Offset: 0x000320B8
 		private void DisposeComponents()
 		{
 			global::System.ComponentModel.IContainer components = this.components;
@@ -46,7 +43,6 @@ namespace SelveFen.UI.Forms
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x06000461 RID: 1121 RVA: 0x00033F8C File Offset: 0x0003218C
 		private void InitializeComponent()
 		{
 			global::System.ComponentModel.ComponentResourceManager componentResourceManager = new global::System.ComponentModel.ComponentResourceManager(typeof(global::SelveFen.UI.Forms.ProgressDialog));
@@ -93,7 +89,6 @@ namespace SelveFen.UI.Forms
 			this.ResumeLayout(false);
 		}
 
-		// Token: 0x06000462 RID: 1122 RVA: 0x0003418C File Offset: 0x0003238C
 		public static global::SelveFen.ProgressHandle Start(string title, string initializingMessage, global::System.Collections.Generic.List<global::SelveFen.UI.Forms.ProgressDialog.SectionInfo> sectionInfos)
 		{
 			return global::SelveFen.UI.Forms.ProgressDialog.Start(title, initializingMessage, sectionInfos, false);
@@ -133,7 +128,6 @@ namespace SelveFen.UI.Forms
 			return progressHandle;
 		}
 
-		// Token: 0x06000464 RID: 1124 RVA: 0x00034330 File Offset: 0x00032530
 		public static void SetSectionInfos(global::SelveFen.ProgressHandle handle, global::System.Collections.Generic.List<global::SelveFen.UI.Forms.ProgressDialog.SectionInfo> sectionInfos)
 		{
 			// Blocks while a cancel confirmation is pending so no update lands under the message
@@ -142,14 +136,12 @@ namespace SelveFen.UI.Forms
 			handle.ProgressDialog.Invoke(new global::SelveFen.UI.Forms.ProgressDialog.SetSectionInfosInvoker(handle.ProgressDialog.SetProgressSectionInfos), new object[] { sectionInfos });
 		}
 
-		// Token: 0x06000465 RID: 1125 RVA: 0x000343B4 File Offset: 0x000325B4
 		public static void SetSection(global::SelveFen.ProgressHandle handle, int section, int maxValue)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
 			handle.ProgressDialog.Invoke(new global::SelveFen.UI.Forms.ProgressDialog.SetSectionInvoker(handle.ProgressDialog.SetProgressSection), new object[] { section, maxValue });
 		}
 
-		// Token: 0x06000466 RID: 1126 RVA: 0x00034444 File Offset: 0x00032644
 		public static bool SetValue(global::SelveFen.ProgressHandle handle, int value)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
@@ -170,7 +162,6 @@ namespace SelveFen.UI.Forms
 			return flag2;
 		}
 
-		// Token: 0x06000467 RID: 1127 RVA: 0x000344D8 File Offset: 0x000326D8
 		public static bool PerformStep(global::SelveFen.ProgressHandle handle)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
@@ -188,7 +179,6 @@ namespace SelveFen.UI.Forms
 			return flag2;
 		}
 
-		// Token: 0x06000468 RID: 1128 RVA: 0x0003456C File Offset: 0x0003276C
 		private void VisibleChildProgress(bool labelVisible, bool barVisible)
 		{
 			this.childProgressBar.Value = 0;
@@ -197,35 +187,30 @@ namespace SelveFen.UI.Forms
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x06000469 RID: 1129 RVA: 0x000345B4 File Offset: 0x000327B4
 		public static void VisibleChildProgress(global::SelveFen.ProgressHandle handle, bool labelVisible, bool barVisible)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
 			handle.ProgressDialog.Invoke(new global::SelveFen.UI.Forms.ProgressDialog.VisibleChildProgressInvoker(handle.ProgressDialog.VisibleChildProgress), new object[] { labelVisible, barVisible });
 		}
 
-		// Token: 0x0600046A RID: 1130 RVA: 0x00034640 File Offset: 0x00032840
 		private void SetChildMessage(string message)
 		{
 			this.childMessageLabel.Text = message;
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x0600046B RID: 1131 RVA: 0x00034668 File Offset: 0x00032868
 		public static void SetChildMessage(global::SelveFen.ProgressHandle handle, string message)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
 			handle.ProgressDialog.Invoke(new global::SelveFen.UI.Forms.ProgressDialog.SetChildMessageInvoker(handle.ProgressDialog.SetChildMessage), new object[] { message });
 		}
 
-		// Token: 0x0600046C RID: 1132 RVA: 0x000346E0 File Offset: 0x000328E0
 		private void SetChildValue(int value)
 		{
 			this.childProgressBar.Value = value;
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x0600046D RID: 1133 RVA: 0x00034708 File Offset: 0x00032908
 		public static bool SetChildValue(global::SelveFen.ProgressHandle handle, int value)
 		{
 			handle.MainThreadWaitEvent.WaitOne();
@@ -243,7 +228,6 @@ namespace SelveFen.UI.Forms
 			return flag2;
 		}
 
-		// Token: 0x0600046E RID: 1134 RVA: 0x0003479C File Offset: 0x0003299C
 		public static bool End(global::SelveFen.ProgressHandle handle)
 		{
 			// Returns false and does nothing if the handle is null, the dialog is gone or the
@@ -288,7 +272,6 @@ namespace SelveFen.UI.Forms
 			return flag2;
 		}
 
-		// Token: 0x0600046F RID: 1135 RVA: 0x0003486C File Offset: 0x00032A6C
 		private static void CreateProgressDialog(object @object)
 		{
 			// Runs on the dialog thread; the form is created here so this thread owns its window
@@ -303,14 +286,12 @@ namespace SelveFen.UI.Forms
 			progressHandle.ProgressDialog = null;
 		}
 
-		// Token: 0x06000472 RID: 1138 RVA: 0x00034968 File Offset: 0x00032B68
 		private void SetProgressSectionInfos(global::System.Collections.Generic.List<global::SelveFen.UI.Forms.ProgressDialog.SectionInfo> sectionInfos)
 		{
 			this.sectionInfos = sectionInfos;
 			base.Update();
 		}
 
-		// Token: 0x06000473 RID: 1139 RVA: 0x00034984 File Offset: 0x00032B84
 		private void SetProgressSection(int section, int maxValue)
 		{
 			this.currentSection = section;
@@ -357,7 +338,6 @@ namespace SelveFen.UI.Forms
 			base.Update();
 		}
 
-		// Token: 0x06000474 RID: 1140 RVA: 0x00034AC8 File Offset: 0x00032CC8
 		private void SetProgressValue(int value)
 		{
 			this.sectionCurrentValue = value;
@@ -385,7 +365,6 @@ namespace SelveFen.UI.Forms
 			base.Update();
 		}
 
-		// Token: 0x06000475 RID: 1141 RVA: 0x00034BA0 File Offset: 0x00032DA0
 		private void ProgressPerformStep()
 		{
 			int num = this.sectionCurrentValue + 1;
@@ -393,20 +372,17 @@ namespace SelveFen.UI.Forms
 			this.SetProgressValue(num);
 		}
 
-		// Token: 0x06000476 RID: 1142 RVA: 0x00034BCC File Offset: 0x00032DCC
 		private void SetMessage(string message)
 		{
 			this.messageLabel.Text = message;
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x06000477 RID: 1143 RVA: 0x00034BEC File Offset: 0x00032DEC
 		private void ProgressEnd()
 		{
 			this.Close();
 		}
 
-		// Token: 0x06000478 RID: 1144 RVA: 0x00034BF8 File Offset: 0x00032DF8
 		protected override void OnShown(global::System.EventArgs e)
 		{
 			base.OnShown(e);
@@ -415,7 +391,6 @@ namespace SelveFen.UI.Forms
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x06000479 RID: 1145 RVA: 0x00034C28 File Offset: 0x00032E28
 		protected override void OnFormClosed(global::System.Windows.Forms.FormClosedEventArgs e)
 		{
 			base.OnFormClosed(e);
@@ -424,7 +399,6 @@ namespace SelveFen.UI.Forms
 			global::System.GC.KeepAlive(this);
 		}
 
-		// Token: 0x0600047A RID: 1146 RVA: 0x00034C58 File Offset: 0x00032E58
 		protected override void OnFormClosing(global::System.Windows.Forms.FormClosingEventArgs e)
 		{
 			base.OnFormClosing(e);
@@ -472,7 +446,6 @@ namespace SelveFen.UI.Forms
 			}
 		}
 
-		// Token: 0x0600047B RID: 1147 RVA: 0x00034D74 File Offset: 0x00032F74
 		protected override void Dispose(bool disposing)
 		{
 			bool flag = disposing;
@@ -493,55 +466,38 @@ namespace SelveFen.UI.Forms
 			}
 		}
 
-		// Token: 0x04000252 RID: 594
 		private global::System.Windows.Forms.Label messageLabel;
 
-		// Token: 0x04000253 RID: 595
 		private global::System.Windows.Forms.ProgressBar progressBar;
 
-		// Token: 0x04000254 RID: 596
 		private global::System.Windows.Forms.Button cancelButton;
 
-		// Token: 0x04000255 RID: 597
 		private global::System.Windows.Forms.Label progressLabel;
 
-		// Token: 0x04000256 RID: 598
 		private global::System.Windows.Forms.ProgressBar childProgressBar;
 
-		// Token: 0x04000257 RID: 599
 		private global::System.Windows.Forms.Label childMessageLabel;
 
-		// Token: 0x04000258 RID: 600
 		private global::System.ComponentModel.Container components;
 
-		// Token: 0x04000259 RID: 601
 		private global::System.Collections.Generic.List<global::SelveFen.UI.Forms.ProgressDialog.SectionInfo> sectionInfos;
 
-		// Token: 0x0400025A RID: 602
 		private global::SelveFen.ProgressHandle handle;
 
-		// Token: 0x0400025B RID: 603
 		private int currentSection;
 
-		// Token: 0x0400025C RID: 604
 		private int sectionBaseValue;
 
-		// Token: 0x0400025D RID: 605
 		private int sectionRangeValue;
 
-		// Token: 0x0400025E RID: 606
 		private int sectionMaxValue;
 
-		// Token: 0x0400025F RID: 607
 		private int sectionCurrentValue;
 
-		// Token: 0x04000260 RID: 608
 		private bool trueClose;
 
-		// Token: 0x04000261 RID: 609
 		private bool closed;
 
-		// Token: 0x020000A4 RID: 164
 		public class SectionInfo
 		{
 			/// <summary>
@@ -574,48 +530,28 @@ namespace SelveFen.UI.Forms
 				this.Mode = cancelMode;
 			}
 
-			// Token: 0x02000DD6 RID: 3542
 			public enum CancelMode
 			{
-				// Token: 0x04003FB6 RID: 16310
 				Disabled,
-				// Token: 0x04003FB7 RID: 16311
 				Enabled,
-				// Token: 0x04003FB8 RID: 16312
 				EnabledAndWarning
 			}
 		}
 
-		// Token: 0x020000A5 RID: 165
-		// (Invoke) Token: 0x06000D7E RID: 3454
 		public delegate void EndInvoker();
 
-		// Token: 0x020000A6 RID: 166
-		// (Invoke) Token: 0x06000D82 RID: 3458
 		public delegate void PerformStepInvoker();
 
-		// Token: 0x020000A7 RID: 167
-		// (Invoke) Token: 0x06000D86 RID: 3462
 		public delegate void SetChildMessageInvoker(string message);
 
-		// Token: 0x020000A8 RID: 168
-		// (Invoke) Token: 0x06000D8A RID: 3466
 		public delegate void SetChildValueInvoker(int value);
 
-		// Token: 0x020000A9 RID: 169
-		// (Invoke) Token: 0x06000D8E RID: 3470
 		public delegate void SetSectionInfosInvoker(global::System.Collections.Generic.List<global::SelveFen.UI.Forms.ProgressDialog.SectionInfo> sectionInfos);
 
-		// Token: 0x020000AA RID: 170
-		// (Invoke) Token: 0x06000D92 RID: 3474
 		public delegate void SetSectionInvoker(int section, int maxValue);
 
-		// Token: 0x020000AB RID: 171
-		// (Invoke) Token: 0x06000D96 RID: 3478
 		public delegate void SetValueInvoker(int value);
 
-		// Token: 0x020000AC RID: 172
-		// (Invoke) Token: 0x06000D9A RID: 3482
 		public delegate void VisibleChildProgressInvoker(bool labelVisible, bool barVisible);
 	}
 }

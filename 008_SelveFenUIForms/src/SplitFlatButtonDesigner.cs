@@ -1,9 +1,7 @@
 namespace SelveFen.UI.Forms
 {
-	// Token: 0x020000AD RID: 173
 	public class SplitFlatButtonDesigner : global::System.Windows.Forms.Design.ControlDesigner
 	{
-		// Token: 0x06000D9E RID: 3486 RVA: 0x0000666A File Offset: 0x0000486A
 		protected override void PostFilterProperties(global::System.Collections.IDictionary Properties)
 		{
 			// Removes, from the property grid at design time, the properties that do not apply to
