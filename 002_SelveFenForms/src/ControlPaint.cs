@@ -76,24 +76,18 @@ namespace SelveFen.Forms
                 // DefaultAutoScaleFactor falls back to 1 when it is unset, so at 96 DPI the box is
                 // 8 pixels wide with its arms at 3, 5 and 7.
                 float factor = Math.Min(FormAttribute.DefaultAutoScaleFactor.Width, FormAttribute.DefaultAutoScaleFactor.Height);
-                double num = factor * 10;
-                int width = (int)Calc.Round(num, 0) - 2;
-                int height = (int)Calc.Round(num, 0) - 2;
+                double boxSize = factor * 10;
+                int width = (int)Calc.Round(boxSize, 0) - 2;
+                int height = (int)Calc.Round(boxSize, 0) - 2;
                 graphics.DrawRectangle(pen, x + 1, y + 1, width, height);
                 // The fill starts one pixel inside the outline and is one pixel smaller, so it
                 // never paints over the border.
                 graphics.FillRectangle(brush, x + 2, y + 2, width - 1, height - 1);
-                double val2 = factor * 3;
-                int num2 = (int)Calc.Round(val2, 0);
-                double val3 = factor * 5;
-                int num3 = (int)Calc.Round(val3, 0);
-                double val4 = factor * 7;
-                int num4 = (int)Calc.Round(val4, 0);
-                int num5 = (int)Calc.Round(val2, 0);
-                int num6 = (int)Calc.Round(val3, 0);
-                int num7 = (int)Calc.Round(val4, 0);
-                graphics.DrawLine(pen, num2 + x, num6 + y, num4 + x, num6 + y);
-                graphics.DrawLine(pen, num3 + x, num5 + y, num3 + x, num7 + y);
+                int armStart = (int)Calc.Round(factor * 3, 0);
+                int center = (int)Calc.Round(factor * 5, 0);
+                int armEnd = (int)Calc.Round(factor * 7, 0);
+                graphics.DrawLine(pen, armStart + x, center + y, armEnd + x, center + y);
+                graphics.DrawLine(pen, center + x, armStart + y, center + x, armEnd + y);
             }
         }
 
@@ -107,16 +101,15 @@ namespace SelveFen.Forms
             using (SolidBrush brush = new SolidBrush(boxColor))
             {
                 float factor = Math.Min(FormAttribute.DefaultAutoScaleFactor.Width, FormAttribute.DefaultAutoScaleFactor.Height);
-                double num = factor * 10;
-                int width = (int)Calc.Round(num, 0) - 2;
-                int height = (int)Calc.Round(num, 0) - 2;
+                double boxSize = factor * 10;
+                int width = (int)Calc.Round(boxSize, 0) - 2;
+                int height = (int)Calc.Round(boxSize, 0) - 2;
                 graphics.DrawRectangle(pen, x + 1, y + 1, width, height);
                 graphics.FillRectangle(brush, x + 2, y + 2, width - 1, height - 1);
-                int val2 = (int)Calc.Round(factor * 3, 0);
-                double num3 = factor * 5;
-                int num4 = (int)Calc.Round(factor * 7, 0);
-                int num2 = (int)Calc.Round(num3, 0);
-                graphics.DrawLine(pen, val2 + x, num2 + y, num4 + x, num2 + y);
+                int armStart = (int)Calc.Round(factor * 3, 0);
+                int armEnd = (int)Calc.Round(factor * 7, 0);
+                int center = (int)Calc.Round(factor * 5, 0);
+                graphics.DrawLine(pen, armStart + x, center + y, armEnd + x, center + y);
             }
         }
 
@@ -143,9 +136,8 @@ namespace SelveFen.Forms
             // The offset is (height + 1 - fontHeight) / 2. For a 20-pixel cell and a 13-pixel font
             // that gives 4, so the text band is rows 4 to 16. If the font is taller than the cell,
             // the offset goes negative and the band grows outward.
-            int num = 1 - font.Height;
-            int num2 = (bounds.Height + num) / 2;
-            bounds.Y += num2;
+            int offset = (bounds.Height + 1 - font.Height) / 2;
+            bounds.Y += offset;
             bounds.Height = font.Height;
             // Keeping the graphics clipping and translate transform lets callers that clip or
             // offset the Graphics for a cell have that respected.
@@ -159,8 +151,7 @@ namespace SelveFen.Forms
                 else
                 {
                     // Any alignment other than Near, Center or Far keeps the left-aligned flags.
-                    TextFormatFlags format2 = alignment == StringAlignment.Far ? (TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform) : format;
-                    format = format2;
+                    format = alignment == StringAlignment.Far ? (TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform) : format;
                 }
             }
             TextRenderer.DrawText(graphics, text, font, bounds, foreColor, format);
@@ -357,14 +348,14 @@ namespace SelveFen.Forms
         /// </summary>
         public static Rectangle DrawComboBox(Graphics graphics, Rectangle bounds, ButtonState state)
         {
-            Rectangle rectangle = GetComboBoxButtonBounds(bounds);
+            Rectangle buttonBounds = GetComboBoxButtonBounds(bounds);
             int width = SystemInformation.Border3DSize.Width * 2;
-            int num = bounds.Width - width;
-            Rectangle num2 = new Rectangle
+            int innerWidth = bounds.Width - width;
+            Rectangle valueBounds = new Rectangle
             {
                 X = SystemInformation.Border3DSize.Width + bounds.Left,
                 Y = SystemInformation.Border3DSize.Height + bounds.Top,
-                Width = num - rectangle.Width,
+                Width = innerWidth - buttonBounds.Width,
                 Height = bounds.Height - SystemInformation.Border3DSize.Height * 2
             };
             if (ComboBoxRenderer.IsSupported)
@@ -388,10 +379,10 @@ namespace SelveFen.Forms
                         comboBoxState = System.Windows.Forms.VisualStyles.ComboBoxState.Normal;
                         break;
                 }
-                ComboBoxRenderer.DrawDropDownButton(graphics, rectangle, comboBoxState);
+                ComboBoxRenderer.DrawDropDownButton(graphics, buttonBounds, comboBoxState);
                 // Clipping out the button keeps the text box from painting over the button just
                 // drawn. The exclusion remains on the caller's Graphics afterwards.
-                graphics.ExcludeClip(rectangle);
+                graphics.ExcludeClip(buttonBounds);
                 ComboBoxRenderer.DrawTextBox(graphics, bounds, comboBoxState);
             }
             else
@@ -415,11 +406,11 @@ namespace SelveFen.Forms
                         buttonState = System.Windows.Forms.ButtonState.Normal;
                         break;
                 }
-                System.Windows.Forms.ControlPaint.DrawComboButton(graphics, rectangle, buttonState);
-                graphics.ExcludeClip(rectangle);
+                System.Windows.Forms.ControlPaint.DrawComboButton(graphics, buttonBounds, buttonState);
+                graphics.ExcludeClip(buttonBounds);
                 System.Windows.Forms.ControlPaint.DrawBorder3D(graphics, bounds, Border3DStyle.Sunken);
             }
-            return num2;
+            return valueBounds;
         }
 
         /// <summary>

@@ -29,18 +29,18 @@ namespace SelveFen.Forms
         /// </summary>
         public CustomComboBox()
         {
-            bool flag1 = false;
+            bool constructed = false;
             try
             {
                 this.Size = new Size(120, 20);
                 // Double buffering avoids flicker, since every mouse move triggers a full repaint.
                 this.DoubleBuffered = true;
                 this.mouseDowned = false;
-                flag1 = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag1)
+                if (!constructed)
                 {
                     Dispose(true);
                 }
@@ -56,7 +56,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.__DropDown = (EventHandler)Delegate.Combine(this.__DropDown, value);
+                this.dropDown = (EventHandler)Delegate.Combine(this.dropDown, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -64,7 +64,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.__DropDown = (EventHandler)Delegate.Remove(this.__DropDown, value);
+                this.dropDown = (EventHandler)Delegate.Remove(this.dropDown, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -74,10 +74,10 @@ namespace SelveFen.Forms
         {
             // The delegate is copied to a local so a concurrent unsubscribe cannot null it between
             // the check and the call.
-            EventHandler __DropDown = this.__DropDown;
-            if (__DropDown != null)
+            EventHandler handler = this.dropDown;
+            if (handler != null)
             {
-                __DropDown(sender, e);
+                handler(sender, e);
             }
             return;
         }
@@ -90,7 +90,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.__NextItem = (EventHandler)Delegate.Combine(this.__NextItem, value);
+                this.nextItem = (EventHandler)Delegate.Combine(this.nextItem, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -98,7 +98,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.__NextItem = (EventHandler)Delegate.Remove(this.__NextItem, value);
+                this.nextItem = (EventHandler)Delegate.Remove(this.nextItem, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -106,10 +106,10 @@ namespace SelveFen.Forms
 
         protected void raise_NextItem(object sender, EventArgs e)
         {
-            EventHandler __NextItem = this.__NextItem;
-            if (__NextItem != null)
+            EventHandler handler = this.nextItem;
+            if (handler != null)
             {
-                __NextItem(sender, e);
+                handler(sender, e);
             }
             return;
         }
@@ -122,7 +122,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.__PrevItem = (EventHandler)Delegate.Combine(this.__PrevItem, value);
+                this.prevItem = (EventHandler)Delegate.Combine(this.prevItem, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -130,7 +130,7 @@ namespace SelveFen.Forms
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.__PrevItem = (EventHandler)Delegate.Remove(this.__PrevItem, value);
+                this.prevItem = (EventHandler)Delegate.Remove(this.prevItem, value);
                 GC.KeepAlive(this);
                 return;
             }
@@ -138,10 +138,10 @@ namespace SelveFen.Forms
 
         protected void raise_PrevItem(object sender, EventArgs e)
         {
-            EventHandler __PrevItem = this.__PrevItem;
-            if (__PrevItem != null)
+            EventHandler handler = this.prevItem;
+            if (handler != null)
             {
-                __PrevItem(sender, e);
+                handler(sender, e);
             }
             return;
         }
@@ -154,7 +154,7 @@ namespace SelveFen.Forms
                 [MethodImpl(MethodImplOptions.Synchronized)]
                 add
                 {
-                    this.__DrawItem = (DrawItemEventHandler)Delegate.Combine(this.__DrawItem, value);
+                    this.drawItem = (DrawItemEventHandler)Delegate.Combine(this.drawItem, value);
                     GC.KeepAlive(this);
                     return;
                 }
@@ -162,7 +162,7 @@ namespace SelveFen.Forms
                 [MethodImpl(MethodImplOptions.Synchronized)]
                 remove
                 {
-                    this.__DrawItem = (DrawItemEventHandler)Delegate.Remove(this.__DrawItem, value);
+                    this.drawItem = (DrawItemEventHandler)Delegate.Remove(this.drawItem, value);
                     GC.KeepAlive(this);
                     return;
                 }
@@ -170,91 +170,84 @@ namespace SelveFen.Forms
 
         protected void raise_DrawItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemEventHandler __DrawItem = this.__DrawItem;
-            if (__DrawItem != null)
+            DrawItemEventHandler handler = this.drawItem;
+            if (handler != null)
             {
-                __DrawItem(sender, e);
+                handler(sender, e);
             }
             return;
         }
         
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
-            Rectangle rectangle1 = this.ClientRectangle;
-            ButtonState state1;
+            Rectangle bounds = this.ClientRectangle;
+            ButtonState buttonState;
             if (this.Enabled == false) {
-                state1 = ButtonState.Disabled;
+                buttonState = ButtonState.Disabled;
             }
             else
             {
                 // The pressed look takes priority over hover. Hover is read from the live cursor
                 // position, since OnPaint has no mouse arguments.
                 if (this.mouseDowned != false) {
-                    state1 = ButtonState.Pressed;
+                    buttonState = ButtonState.Pressed;
                 }
                 else 
                 {
-                    Point point1;
-                    Point point2 = Control.MousePosition;
-                    point1 = this.PointToClient(point2);
+                    Point mousePosition = this.PointToClient(Control.MousePosition);
                     
-                    ButtonState state2;
-                    if (rectangle1.Contains(point1) == false)
+                    if (bounds.Contains(mousePosition) == false)
                     {
-                        state2 = ButtonState.Normal;
+                        buttonState = ButtonState.Normal;
                     }
                     else
                     {
-                        state2 = ButtonState.Hot;
+                        buttonState = ButtonState.Hot;
                     }
-                    state1 = state2;
                 }
             }
-            rectangle1 = ControlPaint.DrawComboBox(e.Graphics, rectangle1, state1);
-            Color color1;
-            Color color2;
-            DrawItemState state3;
+            bounds = ControlPaint.DrawComboBox(e.Graphics, bounds, buttonState);
+            Color foreColor;
+            Color backColor;
+            DrawItemState itemState;
             if (this.Enabled == false)
             {
-                state3 = DrawItemState.Disabled;
-                color1 = SystemColors.GrayText;
-                color2 = SystemColors.Control;
-                Color color3 = SystemColors.Control;
-                ControlPaint.FillRectangle(e.Graphics, rectangle1, color3);
+                itemState = DrawItemState.Disabled;
+                foreColor = SystemColors.GrayText;
+                backColor = SystemColors.Control;
+                ControlPaint.FillRectangle(e.Graphics, bounds, SystemColors.Control);
             }
             else
             {
                 if (this.Focused == true)
                 {
-                    state3 = DrawItemState.Focus;
-                    color1 = SystemColors.HighlightText;
-                    color2 = SystemColors.Highlight;
-                    Color color4 = SystemColors.Window;
-                    ControlPaint.FillRectangle(e.Graphics, rectangle1, color4);
+                    itemState = DrawItemState.Focus;
+                    foreColor = SystemColors.HighlightText;
+                    backColor = SystemColors.Highlight;
+                    ControlPaint.FillRectangle(e.Graphics, bounds, SystemColors.Window);
                 }
                 else
                 {
-                    state3 = DrawItemState.None;
-                    color1 = SystemColors.WindowText;
-                    color2 = SystemColors.Window;
-                    Color color5 = SystemColors.Window;
-                    ControlPaint.FillRectangle(e.Graphics, rectangle1, color5);
+                    itemState = DrawItemState.None;
+                    foreColor = SystemColors.WindowText;
+                    backColor = SystemColors.Window;
+                    ControlPaint.FillRectangle(e.Graphics, bounds, SystemColors.Window);
                 }
             }
             // The item area shrinks by 1 pixel on each side. The DrawItem event is skipped when
             // nothing is left, for example when the control is 2 pixels tall or less.
-            ++rectangle1.X;
-            ++rectangle1.Y;
-            rectangle1.Width -= 2;
-            rectangle1.Height -= 2;
-            if (0 < rectangle1.Width)
+            ++bounds.X;
+            ++bounds.Y;
+            bounds.Width -= 2;
+            bounds.Height -= 2;
+            if (0 < bounds.Width)
             {
-                if (0 < rectangle1.Height)
+                if (0 < bounds.Height)
                 {
-                    e.Graphics.IntersectClip(rectangle1);
+                    e.Graphics.IntersectClip(bounds);
                     // The index is -1 because the control holds no item list. Handlers must draw
                     // the current item themselves, clipped to this rectangle.
-                    this.OnDrawItem(new System.Windows.Forms.DrawItemEventArgs(e.Graphics, this.Font, rectangle1, -1, state3, color1, color2));
+                    this.OnDrawItem(new System.Windows.Forms.DrawItemEventArgs(e.Graphics, this.Font, bounds, -1, itemState, foreColor, backColor));
                 }
             }
             base.OnPaint(e);
@@ -382,9 +375,9 @@ namespace SelveFen.Forms
             return;
         }
         private bool mouseDowned;
-        private EventHandler __DropDown;
-        private EventHandler __NextItem;
-        private EventHandler __PrevItem;
-        private DrawItemEventHandler __DrawItem;
+        private EventHandler dropDown;
+        private EventHandler nextItem;
+        private EventHandler prevItem;
+        private DrawItemEventHandler drawItem;
     }
 }

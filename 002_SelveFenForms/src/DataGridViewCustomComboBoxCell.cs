@@ -66,12 +66,11 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 		{
 			// Throws if the cell is not attached to a grid, since DataGridView is read without a
 			// null check.
-			if (DataGridView.Columns[ColumnIndex] is DataGridViewCustomComboBoxColumn values)
+			if (DataGridView.Columns[ColumnIndex] is DataGridViewCustomComboBoxColumn column)
 			{
-				return values.DropDownButtonWidth;
+				return column.DropDownButtonWidth;
 			}
-			SizeF defaultAutoScaleFactor = FormAttribute.DefaultAutoScaleFactor;
-			return (int)Calc.Round(defaultAutoScaleFactor.Width * 18.0, 0);
+			return (int)Calc.Round(FormAttribute.DefaultAutoScaleFactor.Width * 18.0, 0);
 		}
 	}
 
@@ -93,10 +92,8 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 	{
 		try
 		{
-			Color windowText = SystemColors.WindowText;
-			Style.ForeColor = windowText;
-			Color window = SystemColors.Window;
-			Style.BackColor = window;
+			Style.ForeColor = SystemColors.WindowText;
+			Style.BackColor = SystemColors.Window;
 		}
 		catch
 		{
@@ -162,21 +159,19 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 		if (selected && !base.ReadOnly && singleSelection && !dataGridViewCellPaintingEventArgs.Handled)
 		{
 			int dropDownButtonWidth = DropDownButtonWidth;
-			Rectangle rectangle = cellBounds;
+			Rectangle buttonBounds = cellBounds;
 			// Button sits flush right, one pixel in, and one pixel shorter so the border painted
 			// afterwards stays visible.
-			rectangle.X = rectangle.Right - dropDownButtonWidth - 1;
-			rectangle.Width = dropDownButtonWidth;
-			int height = rectangle.Height - 1;
-			rectangle.Height = height;
-			Rectangle rectangle2 = rectangle;
+			buttonBounds.X = buttonBounds.Right - dropDownButtonWidth - 1;
+			buttonBounds.Width = dropDownButtonWidth;
+			buttonBounds.Height -= 1;
 			if (ButtonStyle != ButtonStyles.Browse)
 			{
-				ControlPaint.DrawComboButton(graphics, rectangle2, buttonState);
+				ControlPaint.DrawComboButton(graphics, buttonBounds, buttonState);
 			}
 			else
 			{
-				ControlPaint.DrawButton(graphics, rectangle2, "..", backcolor, buttonState);
+				ControlPaint.DrawButton(graphics, buttonBounds, "..", backcolor, buttonState);
 			}
 		}
 		// Border is painted last so it overlays the button edge.
@@ -238,16 +233,16 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 	{
 		if (!base.ReadOnly && e.RowIndex >= 0 && base.Selected)
 		{
-			ButtonState buttonState = this.buttonState;
+			ButtonState previousButtonState = this.buttonState;
 			Rectangle cellDisplayRectangle = DataGridView.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, cutOverflow: false);
 			// Width stays 0 when the owning column is not a custom combo column, so no hot
 			// tracking happens then.
-			int num = 0;
+			int buttonWidth = 0;
 			if (OwningColumn is DataGridViewCustomComboBoxColumn dataGridViewCustomComboBoxColumn)
 			{
-				num = dataGridViewCustomComboBoxColumn.DropDownButtonWidth;
+				buttonWidth = dataGridViewCustomComboBoxColumn.DropDownButtonWidth;
 			}
-			if (e.Location.X > cellDisplayRectangle.Width - num && e.Location.X < cellDisplayRectangle.Width)
+			if (e.Location.X > cellDisplayRectangle.Width - buttonWidth && e.Location.X < cellDisplayRectangle.Width)
 			{
 				this.buttonState = (buttonClicking ? ButtonState.Pressed : ButtonState.Hot);
 			}
@@ -257,7 +252,7 @@ public class DataGridViewCustomComboBoxCell : DataGridViewTextBoxCell
 			}
 			// Repaints only when the state actually changed, avoiding a redraw on every mouse
 			// move.
-			if (buttonState != this.buttonState)
+			if (previousButtonState != this.buttonState)
 			{
 				DataGridView.InvalidateCell(this);
 			}

@@ -56,8 +56,7 @@ namespace SelveFen.Forms
 			{
 				if (listBox.SelectedIndex >= 0 && listBox.SelectedIndex < listBox.Items.Count)
 				{
-					ListBox obj = listBox;
-					object result = listBox.Items[obj.SelectedIndex];
+					object result = listBox.Items[listBox.SelectedIndex];
 					GC.KeepAlive(this);
 					return result;
 				}
@@ -66,11 +65,11 @@ namespace SelveFen.Forms
 			}
 			set
 			{
-				for (int num = 0; num < listBox.Items.Count; num++)
+				for (int index = 0; index < listBox.Items.Count; index++)
 				{
-					if (listBox.Items[num].Equals(value))
+					if (listBox.Items[index].Equals(value))
 					{
-						listBox.SelectedIndex = num;
+						listBox.SelectedIndex = index;
 						break;
 					}
 				}
@@ -80,7 +79,7 @@ namespace SelveFen.Forms
 
 		public DropDownFormParameterList()
 		{
-			bool flag = false;
+			bool constructed = false;
 			// If setup throws, the half-built form is disposed in finally instead of leaking its
 			// window handle.
 			try
@@ -91,11 +90,11 @@ namespace SelveFen.Forms
 				// each row is 21 pixels.
 				listBox.ItemHeight = (int)Calc.Round(FormAttribute.DefaultAutoScaleFactor.Height * 14.0, 0);
 				GC.KeepAlive(this);
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					base.Dispose(true);
 				}
@@ -106,7 +105,7 @@ namespace SelveFen.Forms
 		{
 			foreach (string item in items)
 			{
-				listBox.Items.Add((object)item);
+				listBox.Items.Add(item);
 			}
 			GC.KeepAlive(this);
 		}
@@ -130,8 +129,7 @@ namespace SelveFen.Forms
 			Size size = new Size(0, 0);
 			for (int i = 0; i < listBox.Items.Count; i++)
 			{
-				ListBox obj = listBox;
-				Size itemSize = ControlPaint.MeasureTextItem(listBox.Items[i].ToString(), obj.Font);
+				Size itemSize = ControlPaint.MeasureTextItem(listBox.Items[i].ToString(), listBox.Font);
 				if (size.Width < itemSize.Width)
 				{
 					size.Width = itemSize.Width;
@@ -222,11 +220,10 @@ namespace SelveFen.Forms
 			// move the highlight.
 			if (e.Button == MouseButtons.None)
 			{
-				Point location = e.Location;
-				int num = listBox.IndexFromPoint(location);
-				if (num != -1)
+				int index = listBox.IndexFromPoint(e.Location);
+				if (index != -1)
 				{
-					listBox.SelectedIndex = num;
+					listBox.SelectedIndex = index;
 				}
 			}
 			GC.KeepAlive(this);

@@ -39,14 +39,14 @@ namespace SelveFen.Forms
 			foreach (String key in parameterValues.Keys)
 			{
 				ParameterValuesItem paramItem = parameterValues[key];
-				int num = this.dataGridView.RowAdd(paramItem.ParameterGroup);
-				this.dataGridView[num] = paramItem;
-				this.dataGridView.Rows[num].Cells[0].Value = false;
+				int rowIndex = this.dataGridView.RowAdd(paramItem.ParameterGroup);
+				this.dataGridView[rowIndex] = paramItem;
+				this.dataGridView.Rows[rowIndex].Cells[0].Value = false;
 
 				string name = paramItem.ParameterName;
-				this.dataGridView.Rows[num].Cells[1].Value = name;
+				this.dataGridView.Rows[rowIndex].Cells[1].Value = name;
 
-				DataGridViewCustomComboBoxCell cell = this.dataGridView.Rows[num].Cells[2] as DataGridViewCustomComboBoxCell;
+				DataGridViewCustomComboBoxCell cell = this.dataGridView.Rows[rowIndex].Cells[2] as DataGridViewCustomComboBoxCell;
 				if (cell != null)
 				{
 					cell.DrawItem += new DataGridViewCellPaintingEventHandler(this.ComboBoxCell_DrawItem);
@@ -241,7 +241,7 @@ namespace SelveFen.Forms
 				{
 					// Header rows separate groups, so the scan for this group stops at the next
 					// header; a header with no visible row after it is hidden.
-					bool f = false;
+					bool anyRowVisible = false;
 					for (int j = i + 1; j < this.dataGridView.Rows.Count; j++)
 					{
 						if (this.dataGridView[j] as ParameterValuesItem == null)
@@ -250,11 +250,11 @@ namespace SelveFen.Forms
 						}
 						if (this.dataGridView.Rows[j].Visible == true)
 						{
-							f = true;
+							anyRowVisible = true;
 							break;
 						}
 					}
-					this.dataGridView.Rows[i].Visible	= f;
+					this.dataGridView.Rows[i].Visible	= anyRowVisible;
 				}
 			}
 			this.dataGridView.Select();
@@ -268,7 +268,6 @@ namespace SelveFen.Forms
 		{
 			Size border = SystemInformation.BorderSize;
 			Size formSize = new Size();
-			Size optimalSize = new Size();
 
 			// Limits are at 96 DPI scaled by the default factor; at 1.5 they give widths 600 to
 			// 1500 and height 450.
@@ -297,13 +296,11 @@ namespace SelveFen.Forms
 			}
 			if (dropup)
 			{
-				Rectangle boundsUp = ControlPaint.GetDropUpBounds(cellBounds, formSize);
-				this.Bounds = boundsUp;
+				this.Bounds = ControlPaint.GetDropUpBounds(cellBounds, formSize);
 			}
 			else
 			{
-				Rectangle bounds = ControlPaint.GetDropDownBounds(cellBounds, formSize);
-				this.Bounds = bounds;
+				this.Bounds = ControlPaint.GetDropDownBounds(cellBounds, formSize);
 			}
 		}
 
@@ -339,11 +336,11 @@ namespace SelveFen.Forms
 							// row's list.
 							string	key = group + "." + name;
 
-							string	propertie = null;
-							if (properties.TryGetValue(key, out propertie) == true)
+							string	value = null;
+							if (properties.TryGetValue(key, out value) == true)
 							{
 								row.Cells[0].Value = true;
-								row.Cells[2].Value = propertie;
+								row.Cells[2].Value = value;
 							}
 						}
 					}

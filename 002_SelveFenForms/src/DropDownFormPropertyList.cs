@@ -29,22 +29,22 @@ namespace SelveFen.Forms
       try
       {
         this.InitializeComponent();
-        LanguageText.SetupDefaultFont((Control) this);
-        foreach (string key1 in parameterValues.Keys)
+        LanguageText.SetupDefaultFont(this);
+        foreach (string key in parameterValues.Keys)
         {
-          ParameterValuesItem parameterValue = parameterValues[key1];
+          ParameterValuesItem parameterValue = parameterValues[key];
           int index = this.propertyDataGridView.RowAdd(parameterValue.ParameterGroup);
-          this.propertyDataGridView[index] = (object) parameterValue;
+          this.propertyDataGridView[index] = parameterValue;
           DataGridViewCustomComboBoxCell comboBoxCell = new DataGridViewCustomComboBoxCell();
           comboBoxCell.DrawItem += new DataGridViewCellPaintingEventHandler(this.NameCell_DrawItem);
-          comboBoxCell.Value = (object) parameterValue.ParameterName;
-          comboBoxCell.Tag = (object) parameterValue;
-          this.propertyDataGridView.Rows[index].Cells[0].Value = (object) false;
-          this.propertyDataGridView.Rows[index].Cells[1] = (DataGridViewCell) comboBoxCell;
+          comboBoxCell.Value = parameterValue.ParameterName;
+          comboBoxCell.Tag = parameterValue;
+          this.propertyDataGridView.Rows[index].Cells[0].Value = false;
+          this.propertyDataGridView.Rows[index].Cells[1] = comboBoxCell;
         }
         // Runs the filter once so the initial visibility matches the check box before the form is
         // shown.
-        this.SharedCheckBox_CheckedChanged((object) this, (EventArgs) null);
+        this.SharedCheckBox_CheckedChanged(this, null);
       }
       catch
       {
@@ -58,7 +58,7 @@ namespace SelveFen.Forms
     {
       if (this.components != null)
         this.components.Dispose();
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private void InitializeComponent()
@@ -175,12 +175,12 @@ namespace SelveFen.Forms
       set
       {
         this.sharedCheckBox.Checked = value;
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
       get
       {
         bool isShowAllProperties = this.sharedCheckBox.Checked;
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return isShowAllProperties;
       }
     }
@@ -192,38 +192,33 @@ namespace SelveFen.Forms
     /// </summary>
     public void CalcBounds(Rectangle cellBounds, bool dropup)
     {
-      Size empty = Size.Empty;
+      Size formSize = Size.Empty;
       Size borderSize = SystemInformation.BorderSize;
       SizeF defaultAutoScaleFactor = FormAttribute.DefaultAutoScaleFactor;
-      int num1 = (int) Calc.Round(defaultAutoScaleFactor.Width * 1000.0, 0);
-      defaultAutoScaleFactor = FormAttribute.DefaultAutoScaleFactor;
-      int num2 = (int) Calc.Round(defaultAutoScaleFactor.Width * 400.0, 0);
-      defaultAutoScaleFactor = FormAttribute.DefaultAutoScaleFactor;
-      int num3 = (int) Calc.Round(defaultAutoScaleFactor.Height * 300.0, 0);
-      int num4 = borderSize.Width * 2;
-      empty.Width += num4;
-      empty.Height = num3;
-      empty.Width += SystemInformation.VerticalScrollBarWidth;
+      int maxWidth = (int) Calc.Round(defaultAutoScaleFactor.Width * 1000.0, 0);
+      int minWidth = (int) Calc.Round(defaultAutoScaleFactor.Width * 400.0, 0);
+      int maxHeight = (int) Calc.Round(defaultAutoScaleFactor.Height * 300.0, 0);
+      formSize.Width += borderSize.Width * 2;
+      formSize.Height = maxHeight;
+      formSize.Width += SystemInformation.VerticalScrollBarWidth;
       // A narrow cell still gets at least the 400-unit minimum, and a very wide one is cut to 1000
       // units, as the clamps follow this step.
-      if (empty.Width < cellBounds.Width)
-        empty.Width = cellBounds.Width;
-      if (empty.Width < num2)
-        empty.Width = num2;
-      if (empty.Width > num1)
-        empty.Width = num1;
+      if (formSize.Width < cellBounds.Width)
+        formSize.Width = cellBounds.Width;
+      if (formSize.Width < minWidth)
+        formSize.Width = minWidth;
+      if (formSize.Width > maxWidth)
+        formSize.Width = maxWidth;
       // Drop-up places the window above the cell, for cells near the bottom of the screen.
       if (dropup)
       {
-        Rectangle dropUpBounds = ControlPaint.GetDropUpBounds(cellBounds, empty);
-        this.Bounds = dropUpBounds;
+        this.Bounds = ControlPaint.GetDropUpBounds(cellBounds, formSize);
       }
       else
       {
-        Rectangle downBounds = ControlPaint.GetDropDownBounds(cellBounds, empty);
-        this.Bounds = downBounds;
+        this.Bounds = ControlPaint.GetDropDownBounds(cellBounds, formSize);
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     public void CalcBounds(Rectangle cellBounds) => this.CalcBounds(cellBounds, false);
@@ -247,7 +242,7 @@ namespace SelveFen.Forms
             {
               if (this.propertyDataGridView.Rows[rowIndex].Cells[1].Tag is ParameterValuesItem tag && tag.ParameterGroup == selGroup && tag.ParameterName == selParam)
               {
-                this.propertyDataGridView.Rows[rowIndex].Cells[0].Value = (object) true;
+                this.propertyDataGridView.Rows[rowIndex].Cells[0].Value = true;
                 this.propertyDataGridView.Rows[rowIndex].Selected = true;
                 // A hidden row is ticked and selected but not made current, since a hidden row
                 // cannot hold the current cell.
@@ -255,12 +250,12 @@ namespace SelveFen.Forms
                   this.propertyDataGridView.CurrentCell = this.propertyDataGridView.Rows[rowIndex].Cells[1];
               }
               else
-                this.propertyDataGridView.Rows[rowIndex].Cells[0].Value = (object) false;
+                this.propertyDataGridView.Rows[rowIndex].Cells[0].Value = false;
             }
           }
         }
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -280,7 +275,7 @@ namespace SelveFen.Forms
       // Selection changes during construction and SetParameter are ignored until the form is
       // shown; this call then fills the values list for whatever row ended up selected.
       this.initialized = true;
-      this.PropertyDataGridView_SelectionChanged((object) this, (EventArgs) null);
+      this.PropertyDataGridView_SelectionChanged(this, null);
     }
 
     protected override void OnClosed(EventArgs e)
@@ -297,13 +292,12 @@ namespace SelveFen.Forms
           // "group.name".
           if (!this.propertyDataGridView.IsGroupBar(rowIndex) && (bool) this.propertyDataGridView.Rows[rowIndex].Cells[0].Value && this.propertyDataGridView.Rows[rowIndex].Cells[1].Tag is ParameterValuesItem tag)
           {
-            string parameterName = tag.ParameterName;
-            parameter = tag.ParameterGroup + "." + parameterName;
+            parameter = tag.ParameterGroup + "." + tag.ParameterName;
             break;
           }
         }
         if (!string.IsNullOrEmpty(parameter))
-          this.eventHandler((object) this, parameter);
+          this.eventHandler(this, parameter);
       }
       // Set even when nothing was reported, so a repeated close cannot raise the callback.
       this.closed = true;
@@ -311,23 +305,23 @@ namespace SelveFen.Forms
 
     private void NameCell_DrawItem(object sender, DataGridViewCellPaintingEventArgs e)
     {
-      Color color;
+      Color foreColor;
       Color backColor;
       if ((e.State & DataGridViewElementStates.Selected) != DataGridViewElementStates.None)
       {
-        color = e.CellStyle.SelectionForeColor;
+        foreColor = e.CellStyle.SelectionForeColor;
         backColor = e.CellStyle.SelectionBackColor;
       }
       else
       {
-        color = e.CellStyle.ForeColor;
+        foreColor = e.CellStyle.ForeColor;
         backColor = e.CellStyle.BackColor;
       }
       // The cell value is cast straight to string; a non-string value throws here.
       string text = (string) e.Value;
       Rectangle cellBounds = e.CellBounds;
-      ControlPaint.DrawTextItem(e.Graphics, text, e.CellStyle.Font, cellBounds, color, backColor);
-      GC.KeepAlive((object) this);
+      ControlPaint.DrawTextItem(e.Graphics, text, e.CellStyle.Font, cellBounds, foreColor, backColor);
+      GC.KeepAlive(this);
     }
 
     private void PropertyDataGridView_SelectionChanged(object sender, EventArgs e)
@@ -335,15 +329,15 @@ namespace SelveFen.Forms
       if (!this.initialized)
         return;
       this.valuesListBox.Items.Clear();
-      foreach (DataGridViewRow selectedRow in (BaseCollection) this.propertyDataGridView.SelectedRows)
+      foreach (DataGridViewRow selectedRow in this.propertyDataGridView.SelectedRows)
       {
         if (!this.propertyDataGridView.IsGroupBar(selectedRow.Index) && selectedRow.Cells[1].Tag is ParameterValuesItem tag)
         {
           foreach (string parameterValue in tag.ParameterValues)
-            this.valuesListBox.Items.Add((object) parameterValue);
+            this.valuesListBox.Items.Add(parameterValue);
         }
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private void SharedCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -354,9 +348,9 @@ namespace SelveFen.Forms
         if (this.propertyDataGridView[index] is ParameterValuesItem parameterValuesItem)
         {
           string parameterKey = parameterValuesItem.ParameterKey;
-          int num = parameterKey.IndexOf('.');
-          if (num >= 0)
-            parameterKey = parameterKey.Substring(0, num);
+          int dotIndex = parameterKey.IndexOf('.');
+          if (dotIndex >= 0)
+            parameterKey = parameterKey.Substring(0, dotIndex);
           // Only rows whose key prefix before the first '.' is "Parts" stay visible unless the
           // check box asks for all; a key without '.' is compared whole.
           this.propertyDataGridView.Rows[index].Visible = parameterKey == "Parts" || isShowAllProperties;
@@ -369,20 +363,20 @@ namespace SelveFen.Forms
       {
         if (!(this.propertyDataGridView[index] is ParameterValuesItem))
         {
-          bool flag = false;
+          bool anyRowVisible = false;
           for (int index2 = index + 1; index2 < this.propertyDataGridView.Rows.Count && this.propertyDataGridView[index2] is ParameterValuesItem; ++index2)
           {
             if (this.propertyDataGridView.Rows[index2].Visible)
             {
-              flag = true;
+              anyRowVisible = true;
               break;
             }
           }
-          this.propertyDataGridView.Rows[index].Visible = flag;
+          this.propertyDataGridView.Rows[index].Visible = anyRowVisible;
         }
       }
       this.propertyDataGridView.Select();
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private void PropertyDataGridView_CellMouseDown(
@@ -394,37 +388,37 @@ namespace SelveFen.Forms
       {
         if (this.propertyDataGridView.IsGroupBar(e.RowIndex))
         {
-          GC.KeepAlive((object) this);
+          GC.KeepAlive(this);
         }
         else
         {
           if ((e.Button & MouseButtons.Left) == MouseButtons.None)
             return;
-          // Ticks mirror the selection so exactly the highlighted row is ticked; the flag records
-          // whether any real row was selected.
-          bool flag = false;
+          // Ticks mirror the selection so exactly the highlighted row is ticked; anyRowSelected
+          // records whether any real row was selected.
+          bool anyRowSelected = false;
           for (int index = 0; index < this.propertyDataGridView.RowCount; ++index)
           {
             if (!this.propertyDataGridView.IsGroupBar(index))
             {
               if (this.propertyDataGridView.Rows[index].Selected)
               {
-                flag = true;
-                this.propertyDataGridView.Rows[index].Cells[0].Value = (object) true;
+                anyRowSelected = true;
+                this.propertyDataGridView.Rows[index].Cells[0].Value = true;
               }
               else
-                this.propertyDataGridView.Rows[index].Cells[0].Value = (object) false;
+                this.propertyDataGridView.Rows[index].Cells[0].Value = false;
             }
           }
           // Before the form is shown the ticks change but no pick is recorded.
           if (!this.initialized)
             return;
           this.propertyDataGridView.Invalidate();
-          this.selected = flag;
+          this.selected = anyRowSelected;
         }
       }
       else
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
     }
 
     private void PropertyDataGridView_CellMouseMove(
@@ -437,19 +431,18 @@ namespace SelveFen.Forms
       {
         if (this.propertyDataGridView.Rows[e.RowIndex].Selected)
         {
-          GC.KeepAlive((object) this);
+          GC.KeepAlive(this);
         }
         else
         {
           this.propertyDataGridView.ClearSelection();
           this.propertyDataGridView.Rows[e.RowIndex].Selected = true;
-          GroupingDataGridView propertyDataGridView = this.propertyDataGridView;
-          this.propertyDataGridView.CurrentCell = propertyDataGridView.Rows[e.RowIndex].Cells[1];
-          GC.KeepAlive((object) this);
+          this.propertyDataGridView.CurrentCell = this.propertyDataGridView.Rows[e.RowIndex].Cells[1];
+          GC.KeepAlive(this);
         }
       }
       else
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
     }
 
     private void PropertyDataGridView_CellMouseUp(
@@ -474,12 +467,11 @@ namespace SelveFen.Forms
     /// </summary>
     private void DropDownFormPropertyList_Load(object sender, EventArgs e)
     {
-      foreach (DataGridViewColumn column in (BaseCollection) this.propertyDataGridView.Columns)
+      foreach (DataGridViewColumn column in this.propertyDataGridView.Columns)
       {
-        SizeF defaultAutoScaleFactor = FormAttribute.DefaultAutoScaleFactor;
-        column.Width = (int) Calc.Round((double) defaultAutoScaleFactor.Width * (double) column.Width, 0);
+        column.Width = (int) Calc.Round(FormAttribute.DefaultAutoScaleFactor.Width * (double) column.Width, 0);
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     protected override void Dispose(bool disposing)

@@ -446,8 +446,8 @@ namespace SelveFen.Forms
         return null;
       // An Image set directly on the control takes priority over the resource key and is used
       // unscaled.
-      Image imageCache = this.Image;
-      if (imageCache == null)
+      Image image = this.Image;
+      if (image == null)
       {
         // The resource image is loaded and scaled once, then kept in imageCache. Later calls
         // return the cached bitmap, so the scale factor at the time of the first call decides its
@@ -474,9 +474,9 @@ namespace SelveFen.Forms
             {
               // Uses the smaller of the two scale axes so the image keeps its aspect ratio. For
               // example, factors 1.5 x 1.25 scale a 16x16 image to 20x20.
-              float num = System.Math.Min(this.scaleFactor.Width, this.scaleFactor.Height);
-              int width = (int) DotCAD.Math.Calc.Round(this.imageCache.Width * (double) num, 0);
-              int height = (int) DotCAD.Math.Calc.Round(this.imageCache.Height * (double) num, 0);
+              float scale = System.Math.Min(this.scaleFactor.Width, this.scaleFactor.Height);
+              int width = (int) DotCAD.Math.Calc.Round(this.imageCache.Width * (double) scale, 0);
+              int height = (int) DotCAD.Math.Calc.Round(this.imageCache.Height * (double) scale, 0);
               Bitmap bitmap = new Bitmap(width, height);
               Graphics g = Graphics.FromImage(bitmap);
               if (g != null)
@@ -488,9 +488,9 @@ namespace SelveFen.Forms
             }
           }
         }
-        imageCache = this.imageCache;
+        image = this.imageCache;
       }
-      return imageCache;
+      return image;
     }
 
     public Rectangle GetTextBounds()
@@ -507,18 +507,12 @@ namespace SelveFen.Forms
     {
       Rectangle bounds = this.GetTextBounds();
       TextFormatFlags textFormatFlags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter;
-      TextFormatFlags textFormatFlags1;
       // Without mnemonics, NoPrefix makes an ampersand count as a visible character, matching
       // DrawText.
-      if(this.UseMnemonic)
+      if(!this.UseMnemonic)
       {
-        textFormatFlags1 = textFormatFlags;
+        textFormatFlags = TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter;
       }
-      else
-      {
-        textFormatFlags1 = TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter;
-      }
-      textFormatFlags = textFormatFlags1;
       // Measures on one unbounded line so the whole text width is known. The result is how many
       // pixels exceed the text area, or 0 when it fits.
       Size proposedSize = new Size(int.MaxValue, int.MaxValue);
@@ -547,9 +541,9 @@ namespace SelveFen.Forms
 
     protected override void OnPaint(PaintEventArgs e)
     {
-      Rectangle bounds1 = this.ClientRectangle;
+      Rectangle bounds = this.ClientRectangle;
       // Fills the whole client area first, because flat style may draw no frame over it.
-      ControlPaint.FillRectangle(e.Graphics, bounds1, this.BackColor);
+      ControlPaint.FillRectangle(e.Graphics, bounds, this.BackColor);
       ButtonState state;
       // The order of the checks sets priority. Disabled wins over checked, and checked always
       // looks pressed, even when the mouse is not over the control.
@@ -569,35 +563,35 @@ namespace SelveFen.Forms
       {
         state = ButtonState.Normal;
       }
-      Rectangle bounds2;
-      Rectangle bounds3;
-      Rectangle bounds4;
-      this.GetBounds(bounds1, out bounds2, out bounds3, out bounds4);
-      this.DrawBorder(e.Graphics, bounds1, state);
+      Rectangle imageBounds;
+      Rectangle textBounds;
+      Rectangle arrowBounds;
+      this.GetBounds(bounds, out imageBounds, out textBounds, out arrowBounds);
+      this.DrawBorder(e.Graphics, bounds, state);
       if (this.dropDownButton)
-        this.DrawDropDown(e.Graphics, bounds4, state);
+        this.DrawDropDown(e.Graphics, arrowBounds, state);
       // The image takes priority; the colour swatch is drawn only when ShowImage is off.
       if (this.showImage)
       {
-        this.DrawImage(e.Graphics, bounds2, state);
+        this.DrawImage(e.Graphics, imageBounds, state);
       }
       else if (this.showColorIcon)
       {
-        this.DrawColorIcon(e.Graphics, bounds2, state);
+        this.DrawColorIcon(e.Graphics, imageBounds, state);
       }
       if (!this.showText)
         return;
-      this.DrawText(e.Graphics, bounds3, state);
+      this.DrawText(e.Graphics, textBounds, state);
     }
 
     protected override void OnMouseMove(MouseEventArgs e)
     {
       base.OnMouseMove(e);
-      bool flag = this.ClientRectangle.Contains(e.Location);
+      bool inside = this.ClientRectangle.Contains(e.Location);
       // Repaints only when the pointer crosses the edge, not on every move.
-      if (this.hot == flag)
+      if (this.hot == inside)
         return;
-      this.hot = flag;
+      this.hot = inside;
       this.Refresh();
     }
 
@@ -631,10 +625,10 @@ namespace SelveFen.Forms
         return;
       // The hot flag is captured before the state is cleared, so a release outside the control is
       // not treated as a click.
-      bool hot = this.hot;
+      bool wasHot = this.hot;
       this.mouseDown = false;
       this.hot = false;
-      if (hot && this.Enabled)
+      if (wasHot && this.Enabled)
       {
         // With CheckOnClick, OnButtonClick repaints after toggling, so a repaint here would be
         // redundant.
@@ -697,8 +691,8 @@ namespace SelveFen.Forms
             // load, space is reserved as if for a 16 or 32 pixel square scaled by the smaller
             // factor. At 1.5 that is 24 or 48 pixels.
             width = this.LargeImage ? 32 : 16;
-            float num = System.Math.Min(this.scaleFactor.Width, this.scaleFactor.Height);
-            width = (int) DotCAD.Math.Calc.Round(width * (double) num, 0);
+            float scale = System.Math.Min(this.scaleFactor.Width, this.scaleFactor.Height);
+            width = (int) DotCAD.Math.Calc.Round(width * (double) scale, 0);
             height = width;
           }
           if(this.vertical)
@@ -727,64 +721,64 @@ namespace SelveFen.Forms
               // The arrow strip is 17 scaled pixels tall, but the text shrinks by only 14 less the
               // bottom padding. With Padding 4 at 1.0, the text loses 10 pixels and overlaps the
               // strip by the difference.
-              int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 14.0);
-              int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 17.0);
-              arrowBounds.Y = bounds.Bottom - num2;
-              arrowBounds.Height = num2;
-              textBounds.Height = this.Padding.Bottom + (textBounds.Height - num);
+              int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 14.0);
+              int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 17.0);
+              arrowBounds.Y = bounds.Bottom - arrowAreaSize;
+              arrowBounds.Height = arrowAreaSize;
+              textBounds.Height = this.Padding.Bottom + (textBounds.Height - textTrimSize);
             }
             else
             {
-              int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 14.0);
-              int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 17.0);
-              arrowBounds.X = bounds.Right - num2;
+              int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 14.0);
+              int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 17.0);
+              arrowBounds.X = bounds.Right - arrowAreaSize;
               arrowBounds.Y = textBounds.Y;
-              arrowBounds.Width = num2;
+              arrowBounds.Width = arrowAreaSize;
               arrowBounds.Height = textBounds.Height;
-              textBounds.Width = this.Padding.Right + (textBounds.Width - num);
+              textBounds.Width = this.Padding.Right + (textBounds.Width - textTrimSize);
             }
           }
           else if (this.dropDownMarkAlignmentBottom)
           {
-            int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 14.0);
-            int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 17.0);
+            int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 14.0);
+            int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 17.0);
             arrowBounds.X = textBounds.X;
-            arrowBounds.Y = bounds.Bottom - num2;
+            arrowBounds.Y = bounds.Bottom - arrowAreaSize;
             arrowBounds.Width = textBounds.Width;
-            arrowBounds.Height = num2;
-            textBounds.Height = this.Padding.Bottom + (textBounds.Height - num);
+            arrowBounds.Height = arrowAreaSize;
+            textBounds.Height = this.Padding.Bottom + (textBounds.Height - textTrimSize);
           }
           else
           {
             // The same rule applies sideways. The arrow takes the rightmost 17 scaled pixels of
             // the unpadded bounds, and the text gives up 14 minus the right padding. Scale 1.0
             // with Padding 4 trims 10 pixels.
-            int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 14.0);
-            int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 17.0);
-            arrowBounds.X = bounds.Right - num2;
-            arrowBounds.Width = num2;
-            textBounds.Width = this.Padding.Right + (textBounds.Width - num);
+            int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 14.0);
+            int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 17.0);
+            arrowBounds.X = bounds.Right - arrowAreaSize;
+            arrowBounds.Width = arrowAreaSize;
+            textBounds.Width = this.Padding.Right + (textBounds.Width - textTrimSize);
           }
         }
         else if(this.showText || this.showImage || this.showColorIcon)
         {
           if (this.dropDownMarkAlignmentBottom)
           {
-            int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 14.0);
-            int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Height * 17.0);
-            arrowBounds.Y = bounds.Bottom - num2;
-            arrowBounds.Height = num2;
-            textBounds.Height = this.Padding.Bottom + (textBounds.Height - num);
-            imageBounds.Height = this.Padding.Bottom + (imageBounds.Height - num);
+            int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 14.0);
+            int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Height * 17.0);
+            arrowBounds.Y = bounds.Bottom - arrowAreaSize;
+            arrowBounds.Height = arrowAreaSize;
+            textBounds.Height = this.Padding.Bottom + (textBounds.Height - textTrimSize);
+            imageBounds.Height = this.Padding.Bottom + (imageBounds.Height - textTrimSize);
           }
           else
           {
-            int num = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 14.0);
-            int num2 = (int) DotCAD.Math.Calc.Round((double) this.scaleFactor.Width * 17.0);
-            arrowBounds.X = bounds.Right - num2;
-            arrowBounds.Width = num2;
-            textBounds.Width = this.Padding.Right + (textBounds.Width - num);
-            imageBounds.Width = this.Padding.Right + (imageBounds.Width - num);
+            int textTrimSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 14.0);
+            int arrowAreaSize = (int) DotCAD.Math.Calc.Round(this.scaleFactor.Width * 17.0);
+            arrowBounds.X = bounds.Right - arrowAreaSize;
+            arrowBounds.Width = arrowAreaSize;
+            textBounds.Width = this.Padding.Right + (textBounds.Width - textTrimSize);
+            imageBounds.Width = this.Padding.Right + (imageBounds.Width - textTrimSize);
           }
         }
       }
@@ -842,12 +836,11 @@ namespace SelveFen.Forms
       // The swatch size is fixed and not DPI-scaled. Its height is 80% of its width, truncated: 14
       // gives 11 and 30 gives 24.
       rectangle.Width = this.largeImage ? 30 : 14;
-      rectangle.Height = (int) ((double) rectangle.Width * 0.8);
+      rectangle.Height = (int) (rectangle.Width * 0.8);
       rectangle.X = (bounds.Width - rectangle.Width) / 2 + bounds.X;
       rectangle.Y = (bounds.Height - rectangle.Height) / 2 + bounds.Y;
       ControlPaint.FillRectangle(graphics, rectangle, this.IconColor);
-      Color foreColor = this.ForeColor;
-      ControlPaint.DrawRectangle(graphics, rectangle, foreColor);
+      ControlPaint.DrawRectangle(graphics, rectangle, this.ForeColor);
     }
 
     private void DrawText(Graphics graphics, Rectangle bounds, ButtonState state)

@@ -36,8 +36,7 @@ namespace SelveFen.Forms
                 {
                     return defaultAutoScaleFactor;
                 }
-                SizeF result = new SizeF(1f, 1f);
-                return result;
+                return new SizeF(1f, 1f);
             }
         }
 
@@ -53,26 +52,23 @@ namespace SelveFen.Forms
         /// </summary>
         public static ImageList CreateCheckBoxIconList()
         {
-            int num = (int)(DefaultAutoScaleFactor.Height * 16d);
+            int iconSize = (int)(DefaultAutoScaleFactor.Height * 16d);
             ImageList imageList = new ImageList();
-            imageList.ImageSize = new Size(num, num);
+            imageList.ImageSize = new Size(iconSize, iconSize);
             imageList.ColorDepth = ColorDepth.Depth32Bit;
-            string key = "Unchecked";
-            imageList.Images.Add(key, GetCheckBoxIcon(CheckState.Unchecked));
-            string key2 = "Checked";
-            imageList.Images.Add(key2, GetCheckBoxIcon(CheckState.Checked));
-            string key3 = "Indeterminate";
-            imageList.Images.Add(key3, GetCheckBoxIcon(CheckState.Indeterminate));
+            imageList.Images.Add("Unchecked", GetCheckBoxIcon(CheckState.Unchecked));
+            imageList.Images.Add("Checked", GetCheckBoxIcon(CheckState.Checked));
+            imageList.Images.Add("Indeterminate", GetCheckBoxIcon(CheckState.Indeterminate));
             return imageList;
         }
 
         private static System.Drawing.Image GetCheckBoxIcon(CheckState state)
         {
-            int num = (int)(DefaultAutoScaleFactor.Height * 16d);
+            int iconSize = (int)(DefaultAutoScaleFactor.Height * 16d);
             string arg = string.Format("CheckBox({0})", state);
             // The cache key includes the pixel size, so a factor change creates fresh icons
             // instead of reusing ones of the old size.
-            string key = string.Format("{0}:{1}", num, arg.ToLowerInvariant());
+            string key = string.Format("{0}:{1}", iconSize, arg.ToLowerInvariant());
             if (iconImages == null)
             {
                 return CreateCheckBoxIcon(state);
@@ -100,15 +96,14 @@ namespace SelveFen.Forms
             {
                 checkBoxState = state == CheckState.Unchecked ? CheckBoxState.UncheckedNormal : CheckBoxState.MixedNormal;
             }
-            int num = (int)(DefaultAutoScaleFactor.Height * 16d);
-            Bitmap bitmap = new Bitmap(num, num, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            int iconSize = (int)(DefaultAutoScaleFactor.Height * 16d);
+            Bitmap bitmap = new Bitmap(iconSize, iconSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             Graphics graphics = Graphics.FromImage(bitmap);
             Size glyphSize = CheckBoxRenderer.GetGlyphSize(graphics, checkBoxState);
-            int num2 = num / 2;
-            int num3 = num2 - glyphSize.Height / 2;
-            Point point = new Point(num2 - glyphSize.Width / 2, num3);
-            Color color = Color.Transparent;
-            graphics.Clear(color);
+            int center = iconSize / 2;
+            int glyphTop = center - glyphSize.Height / 2;
+            Point point = new Point(center - glyphSize.Width / 2, glyphTop);
+            graphics.Clear(Color.Transparent);
             CheckBoxRenderer.DrawCheckBox(graphics, point, checkBoxState);
             if (DefaultAutoScaleFactor.Height == 1f)
             {
@@ -136,16 +131,13 @@ namespace SelveFen.Forms
         /// </summary>
         private static System.Drawing.Image Scale(uint beforeDpi, uint afterDpi, System.Drawing.Image beforeImage)
         {
-            double num = (double)afterDpi / beforeDpi;
-            double d = beforeImage.Width * num;
-            int num2 = (int)Math.Round(d);
-            double d2 = beforeImage.Height * num;
-            int num3 = (int)Math.Round(d2);
-            Bitmap bitmap = new Bitmap(num2, num3, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            double ratio = (double)afterDpi / beforeDpi;
+            int width = (int)Math.Round(beforeImage.Width * ratio);
+            int height = (int)Math.Round(beforeImage.Height * ratio);
+            Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             Graphics graphics = Graphics.FromImage(bitmap);
-            Color color = Color.Transparent;
-            graphics.Clear(color);
-            graphics.DrawImage(beforeImage, 0, 0, num2, num3);
+            graphics.Clear(Color.Transparent);
+            graphics.DrawImage(beforeImage, 0, 0, width, height);
             graphics.Dispose();
             return bitmap;
         }

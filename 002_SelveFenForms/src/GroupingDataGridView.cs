@@ -534,7 +534,7 @@ namespace SelveFen.Forms
                 {
                     if (tag.GroupKey == groupKey)
                     {
-                        return Rows[i] as DataGridViewRow;
+                        return Rows[i];
                     }
                 }
             }
@@ -548,16 +548,16 @@ namespace SelveFen.Forms
             var rows = GetGroupRows(groupKey);
 
             CheckState state = CheckState.Unchecked;
-            bool flag = false;
+            bool hasFirstState = false;
             foreach (var row in rows)
             {
                 // The first row's bool sets the starting state; any later row that differs makes
                 // the state Indeterminate and ends the scan.
-                if (flag == false)
+                if (hasFirstState == false)
                 {
                     // Child cell 0 must hold a bool; a null or other value throws here.
                     state = (bool)row.Cells[0].Value ? CheckState.Checked : CheckState.Unchecked;
-                    flag = true;
+                    hasFirstState = true;
                 }
                 else
                 {
@@ -580,7 +580,7 @@ namespace SelveFen.Forms
                 }
             }
             // A group with no rows leaves its header's check state unchanged.
-            if (flag)
+            if (hasFirstState)
             {
                 DataGridViewRow row = GetGroupBarRow(groupKey);
                 if(row != null)
@@ -733,10 +733,10 @@ namespace SelveFen.Forms
                                 if ((bool)Rows[i].Cells[0].Value == false)
                                 {
                                     var mouseEventArgs = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                                    var mouseEventArgs2 = new DataGridViewCellMouseEventArgs(0, i, 0, 0, mouseEventArgs);
+                                    var cellMouseEventArgs = new DataGridViewCellMouseEventArgs(0, i, 0, 0, mouseEventArgs);
                                     // raise_NotSelectColumnCellClick is called on the base class
                                     // for each child with column 0 and a left-button click.
-                                    base.raise_NotSelectColumnCellClick(this, mouseEventArgs2);
+                                    base.raise_NotSelectColumnCellClick(this, cellMouseEventArgs);
                                 }
                             }
                             return;
@@ -752,8 +752,8 @@ namespace SelveFen.Forms
                                 if ((bool)Rows[i].Cells[0].Value)
                                 {
                                     var mouseEventArgs = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                                    var mouseEventArgs2 = new DataGridViewCellMouseEventArgs(0, i, 0, 0, mouseEventArgs);
-                                    base.raise_NotSelectColumnCellClick(this, mouseEventArgs2);
+                                    var cellMouseEventArgs = new DataGridViewCellMouseEventArgs(0, i, 0, 0, mouseEventArgs);
+                                    base.raise_NotSelectColumnCellClick(this, cellMouseEventArgs);
                                 }
                             }
                             return;

@@ -17,18 +17,17 @@ namespace SelveFen.Forms
 		public void Add(int mepFamilyID, string typeName, string parameterKey, string parameterGroup, string parameterName, string parameterValue)
 		{
 			Dictionary<string, ParameterValuesItem> dictionary = null;
-			string text = "" + mepFamilyID;
+			string key = "" + mepFamilyID;
 			// A null or empty type name gives the bare family key, so such values are shared at
 			// family level.
 			if (!string.IsNullOrEmpty(typeName))
 			{
-				text = text + "|" + typeName;
+				key = key + "|" + typeName;
 			}
-			dictionary = null;
-			if (!valuesOfProperties.TryGetValue(text, out dictionary))
+			if (!valuesOfProperties.TryGetValue(key, out dictionary))
 			{
 				dictionary = new Dictionary<string, ParameterValuesItem>();
-				valuesOfProperties[text] = dictionary;
+				valuesOfProperties[key] = dictionary;
 			}
 			ParameterValuesItem parameterValuesItem = null;
 			// Group and name are taken from the first Add for a key; later calls with other labels
@@ -62,7 +61,6 @@ namespace SelveFen.Forms
 		{
 			ParameterValuesItem value = null;
 			Dictionary<string, ParameterValuesItem> valuesDictionary = GetValuesDictionary(mepFamilyID, typeName);
-			value = null;
 			if (valuesDictionary.TryGetValue(parameterKey, out value))
 			{
 				return value;

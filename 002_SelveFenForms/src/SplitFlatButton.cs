@@ -437,14 +437,14 @@ namespace SelveFen.Forms
 			Image image = base.Image;
 			if (image == null && !string.IsNullOrEmpty(buttonImageKey))
 			{
-				string text = buttonImageKey;
+				string imageKey = buttonImageKey;
 				if (LargeImage)
 				{
-					text += "_L";
+					imageKey += "_L";
 				}
 				try
 				{
-					image = (new ResourceManager("SelveFen.Forms.Resource", GetType().Assembly).GetObject(text) as Image);
+					image = (new ResourceManager("SelveFen.Forms.Resource", GetType().Assembly).GetObject(imageKey) as Image);
 				}
 				catch (Exception)
 				{
@@ -598,14 +598,14 @@ namespace SelveFen.Forms
 			base.OnMouseUp(e);
 			if (e.Button == MouseButtons.Left && mouseDownIndex != 0)
 			{
-				int num = mouseDownIndex;
-				int num2 = hotIndex;
+				int downIndex = mouseDownIndex;
+				int upIndex = hotIndex;
 				mouseDownIndex = 0;
 				hotIndex = 0;
 				Refresh();
-				if (num2 == num && Enabled)
+				if (upIndex == downIndex && Enabled)
 				{
-					switch (num2)
+					switch (upIndex)
 					{
 					case 1:
 						// ButtonEnabled is checked again here because the hover and press tracking
@@ -661,38 +661,37 @@ namespace SelveFen.Forms
 			clipBounds2 = bounds;
 			if (splitVertical)
 			{
-				int num = (int)Calc.Round((float)verticalSplitSize * (double)scaleFactor.Height);
-				clipBounds1.Height -= num;
-				clipBounds2.Height = (int)Calc.Round((float)verticalSplitSize * (double)scaleFactor.Height);
+				int splitHeight = (int)Calc.Round(verticalSplitSize * (double)scaleFactor.Height);
+				clipBounds1.Height -= splitHeight;
+				clipBounds2.Height = (int)Calc.Round(verticalSplitSize * (double)scaleFactor.Height);
 				clipBounds2.Y = clipBounds1.Bottom;
 			}
 			else
 			{
-				int num2 = (int)Calc.Round((float)horizontalSplitSize * (double)scaleFactor.Width);
-				clipBounds1.Width -= num2;
-				clipBounds2.Width = (int)Calc.Round((float)horizontalSplitSize * (double)scaleFactor.Width);
+				int splitWidth = (int)Calc.Round(horizontalSplitSize * (double)scaleFactor.Width);
+				clipBounds1.Width -= splitWidth;
+				clipBounds2.Width = (int)Calc.Round(horizontalSplitSize * (double)scaleFactor.Width);
 				clipBounds2.X = clipBounds1.Right;
 			}
 		}
 
 		private void SetHotIndex(Point location)
 		{
-			int num = 0;
+			int newHotIndex = 0;
 			Rectangle clipBounds = default(Rectangle);
 			Rectangle clipBounds2 = default(Rectangle);
-			Rectangle clientRectangle = ClientRectangle;
-			GetClipBounds(clientRectangle, ref clipBounds, ref clipBounds2);
+			GetClipBounds(ClientRectangle, ref clipBounds, ref clipBounds2);
 			if (clipBounds.Contains(location))
 			{
-				num = 1;
+				newHotIndex = 1;
 			}
 			else if (clipBounds2.Contains(location))
 			{
-				num = 2;
+				newHotIndex = 2;
 			}
-			if (hotIndex != num)
+			if (hotIndex != newHotIndex)
 			{
-				hotIndex = num;
+				hotIndex = newHotIndex;
 				Refresh();
 			}
 		}
@@ -826,23 +825,19 @@ namespace SelveFen.Forms
 					imageBounds.Width = 16;
 				}
 				imageBounds.Height = imageBounds.Width;
-				int num = (rectangle.Width - imageBounds.Width) / 2;
-				imageBounds.X = rectangle.X + num;
-				int num2 = (rectangle.Height - imageBounds.Height) / 2;
-				imageBounds.Y = rectangle.Y + num2;
+				imageBounds.X = rectangle.X + (rectangle.Width - imageBounds.Width) / 2;
+				imageBounds.Y = rectangle.Y + (rectangle.Height - imageBounds.Height) / 2;
 				arrowBounds.Width = 11;
 				arrowBounds.Height = 11;
 				if (vertical)
 				{
-					int num3 = (rectangle2.Width - 11) / 2;
-					arrowBounds.X = rectangle2.X + num3;
+					arrowBounds.X = rectangle2.X + (rectangle2.Width - 11) / 2;
 					arrowBounds.Y = rectangle2.Bottom - 15;
 				}
 				else
 				{
 					arrowBounds.X = rectangle2.Right - 15;
-					int num4 = (rectangle2.Height - 11) / 2;
-					arrowBounds.Y = rectangle2.Y + num4;
+					arrowBounds.Y = rectangle2.Y + (rectangle2.Height - 11) / 2;
 				}
 				textBounds = rectangle2;
 				textBounds.X += Padding.Left;
@@ -881,8 +876,7 @@ namespace SelveFen.Forms
 				{
 					if (vertical)
 					{
-						int num5 = (textBounds.Width - imageBounds.Width) / 2;
-						imageBounds.X = textBounds.X + num5;
+						imageBounds.X = textBounds.X + (textBounds.Width - imageBounds.Width) / 2;
 						imageBounds.Y = textBounds.Y;
 						// The text is pushed past the image plus a 1 pixel gap. For a 16 pixel
 						// image with a top padding of 4, the text starts at Y = 4 + 16 + 1 = 21
@@ -890,38 +884,31 @@ namespace SelveFen.Forms
 						if (!overlapText && showImage)
 						{
 							textBounds.Y = imageBounds.Height + textBounds.Y + 1;
-							int num6 = -1 - imageBounds.Height;
-							textBounds.Height += num6;
+							textBounds.Height += -1 - imageBounds.Height;
 						}
 					}
 					else
 					{
 						imageBounds.X = textBounds.X;
-						int num7 = (textBounds.Height - imageBounds.Height) / 2;
-						imageBounds.Y = textBounds.Y + num7;
+						imageBounds.Y = textBounds.Y + (textBounds.Height - imageBounds.Height) / 2;
 						if (!overlapText && showImage)
 						{
 							textBounds.X = imageBounds.Width + textBounds.X + 1;
-							int num8 = -1 - imageBounds.Width;
-							textBounds.Width += num8;
+							textBounds.Width += -1 - imageBounds.Width;
 						}
 					}
 				}
 				else
 				{
-					int num9 = (textBounds.Width - imageBounds.Width) / 2;
-					imageBounds.X = textBounds.X + num9;
-					int num10 = (textBounds.Height - imageBounds.Height) / 2;
-					imageBounds.Y = textBounds.Y + num10;
+					imageBounds.X = textBounds.X + (textBounds.Width - imageBounds.Width) / 2;
+					imageBounds.Y = textBounds.Y + (textBounds.Height - imageBounds.Height) / 2;
 				}
 				// The 11 by 11 box matches the arrow glyph drawn by ControlPaint.DrawDropDownIcon,
 				// which uses only the X and Y of this box, so it is centred in the strip by hand.
 				arrowBounds.Width = 11;
 				arrowBounds.Height = 11;
-				int num11 = (rectangle2.Width - 11) / 2;
-				arrowBounds.X = rectangle2.X + num11;
-				int num12 = (rectangle2.Height - 11) / 2;
-				arrowBounds.Y = rectangle2.Y + num12;
+				arrowBounds.X = rectangle2.X + (rectangle2.Width - 11) / 2;
+				arrowBounds.Y = rectangle2.Y + (rectangle2.Height - 11) / 2;
 			}
 		}
 

@@ -188,11 +188,11 @@ namespace SelveFen.Forms
             {
                 // The height is kept as a double so that repeated DPI scaling does not build up
                 // rounding error. Only the rounded value reaches the base control.
-                return (int)global::System.Math.Round((double)this.itemHeight);
+                return (int)global::System.Math.Round(this.itemHeight);
             }
             set
             {
-                this.itemHeight = (double)(int)value;
+                this.itemHeight = value;
                 base.ItemHeight = this.ItemHeight;
             }
         }
@@ -248,8 +248,7 @@ namespace SelveFen.Forms
         // 指定したノードにチェックを付ける。
         public void SetCheckBox(TreeNode node, bool @checked)
         {
-            int num = @checked ? 1 : 0;
-            node.StateImageIndex = num;
+            node.StateImageIndex = @checked ? 1 : 0;
         }
 
         // 指定したノードを不明状態にする。
@@ -330,9 +329,7 @@ namespace SelveFen.Forms
         {
             System.Windows.Forms.TreeView treeview = node.TreeView;
 
-            int num = node.StateImageIndex;
-
-            switch (num)
+            switch (node.StateImageIndex)
             {
                 case 0:
                     return CheckBoxState.Unchecked;
@@ -793,18 +790,18 @@ namespace SelveFen.Forms
                 {
                     // This flag stays true when no sibling already has the leaf name, so adding
                     // the same path twice creates one leaf.
-                    bool exists = true;
+                    bool isNewLeaf = true;
 
                     foreach (TreeNode tempNode in nodes)
                     {
                         if (tempNode.Name == names[names.Length - 1])
                         {
-                            exists = false;
+                            isNewLeaf = false;
                             break;
                         }
                     }
 
-                    if (exists == true)
+                    if (isNewLeaf == true)
                     {
                         TreeNode childNode = new TreeNode();
                         childNode.Text = names[names.Length - 1];
@@ -1079,7 +1076,7 @@ namespace SelveFen.Forms
             // 24.
             if (specified == BoundsSpecified.All)
             {
-                this.itemHeight *= (double)factor.Height;
+                this.itemHeight *= factor.Height;
                 base.ItemHeight = this.ItemHeight;
 
                 var indent = (float)this.Indent;

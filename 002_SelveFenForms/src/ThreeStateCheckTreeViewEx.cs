@@ -883,23 +883,22 @@ namespace SelveFen.Forms
 
                 if (e.Node.Index == myIndex)
                 {
-                    Int32 x2 = e.Node.Bounds.Left;
-                    Int32 x1 = ClientSize.Width;
+                    Int32 x1 = e.Node.Bounds.Left;
+                    Int32 x2 = ClientSize.Width;
 
-                    TreeNode node1 = dropRowsMoveInsertTargetNode;
-                    if (e.Node == node1)
+                    if (e.Node == dropRowsMoveInsertTargetNode)
                     {
                         Int32 iy;
 
                         if (dropToUpper)
                         {
                             iy = e.Node.Bounds.Top + 1;
-                            DrawLineTriangle(e, x2, x1, iy, true, true, true);
+                            DrawLineTriangle(e, x1, x2, iy, true, true, true);
                         }
                         else
                         {
                             iy = e.Node.Bounds.Bottom - 1;
-                            DrawLineTriangle(e, x2, x1, iy, true, true, true);
+                            DrawLineTriangle(e, x1, x2, iy, true, true, true);
                         }
                     }
                 }
@@ -912,16 +911,16 @@ namespace SelveFen.Forms
         /// <param name="treeNode">マウスの下にあるノード</param>
         private void SetDropTreeNode(TreeNode treeNode)
         {
-            TreeNode dropTreeNode1 = dropTreeNode;
+            TreeNode oldDropTreeNode = dropTreeNode;
 
             // Repaints the old and new hover rows, falling back to the selected row when either is
             // null. Drawing uses dropTreeNode to suppress the hot underline and to box the drop
             // row.
-            if (treeNode != dropTreeNode1)
+            if (treeNode != oldDropTreeNode)
             {
-                if (dropTreeNode1 != null)
+                if (oldDropTreeNode != null)
                 {
-                    Rectangle r = dropTreeNode1.Bounds;
+                    Rectangle r = oldDropTreeNode.Bounds;
                     Invalidate(r);
                 }
                 else if (SelectedNode != null)
@@ -1367,8 +1366,7 @@ namespace SelveFen.Forms
                 return;
             }
 
-            Rectangle bounds1 = e.Bounds;
-            if (bounds1.Width == 0)
+            if (e.Bounds.Width == 0)
             {
                 if (enabledRowsMoveInsertByDragDrop)
                 {
@@ -1411,10 +1409,8 @@ namespace SelveFen.Forms
                 font = new Font(font, font.Style | FontStyle.Underline);
             }
 
-            Rectangle bounds2 = e.Bounds;
-            ControlPaint.FillRectangle(e.Graphics, bounds2, backColor);
-            Rectangle bounds3 = e.Node.Bounds;
-            TextRenderer.DrawText(e.Graphics, e.Node.Text, font, bounds3, foreColor, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine
+            ControlPaint.FillRectangle(e.Graphics, e.Bounds, backColor);
+            TextRenderer.DrawText(e.Graphics, e.Node.Text, font, e.Node.Bounds, foreColor, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine
                                                | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform);
 
             if (flagHot && font != null && font != Font)
@@ -1496,36 +1492,36 @@ namespace SelveFen.Forms
 
             if (workButton != null)
             {
-                Byte flag;
+                Byte enabled;
 
                 // The up button is disabled on the first sibling and the down button on the last.
                 // This is recomputed on every selection change.
                 if (myIndex == 0)
                 {
-                    flag = 0;
+                    enabled = 0;
                 }
                 else
                 {
-                    flag = 1;
+                    enabled = 1;
                 }
 
-                workButton.Enabled = flag != 0;
+                workButton.Enabled = enabled != 0;
             }
 
             if (rowsDownButton != null)
             {
-                Byte flag;
+                Byte enabled;
 
                 if (myIndex == brothers.Count - 1)
                 {
-                    flag = 0;
+                    enabled = 0;
                 }
                 else
                 {
-                    flag = 1;
+                    enabled = 1;
                 }
 
-                rowsDownButton.Enabled = flag != 0;
+                rowsDownButton.Enabled = enabled != 0;
             }
 
             base.OnAfterSelect(e);
@@ -1537,8 +1533,7 @@ namespace SelveFen.Forms
 
             TreeNode node;
 
-            Point p1 = e.Location;
-            clickStartLocation = p1;
+            clickStartLocation = e.Location;
 
             Point cursorPoint;
 
@@ -1627,9 +1622,9 @@ namespace SelveFen.Forms
 
             if (qcdevent.EscapePressed)
             {
-                TreeNode t1 = dropRowsMoveInsertTargetNode;
+                TreeNode targetNode = dropRowsMoveInsertTargetNode;
                 dropRowsMoveInsertTargetNode = null;
-                InvalidateDragDropTargetRows(t1);
+                InvalidateDragDropTargetRows(targetNode);
                 dragDropRowsMoving = false;
                 dragTimer.Stop();
                 qcdevent.Action = DragAction.Cancel;
@@ -1668,11 +1663,11 @@ namespace SelveFen.Forms
                     if ((MouseButtons & MouseButtons.Left) == 0)
                     {
                         // キャンセル
-                        TreeNode t1;
+                        TreeNode targetNode;
 
-                        t1 = dropRowsMoveInsertTargetNode;
+                        targetNode = dropRowsMoveInsertTargetNode;
                         dropRowsMoveInsertTargetNode = null;
-                        InvalidateDragDropTargetRows(t1);
+                        InvalidateDragDropTargetRows(targetNode);
                         dragDropRowsMoving = false;
                         qcdevent.Action = DragAction.Cancel;
                     }
@@ -1689,9 +1684,9 @@ namespace SelveFen.Forms
             // Releasing the button outside the control always cancels and clears the insert mark.
             if ((MouseButtons & MouseButtons.Left) == 0)
             {
-                TreeNode t1 = dropRowsMoveInsertTargetNode;
+                TreeNode targetNode = dropRowsMoveInsertTargetNode;
                 dropRowsMoveInsertTargetNode = null;
-                InvalidateDragDropTargetRows(t1);
+                InvalidateDragDropTargetRows(targetNode);
                 dragDropRowsMoving = false;
                 dragTimer.Stop();
                 qcdevent.Action = DragAction.Cancel;

@@ -742,25 +742,25 @@ namespace SelveFen.Forms
                 System.Windows.Forms.TreeNodeCollection brothers = this.GetBrotherNodes(node);
                 if (brothers != null)
                 {
-                    TreeViewRowsMoveStartEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveStartEventArgs(node);
-                    this.raise_RowsMoveStart(this, rowsMoveInsertEventArgs);
-                    if (rowsMoveInsertEventArgs.Cancel)
+                    TreeViewRowsMoveStartEventArgs rowsMoveStartEventArgs = new TreeViewRowsMoveStartEventArgs(node);
+                    this.raise_RowsMoveStart(this, rowsMoveStartEventArgs);
+                    if (rowsMoveStartEventArgs.Cancel)
                         return;                                                 // ハンドル側で行を挿入可能か判別し、挿入できないならCancelをtrue。（Cancelで挿入行止め。）
 
                     // 行移動
-                    TreeViewRowsMoveInsertEventArgs e1 = new TreeViewRowsMoveInsertEventArgs(node, index - 1);
-                    this.raise_RowsMoveInsert(this, e1);
+                    TreeViewRowsMoveInsertEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveInsertEventArgs(node, index - 1);
+                    this.raise_RowsMoveInsert(this, rowsMoveInsertEventArgs);
 
                     // When a handler set Manually, the node is not moved here. RowsMoveInserted is
                     // still raised.
-                    if (e1.Manually == false)                                    // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
+                    if (rowsMoveInsertEventArgs.Manually == false)               // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
                     {
                         // 既定の行挿入（ノード移動）は行う。
                         brothers.Remove(node);
                         brothers.Insert(index - 1, node);
                         this.SelectedNode = node;
                     }
-                    this.raise_RowsMoveInserted(this, e1);
+                    this.raise_RowsMoveInserted(this, rowsMoveInsertEventArgs);
                 }
             }
         }
@@ -781,23 +781,23 @@ namespace SelveFen.Forms
                 // rejected.
                 if (brothers != null && brothers.Count != (index + 1))
                 {
-                    TreeViewRowsMoveStartEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveStartEventArgs(node);
-                    this.raise_RowsMoveStart(this, rowsMoveInsertEventArgs);
-                    if (rowsMoveInsertEventArgs.Cancel)
+                    TreeViewRowsMoveStartEventArgs rowsMoveStartEventArgs = new TreeViewRowsMoveStartEventArgs(node);
+                    this.raise_RowsMoveStart(this, rowsMoveStartEventArgs);
+                    if (rowsMoveStartEventArgs.Cancel)
                         return;                                                 // ハンドル側で行を挿入可能か判別し、挿入できないならCancelをtrue。（Cancelで挿入行止め。）
 
                     // 行移動
-                    TreeViewRowsMoveInsertEventArgs e1 = new TreeViewRowsMoveInsertEventArgs(node, index + 2);
-                    this.raise_RowsMoveInsert(this, e1);
+                    TreeViewRowsMoveInsertEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveInsertEventArgs(node, index + 2);
+                    this.raise_RowsMoveInsert(this, rowsMoveInsertEventArgs);
 
-                    if (e1.Manually == false)                                    // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
+                    if (rowsMoveInsertEventArgs.Manually == false)               // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
                     {
                         // 既定の行挿入（ノード移動）は行う。
                         brothers.Remove(node);
                         brothers.Insert(index + 1, node);
                         this.SelectedNode = node;
                     }
-                    this.raise_RowsMoveInserted(this, e1);
+                    this.raise_RowsMoveInserted(this, rowsMoveInsertEventArgs);
                 }
             }
         }
@@ -977,10 +977,10 @@ namespace SelveFen.Forms
 
             // A mouse message's LParam holds X in the low word and Y in the high word, in client
             // coordinates.
-            int position = m.LParam.ToInt32() >> 16;
-            int num = m.LParam.ToInt32() & 0xFFFF;
+            int y = m.LParam.ToInt32() >> 16;
+            int x = m.LParam.ToInt32() & 0xFFFF;
 
-            System.Windows.Forms.TreeViewHitTestInfo tvHitTestInfo = this.HitTest(num, position);
+            System.Windows.Forms.TreeViewHitTestInfo tvHitTestInfo = this.HitTest(x, y);
 
             if (tvHitTestInfo.Node == null)
                 return false;
@@ -1183,7 +1183,7 @@ namespace SelveFen.Forms
                             else
                             {
                                 // 挿入先ノードの下付近か？
-                                bool flag = false;
+                                bool found = false;
                                 System.Windows.Forms.TreeNodeCollection brothers = GetBrotherNodes(dropNode);
                                 foreach (System.Windows.Forms.TreeNode insertNode in brothers)
                                 {
@@ -1193,13 +1193,13 @@ namespace SelveFen.Forms
                                     {
                                         dropNode = insertNode;
                                         dropToUpper = true;
-                                        flag = true;
+                                        found = true;
                                         break;
                                     }
                                 }
                                 // An index beyond the last sibling is shown as a line below the
                                 // last sibling.
-                                if (flag == false)
+                                if (found == false)
                                 {
                                     dropNode = brothers[brothers.Count - 1];
                                     dropToUpper = false;
@@ -1280,18 +1280,18 @@ namespace SelveFen.Forms
                                 targetIndex = targetIndex + 1;
                             }
 
-                            TreeViewRowsMoveInsertEventArgs e1 = new TreeViewRowsMoveInsertEventArgs(node, targetIndex);
-                            raise_RowsMoveInsert(this, e1);
+                            TreeViewRowsMoveInsertEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveInsertEventArgs(node, targetIndex);
+                            raise_RowsMoveInsert(this, rowsMoveInsertEventArgs);
 
                             // When a handler sets Manually, it has moved the node itself and the
                             // built-in move is skipped. RowsMoveInserted is still raised either
                             // way.
-                            if (e1.Manually == false)                                    // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
+                            if (rowsMoveInsertEventArgs.Manually == false)               // ユーザ側で独自に行を移動した時は、既定の移動は行わない。
                             {
                                 this.InsertOrders(node, targetNode.Index);
                             }
 
-                            raise_RowsMoveInserted(this, e1);
+                            raise_RowsMoveInserted(this, rowsMoveInsertEventArgs);
 
                             handled = true;
                         }
@@ -1545,11 +1545,11 @@ namespace SelveFen.Forms
             {
                 if (this.SelectedNode != null)
                 {
-                    TreeViewRowsMoveStartEventArgs rowsMoveInsertEventArgs = new TreeViewRowsMoveStartEventArgs(this.SelectedNode);
-                    this.raise_RowsMoveStart(this, rowsMoveInsertEventArgs);
+                    TreeViewRowsMoveStartEventArgs rowsMoveStartEventArgs = new TreeViewRowsMoveStartEventArgs(this.SelectedNode);
+                    this.raise_RowsMoveStart(this, rowsMoveStartEventArgs);
                     // A RowsMoveStart handler can veto the drag. The mouse move is then handled
                     // normally instead.
-                    if (rowsMoveInsertEventArgs.Cancel)
+                    if (rowsMoveStartEventArgs.Cancel)
                     {
                         base.OnMouseMove(e);                                // ハンドル側でドラッグが開始されることを抑止するメッセージを送っているか判別し、送っているならドラッグをさせない。
                         return;
@@ -1609,12 +1609,12 @@ namespace SelveFen.Forms
                     {
                         dragTimer.Stop();
                         // ドロップ実行前に作動するイベント
-                        TreeViewRowsMoveEventArgs e1 = new TreeViewRowsMoveEventArgs(SelectedNode, relPoint);
-                        raise_RowsMove(this, e1);
+                        TreeViewRowsMoveEventArgs rowsMoveEventArgs = new TreeViewRowsMoveEventArgs(SelectedNode, relPoint);
+                        raise_RowsMove(this, rowsMoveEventArgs);
                         // RowsMove handlers decide, for each cursor position, whether a drop is
                         // allowed. When it is not allowed, releasing the button cancels the drag
                         // and clears the line.
-                        if (e1.RowsMove) // [行移動] がOKの場合
+                        if (rowsMoveEventArgs.RowsMove) // [行移動] がOKの場合
                         {
                             this.Cursor = Cursors.Default;
 
