@@ -276,21 +276,21 @@ namespace SelveFen.Documents
 
             // Scale factor into the 0–80 band. For example, with WriteTotalProgressCount 200 and
             // WriteOffsetProgressCount 50, f is 0.4 and the first report is 20.
-            double f = 80.0 / (double)WriteTotalProgressCount;
+            double f = 80.0 / WriteTotalProgressCount;
             int offsetCount = WriteOffsetProgressCount;
 
             writer.Write( partsCollection.Count );
             // Progress is reported before each record, so the last report for this document is one
             // step short of its end.
             foreach( RevitParts parts in partsCollection ){
-                raise_UpdateProgress( (int)((double)offsetCount * f) );
+                raise_UpdateProgress( (int)(offsetCount * f) );
                 parts.Write( writer, version );
                 ++ offsetCount;
             }
 
             writer.Write( elements.Count );
             foreach( RevitElement element in elements ){
-                raise_UpdateProgress( (int)((double)offsetCount * f) );
+                raise_UpdateProgress( (int)(offsetCount * f) );
                 RevitElements.WriteElement( element, writer, version );
                 ++ offsetCount;
             }
@@ -308,46 +308,46 @@ namespace SelveFen.Documents
         {
             int i;
             // Base of this file's slice in the 20–100 band. For example, with ReadOffsetFileCount
-            // 1 and ReadTotalFileCount 4, num is 40, and the stream position adds up to 80/4 = 20
-            // more, giving 40–60.
-            int num = ((ReadOffsetFileCount * 80) / ReadTotalFileCount) + 20;
+            // 1 and ReadTotalFileCount 4, progressBase is 40, and the stream position adds up to
+            // 80/4 = 20 more, giving 40–60.
+            int progressBase = ((ReadOffsetFileCount * 80) / ReadTotalFileCount) + 20;
 
             // Position * 80 is computed in long before dividing by the length, so large files do
             // not overflow and small ones do not truncate to zero early.
-            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                 return RevitFileLoadErrorNo.Cancel;
             }
 
-            int num4 = reader.ReadInt32();
+            int count = reader.ReadInt32();
             // A zero or negative count reads no records.
-            if( num4 > 0 ){
-                for( i = num4; i > 0; i-- ){
+            if( count > 0 ){
+                for( i = count; i > 0; i-- ){
                     RevitCategory category = new RevitCategory();
                     category.Read( reader, version );
                     this.categories.Add( category.ID, category );
                 }
             }
 
-            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                 return RevitFileLoadErrorNo.Cancel;
             }
 
-            num4 = reader.ReadInt32();
-            if( num4 > 0 ){
-                for( i = num4; i > 0; i-- ){
+            count = reader.ReadInt32();
+            if( count > 0 ){
+                for( i = count; i > 0; i-- ){
                     RevitLevel level = new RevitLevel();
                     level.Read( reader, version );
                     this.levels.Add( level.ID, level );
                 }
             }
 
-            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+            if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                 return RevitFileLoadErrorNo.Cancel;
             }
 
-            num4 = reader.ReadInt32();
-            if( num4 > 0 ){
-                for( i = num4; i > 0; i-- ){
+            count = reader.ReadInt32();
+            if( count > 0 ){
+                for( i = count; i > 0; i-- ){
                     RevitGrid grid = new RevitGrid();
                     grid.Read( reader, version );
                     this.grids.Add( grid.ID, grid );
@@ -357,12 +357,12 @@ namespace SelveFen.Documents
             // Must match the version bound in Write, or every later section is read from the wrong
             // offset.
             if( version < FileFormat.Version_3_1 ){
-                num4 = reader.ReadInt32();
-                if( num4 > 0 ){
-                    for( i = 0; i < num4; ++ i ){
+                count = reader.ReadInt32();
+                if( count > 0 ){
+                    for( i = 0; i < count; ++ i ){
                         // Checked per record here, unlike the earlier sections, so long room lists
                         // can still be cancelled.
-                        if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                        if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                             GC.KeepAlive( this );
                             return RevitFileLoadErrorNo.Cancel;
                         }
@@ -375,13 +375,13 @@ namespace SelveFen.Documents
             }
 
             if( version >= 2u ){
-                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                     return RevitFileLoadErrorNo.Cancel;
                 }
 
-                num4 = reader.ReadInt32();
-                if( num4 > 0 ){
-                    for( i = num4; i > 0; i -- ){
+                count = reader.ReadInt32();
+                if( count > 0 ){
+                    for( i = count; i > 0; i -- ){
                         RevitMEPSystemType systemType = null;
                         switch( (int)reader.ReadByte() )
                         {
@@ -401,13 +401,13 @@ namespace SelveFen.Documents
                     }
                 }
 
-                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                     return RevitFileLoadErrorNo.Cancel;
                 }
 
-                num4 = reader.ReadInt32();
-                if( num4 > 0){
-                    for(i=num4; i>0; i-- ){
+                count = reader.ReadInt32();
+                if( count > 0){
+                    for(i=count; i>0; i-- ){
                         RevitMEPSystem system = null;
                         switch( (int)reader.ReadByte() )
                         {
@@ -433,13 +433,13 @@ namespace SelveFen.Documents
                 // Layers and parameters only exist from version 768, which is why they are read
                 // after the systems and not with the other lookup tables.
                 if( version >= FileFormat.Version_3 ){
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         return RevitFileLoadErrorNo.Cancel;
                     }
 
-                    num4 = reader.ReadInt32();
-                    if( num4 > 0 ){
-                        for( i = num4; i > 0; i -- ){
+                    count = reader.ReadInt32();
+                    if( count > 0 ){
+                        for( i = count; i > 0; i -- ){
                             RevitMEPRouteType routeType = null;
                             switch( (int)reader.ReadByte() )
                             {
@@ -466,26 +466,26 @@ namespace SelveFen.Documents
                         reader.ReadInt32();
                     }
 
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         return RevitFileLoadErrorNo.Cancel;
                     }
 
-                    num4 = reader.ReadInt32();
-                    if( num4 > 0 ){
-                        for( i = num4; i > 0; i -- ){
+                    count = reader.ReadInt32();
+                    if( count > 0 ){
+                        for( i = count; i > 0; i -- ){
                             RevitLayer layer = new RevitLayer();
                             layer.Read( reader, version );
                             this.layers.Add( layer.ID, layer );
                         }
                     }
 
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         return RevitFileLoadErrorNo.Cancel;
                     }
 
-                    num4 = reader.ReadInt32();
-                    if( num4 > 0 ){
-                        for( i = num4; i > 0; i -- ){
+                    count = reader.ReadInt32();
+                    if( count > 0 ){
+                        for( i = count; i > 0; i -- ){
                             // Reads the key written ahead of each parameter set, mirroring Write.
                             int key = reader.ReadInt32();
                             RevitParameters parameters = new RevitParameters();
@@ -494,13 +494,13 @@ namespace SelveFen.Documents
                         }
                     }
 
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         return RevitFileLoadErrorNo.Cancel;
                     }
 
-                    num4 = reader.ReadInt32();
-                    if( num4 > 0 ){
-                        for( i = num4; i > 0; i -- ){
+                    count = reader.ReadInt32();
+                    if( count > 0 ){
+                        for( i = count; i > 0; i -- ){
                             string name = reader.ReadString();
                             int order = reader.ReadInt32();
                             this.parameterOrders[name] = order;
@@ -508,26 +508,26 @@ namespace SelveFen.Documents
                     }                    
                 }
 
-                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                     return RevitFileLoadErrorNo.Cancel;
                 }
 
-                num4 = reader.ReadInt32();
-                if( num4 > 0 ){
-                    for( i = num4; i > 0; i-- ){
+                count = reader.ReadInt32();
+                if( count > 0 ){
+                    for( i = count; i > 0; i-- ){
                         RevitMEPFamily family = new RevitMEPFamily();
                         family.Read( reader, version );
                         this.mepFamilies[family.ID] = family;
                     }
                 }
 
-                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                     return RevitFileLoadErrorNo.Cancel;
                 }
 
-                num4 = reader.ReadInt32();
-                if( num4 > 0 ){
-                    for( i = num4; i > 0; i-- ){
+                count = reader.ReadInt32();
+                if( count > 0 ){
+                    for( i = count; i > 0; i-- ){
                         RevitConnectorLinkage connectorLinkage = new RevitConnectorLinkage();
                         connectorLinkage.Read( reader, version );
                         // Keyed by ConnectorID rather than ID, so a later linkage for the same
@@ -536,7 +536,7 @@ namespace SelveFen.Documents
                     }
                 }
 
-                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+                if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                     return RevitFileLoadErrorNo.Cancel;
                 }
 
@@ -546,9 +546,9 @@ namespace SelveFen.Documents
                 }
 
                 if( version >= FileFormat.Version_4_2 ){
-                    num4 = reader.ReadInt32();
-                    if( num4 > 0 ){
-                        for(i=num4; i>0; i -- ){
+                    count = reader.ReadInt32();
+                    if( count > 0 ){
+                        for(i=count; i>0; i -- ){
                             RevitBoardType boardType = null;
                             switch( (int)reader.ReadByte() )
                             {
@@ -576,10 +576,10 @@ namespace SelveFen.Documents
             }
 
             // Parts and elements are read for every version and are always the last two sections.
-            num4 = reader.ReadInt32();
-            if( num4 > 0 ){
-                for( i = 0; i < num4; ++ i ){
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+            count = reader.ReadInt32();
+            if( count > 0 ){
+                for( i = 0; i < count; ++ i ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         GC.KeepAlive( this );
                         return RevitFileLoadErrorNo.Cancel;
                     }
@@ -590,10 +590,10 @@ namespace SelveFen.Documents
                 }
             }
 
-            num4 = reader.ReadInt32();
-            if( num4 > 0 ){
-                for( i = 0; i < num4; i++ ){
-                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + num ) ) ){
+            count = reader.ReadInt32();
+            if( count > 0 ){
+                for( i = 0; i < count; i++ ){
+                    if( this.raise_UpdateProgress( (int)((fileStream.Position * 80L) / fileStream.Length / ReadTotalFileCount + progressBase ) ) ){
                         GC.KeepAlive( this );
                         return RevitFileLoadErrorNo.Cancel;
                     }

@@ -75,7 +75,7 @@ namespace SelveFen.UI.Forms
                 // scaleFactor is only filled in by ScaleControl. If no scaling has run yet it is
                 // 1 and the minimum becomes 22. With a factor of 1.5 the checkbox panel keeps at
                 // least 33 pixels (1.5 × 22).
-                this.splitContainer1.Panel2MinSize = (int)DotCAD.Math.Calc.Round((double)this.scaleFactor.Height * 22.0, 0);
+                this.splitContainer1.Panel2MinSize = (int)DotCAD.Math.Calc.Round(this.scaleFactor.Height * 22.0, 0);
                 // Pushing the splitter to the full height leaves Panel2 at its minimum size, so
                 // the list takes all space above the checkbox.
                 this.splitContainer1.SplitterDistance = this.splitContainer1.Height;
@@ -482,14 +482,14 @@ namespace SelveFen.UI.Forms
 		/// </summary>
 		public void CalcBounds(System.Drawing.Rectangle cellBounds, bool dropup)
         {
-            var preferedSize = new System.Drawing.Size();
+            var preferredSize = new System.Drawing.Size();
             foreach (System.Windows.Forms.DataGridViewRow item in this.dataGridView.Rows)
             {
                 // Every row is measured, group bars included, and the widest text sets the width.
                 var len = ControlPaint.MeasureTextItem((string)item.Cells[0].Value, this.dataGridView.Font);
-                if (preferedSize.Width < len.Width)
+                if (preferredSize.Width < len.Width)
                 {
-                    preferedSize.Width = len.Width;
+                    preferredSize.Width = len.Width;
                 }
             }
 
@@ -498,40 +498,38 @@ namespace SelveFen.UI.Forms
             float widthScale = Application.DefaultAutoScaleFactor.Width;
             // This is the maximum width, not a minimum. At a scale of 1.25 the popup is capped at
             // 1250 pixels.
-            int miniWidth = (int)DotCAD.Math.Calc.Round((double)widthScale * 1000.0, 0);
+            int maxWidth = (int)DotCAD.Math.Calc.Round(widthScale * 1000.0, 0);
 
             float heightScale = Application.DefaultAutoScaleFactor.Height;
             // The height is always fixed at 300 scaled pixels (375 at 1.25), whatever the row
             // count.
-            int miniHeight = (int)DotCAD.Math.Calc.Round((double)heightScale * 300.0, 0);
+            int height = (int)DotCAD.Math.Calc.Round(heightScale * 300.0, 0);
 
             int borderInner = (border.Width * 2);
-            preferedSize.Width = preferedSize.Width + borderInner;
-            preferedSize.Height = miniHeight;
+            preferredSize.Width = preferredSize.Width + borderInner;
+            preferredSize.Height = height;
             // Room for the scrollbar and both side borders is added, so the widest name is not
             // clipped.
-            preferedSize.Width += System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
+            preferredSize.Width += System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
             // The popup is never narrower than the cell it drops from.
-            if (preferedSize.Width < cellBounds.Width)
+            if (preferredSize.Width < cellBounds.Width)
             {
-                preferedSize.Width = cellBounds.Width;
+                preferredSize.Width = cellBounds.Width;
             }
             // 最大サイズ
-            if (preferedSize.Width > miniWidth)
+            if (preferredSize.Width > maxWidth)
             {
-                preferedSize.Width = miniWidth;
+                preferredSize.Width = maxWidth;
             }
             if (dropup)
             {
                 // 上に開く
-                System.Drawing.Rectangle r = ControlPaint.GetDropUpBounds(cellBounds, preferedSize);
-                this.Bounds = r;
+                this.Bounds = ControlPaint.GetDropUpBounds(cellBounds, preferredSize);
             }
             else
             {
                 // 下に開く
-                System.Drawing.Rectangle r = ControlPaint.GetDropDownBounds(cellBounds, preferedSize);
-                this.Bounds = r;
+                this.Bounds = ControlPaint.GetDropDownBounds(cellBounds, preferredSize);
             }
         }
         #endregion
