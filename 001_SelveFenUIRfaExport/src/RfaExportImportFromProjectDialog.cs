@@ -101,25 +101,25 @@ namespace SelveFen.UI.RfaExport
 
 			string message = STR.ResourceManager.GetString("RfaExport.ExportMessage01");
 			string title = STR.ResourceManager.GetString("RfaExport.LoadFamilyMessage02");
-			string title2 = STR.ResourceManager.GetString("RfaExport.LoadFamilyTitle01");
+			string dialogTitle = STR.ResourceManager.GetString("RfaExport.LoadFamilyTitle01");
 			List<ProgressDialog.SectionInfo> sectionInfoList = new List<ProgressDialog.SectionInfo>()
 			{
 				new ProgressDialog.SectionInfo(title, message, 1000, ProgressDialog.SectionInfo.CancelModes.Double),
 			};
-			ProgressHandle progressHandle = ProgressDialog.Start(title2, title, sectionInfoList, false);
+			ProgressHandle progressHandle = ProgressDialog.Start(dialogTitle, title, sectionInfoList, false);
 			ProgressDialog.SetSection(progressHandle, 0, families.Count);
 
 			// One category node is created per built-in category, the first time a family of it is
 			// seen.
-			Dictionary<BuiltInCategory, TreeNode> builInCategoryTreeNodes = new Dictionary<BuiltInCategory, TreeNode>();
+			Dictionary<BuiltInCategory, TreeNode> builtInCategoryTreeNodes = new Dictionary<BuiltInCategory, TreeNode>();
 			foreach (Family family in families)
 			{
 				BuiltInCategory builtInCategory = (BuiltInCategory)family.FamilyCategoryId.ToIntValue();
 				TreeNode categoryTreeNode;
-				if (! builInCategoryTreeNodes.TryGetValue(builtInCategory, out categoryTreeNode))
+				if (! builtInCategoryTreeNodes.TryGetValue(builtInCategory, out categoryTreeNode))
 				{
 					categoryTreeNode = this.familiesTreeView.Nodes.Add(builtInCategory.ToString(), family.FamilyCategory.Name);
-					builInCategoryTreeNodes[builtInCategory] = categoryTreeNode;
+					builtInCategoryTreeNodes[builtInCategory] = categoryTreeNode;
 					this.familiesTreeView.SetCheckBox(categoryTreeNode, true);
 				}
 

@@ -19,7 +19,7 @@ namespace SelveFen.UI.RfaExport
 			Forms.ProgressHandle? progressHandle,
 			RfaExportFamily exportFamily, 
 			View3D isometricViewForExport, ViewPlan planViewForSymbolicCurve,
-			HashSet<string> openedFamilyDocumenTitles,
+			HashSet<string> openedFamilyDocumentTitles,
 			ref bool canceled)
 		{
 			Family family = exportFamily.FamilyDocument.OwnerFamily;
@@ -41,7 +41,7 @@ namespace SelveFen.UI.RfaExport
 					progressHandle, 
 					exportFamily, 
 					isometricViewForExport, planViewForSymbolicCurve, 
-					openedFamilyDocumenTitles, 
+					openedFamilyDocumentTitles, 
 					ref canceled)) return null;
 
 			}
@@ -136,7 +136,6 @@ namespace SelveFen.UI.RfaExport
 				collectorText = collectorText.OfClass(typeof(TextElement));
 				foreach (Element elem in collectorText)
 				{
-					TextElement textElement = (elem as TextElement)!;
 					containsAnnotationText = true;
 				}
 			}
@@ -179,7 +178,6 @@ namespace SelveFen.UI.RfaExport
 				FamilyType? familyType = null;
 				foreach (FamilyType ft in exportFamily.FamilyDocument.FamilyManager.Types)
 				{
-					string name = ft.Name;
 					if (exportType.TypeName == ft.Name)
 					{
 						familyType = ft;
@@ -273,9 +271,9 @@ namespace SelveFen.UI.RfaExport
 				bool exclude = false;
 				// Components whose key matches any exclusion pattern are left out; an empty key
 				// never matches, so it is always exported.
-				foreach (string patern in RfaExportSettings.ExcludeSubFamilyPatterns.Keys)
+				foreach (string pattern in RfaExportSettings.ExcludeSubFamilyPatterns.Keys)
 				{
-					if (!string.IsNullOrEmpty(key) && StringWildCard.IsMatch(key, patern))
+					if (!string.IsNullOrEmpty(key) && StringWildCard.IsMatch(key, pattern))
 					{
 						exclude = true;
 						break;
@@ -559,12 +557,12 @@ namespace SelveFen.UI.RfaExport
 			foreach (Solid solid in solidList)
 			{
 				// 体積が0で面を持つならば領域として出力する
-				double volumeInCubicInches = solid.Volume;
+				double volume = solid.Volume;
 				// Revit lengths are in feet; 304.8 mm per foot, so cubing converts cubic feet to
 				// cubic millimetres (1 ft³ ≈ 28,316,846.6 mm³). The zero test is therefore made on
 				// a millimetre-scaled volume, not on the raw value.
-				volumeInCubicInches *= System.Math.Pow(DesignContents.UnitInMillimeter, 3);
-				if (volumeInCubicInches.IsNearZero())
+				volume *= System.Math.Pow(DesignContents.UnitInMillimeter, 3);
+				if (volume.IsNearZero())
 				{
 					// A solid with no volume is treated as a filled region and exported face by
 					// face; solids with volume add nothing to the plan geometry.
@@ -738,17 +736,17 @@ namespace SelveFen.UI.RfaExport
 				options.SetFailuresPreprocessor(new RfaExportFailuresPreprocessor());
 				transaction.SetFailureHandlingOptions(options);
 				
-				foreach (Category category1 in targetView.Document.Settings.Categories)
+				foreach (Category category in targetView.Document.Settings.Categories)
 				{
-					foreach (Category category2 in category1.SubCategories)
+					foreach (Category subCategory in category.SubCategories)
 					{
-						foreach (string patern in RfaExportSettings.ExcludeSubCategoryPatterns.Keys)
+						foreach (string pattern in RfaExportSettings.ExcludeSubCategoryPatterns.Keys)
 						{
 							// A subcategory is hidden as soon as one pattern matches; remaining
 							// patterns are not tested.
-							if (StringWildCard.IsMatch(category2.Name, patern))
+							if (StringWildCard.IsMatch(subCategory.Name, pattern))
 							{
-								targetView.SetCategoryHidden(category2.Id, true);
+								targetView.SetCategoryHidden(subCategory.Id, true);
 								break;
 							}
 						}

@@ -139,8 +139,8 @@ namespace SelveFen
             // ElapsedTicks are Stopwatch ticks, so dividing by Stopwatch.Frequency gives seconds;
             // for example 2,500,000 ticks at a frequency of 10,000,000 gives 0.25.
             double ticks = stopWatch.ElapsedTicks;
-            double freaqency = Stopwatch.Frequency;
-            double time = ticks / freaqency;
+            double frequency = Stopwatch.Frequency;
+            double time = ticks / frequency;
 
             xmlElement.SetAttribute("Name", name);
             // Written with the current culture's number format, so the decimal separator can be a
@@ -261,12 +261,11 @@ namespace SelveFen
                 parseNode = parseNode.ParentNode;
             }
 
-            string name = categoryPath;
-            if (string.IsNullOrEmpty(name))
+            if (string.IsNullOrEmpty(categoryPath))
                 return;
 
             // 文字列を分解して階層を掘っていく
-            string[]nameArray = name.Split('\\');
+            string[]nameArray = categoryPath.Split('\\');
             // The path is always resolved from the root, so "A\B" finds or creates A under the
             // root and then B under A, and reuses existing nodes so their times add up.
             currentNode = rootNode;
@@ -302,8 +301,8 @@ namespace SelveFen
         {
             if (!isActive)
                 return;
-            string addtional = " : " + element.Name + "(" + element.GetType().ToString() + ")";
-            Enter(addtional, ElementIdUtils.ToIntValue(element.Id), 2);
+            string additional = " : " + element.Name + "(" + element.GetType().ToString() + ")";
+            Enter(additional, ElementIdUtils.ToIntValue(element.Id), 2);
         }
 
         public static void Enter(string ext, Autodesk.Revit.DB.Element element)
@@ -311,12 +310,12 @@ namespace SelveFen
             if (!isActive)
                 return;
             // Throws NullReferenceException if element is null, even though the check is active.
-            string addtional = " : " + element.Name + "(" + element.GetType().ToString() + ")";
+            string additional = " : " + element.Name + "(" + element.GetType().ToString() + ")";
             if (!string.IsNullOrEmpty(ext))
-                addtional = ext + addtional;
+                additional = ext + additional;
             // The element ID is cut to int by ToIntValue, so IDs beyond the int range come out
             // wrong or negative.
-            Enter(addtional, ElementIdUtils.ToIntValue(element.Id), 2);
+            Enter(additional, ElementIdUtils.ToIntValue(element.Id), 2);
         }
 
         public static void Enter(string ext)
@@ -335,31 +334,31 @@ namespace SelveFen
             if (!isActive)
                 return;
 
-            string namespaceDR = "Unknown";
+            string nodeName = "Unknown";
             StackFrame stackFrame = new StackFrame(deepStack);
             if (stackFrame != null)
             {
-                namespaceDR = stackFrame.GetMethod().DeclaringType.FullName;
-                if (!string.IsNullOrEmpty(namespaceDR))
+                nodeName = stackFrame.GetMethod().DeclaringType.FullName;
+                if (!string.IsNullOrEmpty(nodeName))
                 {
                     // Keeps only the short type name, so "A.B.Foo" becomes "Foo", then ".Method"
                     // is appended, giving "Foo.Method".
-                    var index = namespaceDR.LastIndexOf('.');
+                    var index = nodeName.LastIndexOf('.');
                     if(index>=0)
                     {
-                        namespaceDR = namespaceDR.Substring(index + 1);
+                        nodeName = nodeName.Substring(index + 1);
                     }
                 }
-                namespaceDR = namespaceDR + "." + stackFrame.GetMethod().Name;
+                nodeName = nodeName + "." + stackFrame.GetMethod().Name;
             }
 
             if (!string.IsNullOrEmpty(ext))
             {
-                namespaceDR += ext;
+                nodeName += ext;
             }
             // The new node becomes current, so each Enter must be matched by a Leave or later
             // calls nest under the wrong parent.
-            BottleNeckCheckerNode addedNode = new BottleNeckCheckerNode(currentNode, namespaceDR, id);
+            BottleNeckCheckerNode addedNode = new BottleNeckCheckerNode(currentNode, nodeName, id);
             currentNode.AddChildNode(addedNode);
 
             // カレントを更新

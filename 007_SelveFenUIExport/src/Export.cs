@@ -46,7 +46,6 @@ namespace SelveFen.UI.Export
 
         public Autodesk.Revit.UI.Result Execute(ExternalCommandData revit, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
-            string selfPath = GetType().Assembly.Location;
             uiApplication = revit.Application;
             if (uiApplication == null)
             {
@@ -262,7 +261,7 @@ namespace SelveFen.UI.Export
                     }
                 }
             }
-            if ((int)result == (int)Autodesk.Revit.UI.Result.Failed)
+            if (result == Autodesk.Revit.UI.Result.Failed)
             {
                 TaskDialog td = new TaskDialog("File Error Report");
                 td.Id = "File_Error_Report";
@@ -399,18 +398,18 @@ namespace SelveFen.UI.Export
             {
                 version = ExportSettings.DebugSaveVersion;
             }
-            bool check = false;
+            bool hasExportElements = false;
             // Export fails with a message when no document produced any element. The message
             // differs between view/model mode and selection mode.
             foreach (int linkInstanceId in exportElements.Keys)
             {
                 if (exportElements[linkInstanceId].Count > 0)
                 {
-                    check = true;
+                    hasExportElements = true;
                     break;
                 }
             }
-            if (!check)
+            if (!hasExportElements)
             {
                 if (isExportSelect == false)
                     message = Properties.LanguageText.ResourceManager.GetString("Export.ErrorMessage03");
@@ -450,8 +449,8 @@ namespace SelveFen.UI.Export
                 totalMEPFamilyCount += contents.SaveMepFamilyIDs.Count;
             }
             ProgressDialog.SetSection(progressHandle, 1, totalMEPFamilyCount);
-            Dictionary<int, bool> containsAnnotationTextOfMEPFamilyes = new Dictionary<int, bool>();
-            result = ExportMain_AnalyzeFamily(contentsDictionary, exportDocuments, exportElements, ref containsAnnotationTextOfMEPFamilyes, needCloseFamilyDocuments);
+            Dictionary<int, bool> containsAnnotationTextOfMEPFamilies = new Dictionary<int, bool>();
+            result = ExportMain_AnalyzeFamily(contentsDictionary, exportDocuments, exportElements, ref containsAnnotationTextOfMEPFamilies, needCloseFamilyDocuments);
             StopWatch.Stop("Analyzing families");
             if (result != Autodesk.Revit.UI.Result.Succeeded)
                 return result;
@@ -460,7 +459,7 @@ namespace SelveFen.UI.Export
             if ((version >= FileFormat.Version_4) && ExportSettings.IsSaveSymbol)
             {
                 StopWatch.Start("Export DWG");
-                result = ExportMain_ExportDWG(revitFile, linkTypeInfos, contentsDictionary, exportDocuments, exportElements, containsAnnotationTextOfMEPFamilyes);
+                result = ExportMain_ExportDWG(revitFile, linkTypeInfos, contentsDictionary, exportDocuments, exportElements, containsAnnotationTextOfMEPFamilies);
                 StopWatch.Stop("Export DWG");
                 if (result != Autodesk.Revit.UI.Result.Succeeded)
                     return result;
@@ -623,10 +622,10 @@ namespace SelveFen.UI.Export
                                     {
                                         if (refConnector.ConnectorType == ConnectorType.Curve || refConnector.ConnectorType == ConnectorType.Logical || refConnector.ConnectorType == ConnectorType.End)
                                         {
-                                            Autodesk.Revit.DB.Element memberElement2 = refConnector.Owner;
-                                            if ((memberElement2 != null) && (memberElement2 is Autodesk.Revit.DB.Electrical.Wire))
+                                            Autodesk.Revit.DB.Element connectedElement = refConnector.Owner;
+                                            if ((connectedElement != null) && (connectedElement is Autodesk.Revit.DB.Electrical.Wire))
                                             {
-                                                contents.AddElementOfSystem(memberElement2, element);
+                                                contents.AddElementOfSystem(connectedElement, element);
                                             }
                                         }
                                     }
@@ -752,13 +751,13 @@ namespace SelveFen.UI.Export
         /// needCloseFamilyDocuments in the finally block, so Execute closes them on success, cancel
         /// or exception.
         /// </summary>
-        private Autodesk.Revit.UI.Result ExportMain_AnalyzeFamily(Dictionary<int, ExportDocumentContents> contentsDictionary, Dictionary<int, Autodesk.Revit.DB.Document> exportDocuments, Dictionary<int, List<ElementId>> exportElements, ref Dictionary<int, bool> containsAnnotationTextOfMEPFamilyes, List<Autodesk.Revit.DB.Document> needCloseFamilyDocuments)
+        private Autodesk.Revit.UI.Result ExportMain_AnalyzeFamily(Dictionary<int, ExportDocumentContents> contentsDictionary, Dictionary<int, Autodesk.Revit.DB.Document> exportDocuments, Dictionary<int, List<ElementId>> exportElements, ref Dictionary<int, bool> containsAnnotationTextOfMEPFamilies, List<Autodesk.Revit.DB.Document> needCloseFamilyDocuments)
         {
-            containsAnnotationTextOfMEPFamilyes = new Dictionary<int, bool>();
+            containsAnnotationTextOfMEPFamilies = new Dictionary<int, bool>();
             // While families are opened, any failure warnings are deleted by FailuresProcessing so
             // they do not halt the analysis.
             uiApplication.Application.FailuresProcessing += FailuresProcessing;
-            Dictionary<string, Autodesk.Revit.DB.Document> tempMEPFamilyes = new Dictionary<string, Autodesk.Revit.DB.Document>();
+            Dictionary<string, Autodesk.Revit.DB.Document> tempMEPFamilies = new Dictionary<string, Autodesk.Revit.DB.Document>();
             bool isCancelled = false;
             try
             {
@@ -779,9 +778,9 @@ namespace SelveFen.UI.Export
                         {
                             // Keyed by path, so a family document reached from several families is
                             // listed once.
-                            tempMEPFamilyes[key] = tempPaths[key];
+                            tempMEPFamilies[key] = tempPaths[key];
                         }
-                        containsAnnotationTextOfMEPFamilyes[ElementIdUtils.ToIntValue(familyId)] = containsAnnotationText;
+                        containsAnnotationTextOfMEPFamilies[ElementIdUtils.ToIntValue(familyId)] = containsAnnotationText;
                     }
                 }
             }
@@ -791,9 +790,9 @@ namespace SelveFen.UI.Export
             }
             finally
             {
-                foreach (string key in tempMEPFamilyes.Keys)
+                foreach (string key in tempMEPFamilies.Keys)
                 {
-                    needCloseFamilyDocuments.Add(tempMEPFamilyes[key]);
+                    needCloseFamilyDocuments.Add(tempMEPFamilies[key]);
                 }
                 uiApplication.Application.FailuresProcessing -= FailuresProcessing;
             }
@@ -807,19 +806,18 @@ namespace SelveFen.UI.Export
         /// annotation text. Instances with the same MEP type and equal annotation parameters share
         /// one DWG info.
         /// </summary>
-        private Autodesk.Revit.UI.Result ExportMain_ExportDWG(ExportDocumentFile revitFile, Dictionary<int, LinkTypeInfo> linkTypeInfos, Dictionary<int, ExportDocumentContents> contentsDictionary, Dictionary<int, Autodesk.Revit.DB.Document> exportDocuments, Dictionary<int, List<ElementId>> exportElements, Dictionary<int, bool> containsAnnotationTextOfMEPFamilyes)
+        private Autodesk.Revit.UI.Result ExportMain_ExportDWG(ExportDocumentFile revitFile, Dictionary<int, LinkTypeInfo> linkTypeInfos, Dictionary<int, ExportDocumentContents> contentsDictionary, Dictionary<int, Autodesk.Revit.DB.Document> exportDocuments, Dictionary<int, List<ElementId>> exportElements, Dictionary<int, bool> containsAnnotationTextOfMEPFamilies)
         {
             ExportMain_TransactionStart(linkTypeInfos);
             Dictionary<int, Dictionary<int, List<ElementId>>> exportElementInfos = new Dictionary<int, Dictionary<int, List<ElementId>>>();
             foreach (int linkInstanceId in exportElements.Keys)
             {
-                uint linkInstanceIdValue = (uint)linkInstanceId;
-                Autodesk.Revit.DB.Document document = exportDocuments[(int)linkInstanceIdValue];
-                ExportDocumentContents contents = contentsDictionary[(int)linkInstanceIdValue];
+                Autodesk.Revit.DB.Document document = exportDocuments[linkInstanceId];
+                ExportDocumentContents contents = contentsDictionary[linkInstanceId];
                 Dictionary<int, List<ElementId>> exportDwgElements = new Dictionary<int, List<ElementId>>();
                 // Only instances whose family was analysed and found to contain annotation text
                 // are grouped, keyed by family id.
-                foreach (ElementId elementId in exportElements[(int)linkInstanceIdValue])
+                foreach (ElementId elementId in exportElements[linkInstanceId])
                 {
                     Autodesk.Revit.DB.FamilyInstance familyInstance = document.GetElement(elementId) as Autodesk.Revit.DB.FamilyInstance;
                     if (familyInstance != null)
@@ -831,7 +829,7 @@ namespace SelveFen.UI.Export
                             if (contents.Contents.MEPFamilies.TryGetValue(ElementIdUtils.ToIntValue(familySymbol), out mepFamily))
                             {
                                 bool containsAnnotationText;
-                                if (containsAnnotationTextOfMEPFamilyes.TryGetValue(mepFamily.ID, out containsAnnotationText))
+                                if (containsAnnotationTextOfMEPFamilies.TryGetValue(mepFamily.ID, out containsAnnotationText))
                                 {
                                     if (containsAnnotationText)
                                     {
@@ -848,16 +846,14 @@ namespace SelveFen.UI.Export
                         }
                     }
                 }
-                exportElementInfos[(int)linkInstanceIdValue] = exportDwgElements;
+                exportElementInfos[linkInstanceId] = exportDwgElements;
             }
             int totalCount = 0;
             foreach (int linkInstanceId in exportElementInfos.Keys)
             {
-                uint linkInstanceIdValue = (uint)linkInstanceId;
-                foreach (int familySymbol in exportElementInfos[(int)linkInstanceIdValue].Keys)
+                foreach (int familySymbol in exportElementInfos[linkInstanceId].Keys)
                 {
-                    uint familySymbolValue = (uint)familySymbol;
-                    totalCount += exportElementInfos[(int)linkInstanceIdValue][(int)familySymbolValue].Count;
+                    totalCount += exportElementInfos[linkInstanceId][familySymbol].Count;
                 }
             }
             ProgressDialog.SetSection(progressHandle, 2, totalCount);
@@ -903,18 +899,17 @@ namespace SelveFen.UI.Export
                 Dictionary<int, List<int>> localContentsMepFamilyIds = new Dictionary<int, List<int>>();
                 foreach (int familySymbol in exportElementInfos[linkInstanceId].Keys)
                 {
-                    uint familySymbolValue = (uint)familySymbol;
                     if (isCancelled == true)
                     {
                         break;
                     }
-                    SelveFen.Documents.RevitMEPFamily mepFamily = contents.Contents.MEPFamilies[(int)familySymbolValue];
+                    SelveFen.Documents.RevitMEPFamily mepFamily = contents.Contents.MEPFamilies[familySymbol];
                     if (mepFamily == null)
                     {
                         continue;
                     }
                     BottleNeckChecker.Enter("-[ExportFamily] : " + mepFamily.Name);
-                    foreach (ElementId elementId in exportElementInfos[linkInstanceId][(int)familySymbolValue])
+                    foreach (ElementId elementId in exportElementInfos[linkInstanceId][familySymbol])
                     {
                         if (ProgressDialog.PerformStep(progressHandle))
                         {
@@ -1076,8 +1071,8 @@ namespace SelveFen.UI.Export
             if (accessor == null)
                 return;
 
-            IList<FailureMessageAccessor> fmas = accessor.GetFailureMessages();
-            if (fmas.Count == 0)
+            IList<FailureMessageAccessor> failureMessages = accessor.GetFailureMessages();
+            if (failureMessages.Count == 0)
             {
                 return;
             }
@@ -1203,7 +1198,7 @@ namespace SelveFen.UI.Export
                 // the finally block.
                 unloadedLinkTypeIds.Add(linkTypeId);
             }
-            List<int> removeInstanceId = new List<int>();
+            List<int> removeLinkTypeIds = new List<int>();
             foreach (LinkTypeInfo linkTypeInfo in linkTypeInfos.Values)
             {
                 BottleNeckChecker.Enter("-[OpenDocumentFile] : " + linkTypeInfo.ModelPath);
@@ -1223,14 +1218,14 @@ namespace SelveFen.UI.Export
                 // the bottleneck Enter/Leave pairs balanced on this early continue.
                 if (linkTypeInfo.Document == null)
                 {
-                    removeInstanceId.Add(linkTypeInfo.Id);
+                    removeLinkTypeIds.Add(linkTypeInfo.Id);
                     BottleNeckChecker.Leave();
                     continue;
                 }
-                FilteredElementCollector collector2 = new FilteredElementCollector(linkTypeInfo.Document);
+                FilteredElementCollector nestedLinkCollector = new FilteredElementCollector(linkTypeInfo.Document);
                 // Links nested inside the opened link are unloaded in that copy, so their contents
                 // are not read as part of the link.
-                foreach (Autodesk.Revit.DB.Element element in collector2.OfClass(typeof(Autodesk.Revit.DB.RevitLinkInstance)))
+                foreach (Autodesk.Revit.DB.Element element in nestedLinkCollector.OfClass(typeof(Autodesk.Revit.DB.RevitLinkInstance)))
                 {
                     Autodesk.Revit.DB.RevitLinkInstance linkInstance = element as Autodesk.Revit.DB.RevitLinkInstance;
                     if (linkInstance == null)
@@ -1261,10 +1256,10 @@ namespace SelveFen.UI.Export
                 }
                 BottleNeckChecker.Leave();
             }
-            // removeInstanceId holds link type ids, matching the keys of linkTypeInfos.
-            foreach (int linkInstanceId in removeInstanceId)
+            // removeLinkTypeIds holds link type ids, matching the keys of linkTypeInfos.
+            foreach (int linkTypeId in removeLinkTypeIds)
             {
-                linkTypeInfos.Remove(linkInstanceId);
+                linkTypeInfos.Remove(linkTypeId);
             }
             // The main document is represented as instance 0 and type 0, with no offset and an
             // identity matrix. Every later loop treats key 0 as the host, and it has no ModelPath.
@@ -1703,10 +1698,10 @@ namespace SelveFen.UI.Export
             double upperLevel = 0;
             if (isExportViewPlan)
             {
-                Autodesk.Revit.DB.ViewPlan localViewView = activeView as Autodesk.Revit.DB.ViewPlan;
+                Autodesk.Revit.DB.ViewPlan viewPlan = activeView as Autodesk.Revit.DB.ViewPlan;
                 try
                 {
-                    Autodesk.Revit.DB.PlanViewRange viewRange = localViewView.GetViewRange();
+                    Autodesk.Revit.DB.PlanViewRange viewRange = viewPlan.GetViewRange();
                     if (viewRange != null)
                     {
                         // The active view belongs to the host, so its range levels are looked up
@@ -1732,7 +1727,7 @@ namespace SelveFen.UI.Export
                     // When the underlay orientation parameter reads 1, the two limits are swapped.
                     // The lower/upper comparison below then still gets the bound in the expected
                     // order.
-                    Autodesk.Revit.DB.Parameter underlay = localViewView.get_Parameter(BuiltInParameter.VIEW_UNDERLAY_ORIENTATION);
+                    Autodesk.Revit.DB.Parameter underlay = viewPlan.get_Parameter(BuiltInParameter.VIEW_UNDERLAY_ORIENTATION);
                     if ((underlay != null) && (underlay.StorageType == StorageType.Integer))
                     {
                         int index = underlay.AsInteger();

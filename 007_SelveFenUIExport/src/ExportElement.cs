@@ -369,10 +369,10 @@ namespace SelveFen.UI.Export
                 if (geometryObject is GeometryInstance)
                 {
                     GeometryInstance geometryInstance = geometryObject as GeometryInstance;
-                    GeometryElement geometryElement2 = geometryInstance.GetInstanceGeometry();
-                    if (geometryElement2 != null)
+                    GeometryElement instanceGeometry = geometryInstance.GetInstanceGeometry();
+                    if (instanceGeometry != null)
                     {
-                        GetCureveList(sourceElement, geometryElement2, curveList);
+                        GetCureveList(sourceElement, instanceGeometry, curveList);
                     }
                 }
                 else if (geometryObject is Curve)
@@ -436,10 +436,10 @@ namespace SelveFen.UI.Export
                 if (geometryObject is GeometryInstance)
                 {
                     GeometryInstance geometryInstance = geometryObject as GeometryInstance;
-                    GeometryElement geometryElement2 = geometryInstance.GetInstanceGeometry();
-                    if (geometryElement2 != null)
+                    GeometryElement instanceGeometry = geometryInstance.GetInstanceGeometry();
+                    if (instanceGeometry != null)
                     {
-                        GetSolidAndMeshList(sourceElement, geometryElement2, solidList, meshList);
+                        GetSolidAndMeshList(sourceElement, instanceGeometry, solidList, meshList);
                     }
                 }
                 else
@@ -739,23 +739,23 @@ namespace SelveFen.UI.Export
         {
             if (elementType == Documents.ElementTypes.None) return null;
 
-            string className = "SelveFen.UI.Export";
+            string assemblyName = "SelveFen.UI.Export";
             // The concrete class is found by name, as "ExportElement" followed by the enum member
             // name. Renaming an ElementTypes member without renaming its class makes creation
             // fail.
-            String fullClassName = className + ".ExportElement" + elementType.ToString();
+            String fullClassName = assemblyName + ".ExportElement" + elementType.ToString();
             ExportElement exportElement = null;
             try
             {
-                String assemblyFileName = Application.AssemblyDirectory + "/" + className + ".dll";
+                String assemblyFileName = Application.AssemblyDirectory + "/" + assemblyName + ".dll";
 
                 // Loads the export assembly from the add-in directory and instantiates the type by
                 // reflection. Any failure, including a missing type or a type that is not an
                 // ExportElement, yields null instead of an exception.
-                Assembly asm = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(assemblyFileName);
-                Type type = asm.GetType(fullClassName);
-                object ons = Activator.CreateInstance(type);
-                exportElement = ons as ExportElement;
+                Assembly assembly = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(assemblyFileName);
+                Type type = assembly.GetType(fullClassName);
+                object instance = Activator.CreateInstance(type);
+                exportElement = instance as ExportElement;
             }
             catch (Exception)
             {
@@ -967,9 +967,7 @@ namespace SelveFen.UI.Export
             // Scales the pivot by 0.0032808398950131233, which is 1/304.8 (feet per millimetre),
             // turning the pivot from millimetres into internal feet. For example, 3048 becomes
             // 10.0.
-            DotCAD.Math.Point point1 = point * Constants.MmToFeet;
-
-            XYZ translation1 = GeometryUtils.CreateXYZ(point1);
+            XYZ pivot = GeometryUtils.CreateXYZ(point * Constants.MmToFeet);
 
             // Angles come from AnalyzeRotationZXY and go through Angle.ToRadian, so they are
             // treated as degrees. Any angle within 0.1 of zero is skipped, so no rotation call is
@@ -986,19 +984,19 @@ namespace SelveFen.UI.Export
                 // The axis starts at the pivot and points along the analysed axis vector.
                 // Line.CreateBound needs two distinct points, so the vector must not have zero
                 // length.
-                Line axis = Line.CreateBound(translation1, translation1 + GeometryUtils.CreateXYZ(z));
+                Line axis = Line.CreateBound(pivot, pivot + GeometryUtils.CreateXYZ(z));
                 ElementTransformUtils.RotateElement(element.Document, element.Id, axis, DotCAD.Math.Angle.ToRadian(vz));
             }
 
             if (rotationX)
             {
-                Line axis = Line.CreateBound(translation1, translation1 + GeometryUtils.CreateXYZ(x));
+                Line axis = Line.CreateBound(pivot, pivot + GeometryUtils.CreateXYZ(x));
                 ElementTransformUtils.RotateElement(element.Document, element.Id, axis, DotCAD.Math.Angle.ToRadian(vx));
             }
 
             if (rotationY)
             {
-                Line axis = Line.CreateBound(translation1, translation1 + GeometryUtils.CreateXYZ(y));
+                Line axis = Line.CreateBound(pivot, pivot + GeometryUtils.CreateXYZ(y));
                 ElementTransformUtils.RotateElement(element.Document, element.Id, axis, DotCAD.Math.Angle.ToRadian(vy));
             }
         }

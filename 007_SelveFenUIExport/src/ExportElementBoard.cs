@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ABS = System.Math;
 using DotCAD.Math;
 using Point = DotCAD.Math.Point;
 using Line = DotCAD.Math.Line;
@@ -18,7 +17,7 @@ namespace SelveFen.UI.Export
          *壁部分の方にも形状がわずかにはみ出て、開口とみなされる。
          *（部分を拡大し点挿入でチェック）
          */
-        const double openingMachingRatio = 0.9;
+        const double openingMatchingRatio = 0.9;
 
         //開口を、ボード形状にめり込ませる為のマージン。
         //大きな開口でもボードからはみ出ない
@@ -54,7 +53,7 @@ namespace SelveFen.UI.Export
 
         static List<Element> GetOpenings_GetWallInsertElementList(Autodesk.Revit.DB.Element sourceElement)
         {
-            List<Element> v = new();
+            List<Element> insertElements = new();
             //Wall対象
             if (sourceElement is Autodesk.Revit.DB.Wall wall)
             {
@@ -65,10 +64,10 @@ namespace SelveFen.UI.Export
                     Element e = sourceElement.Document.GetElement(id);
                     if (e == null)
                         continue;
-                    v.Add(e);
+                    insertElements.Add(e);
                 }
             }
-            return v;
+            return insertElements;
         }
 
         static bool GetOpenings_IsNotDisabledLevelBoard(Autodesk.Revit.DB.Element sourceElement, Point surfaceNormal, List<Solid> solidList)
@@ -147,7 +146,7 @@ namespace SelveFen.UI.Export
                                             PointArray r = GeometryUtils.CreatePointArray(edgeArray);
                                             foreach (Point p in r)
                                             {
-                                                double d = ABS.Abs(Point.Dot(p - surfaceCenter, surfaceNormal));
+                                                double d = System.Math.Abs(Point.Dot(p - surfaceCenter, surfaceNormal));
                                                 if (d < thicknessD)
                                                 {
                                                     //下地が帯チェック
@@ -192,36 +191,36 @@ namespace SelveFen.UI.Export
                 {
                     Tuple<Point2DArrayArray, Point2DArrayArray> tempEdgeLoopInfo = edgeLoopInfoList[i];
                     Tuple<List<Tuple<Point2DArray, bool>>, Rectangle> tempOpeningInfos = openingInfosList[i];
-                    Point2DArrayArray a4 = tempEdgeLoopInfo.Item1; //壺折れ辺
+                    Point2DArrayArray outers = tempEdgeLoopInfo.Item1; //壺折れ辺
 
                     // A face with no outline loops gets an empty rectangle in AddSurfaceInfo, so
                     // it is skipped here.
-                    if (a4.Count == 0)
+                    if (outers.Count == 0)
                         continue;
 
-                    Polyface surfcePoints = new();
+                    Polyface surfacePoints = new();
                     Rectangle rect = tempOpeningInfos.Item2;
-                    surfcePoints.Point = surfaceCenter;
-                    surfcePoints.Normal = surfaceNormal;
-                    surfcePoints.Vector = surfaceVector;
-                    surfcePoints.Vertexs.Add(new Point2D(rect.get_Edge(0)));
-                    surfcePoints.Vertexs.Add(new Point2D(rect.get_Edge(1)));
-                    surfcePoints.Vertexs.Add(new Point2D(rect.get_Edge(2)));
-                    surfcePoints.Vertexs.Add(new Point2D(rect.get_Edge(3)));
-                    if (surfcePoints.Vertexs.IsClockwise())
-                        surfcePoints.Vertexs.Reverse();
+                    surfacePoints.Point = surfaceCenter;
+                    surfacePoints.Normal = surfaceNormal;
+                    surfacePoints.Vector = surfaceVector;
+                    surfacePoints.Vertexs.Add(new Point2D(rect.get_Edge(0)));
+                    surfacePoints.Vertexs.Add(new Point2D(rect.get_Edge(1)));
+                    surfacePoints.Vertexs.Add(new Point2D(rect.get_Edge(2)));
+                    surfacePoints.Vertexs.Add(new Point2D(rect.get_Edge(3)));
+                    if (surfacePoints.Vertexs.IsClockwise())
+                        surfacePoints.Vertexs.Reverse();
                     //内側方向に開口を開ける
-                    for (int j = 0; j < a4.Count; j++)
+                    for (int j = 0; j < outers.Count; j++)
                     {
                         // The outer loops are grown by 0.1 before they are cut from the bounding
                         // rectangle. This makes the resulting openings overlap the board outline
                         // instead of leaving a gap.
-                        a4[j] = a4[j].Expend(ignoreWHRatio);
+                        outers[j] = outers[j].Expend(ignoreWHRatio);
                     }
-                    List<Polyface> opendWallFaceList = surfcePoints.Opening(a4, null);
-                    foreach (Polyface opendWallFace in opendWallFaceList)
+                    List<Polyface> openedWallFaceList = surfacePoints.Opening(outers, null);
+                    foreach (Polyface openedWallFace in openedWallFaceList)
                     {
-                        tempOpeningInfos.Item1.Add(new Tuple<Point2DArray, bool>(opendWallFace.Vertexs, true));
+                        tempOpeningInfos.Item1.Add(new Tuple<Point2DArray, bool>(openedWallFace.Vertexs, true));
                     }
                 }
             }
@@ -231,8 +230,8 @@ namespace SelveFen.UI.Export
             {
                 Tuple<Point2DArrayArray, Point2DArrayArray> tempEdgeLoopInfo = edgeLoopInfoList[ii];
                 Tuple<List<Tuple<Point2DArray, bool>>, Rectangle> tempOpeningInfos = openingInfosList[ii];
-                Point2DArrayArray a5 = tempEdgeLoopInfo.Item2;
-                foreach (Point2DArray p in a5)
+                Point2DArrayArray inners = tempEdgeLoopInfo.Item2;
+                foreach (Point2DArray p in inners)
                 {
                     // Inner loops are shrunk by 0.1 and flagged false, so the thin-opening filter
                     // never considers them.
@@ -244,13 +243,13 @@ namespace SelveFen.UI.Export
             {
                 if (!ExportSettings.DebugDisableOpeningCheckToBoard)
                 {
-                    Point2DArrayArray a6 = edgeLoopInfoList[0].Item1;
-                    Point2DArrayArray a7 = edgeLoopInfoList[1].Item1;
+                    Point2DArrayArray surfaceOuters = edgeLoopInfoList[0].Item1;
+                    Point2DArrayArray oppositeOuters = edgeLoopInfoList[1].Item1;
                     // Each face's outline points must all lie on the other face's outline edges,
                     // checked in both directions. A mismatch means the two faces differ in shape.
-                    if (GetOpenings_ContainsNotOnLinePoint(a6, a7))
+                    if (GetOpenings_ContainsNotOnLinePoint(surfaceOuters, oppositeOuters))
                         return false;
-                    if (GetOpenings_ContainsNotOnLinePoint(a7, a6))
+                    if (GetOpenings_ContainsNotOnLinePoint(oppositeOuters, surfaceOuters))
                         return false;
                 }
 
@@ -307,7 +306,7 @@ namespace SelveFen.UI.Export
             {
                 foreach (Point2D p in d1)
                 {
-                    bool isB = false;
+                    bool onEdge = false;
                     foreach (Point2DArray d2 in edgeLoops2)
                     {
                         for (int j = 0; j < d2.Count; j++)
@@ -324,17 +323,17 @@ namespace SelveFen.UI.Export
                             Point p3 = new(p.X, p.Y, 0);
                             if (Calc.IsNearZero(Line.DistanceXY(a3, b3, p3)))
                             {
-                                isB = true;
+                                onEdge = true;
                                 break;
                             }
                         }
-                        if (isB)
+                        if (onEdge)
                         {
                             break;
                         }
 
                     }
-                    if (!isB)
+                    if (!onEdge)
                     {
                         // One point of edgeLoops1 that is not on any edge of edgeLoops2 is enough
                         // to report a mismatch.
@@ -346,20 +345,20 @@ namespace SelveFen.UI.Export
         }
         static void GetOpenings_AddOpeningPointsList_AddSurfaceInfo(Face face, Point surfaceCenter, Point surfaceNormal, Point surfaceVector, List<Tuple<Point2DArrayArray, Point2DArrayArray>> edgeLoopInfoList, List<Tuple<List<Tuple<Point2DArray, bool>>, Rectangle>> openingInfosList)
         {
-            Point2DArrayArray a1 = new(), a2 = new();
-            GeometryUtils.CreateEdge2DArrays(face, surfaceCenter, surfaceNormal, surfaceVector, a1, a2);
+            Point2DArrayArray outers = new(), inners = new();
+            GeometryUtils.CreateEdge2DArrays(face, surfaceCenter, surfaceNormal, surfaceVector, outers, inners);
             Rectangle rect = new();
             // With no outline loops the rectangle stays default. Callers skip such faces for
             // walls.
-            if (a1.Count != 0)
+            if (outers.Count != 0)
             {
                 //中心と長辺サイズを算出
-                Point2D max = a1[0].Maximum();
-                Point2D min = a1[0].Minimum();
-                for (int i = 1; i < a1.Count; i++)
+                Point2D max = outers[0].Maximum();
+                Point2D min = outers[0].Minimum();
+                for (int i = 1; i < outers.Count; i++)
                 {
-                    max.Maximize(a1[i].Maximum());
-                    min.Minimize(a1[i].Minimum());
+                    max.Maximize(outers[i].Maximum());
+                    min.Minimize(outers[i].Minimum());
                 }
 
                 Point maxp = new(max.X, max.Y, 0);
@@ -370,7 +369,7 @@ namespace SelveFen.UI.Export
                 rect.Width = max.X - min.X;
                 rect.Height = max.Y - min.Y;
             }
-            edgeLoopInfoList.Add(new Tuple<Point2DArrayArray, Point2DArrayArray>(a1, a2));
+            edgeLoopInfoList.Add(new Tuple<Point2DArrayArray, Point2DArrayArray>(outers, inners));
             openingInfosList.Add(new Tuple<List<Tuple<Point2DArray, bool>>, Rectangle>(new List<Tuple<Point2DArray, bool>>(), rect));
 
         }
@@ -385,19 +384,19 @@ namespace SelveFen.UI.Export
             Point2DArrayArray openings = new();
             foreach (Tuple<List<Tuple<Point2DArray, bool>>, Rectangle> t in openingInfosList)
             {
-                List<Tuple<Point2DArray, bool>> a3 = t.Item1;
-                for (int i = 0; i < a3.Count; i++)
+                List<Tuple<Point2DArray, bool>> faceOpenings = t.Item1;
+                for (int i = 0; i < faceOpenings.Count; i++)
                 {
-                    Tuple<Point2DArray, bool> a4 = a3[i];
-                    if (a4 == null)
+                    Tuple<Point2DArray, bool> faceOpening = faceOpenings[i];
+                    if (faceOpening == null)
                         continue;
-                    Point2DArray a5 = a4.Item1;
+                    Point2DArray outline = faceOpening.Item1;
                     // The first non-null opening becomes the base outline, and the rest are merged
                     // into it. Combine returns holes by result index, and these are cut back out.
                     if (combined.Vertexs.Count == 0)
-                        combined.Vertexs.Add(a5);
+                        combined.Vertexs.Add(outline);
                     else
-                        openings.Add(a5);
+                        openings.Add(outline);
                 }
             }
             List<Polyface> resultx = null;
@@ -431,18 +430,18 @@ namespace SelveFen.UI.Export
             List<Tuple<List<Tuple<Point2DArray, double, bool, int>>, Rectangle>> old1AreaInfos = new();
             foreach (Tuple<List<Tuple<Point2DArray, bool>>, Rectangle> openingInfo in openingInfosList)
             {
-                List<Tuple<Point2DArray, double, bool, int>> a9 = new();
-                Tuple<List<Tuple<Point2DArray, double, bool, int>>, Rectangle> tOld = new(a9, openingInfo.Item2);
+                List<Tuple<Point2DArray, double, bool, int>> areaInfos = new();
+                Tuple<List<Tuple<Point2DArray, double, bool, int>>, Rectangle> tOld = new(areaInfos, openingInfo.Item2);
                 int jj = 0;
                 foreach (Tuple<Point2DArray, bool> tempOpening in openingInfo.Item1)
                 {
                     Point2DArray tempOpen = tempOpening.Item1;
-                    PointArray a10 = new();
+                    PointArray openingPoints = new();
                     foreach (Point2D lp2d in tempOpen)
                     {
-                        a10.Add(new Point(lp2d.X, lp2d.Y, 0));
+                        openingPoints.Add(new Point(lp2d.X, lp2d.Y, 0));
                     }
-                    a9.Add(new Tuple<Point2DArray, double, bool, int>(tempOpen, a10.AreaXY(), tempOpening.Item2, jj));
+                    areaInfos.Add(new Tuple<Point2DArray, double, bool, int>(tempOpen, openingPoints.AreaXY(), tempOpening.Item2, jj));
                     jj++;
                 }
                 old1AreaInfos.Add(tOld);
@@ -453,7 +452,7 @@ namespace SelveFen.UI.Export
             for (int i = 0; i < op1.Count; i++)
             {
                 Tuple<Point2DArray, double, bool, int> o1 = op1[i];
-                double o1d = o1.Item2;
+                double o1Area = o1.Item2;
                 Point2DArray o1a = o1.Item1;
                 Polyface tempPolyFace = new()
                 {
@@ -472,7 +471,7 @@ namespace SelveFen.UI.Export
                 for (int k = 0; k < op2.Count; k++)
                 {
                     Tuple<Point2DArray, double, bool, int> temp = op2[k];
-                    double tempd = temp.Item2;
+                    double tempArea = temp.Item2;
                     Point2DArray tempArray2 = temp.Item1;
                     Point2DArrayArray tempArraySingle = new()
                     {
@@ -480,34 +479,34 @@ namespace SelveFen.UI.Export
                     };
                     Dictionary<int, Point2DArrayArray> tempComb = new();
                     List<Polyface> result = tempPolyFace.Combine(tempArraySingle, tempComb);
-                    double cAreaRatio = 0;
+                    double combinedArea = 0;
 
                     foreach (Polyface resPoly in result)
                     {
-                        PointArray a11 = new();
+                        PointArray resultPoints = new();
                         foreach (Point2D p2d in resPoly.Vertexs)
                         {
-                            a11.Add(new Point(p2d.X, p2d.Y, 0));
+                            resultPoints.Add(new Point(p2d.X, p2d.Y, 0));
                         }
-                        cAreaRatio += a11.AreaXY();
+                        combinedArea += resultPoints.AreaXY();
                     }
                     foreach (Point2DArrayArray paa in tempComb.Values)
                     {
                         foreach (Point2DArray p0 in paa)
                         {
-                            PointArray a12 = new();
+                            PointArray holePoints = new();
                             foreach (Point2D p2d in p0)
                             {
-                                a12.Add(new Point(p2d.X, p2d.Y, 0));
+                                holePoints.Add(new Point(p2d.X, p2d.Y, 0));
                             }
-                            cAreaRatio -= a12.AreaXY();
+                            combinedArea -= holePoints.AreaXY();
                         }
                     }
                     // Two openings, one on each face, count as the same hole when each one's area
                     // exceeds 0.9 of the combined area. When that holds, both are dropped from the
                     // mismatch check.
-                    if (o1d > cAreaRatio * openingMachingRatio
-                        && tempd > cAreaRatio * openingMachingRatio)
+                    if (o1Area > combinedArea * openingMatchingRatio
+                        && tempArea > combinedArea * openingMatchingRatio)
                     {
                         op2.RemoveAt(k);
                         removeHit = true;
@@ -534,8 +533,8 @@ namespace SelveFen.UI.Export
                     {
                         Tuple<Point2DArray, double, bool, int> t = ops[jj];
 
-                        bool isA0 = t.Item3;
-                        if (isA0)
+                        bool isWallOutlineOpening = t.Item3;
+                        if (isWallOutlineOpening)
                         {
                             Point2DArray tempOP = t.Item1;
                             Rectangle r = tempOP.GetRectangleIncludeVector(Point2D.XVector, Point2D.YVector);
@@ -548,11 +547,11 @@ namespace SelveFen.UI.Export
                                 if (r.Left.X < surfaceSize.Left.X + 0.001
                                     || r.Right.X > surfaceSize.Right.X - 0.001)
                                 {
-                                    int ii2 = t.Item4;
+                                    int openingIndex = t.Item4;
                                     // The entry is set to null rather than removed, so the stored
                                     // indices of later openings stay valid. CombineOpenings skips
                                     // null entries.
-                                    opinfos[ii2] = null;
+                                    opinfos[openingIndex] = null;
                                     ops.RemoveAt(jj);
                                     jj--;
                                 }
@@ -562,8 +561,8 @@ namespace SelveFen.UI.Export
                                 if (r.Bottom.Y < surfaceSize.Bottom.Y + 0.001
                                     || r.Top.Y > surfaceSize.Top.Y - 0.001)
                                 {
-                                    int ii2 = t.Item4;
-                                    opinfos[ii2] = null;
+                                    int openingIndex = t.Item4;
+                                    opinfos[openingIndex] = null;
                                     ops.RemoveAt(jj);
                                     jj--;
                                 }
@@ -616,8 +615,8 @@ namespace SelveFen.UI.Export
             for (int i = 0; i < openingList.Count; i++)
             {
                 Point2DArray uvs = Polyface.CreateOpeningPoints(openingList[i], surfaceCenter, surfaceNormal, surfaceVector);
-                bool b = false;
-                for (int j = 0; j < insertElements.Count && !b; j++)
+                bool matched = false;
+                for (int j = 0; j < insertElements.Count && !matched; j++)
                 {
                     Element e = insertElements[j];
                     if (e is Autodesk.Revit.DB.FamilyInstance fi)
@@ -642,18 +641,18 @@ namespace SelveFen.UI.Export
                             resultOpenings[ElementIdUtils.ToIntValue(e.Id)] = openingList[i];
                             openingList.RemoveAt(i);
                             i--;
-                            b = true;
+                            matched = true;
                         }
                     }
                 }
             }
             // Openings with no matching insert get keys counting up from 2147483648, cast to int;
             // these wrap to negative values and never clash with the element ids assigned above.
-            uint twew = 2147483648;
+            uint unmatchedKey = 2147483648;
             foreach (PointArray uvs in openingList)
             {
-                resultOpenings[(int)twew] = uvs;
-                twew++;
+                resultOpenings[(int)unmatchedKey] = uvs;
+                unmatchedKey++;
             }
             return true;
         }

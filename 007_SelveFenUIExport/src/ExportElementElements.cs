@@ -31,8 +31,8 @@ namespace SelveFen.UI.Export
         public override bool Initialize(Element sourceElement)
         {
             if (!base.Initialize(sourceElement)) return false;
-            var e = sourceElement as HostObject;
-            if (e == null) return false;
+            var hostObject = sourceElement as HostObject;
+            if (hostObject == null) return false;
 
             BottleNeckChecker.Enter();
 
@@ -52,15 +52,15 @@ namespace SelveFen.UI.Export
                 if (geoElement != null)
                 {
                     double leafThickness = 0;
-                    HostObjAttributes i = sourceElement.Document.GetElement(sourceElement.GetTypeId()) as HostObjAttributes;
-                    if (i != null)
+                    HostObjAttributes hostType = sourceElement.Document.GetElement(sourceElement.GetTypeId()) as HostObjAttributes;
+                    if (hostType != null)
                     {
-                        CompoundStructure j = i.GetCompoundStructure();
-                        if (j != null)
+                        CompoundStructure compoundStructure = hostType.GetCompoundStructure();
+                        if (compoundStructure != null)
                         {
-                            for (int k = 0; k < j.LayerCount; k++)
+                            for (int k = 0; k < compoundStructure.LayerCount; k++)
                             {
-                                leafThickness += j.GetLayerWidth(k);
+                                leafThickness += compoundStructure.GetLayerWidth(k);
                             }
                             // Layer widths are summed in feet and converted to millimetres at
                             // 304.8 mm per foot. For example, layers of 0.5 ft and 0.25 ft give
@@ -70,8 +70,8 @@ namespace SelveFen.UI.Export
                         }
                     }
                     List<Solid> solids = new List<Solid>();
-                    List<Mesh> meshs = new List<Mesh>();
-                    GetSolidAndMeshList(sourceElement, geoElement, solids, meshs);
+                    List<Mesh> meshes = new List<Mesh>();
+                    GetSolidAndMeshList(sourceElement, geoElement, solids, meshes);
                     List<Solid> disjointSolids = new List<Solid>();
                     foreach (Solid solid in solids)
                     {
@@ -252,7 +252,7 @@ namespace SelveFen.UI.Export
 
                     // Raw meshes never become sweeps and are always appended, whatever happened to
                     // the solids.
-                    foreach (var mesh in meshs)
+                    foreach (var mesh in meshes)
                     {
                         revitElement.Geometries.Add(ExportGeometryPolygonMesh.Create(sourceElement.Document, mesh));
                     }
@@ -387,12 +387,12 @@ namespace SelveFen.UI.Export
         public override bool Initialize(Element sourceElement)
         {
             if (!base.Initialize(sourceElement)) return false;
-            var e = sourceElement as FamilyInstance;
-            if (e == null) return false;
+            var familyInstance = sourceElement as FamilyInstance;
+            if (familyInstance == null) return false;
 
             BottleNeckChecker.Enter();
 
-            bool b = false;
+            bool levelFromParameter = false;
             Parameter param = sourceElement.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM);
             if (param != null)
             {
@@ -402,20 +402,20 @@ namespace SelveFen.UI.Export
                     // The base level parameter takes precedence. The element's own LevelId is the
                     // fallback when the parameter is missing or invalid.
                     revitElement.LevelID = elementId.ToIntValue();
-                    b = true;
+                    levelFromParameter = true;
                 }
             }
 
-            if (!b)
+            if (!levelFromParameter)
             {
                 revitElement.LevelID = sourceElement.LevelId.ToIntValue();
             }
 
             // Cut styles are read only for slanted columns. Vertical columns keep the defaults of
             // RevitColumn.
-            if (e.IsSlantedColumn)
+            if (familyInstance.IsSlantedColumn)
             {
-                param = e.get_Parameter(BuiltInParameter.INSTANCE_HEAD_JOIN_PARAM);
+                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_HEAD_JOIN_PARAM);
                 if (param != null)
                 {
                     // The stored integer is converted to CutStyle without a range check, so values
@@ -423,7 +423,7 @@ namespace SelveFen.UI.Export
                     revitColumn.CutStyleOfLower = (RevitColumn.CutStyle)Enum.ToObject(typeof(RevitColumn.CutStyle), param.AsInteger());
                 }
 
-                param = e.get_Parameter(BuiltInParameter.INSTANCE_FOOT_JOIN_PARAM);
+                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_FOOT_JOIN_PARAM);
                 if (param != null)
                 {
                     revitColumn.CutStyleOfUpper = (RevitColumn.CutStyle)Enum.ToObject(typeof(RevitColumn.CutStyle), param.AsInteger());
@@ -521,8 +521,8 @@ namespace SelveFen.UI.Export
                     if (geoElement != null)
                     {
                         List<Solid> solids = new List<Solid>();
-                        List<Mesh> meshs = new List<Mesh>();
-                        GetSolidAndMeshList(component, geoElement, solids, meshs);
+                        List<Mesh> meshes = new List<Mesh>();
+                        GetSolidAndMeshList(component, geoElement, solids, meshes);
                         foreach (var solid in solids)
                         {
                             RevitPolygonMesh geometry = ExportGeometryPolygonMesh.Create(sourceElement.Document, solid);
@@ -530,7 +530,7 @@ namespace SelveFen.UI.Export
                             revitElement.Geometries.Add(geometry);
                         }
 
-                        foreach (Mesh mesh in meshs)
+                        foreach (Mesh mesh in meshes)
                         {
                             RevitPolygonMesh geometry = ExportGeometryPolygonMesh.Create(sourceElement.Document, mesh);
                             if (isInited) geometry.Replaced = true;
@@ -704,7 +704,7 @@ namespace SelveFen.UI.Export
 
             BottleNeckChecker.Enter();
 
-            bool b = false;
+            bool levelFromParameter = false;
             Parameter param = sourceElement.get_Parameter(BuiltInParameter.STRUCTURAL_REFERENCE_LEVEL_PARAM);
             if (param != null)
             {
@@ -713,11 +713,11 @@ namespace SelveFen.UI.Export
                 {
                     // The reference level parameter takes precedence over the element's LevelId.
                     revitElement.LevelID = elementId.ToIntValue();
-                    b = true;
+                    levelFromParameter = true;
                 }
             }
 
-            if (!b)
+            if (!levelFromParameter)
             {
                 revitElement.LevelID = sourceElement.LevelId.ToIntValue();
             }
@@ -775,11 +775,11 @@ namespace SelveFen.UI.Export
                     else if (component is Autodesk.Revit.DB.Structure.StructuralConnectionHandler || component.IsStructConnectionCategory())
                     {
                         Autodesk.Revit.DB.View threeDimensionalView = ExportDocumentContents.GetViewThreeDimensionalForRebar();
-                        Options options4 = sourceElement.Document.Application.Create.NewGeometryOptions();
+                        Options connectionOptions = sourceElement.Document.Application.Create.NewGeometryOptions();
                         // Structural connections are read with a 3D view set on the options, in
                         // place of the detail level.
-                        options4.View = threeDimensionalView;
-                        geoElement = component.get_Geometry(options4);
+                        connectionOptions.View = threeDimensionalView;
+                        geoElement = component.get_Geometry(connectionOptions);
                     }
                     else
                     {
@@ -788,14 +788,14 @@ namespace SelveFen.UI.Export
                     if (geoElement != null)
                     {
                         List<Solid> solids = new List<Solid>();
-                        List<Mesh> meshs = new List<Mesh>();
-                        GetSolidAndMeshList(sourceElement, geoElement, solids, meshs);
+                        List<Mesh> meshes = new List<Mesh>();
+                        GetSolidAndMeshList(sourceElement, geoElement, solids, meshes);
                         foreach (var solid in solids)
                         {
                             revitElement.Geometries.Add(ExportGeometryPolygonMesh.Create(sourceElement.Document, solid));
                         }
 
-                        foreach (var mesh in meshs)
+                        foreach (var mesh in meshes)
                         {
                             revitElement.Geometries.Add(ExportGeometryPolygonMesh.Create(sourceElement.Document, mesh));
                         }
@@ -827,11 +827,11 @@ namespace SelveFen.UI.Export
 
             // Success depends only on whether a solid was produced. Exceptions above are logged
             // and do not fail the export on their own.
-            bool flag = revitElement.ContainsSolid();
+            bool containsSolid = revitElement.ContainsSolid();
 
             BottleNeckChecker.Leave();
 
-            return flag;
+            return containsSolid;
         }
     }
 
@@ -854,11 +854,11 @@ namespace SelveFen.UI.Export
         {
             if (!base.Initialize(sourceElement)) return false;
             if (!(sourceElement is Autodesk.Revit.DB.Electrical.CableTray)) return false;
-            var e = sourceElement as Autodesk.Revit.DB.Electrical.CableTray;
+            var cableTray = sourceElement as Autodesk.Revit.DB.Electrical.CableTray;
 
             // Only electrical systems are recorded. Each is registered with the document contents
             // so the tray can reference it by ID.
-            Autodesk.Revit.DB.Electrical.ElectricalSystem electricalSystem = e.MEPSystem as Autodesk.Revit.DB.Electrical.ElectricalSystem;
+            Autodesk.Revit.DB.Electrical.ElectricalSystem electricalSystem = cableTray.MEPSystem as Autodesk.Revit.DB.Electrical.ElectricalSystem;
             if (electricalSystem != null)
             {
                 revitMEPRouteInstance.MEPSystemID = electricalSystem.Id.ToIntValue();
@@ -866,7 +866,7 @@ namespace SelveFen.UI.Export
             }
 
             // The type ID is set only when the element's type resolves to a cable tray type.
-            Autodesk.Revit.DB.Electrical.CableTrayType cableTrayType = e.Document.GetElement(e.GetTypeId()) as Autodesk.Revit.DB.Electrical.CableTrayType;
+            Autodesk.Revit.DB.Electrical.CableTrayType cableTrayType = cableTray.Document.GetElement(cableTray.GetTypeId()) as Autodesk.Revit.DB.Electrical.CableTrayType;
             if (cableTrayType != null)
             {
                 revitMEPRouteInstance.MEPTypeID = cableTrayType.Id.ToIntValue();

@@ -159,13 +159,13 @@ namespace SelveFen.UI.Export {
             }
 
             if(ExportSettings.IsSaveSymbol) {
-                Options geoOption2 = sourceElement.Document.Application.Create.NewGeometryOptions();
+                Options symbolGeoOption = sourceElement.Document.Application.Create.NewGeometryOptions();
                 // Geometry is taken in a plan view so that symbolic lines are included.
-                geoOption2.View = ExportDocumentContents.GetViewPlanForSymbolicCurve();
+                symbolGeoOption.View = ExportDocumentContents.GetViewPlanForSymbolicCurve();
                 foreach(string key in components.Keys) {
                     Element component = components[key];
 
-                    GeometryElement geometryElement = component.get_Geometry(geoOption2);
+                    GeometryElement geometryElement = component.get_Geometry(symbolGeoOption);
                     if(geometryElement != null) {
 
                         List<Curve> curves = new List<Curve>();

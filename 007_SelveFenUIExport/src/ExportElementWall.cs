@@ -31,13 +31,13 @@ namespace SelveFen.UI.Export
             if (geoElement != null)
             {
                 List<Solid> solids = new List<Solid>();
-                List<Mesh> meshs = new List<Mesh>();
-                GetSolidAndMeshList(sourceElement, geoElement, solids, meshs);
+                List<Mesh> meshes = new List<Mesh>();
+                GetSolidAndMeshList(sourceElement, geoElement, solids, meshes);
                 foreach (var solid in solids)
                 {
                     revitElement.Geometries.Add(ExportGeometryPolygonMesh.Create(sourceElement.Document, solid));
                 }
-                foreach (var mesh in meshs)
+                foreach (var mesh in meshes)
                 {
                     revitElement.Geometries.Add(ExportGeometryPolygonMesh.Create(sourceElement.Document, mesh));
                 }

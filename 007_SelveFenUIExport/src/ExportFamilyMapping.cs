@@ -396,19 +396,19 @@ namespace SelveFen.UI.Export
 						}
 						else 
 						{ 
-							Item defaultItem = null;
+							Item matchingItem = null;
 							foreach (Item item in type)
 							{ 
 								ItemOfStick itemOfStick = item as ItemOfStick;
 								if(itemOfStick != null && itemOfStick.SweepType==sweepType)
 								{
-									defaultItem = itemOfStick;
+									matchingItem = itemOfStick;
 								}
 							}									
 
-							if(defaultItem != null)
+							if(matchingItem != null)
                             {
-								return defaultItem;
+								return matchingItem;
 							}
 						} 
 					}
@@ -623,11 +623,11 @@ namespace SelveFen.UI.Export
 						// out Name for that key again, so the default survives a round trip.
 						if(string.IsNullOrEmpty(typeName)) typeName = DefaultTypeName;
 
-						string enityTypeName = typeElement.GetAttribute("Entity"); 
+						string entityTypeName = typeElement.GetAttribute("Entity"); 
 						// A Type with no Entity falls back to "Automatic". The Type is skipped
 						// when that entity is not registered.
-						if(string.IsNullOrEmpty(enityTypeName)) enityTypeName = "Automatic"; 
-						if(!IsSupportEntityType(enityTypeName)) continue;
+						if(string.IsNullOrEmpty(entityTypeName)) entityTypeName = "Automatic"; 
+						if(!IsSupportEntityType(entityTypeName)) continue;
 
 						GeometryTypes geometryType = GeometryTypes.Line;
 						// A missing SweepType reads as Line. SaveXMLFile writes the attribute
@@ -650,7 +650,7 @@ namespace SelveFen.UI.Export
 						var structureTypes = StructureTypes.None; 
 						GeometryTypes profileType = GeometryTypes.None;
 						string fixtureTypeName = "";
-						Item.SetEntityTypeName(enityTypeName, out elementTypes, out structureTypes, out profileType, out fixtureTypeName);
+						Item.SetEntityTypeName(entityTypeName, out elementTypes, out structureTypes, out profileType, out fixtureTypeName);
 
 						if(!string.IsNullOrEmpty(famName) && elementTypes != ElementTypes.None)
 						{
@@ -662,16 +662,16 @@ namespace SelveFen.UI.Export
 								|| categoryID == (int)BuiltInCategory.OST_StructuralColumns
 								|| categoryID == (int)BuiltInCategory.OST_StructuralFoundation )
                             {
-								newitem = new ItemOfStick(categoryID, famName, typeName, enityTypeName, geometryType);
+								newitem = new ItemOfStick(categoryID, famName, typeName, entityTypeName, geometryType);
 							}
 							else if (categoryID == (int)BuiltInCategory.OST_Doors
 								|| categoryID == (int)BuiltInCategory.OST_Windows)
 							{
-								newitem = new ItemOfFixture(categoryID, famName, typeName, enityTypeName);
+								newitem = new ItemOfFixture(categoryID, famName, typeName, entityTypeName);
 							}
 							else
                             {
-								newitem = new Item(categoryID, famName, typeName, enityTypeName);
+								newitem = new Item(categoryID, famName, typeName, entityTypeName);
 							} 
 							foreach (var paramNode in typeElement.ChildNodes)
                             {
@@ -774,10 +774,10 @@ namespace SelveFen.UI.Export
 
 							if (typeName != DefaultTypeName)
 							{
-								((XmlElement)typeNd).SetAttribute("Name", typeName);
+								typeNd.SetAttribute("Name", typeName);
 							}
 
-							((XmlElement)typeNd).SetAttribute("Entity", item.EntityTypeName);
+							typeNd.SetAttribute("Entity", item.EntityTypeName);
 
 							foreach (MappingParameter parameter in item.MappingParameters.Keys)
                             {
@@ -790,7 +790,7 @@ namespace SelveFen.UI.Export
 							{
 								if (itemOfStick.SweepType != GeometryTypes.Line)
 								{
-									((XmlElement)typeNd).SetAttribute("SweepType", itemOfStick.SweepType.ToString());
+									typeNd.SetAttribute("SweepType", itemOfStick.SweepType.ToString());
 								}
 							}	
 

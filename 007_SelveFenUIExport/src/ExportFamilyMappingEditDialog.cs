@@ -49,7 +49,7 @@ namespace SelveFen.UI.Export
 		private int editingRowIndexBak;
 		private int replaceParameterValueStartIndex;
 		private int replaceParameterValueCharCount;
-		private bool replaceParmeterAddFlag;
+		private bool replaceParameterAddFlag;
 
 		private ButtonState valueButtonState;
 		private bool valueButtonClicking;
@@ -683,22 +683,22 @@ namespace SelveFen.UI.Export
 				{
 					var row = this.parameterDataGridView.Rows[this.parameterDataGridView.Rows.Add()];
 					row.Tag = mappingParameter;
-					string value2;
-					if (selectedItem.MappingParameters.TryGetValue(mappingParameter, out value2))
-						row.Cells[1].Value = value2;
+					string parameterValue;
+					if (selectedItem.MappingParameters.TryGetValue(mappingParameter, out parameterValue))
+						row.Cells[1].Value = parameterValue;
 					else
 						row.Cells[1].Value = "";
 				}
 				// オプションパラメータで内容のあるものを一覧に追加
 				foreach (var mappingParameter in ExportSettings.ExportFamilyMapping.GetEntityOptionParameterNames(this.SelectedEntityTypeName))
 				{
-					string value2;
-					if (selectedItem.MappingParameters.TryGetValue(mappingParameter, out value2)
-						&& !string.IsNullOrEmpty(value2))
+					string parameterValue;
+					if (selectedItem.MappingParameters.TryGetValue(mappingParameter, out parameterValue)
+						&& !string.IsNullOrEmpty(parameterValue))
 					{
 						var row = this.parameterDataGridView.Rows[this.parameterDataGridView.Rows.Add()];
 						row.Tag = mappingParameter;
-						row.Cells[1].Value = value2;
+						row.Cells[1].Value = parameterValue;
 					}
 				}
 				if (this.parameterDataGridView.RowCount > 0)
@@ -966,11 +966,10 @@ namespace SelveFen.UI.Export
 					// The drop-down button takes the rightmost cellDropDownButtonWidth pixels of
 					// the value cell. A press there opens the parameter list on mouse up instead
 					// of starting text edit.
-					int x2 = cellBounds.Width - this.cellDropDownButtonWidth;
-					if (location.X > x2)
+					int buttonLeft = cellBounds.Width - this.cellDropDownButtonWidth;
+					if (location.X > buttonLeft)
 					{
-						var location3 = e.Location;
-						if (location3.X < cellBounds.Width)
+						if (location.X < cellBounds.Width)
 						{
 							this.valueButtonState = ButtonState.Pressed;
 							this.valueButtonClicking = true;
@@ -1016,11 +1015,10 @@ namespace SelveFen.UI.Export
 						var cellBounds = this.parameterDataGridView.GetCellDisplayRectangle(
 							e.ColumnIndex, e.RowIndex, false);
 						var location = e.Location;
-						int x2 = cellBounds.Width - this.cellDropDownButtonWidth;
-						if (location.X > x2)
+						int buttonLeft = cellBounds.Width - this.cellDropDownButtonWidth;
+						if (location.X > buttonLeft)
 						{
-							var location3 = e.Location;
-							if (location3.X < cellBounds.Width)
+							if (location.X < cellBounds.Width)
 							{
 								cellBounds = this.parameterDataGridView.GetCellDisplayRectangle(
 									e.ColumnIndex, e.RowIndex, false);
@@ -1035,7 +1033,7 @@ namespace SelveFen.UI.Export
 								// found for an earlier cell is never applied to this one.
 								this.replaceParameterValueStartIndex = -1;
 								this.replaceParameterValueCharCount = -1;
-								this.replaceParmeterAddFlag = false;
+								this.replaceParameterAddFlag = false;
 								string initValue = "";
 								var cell = this.parameterDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex];
 								if (cell != null)
@@ -1053,27 +1051,27 @@ namespace SelveFen.UI.Export
 											&& (!value.EndsWith("*"))
 											&& (!value.EndsWith("/")))
 										{
-											int start1 = value.LastIndexOf("[");
-											int end1 = value.LastIndexOf("]");
-											if ((start1 != -1) && (end1 != -1)
-												&& (start1 < end1))
+											int tokenStart = value.LastIndexOf("[");
+											int tokenEnd = value.LastIndexOf("]");
+											if ((tokenStart != -1) && (tokenEnd != -1)
+												&& (tokenStart < tokenEnd))
 											{
 												// The length includes both brackets: "[" at 4 and
 												// "]" at 8 give 5 characters.
-												int index = (end1 - start1) + 1;
+												int tokenLength = (tokenEnd - tokenStart) + 1;
 												string currentValue = value.Substring(
-													start1, index);
+													tokenStart, tokenLength);
 												if (this.parameterValueList.Contains(currentValue))
 												{
 													initValue = currentValue;
-													this.replaceParameterValueStartIndex = start1;
-													this.replaceParameterValueCharCount = index;
+													this.replaceParameterValueStartIndex = tokenStart;
+													this.replaceParameterValueCharCount = tokenLength;
 												}
 											}
 										}
 										else
 										{
-											this.replaceParmeterAddFlag = true;
+											this.replaceParameterAddFlag = true;
 										}
 									}
 								}
@@ -1141,11 +1139,10 @@ namespace SelveFen.UI.Export
 						e.ColumnIndex, e.RowIndex, false);
 					var prevState = this.valueButtonState;
 					var location = e.Location;
-					int x2 = cellBounds.Width - this.cellDropDownButtonWidth;
-					if (location.X > x2)
+					int buttonLeft = cellBounds.Width - this.cellDropDownButtonWidth;
+					if (location.X > buttonLeft)
 					{
-						var location3 = e.Location;
-						if (location3.X < cellBounds.Width)
+						if (location.X < cellBounds.Width)
 						{
 							if (this.valueButtonClicking)
 							{
@@ -1224,8 +1221,7 @@ namespace SelveFen.UI.Export
 								var rect = e.CellBounds;
 								rect.X = rect.Right - buttonWidth - 1;
 								rect.Width = buttonWidth;
-								int num = rect.Height - 1;
-								rect.Height = num;
+								rect.Height -= 1;
 								ControlPaint.DrawComboButton(e.Graphics, rect, this.valueButtonState);
 							}
 							e.Handled = true;
@@ -1287,7 +1283,7 @@ namespace SelveFen.UI.Export
 			else
 			{
 				sresult = "";
-				if (replaceParmeterAddFlag) sresult = cellText;
+				if (replaceParameterAddFlag) sresult = cellText;
 				sresult = sresult + (string)value;
 
 				cell.Value = sresult;
@@ -1295,7 +1291,7 @@ namespace SelveFen.UI.Export
 			this.replaceParameterValueStartIndex = -1;
 			this.replaceParameterValueCharCount = -1;
 			this.editingRowIndexBak = -1;
-			this.replaceParmeterAddFlag = false;
+			this.replaceParameterAddFlag = false;
 		}
 
 		private void ParameterDropDownFormParameterList_Closed(object sender, EventArgs e)
@@ -1498,9 +1494,9 @@ namespace SelveFen.UI.Export
 						this.parameterDataGridView.Rows[index].Selected = true;
 					else
 					{
-						int index2 = index - 1;
-						if (index2 >= 0)
-							this.parameterDataGridView.Rows[index2].Selected = true;
+						int previousIndex = index - 1;
+						if (previousIndex >= 0)
+							this.parameterDataGridView.Rows[previousIndex].Selected = true;
 					}
 				}
 				this.UpdateDeleteParameterButton();
@@ -1512,11 +1508,11 @@ namespace SelveFen.UI.Export
 			var bounds = GetValueBounds(cell);
 			// Centres the text vertically: with a 21-pixel cell and a 12-pixel font, the offset is
 			// (21+1-12)/2 = 5.
-			int dry = (bounds.Height + 1 - parameterDataGridView.Font.Height) / 2;
+			int offsetY = (bounds.Height + 1 - parameterDataGridView.Font.Height) / 2;
 			bounds.X += 2;
-			bounds.Y += dry;
+			bounds.Y += offsetY;
 			bounds.Width -= 2;
-			bounds.Height -= dry;
+			bounds.Height -= offsetY;
 			return bounds;
 		}
 

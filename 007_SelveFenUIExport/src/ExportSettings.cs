@@ -609,12 +609,12 @@ public class ExportSettings
         if (parts.Length != 4) return false;
 
         uint major = DotCAD.Math.StringConvert.ToUInt32(parts[0]);
-        uint miner = DotCAD.Math.StringConvert.ToUInt32(parts[1]);
+        uint minor = DotCAD.Math.StringConvert.ToUInt32(parts[1]);
         uint revision = DotCAD.Math.StringConvert.ToUInt32(parts[2]);
         uint build = DotCAD.Math.StringConvert.ToUInt32(parts[3]);
         // Only the low 8 bits of major and minor are kept, and build and revision are ignored; for
         // example 4.3.x.y packs to 0x0403 = 1027.
-        version = ((0xff00u) & (major << 8)) | (0x00ffu & (miner));
+        version = ((0xff00u) & (major << 8)) | (0x00ffu & (minor));
         return true;
     }
     #endregion // メソッド
