@@ -313,15 +313,15 @@ namespace SelveFen.UI.Import
             string errMsg0 = "";
             string errMsg1 = "";
             string errLinkCmd0 = "";
-            Autodesk.Revit.UI.Result result2 = Autodesk.Revit.UI.Result.Failed;
-            // When ImportSettings fails to initialise, result2 stays Failed, so the error report
+            Autodesk.Revit.UI.Result commandResult = Autodesk.Revit.UI.Result.Failed;
+            // When ImportSettings fails to initialise, commandResult stays Failed, so the error report
             // below shows errMsg0 and errMsg1 from that failure.
             if (ImportSettings.Initialize(ref errMsg0, ref errMsg1) == true)
             {
-                System.Diagnostics.FileVersionInfo fieVerInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(this.GetType().Assembly.Location);
-                if (fieVerInfo != null)
+                System.Diagnostics.FileVersionInfo fileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(this.GetType().Assembly.Location);
+                if (fileVersionInfo != null)
                 {
-                    Import.Manufacturer = "SelveFen " + fieVerInfo.FileMajorPart.ToString() + "." + fieVerInfo.FileMinorPart.ToString() + "." + fieVerInfo.FileBuildPart.ToString() + "." + fieVerInfo.FilePrivatePart.ToString();
+                    Import.Manufacturer = "SelveFen " + fileVersionInfo.FileMajorPart.ToString() + "." + fileVersionInfo.FileMinorPart.ToString() + "." + fileVersionInfo.FileBuildPart.ToString() + "." + fileVersionInfo.FilePrivatePart.ToString();
                 }
                 else
                 {
@@ -350,15 +350,15 @@ namespace SelveFen.UI.Import
                 // The temporary folder created here is removed inside Execute_ReadFile whatever
                 // the outcome.
                 RevitFile revitFile = new RevitFile(Application.CreateTemporaryFolder());
-                result2 = this.Execute_ReadFile(revitFile, ref importContents, ref errMsg0, ref errMsg1, ref errLinkCmd0);
-                if (result2 == Autodesk.Revit.UI.Result.Succeeded)
+                commandResult = this.Execute_ReadFile(revitFile, ref importContents, ref errMsg0, ref errMsg1, ref errLinkCmd0);
+                if (commandResult == Autodesk.Revit.UI.Result.Succeeded)
                 {
                     // 読み込みデータを取り込む
-                    result2 = this.ImportMain(mainDocument, revitFile, importContents, ref errMsg0);
+                    commandResult = this.ImportMain(mainDocument, revitFile, importContents, ref errMsg0);
                 }
             }
             // Only Failed opens the error report; Cancelled and Succeeded return with no dialog.
-            if (result2 == Result.Failed)
+            if (commandResult == Result.Failed)
             {
                 TaskDialog td = new TaskDialog("Error Report");
                 td.Id = "Error_Report";
@@ -390,7 +390,7 @@ namespace SelveFen.UI.Import
                 }
             }
             Debugger.End();
-            return result2;
+            return commandResult;
         }
 
         /// <summary>

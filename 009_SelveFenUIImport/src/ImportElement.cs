@@ -67,7 +67,7 @@ namespace SelveFen.UI.Import
 			// The concrete class is found by name as ImportElement plus the ElementType name, in
 			// this namespace. Each element type therefore needs a class named exactly that way,
 			// with a public parameterless constructor.
-			string assemblyqualifiedname = classNameSpace + "." + "ImportElement" + element.ElementType.ToString();
+			string fullClassName = classNameSpace + "." + "ImportElement" + element.ElementType.ToString();
 
 			ImportElement revitElement = null;
 			if(element.ElementType.ToString() == "General") return revitElement;
@@ -76,11 +76,11 @@ namespace SelveFen.UI.Import
 				// The type is looked up in the assembly at this path in the add-in directory.
 				// Renaming either the assembly or the namespace breaks every lookup.
 				string path = Application.AssemblyDirectory + "/" + classNameSpace + ".dll";
-				var am = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(path);
-				var t = am.GetType(assemblyqualifiedname);
-				var robj = System.Activator.CreateInstance(t);
+				var assembly = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(path);
+				var type = assembly.GetType(fullClassName);
+				var instance = System.Activator.CreateInstance(type);
 				// A type that exists but does not derive from ImportElement also yields null.
-				revitElement = robj as ImportElement;
+				revitElement = instance as ImportElement;
 			}
 			catch(System.Exception e)
 			{
@@ -263,10 +263,10 @@ namespace SelveFen.UI.Import
 			// A rotation smaller than 0.1 in magnitude is skipped entirely. This avoids building
 			// an axis and calling Revit for effectively zero turns. Angles are converted with
 			// Angle.ToRadian, so they are in degrees here.
-			bool isEnabledX = Calc.IsNearZero(rotateZ, 0.1) == false;
-			bool isEnabledY = Calc.IsNearZero(rotateX, 0.1) == false;
-			bool isEnabledZ = Calc.IsNearZero(rotateY, 0.1) == false;
-			if(isEnabledX)
+			bool isEnabledZ = Calc.IsNearZero(rotateZ, 0.1) == false;
+			bool isEnabledX = Calc.IsNearZero(rotateX, 0.1) == false;
+			bool isEnabledY = Calc.IsNearZero(rotateY, 0.1) == false;
+			if(isEnabledZ)
 			{
 				// The axis is a bound line from the centre along the rotation vector. Revit
 				// rotates about the infinite line through it, so only its direction and its pass
@@ -274,12 +274,12 @@ namespace SelveFen.UI.Import
 				var axis = DB.Line.CreateBound(pos, pos + GeometryUtils.CreateXYZ(vectorZ));
 				Autodesk.Revit.DB.ElementTransformUtils.RotateElement(element.Document, element.Id, axis, Angle.ToRadian(rotateZ));
 			}
-			if(isEnabledY)
+			if(isEnabledX)
 			{
 				var axis = DB.Line.CreateBound(pos, pos + GeometryUtils.CreateXYZ(vectorX));
 				Autodesk.Revit.DB.ElementTransformUtils.RotateElement(element.Document, element.Id, axis, Angle.ToRadian(rotateX));
 			}
-			if(isEnabledZ)
+			if(isEnabledY)
 			{
 				var axis = DB.Line.CreateBound(pos, pos + GeometryUtils.CreateXYZ(vectorY));
 				Autodesk.Revit.DB.ElementTransformUtils.RotateElement(element.Document, element.Id, axis, Angle.ToRadian(rotateY));

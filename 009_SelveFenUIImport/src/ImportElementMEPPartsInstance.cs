@@ -503,11 +503,11 @@ namespace SelveFen.UI.Import
 			foreach (RevitConnector revitConnector in connectors)
 			{
 				// 継手の接続部分をの取得
-				RevitConnectorLinkage revitConnnectorLinkage;
-				if (!contents.Contents.ConnectorLinkages.TryGetValue(revitConnector.ID, out revitConnnectorLinkage)) continue;
+				RevitConnectorLinkage revitConnectorLinkage;
+				if (!contents.Contents.ConnectorLinkages.TryGetValue(revitConnector.ID, out revitConnectorLinkage)) continue;
 
 				// 継手の相手が配管かどうか
-				RevitConnectorLinkage nextLinkage = ImportDocumentConnector.GetNextLinkageForSkipFlange(contents.Contents, revitConnnectorLinkage, flangeElementIDs);
+				RevitConnectorLinkage nextLinkage = ImportDocumentConnector.GetNextLinkageForSkipFlange(contents.Contents, revitConnectorLinkage, flangeElementIDs);
 				// One unresolved linkage aborts the whole fitting attempt, even when other
 				// connectors resolved.
 				if (nextLinkage == null) return null;

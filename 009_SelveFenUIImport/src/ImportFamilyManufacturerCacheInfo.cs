@@ -56,14 +56,13 @@ namespace SelveFen.UI.Import
                 string[] strs = str.Split('.');
                 if (strs.Length < 4)
                     return 0x00;
-                uint value1 = ((uint)DotCAD.Math.StringConvert.ToUInt32(strs[0]) << 24) & uint.MaxValue;
+                uint majorPart = DotCAD.Math.StringConvert.ToUInt32(strs[0]) << 24;
                 // Each mask keeps only this part's byte and the bytes below it. A part above 255
                 // is therefore cut off here, but its overflow can still OR into the lower bytes.
-                uint value2 = ((uint)DotCAD.Math.StringConvert.ToUInt32(strs[1]) << 16) & 0xFFFFFF;
-                uint value3 = ((uint)DotCAD.Math.StringConvert.ToUInt32(strs[2]) << 8) & 0xFFFF;
-                uint value4 = (uint)DotCAD.Math.StringConvert.ToUInt32(strs[3]) & 0xFF;
-                uint value = value1 | value2 | value3 | value4;
-                return value;
+                uint minorPart = (DotCAD.Math.StringConvert.ToUInt32(strs[1]) << 16) & 0xFFFFFF;
+                uint buildPart = (DotCAD.Math.StringConvert.ToUInt32(strs[2]) << 8) & 0xFFFF;
+                uint privatePart = DotCAD.Math.StringConvert.ToUInt32(strs[3]) & 0xFF;
+                return majorPart | minorPart | buildPart | privatePart;
             }
         }
 

@@ -220,7 +220,7 @@ namespace SelveFen.UI.Import
 			//--
 			polygonMeshGeometries.AddRange(errorGeometries);
 			string polygonMeshFamilyFileName = null;
-			CreatePolygonMeshsInstance(familyDocument, polygonMeshGeometries, out polygonMeshFamilyFileName, out bool isErrorMesh);
+			CreatePolygonMeshesInstance(familyDocument, polygonMeshGeometries, out polygonMeshFamilyFileName, out bool isErrorMesh);
 			if (isErrorMesh) isErrorFamily = true;
 			if (!String.IsNullOrEmpty(polygonMeshFamilyFileName))
 			{
@@ -358,7 +358,7 @@ namespace SelveFen.UI.Import
 		/// <param name="polygonMeshFamilyFileName"></param>
 		/// <param name="isErrorFamily"></param>
 		/// <returns></returns>
-		private bool CreatePolygonMeshsInstance(Document familyDocument, List<RevitGeometry> polygonMeshGeometries, out String polygonMeshFamilyFileName, out bool isErrorFamily)
+		private bool CreatePolygonMeshesInstance(Document familyDocument, List<RevitGeometry> polygonMeshGeometries, out String polygonMeshFamilyFileName, out bool isErrorFamily)
 		{
 			// With no meshes nothing is created, and the file name stays null, so the caller
 			// deletes nothing.
@@ -482,9 +482,9 @@ namespace SelveFen.UI.Import
 			polygonMeshFamilyDocument = null;
 			//--
 			Level level = null;
-			FilteredElementCollector collector1 = new FilteredElementCollector(familyDocument);
+			FilteredElementCollector collector = new FilteredElementCollector(familyDocument);
 			// The first Level found is used to host the instance. With no level, null is passed.
-			foreach (Level l in collector1.OfClass(typeof(Level)))
+			foreach (Level l in collector.OfClass(typeof(Level)))
 			{
 				level = l; break;
 			}
@@ -676,25 +676,25 @@ namespace SelveFen.UI.Import
 					{
 						if (isCircle)
 						{
-							var parameter1 = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_RADIUS);
-							if (parameter1 != null)
+							var radiusParameter = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_RADIUS);
+							if (radiusParameter != null)
 							{
 								// Connector parameters are set in feet. For example, Size1 = 100
 								// mm gives a radius of 50 / 304.8 ≈ 0.164 ft.
-								parameter1.Set(connector.Size.Size1 * 0.5 / DesignContents.UnitInMillimeter);
+								radiusParameter.Set(connector.Size.Size1 * 0.5 / DesignContents.UnitInMillimeter);
 							}
 						}
 						else
 						{
-							var parameter1 = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_WIDTH);
-							if (parameter1 != null)
+							var widthParameter = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_WIDTH);
+							if (widthParameter != null)
 							{
-								parameter1.Set(connector.Size.W / DesignContents.UnitInMillimeter);
+								widthParameter.Set(connector.Size.W / DesignContents.UnitInMillimeter);
 							}
-							var parameter2 = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_HEIGHT);
-							if (parameter2 != null)
+							var heightParameter = connectorElement.get_Parameter(BuiltInParameter.CONNECTOR_HEIGHT);
+							if (heightParameter != null)
 							{
-								parameter2.Set(connector.Size.H / DesignContents.UnitInMillimeter);
+								heightParameter.Set(connector.Size.H / DesignContents.UnitInMillimeter);
 							}
 						}
 

@@ -31,8 +31,8 @@ namespace SelveFen.UI.Import
                 string assemblyPath = Application.AssemblyDirectory + "/" + subclassNameSpace + ".dll";
                 // The assembly is loaded into the default context from the add-in folder, so the
                 // types found share identity with this ImportGeometry.
-                System.Reflection.Assembly ass = AssemblyLoadContext.Default.LoadFromAssemblyPath(assemblyPath);
-                System.Type type = ass.GetType(subclassName);
+                System.Reflection.Assembly assembly = AssemblyLoadContext.Default.LoadFromAssemblyPath(assemblyPath);
+                System.Type type = assembly.GetType(subclassName);
                 object instance = System.Activator.CreateInstance(type);
                 revitGeom = instance as ImportGeometry;
             }

@@ -47,29 +47,29 @@ namespace SelveFen.UI.Import
         }
         public override List<Element> CreateGeometryElements(Document document, bool isSolid)
         {
-            List<Element> list = new List<Element>();
-            List<Element> list2 = new List<Element>();
+            List<Element> solidElements = new List<Element>();
+            List<Element> voidElements = new List<Element>();
             foreach (RevitSolid revitGeometry in this.revitSolids.Solids)
             {
                 ImportGeometrySolid importGeometrySolid = ImportGeometry.CreateRevitGeometry(revitGeometry) as ImportGeometrySolid;
                 if (importGeometrySolid != null)
                 {
-                    list.AddRange(importGeometrySolid.CreateGeometryElements(document, isSolid));
+                    solidElements.AddRange(importGeometrySolid.CreateGeometryElements(document, isSolid));
                 }
             }
-            foreach (RevitSolid revitGeometry2 in this.revitSolids.Voids)
+            foreach (RevitSolid revitVoid in this.revitSolids.Voids)
             {
-                ImportGeometrySolid importGeometrySolid2 = ImportGeometry.CreateRevitGeometry(revitGeometry2) as ImportGeometrySolid;
-                if (importGeometrySolid2 != null)
+                ImportGeometrySolid importVoid = ImportGeometry.CreateRevitGeometry(revitVoid) as ImportGeometrySolid;
+                if (importVoid != null)
                 {
                     // Voids are always created with isSolid false, whatever flag the caller
                     // passed.
-                    list2.AddRange(importGeometrySolid2.CreateGeometryElements(document, false));
+                    voidElements.AddRange(importVoid.CreateGeometryElements(document, false));
                 }
             }
             // Each solid is combined with all the voids on its own. Combining needs at least two
             // elements, so a solid with no voids is left as it is.
-            foreach (Element element in list)
+            foreach (Element element in solidElements)
             {
                 CombinableElementArray combinableElementArray = new CombinableElementArray();
                 CombinableElement combinableElement = element as CombinableElement;
@@ -78,12 +78,12 @@ namespace SelveFen.UI.Import
                     continue;
                 }
                 combinableElementArray.Append(combinableElement);
-                foreach (Element element2 in list2)
+                foreach (Element voidElement in voidElements)
                 {
-                    CombinableElement combinableElement2 = element2 as CombinableElement;
-                    if (combinableElement2 != null)
+                    CombinableElement combinableVoid = voidElement as CombinableElement;
+                    if (combinableVoid != null)
                     {
-                        combinableElementArray.Append(combinableElement2);
+                        combinableElementArray.Append(combinableVoid);
                     }
                 }
                 if (combinableElementArray.Size >= 2)
@@ -92,10 +92,10 @@ namespace SelveFen.UI.Import
                 }
             }
             // The solids are returned first and the voids after them.
-            List<Element> list3 = new List<Element>();
-            list3.AddRange(list);
-            list3.AddRange(list2);
-            return list3;
+            List<Element> elements = new List<Element>();
+            elements.AddRange(solidElements);
+            elements.AddRange(voidElements);
+            return elements;
         }
     }
 }

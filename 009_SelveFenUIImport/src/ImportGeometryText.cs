@@ -103,9 +103,8 @@ namespace SelveFen.UI.Import
                 if (modelText.Location is LocationPoint location)
                 {
                     Point point = GeometryUtils.CreatePoint(location.Point, true);
-                    Point point1 = this.revitText.BasePoint;
 
-                    Point move = point1 - point;
+                    Point move = this.revitText.BasePoint - point;
                     ImportElement.MoveElement(modelText, move);
                 }
             }

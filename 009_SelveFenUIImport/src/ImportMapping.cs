@@ -508,11 +508,11 @@ namespace SelveFen.UI.Import
                             }
                             else if (isParts)
                             {
-                                var mirroedStr = childElement.GetAttribute("Mirrored");
+                                var mirroredStr = childElement.GetAttribute("Mirrored");
                                 bool mirrored = false;
                                 // A missing Mirrored attribute means not mirrored.
-                                if (!String.IsNullOrEmpty(mirroedStr))
-                                    mirrored = mirroedStr.ToBoolean();
+                                if (!String.IsNullOrEmpty(mirroredStr))
+                                    mirrored = mirroredStr.ToBoolean();
                                 OpenXMLFile_LoadPartsMappings(bunruiGroupName, name, mirrored, childNode);
                             }
                         }
@@ -558,7 +558,7 @@ namespace SelveFen.UI.Import
             {
                 // Older files stored this flexible duct group as plain ducts; it is remapped on
                 // load so they keep working, and the new category is written on the next save.
-                if ((long)targetCategory == (long)Autodesk.Revit.DB.BuiltInCategory.OST_DuctCurves)
+                if (targetCategory == Autodesk.Revit.DB.BuiltInCategory.OST_DuctCurves)
                 {
                     targetCategory = Autodesk.Revit.DB.BuiltInCategory.OST_FlexDuctCurves;
                 }
@@ -785,11 +785,11 @@ namespace SelveFen.UI.Import
                 }
 
                 var partsName = parts[2] + "\\" + parts[3] + "\\" + parts[4];
-                var mirroedStr = parts[5];
+                var mirroredStr = parts[5];
 
                 // Rules for the same part and mirror flag share one Parts element, with each model
                 // written as a child Model element.
-                var partsKey = bunruiGroupKey + "\\" + partsName + "\\" + mirroedStr;
+                var partsKey = bunruiGroupKey + "\\" + partsName + "\\" + mirroredStr;
 
                 XmlElement? partsElement = null;
                 if (!partsKeyDict.TryGetValue(partsKey, out partsElement))
@@ -800,7 +800,7 @@ namespace SelveFen.UI.Import
 
                     partsElement.SetAttribute("Name", partsName);
 
-                    partsElement.SetAttribute("Mirrored", mirroedStr.ToString());
+                    partsElement.SetAttribute("Mirrored", mirroredStr);
                     bunruiGroupElement.AppendChild(partsElement);
 
                     partsKeyDict[partsKey] = partsElement;

@@ -53,7 +53,7 @@ namespace SelveFen.UI.Import
 		/// </summary>
 		private int replaceParameterValueStartIndex;
 		private int replaceParameterValueCharCount;
-		private bool replaceParmeterAddFlag;
+		private bool replaceParameterAddFlag;
 
 		public bool IsShowAllProperties;
 		public bool IsShowAllCategories;
@@ -826,7 +826,7 @@ namespace SelveFen.UI.Import
 			// list most recently opened.
 			this.replaceParameterValueStartIndex = -1;
 			this.replaceParameterValueCharCount = -1;
-			this.replaceParmeterAddFlag = false;
+			this.replaceParameterAddFlag = false;
 			string parameter = "";
 			string? str = cell.Value as string;
 			if (!string.IsNullOrEmpty(str))
@@ -836,7 +836,7 @@ namespace SelveFen.UI.Import
 				// "[A]*" becomes "[A]*[C]".
 				if (string.IsNullOrEmpty(valueString) || valueString.EndsWith("+") || valueString.EndsWith("-") || valueString.EndsWith("*") || valueString.EndsWith("/"))
 				{
-					this.replaceParmeterAddFlag = true;
+					this.replaceParameterAddFlag = true;
 				}
 				else
 				{
@@ -896,7 +896,7 @@ namespace SelveFen.UI.Import
 			else
 			{
 				string str = "";
-				if (this.replaceParmeterAddFlag)
+				if (this.replaceParameterAddFlag)
 				{
 					str = value!;
 					// With the add flag set, a trailing operator is kept as is; without one, "+"
@@ -909,7 +909,7 @@ namespace SelveFen.UI.Import
 			// The parse state is cleared so a later selection cannot reuse stale indices.
 			this.replaceParameterValueStartIndex = -1;
 			this.replaceParameterValueCharCount = -1;
-			this.replaceParmeterAddFlag = false;
+			this.replaceParameterAddFlag = false;
 		}
 
 		private void ParameterDataGridView_RowsAdded(object? sender, DataGridViewRowsAddedEventArgs e)

@@ -137,10 +137,10 @@ namespace SelveFen.UI.Import
                 if (!syrarioContents.Contents.MEPSystems.TryGetValue(mepSystemID, out mepSystem)) continue;
 
                 int purposeID = mepSystem.SystemTypeID;
-                int num;
-                if (!this.elementCountOfPurposes.TryGetValue(purposeID, out num)) num = 0;
-                num++;
-                this.elementCountOfPurposes[purposeID] = num;
+                int count;
+                if (!this.elementCountOfPurposes.TryGetValue(purposeID, out count)) count = 0;
+                count++;
+                this.elementCountOfPurposes[purposeID] = count;
             }
 
             dataTable = new DataTable();
@@ -437,13 +437,13 @@ namespace SelveFen.UI.Import
                 values[colIndexPurpose] = purpose;
                 values[colIndexSystemCategory] = familyCategory;
                 values[colIndexMappingPurposeItem] = mappingItem;
-                int num = 0;
+                int importCount = 0;
                 // Counts are keyed by each MEP system's SystemTypeID, so this lookup relies on
                 // that matching the purpose's ID. With no entry the count slot stays null and the
                 // row's ImportCount is empty.
-                if (this.elementCountOfPurposes.TryGetValue(purpose.ID, out num))
+                if (this.elementCountOfPurposes.TryGetValue(purpose.ID, out importCount))
                 {
-                    values[colIndexImportCount] = num;
+                    values[colIndexImportCount] = importCount;
                 }
                 dataTable.Rows.Add(values);
             }
@@ -456,7 +456,7 @@ namespace SelveFen.UI.Import
         /// </summary>
         public void GetMappingsFromDataTable(ImportMapping importMapping)
         {
-            System.Collections.Generic.Dictionary<string, bool> frags = new Dictionary<string, bool>();
+            System.Collections.Generic.Dictionary<string, bool> addedPurposeKeys = new Dictionary<string, bool>();
             foreach (DataRow row in dataTable.Rows)
             {
                 object[] values = row.ItemArray;
@@ -465,11 +465,11 @@ namespace SelveFen.UI.Import
                 if (string.IsNullOrEmpty(bunruiGroupKey)) continue;
                 RevitMEPSystemType purpose = values[colIndexPurpose] as RevitMEPSystemType;
                 if (purpose == null) continue;
-                string purpuseKey = bunruiGroupKey + '\\' + purpose.Name;
-                if (!frags.ContainsKey(purpuseKey))
+                string purposeKey = bunruiGroupKey + '\\' + purpose.Name;
+                if (!addedPurposeKeys.ContainsKey(purposeKey))
                 {
                     importMapping.RemovePurposeMappingItem(bunruiGroupKey, purpose.Name);
-                    frags[purpuseKey] = true;
+                    addedPurposeKeys[purposeKey] = true;
                 }
                 ImportMappingPurposeItem mappingPurposeItem = values[colIndexMappingPurposeItem] as ImportMappingPurposeItem;
                 if (mappingPurposeItem == null) continue;
@@ -820,12 +820,12 @@ namespace SelveFen.UI.Import
             for (int index = 0; index < e.RowCount; index++)
             {
                 DataGridViewRow row = this.dataGridView.Rows[index + e.RowIndex];
-                for (int index2 = 0; index2 < row.Cells.Count; index2++)
+                for (int columnIndex = 0; columnIndex < row.Cells.Count; columnIndex++)
                 {
-                    DataGridViewCustomComboBoxCell cell = row.Cells[index2] as DataGridViewCustomComboBoxCell;
+                    DataGridViewCustomComboBoxCell cell = row.Cells[columnIndex] as DataGridViewCustomComboBoxCell;
                     if (cell != null)
                     {
-                        switch (index2)
+                        switch (columnIndex)
                         {
                             case colIndexBunruiGroupKey:
                                 cell.DrawItem += new DataGridViewCellPaintingEventHandler(BunruiGroupKeyCell_DrawItem);
@@ -889,13 +889,13 @@ namespace SelveFen.UI.Import
                     default:
                         break;
                 }
-                Size size2 = SelveFen.Forms.ControlPaint.MeasureTextItem(displayString, this.dataGridView.Font);
-                size2.Width += 4;
+                Size cellSize = SelveFen.Forms.ControlPaint.MeasureTextItem(displayString, this.dataGridView.Font);
+                cellSize.Width += 4;
                 DataGridViewCustomComboBoxColumn cellColumn = cell.OwningColumn as DataGridViewCustomComboBoxColumn;
-                if (isButton) size2.Width += cellColumn.DropDownButtonWidth;
-                if (size.Width < size2.Width)
+                if (isButton) cellSize.Width += cellColumn.DropDownButtonWidth;
+                if (size.Width < cellSize.Width)
                 {
-                    size.Width = size2.Width;
+                    size.Width = cellSize.Width;
                 }
             }
             this.dataGridView.Columns[e.ColumnIndex].Width = size.Width;
@@ -1087,9 +1087,9 @@ namespace SelveFen.UI.Import
                 if (cell != null)
                 {
                     bool findIt = false;
-                    foreach (DataGridViewCell cell2 in this.copyRowData.Row.Cells)
+                    foreach (DataGridViewCell rowCell in this.copyRowData.Row.Cells)
                     {
-                        if (cell2 == cell)
+                        if (rowCell == cell)
                         {
                             findIt = true;
                             break;

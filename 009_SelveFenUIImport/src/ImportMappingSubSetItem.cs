@@ -234,10 +234,10 @@ namespace SelveFen.UI.Import
       public override void Copy(ImportMappingSubSetItem source)
       {
         base.Copy(source);
-        ImportMappingSubSetFlexDuctItem sourceFlexDtct = source as ImportMappingSubSetFlexDuctItem;
-        if (null != sourceFlexDtct)
+        ImportMappingSubSetFlexDuctItem sourceFlexDuct = source as ImportMappingSubSetFlexDuctItem;
+        if (null != sourceFlexDuct)
         {
-          ProfileType = sourceFlexDtct.ProfileType;
+          ProfileType = sourceFlexDuct.ProfileType;
         }
       }
 

@@ -449,17 +449,17 @@ namespace SelveFen.UI.Import
 
                     if (element.Name == "Header")
                     {
-                        foreach (XmlNode node2 in element.ChildNodes)
+                        foreach (XmlNode childNode in element.ChildNodes)
                         {
-                            XmlElement element2 = node2 as XmlElement;
-                            if (element2 == null) continue;
+                            XmlElement child = childNode as XmlElement;
+                            if (child == null) continue;
 
-                            string info = element2.InnerText;
+                            string info = child.InnerText;
                             // Empty values are skipped, so Prefix keeps its current value, true
                             // after construction.
                             if (string.IsNullOrEmpty(info)) continue;
 
-                            if (element2.Name == "Prefix")
+                            if (child.Name == "Prefix")
                             {
                                 Prefix = StringConvert.ToBoolean(info);
                                 continue;
@@ -468,20 +468,20 @@ namespace SelveFen.UI.Import
                     }
                     else if (element.Name == "GroupSettings")
                     {
-                        foreach (XmlNode node2 in element.ChildNodes)
+                        foreach (XmlNode childNode in element.ChildNodes)
                         {
-                            XmlElement element2 = node2 as XmlElement;
-                            if (element2 == null) continue;
+                            XmlElement child = childNode as XmlElement;
+                            if (child == null) continue;
 
-                            if (element2.Name != "GroupSetting") continue;
-                            string key = element2.GetAttribute("Key");
+                            if (child.Name != "GroupSetting") continue;
+                            string key = child.GetAttribute("Key");
                             if (string.IsNullOrEmpty(key)) continue;
 
                             GroupSettingItem item = new GroupSettingItem();
                             // Load on the item always returns true, so every GroupSetting element
                             // with a key is stored, with Checked false if the child is missing or
                             // empty.
-                            if (item.Load(element2))
+                            if (item.Load(child))
                             {
                                 groupSettings[key] = item;
                             }
@@ -489,17 +489,17 @@ namespace SelveFen.UI.Import
                     }
                     else if (element.Name == "ParameterSettings")
                     {
-                        foreach (XmlNode node2 in element.ChildNodes)
+                        foreach (XmlNode childNode in element.ChildNodes)
                         {
-                            XmlElement element2 = node2 as XmlElement;
-                            if (element2 == null) continue;
+                            XmlElement child = childNode as XmlElement;
+                            if (child == null) continue;
 
-                            if (element2.Name != "ParameterSetting") continue;
-                            string key = element2.GetAttribute("Key");
+                            if (child.Name != "ParameterSetting") continue;
+                            string key = child.GetAttribute("Key");
                             if (string.IsNullOrEmpty(key)) continue;
 
                             ParameterSettingItem item = new ParameterSettingItem();
-                            if (item.Load(element2))
+                            if (item.Load(child))
                             {
                                 parameterSettings[key] = item;
                             }
@@ -507,18 +507,18 @@ namespace SelveFen.UI.Import
                     }
                     else if (element.Name == "ParameterMappings")
                     {
-                        foreach (XmlNode node2 in element.ChildNodes)
+                        foreach (XmlNode childNode in element.ChildNodes)
                         {
-                            XmlElement element2 = node2 as XmlElement;
-                            if (element2 == null) continue;
+                            XmlElement child = childNode as XmlElement;
+                            if (child == null) continue;
 
-                            if (element2.Name != "ParameterMapping") continue;
-                            string key = element2.GetAttribute("Key");
+                            if (child.Name != "ParameterMapping") continue;
+                            string key = child.GetAttribute("Key");
                             if (string.IsNullOrEmpty(key)) continue;
 
                             // A malformed GUID throws here and ends the whole load with false;
                             // mappings and settings read earlier remain in place.
-                            parameterMappings[key] = new Guid(element2.InnerText);
+                            parameterMappings[key] = new Guid(child.InnerText);
                         }
                     }
                 }

@@ -19,25 +19,25 @@ namespace SelveFen.UI.Import
         /// </summary>
         public static ImportSyrarioFamilyParameterMappingClass CreateImportSyrarioFamilyParameterMappingClass(string mappingClassID)
         {
-            string className = "SelveFen.UI.Import";
+            string assemblyName = "SelveFen.UI.Import";
             // For example, "Default" gives
             // SelveFen.UI.Import.ImportSyrarioFamilyParameterMappingClassDefault.
-            string fullClassName = className + "." + "ImportSyrarioFamilyParameterMappingClass" + mappingClassID;
+            string fullClassName = assemblyName + "." + "ImportSyrarioFamilyParameterMappingClass" + mappingClassID;
 
             ImportSyrarioFamilyParameterMappingClass mappingClass = null;
 
             try
             {
-                string path = Application.AssemblyDirectory + "/" + className + ".dll";
+                string path = Application.AssemblyDirectory + "/" + assemblyName + ".dll";
 
                 System.Reflection.Assembly assembly = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(path);
 
                 Type type = assembly.GetType(fullClassName);
 
                 // A null type makes this throw, and the catch then returns null.
-                object obj = Activator.CreateInstance(type);
+                object instance = Activator.CreateInstance(type);
 
-                mappingClass = obj as ImportSyrarioFamilyParameterMappingClass;
+                mappingClass = instance as ImportSyrarioFamilyParameterMappingClass;
 
             }
             catch (Exception ex)

@@ -652,18 +652,18 @@ namespace SelveFen.UI.Import
 
             // Argument order is link file, target list, mapping file, parameter file. Each path is
             // quoted so spaces survive. A path that itself contains a quote would break this.
-            string argment = "-i \"" + syrarioLinkFileName + "\" \"" + manufacturerTargetFilePath + "\" \"" + ImportSettings.GetMappingFileName() + "\" \"" + ImportParametersSetting.GetFileName() + "\"";
+            string arguments = "-i \"" + syrarioLinkFileName + "\" \"" + manufacturerTargetFilePath + "\" \"" + ImportSettings.GetMappingFileName() + "\" \"" + ImportParametersSetting.GetFileName() + "\"";
             if (ImportSettings.StaticSettings.DebugIsBimRvNotSkipBugFamily)
             {
-                argment += " -notskip";
+                arguments += " -notskip";
             }
 
             if (ImportSettings.StaticSettings.DebugIsBimRvOutputLogFile)
             {
-                argment += " -log";
+                arguments += " -log";
             }
 
-            System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo(bimRvExeFileName, argment);
+            System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo(bimRvExeFileName, arguments);
             // With UseShellExecute true the converter shows its console window. Both switches are
             // flipped together because CreateNoWindow only takes effect when UseShellExecute is
             // false.
