@@ -9,7 +9,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// 003 (assembly SelveFen): GeometryUtils' feet/millimetre conversions, Debugger's log and error
+    /// SelveFen: GeometryUtils' feet/millimetre conversions, Debugger's log and error
     /// collection, and the ExportVersion command.
     /// </summary>
     public class CoreTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SelveFen.Tests
 {
-    /// <summary>SyrarioLink files (004 RevitFile, RfaFamilyFile) holding 005's elements.</summary>
+    /// <summary>SyrarioLink files (SelveFen.Documents RevitFile, RfaFamilyFile) holding SelveFen.Elements' elements.</summary>
     public class DocumentsTests : IDisposable
     {
         private readonly List<string> folders = new List<string>();
@@ -55,7 +55,7 @@ namespace SelveFen.Tests
         private static RevitConnector Connector(string id, int owner) =>
             new RevitConnector { ID = id, OwnerElementID = owner, MEPSystemID = 11, Point = new Point(owner, 2, 3), Normal = Point.XVector, Vector = Point.ZVector, Type = RevitConnectorTypes.RoundDuct, FlowDirection = RevitConnectorFlowDirection.OutFlow, Flow = 1.5, IsWedge = true, Size = new RevitConnectorSize { Size1 = 150, Size2 = 100 } };
 
-        /// <summary>An element of the given 005 class with base data and the data its class adds.</summary>
+        /// <summary>An element of the given SelveFen.Elements class with base data and the data its class adds.</summary>
         private static RevitElement Element(Type type, int id)
         {
             var element = (RevitElement)Activator.CreateInstance(type);
@@ -137,7 +137,7 @@ namespace SelveFen.Tests
             return element;
         }
 
-        /// <summary>A document with every table RevitContents writes and one element of each class 005 declares.</summary>
+        /// <summary>A document with every table RevitContents writes and one element of each class SelveFen.Elements declares.</summary>
         private static RevitContents Contents(int contentsId)
         {
             var contents = new RevitContents { ContentsID = contentsId };

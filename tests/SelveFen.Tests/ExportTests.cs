@@ -12,7 +12,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// 007 (SelveFen.UI.Export): Export, ExportSelect, ExportSetting and ExportCommandAvailability,
+    /// SelveFen.UI.Export: Export, ExportSelect, ExportSetting and ExportCommandAvailability,
     /// started as the host starts them on the sample model (dialogs answered as a user would), then
     /// the rules the export rests on.
     /// </summary>

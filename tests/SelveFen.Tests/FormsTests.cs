@@ -9,7 +9,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// 002 (SelveFen.Forms): the progress handle's sections and cancel, the sort settings drop-down
+    /// SelveFen.Forms: the progress handle's sections and cancel, the sort settings drop-down
     /// and the parameter value collections.
     /// </summary>
     public class FormsTests

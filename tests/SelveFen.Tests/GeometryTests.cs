@@ -8,7 +8,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// The geometry library (006): the file format (every kind written and read back through the
+    /// The geometry library (SelveFen.Geometries): the file format (every kind written and read back through the
     /// factory) and the rules export and import rely on.
     /// </summary>
     public class GeometryTests

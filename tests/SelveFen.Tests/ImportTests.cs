@@ -14,7 +14,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// 009 (SelveFen.UI.Import): Import and ImportCommandAvailability, started as the host starts
+    /// SelveFen.UI.Import: Import and ImportCommandAvailability, started as the host starts
     /// them on the sample model with the sample ToRevit file (dialogs answered as a user would),
     /// and SyrarioFamilies on the sleeves sample; then the rules they rest on.
     /// </summary>

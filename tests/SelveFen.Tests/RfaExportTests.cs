@@ -14,7 +14,7 @@ using Xunit;
 namespace SelveFen.Tests
 {
     /// <summary>
-    /// 001 (SelveFen.UI.RfaExport): RfaExport and RfaExportCommandAvailability, started as the host
+    /// SelveFen.UI.RfaExport: RfaExport and RfaExportCommandAvailability, started as the host
     /// starts them (dialogs answered as a user would), then the rules the family export rests on.
     /// </summary>
     public class RfaExportTests : HostTests

@@ -12,7 +12,7 @@ namespace SelveFen.Forms
     Hot,
     Pressed,
     Disabled,
-    // Names the callers also use for the same four looks (ControlPaint, 009's load buttons).
+    // Names the callers also use for the same four looks (ControlPaint, SelveFen.UI.Import's load buttons).
     Hovered = Hot,
     Selected = Disabled,
     Checked = Pressed,
