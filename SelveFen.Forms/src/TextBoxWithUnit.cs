@@ -197,14 +197,10 @@ namespace SelveFen.Forms
 						GC.KeepAlive( this );
 						return;
 					}
-					// backupText is cleared first so the nested base.Text call sees the focused
-					// state; it is then restored and one TextChanged is raised by hand for the new
-					// raw value.
-					backupText = null;
-					afterNotifyTextChanged = true;
-					base.Text = this.GetDisplayText( value );
+					// The new raw value is shown in its formatted form, and one TextChanged is
+					// raised by hand for it.
 					backupText = value;
-					afterNotifyTextChanged = false;
+					RefreshDisplayText();
 					OnTextChanged( EventArgs.Empty );
 				}
 				else
@@ -476,6 +472,8 @@ namespace SelveFen.Forms
 
 		/// <summary>
 		///		フォーカスが無い場合、表示テキストを現在の書式で更新します。
+		///		backupText is cleared during the swap so the nested base.Text call sees the
+		///		focused state, and no TextChanged is raised.
 		/// </summary>
 		private void RefreshDisplayText()
 		{
