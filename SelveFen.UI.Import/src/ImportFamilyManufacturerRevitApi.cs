@@ -208,7 +208,7 @@ namespace SelveFen.UI.Import
 				// Runs only when some shape failed and the outer transaction was not committed. It
 				// reuses the document state left by the outer transaction.
 				CreateNonErrorGeometries(familyDocument, revitParts, errorGeometries, out bool isErrorRetry);
-				if (isErrorRetry) isErrorFamily = true;
+				isErrorFamily |= isErrorRetry;
 			}
 			if (OnUpdateProgress(600))
 			{
@@ -221,7 +221,7 @@ namespace SelveFen.UI.Import
 			polygonMeshGeometries.AddRange(errorGeometries);
 			string polygonMeshFamilyFileName = null;
 			CreatePolygonMeshesInstance(familyDocument, polygonMeshGeometries, out polygonMeshFamilyFileName, out bool isErrorMesh);
-			if (isErrorMesh) isErrorFamily = true;
+			isErrorFamily |= isErrorMesh;
 			if (!String.IsNullOrEmpty(polygonMeshFamilyFileName))
 			{
 				int index = polygonMeshFamilyFileName.LastIndexOf(".rfa");
