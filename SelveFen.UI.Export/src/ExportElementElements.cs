@@ -83,6 +83,7 @@ namespace SelveFen.UI.Export
                     solids = disjointSolids;
                     foreach (var solid in solids)
                     {
+                        int structureCount = revitElement.Structures.Count;
                         // The largest face facing +Z is taken as the top. Only a planar top face
                         // yields a sweep; other solids fall to the mesh branch below.
                         Face face = ExportDocumentStructure.GetLargestFace(Point.ZVector, solid);
@@ -156,7 +157,7 @@ namespace SelveFen.UI.Export
                                 existStructureOfMapping = true;
                             }
                         }
-                        if (existStructureOfMapping)
+                        if (revitElement.Structures.Count > structureCount)
                         {
                             if (ExportSettings.DebugMustExportSolids)
                             {
@@ -415,7 +416,7 @@ namespace SelveFen.UI.Export
             // RevitColumn.
             if (familyInstance.IsSlantedColumn)
             {
-                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_HEAD_JOIN_PARAM);
+                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_FOOT_JOIN_PARAM);
                 if (param != null)
                 {
                     // The stored integer is converted to CutStyle without a range check, so values
@@ -423,7 +424,7 @@ namespace SelveFen.UI.Export
                     revitColumn.CutStyleOfLower = (RevitColumn.CutStyle)Enum.ToObject(typeof(RevitColumn.CutStyle), param.AsInteger());
                 }
 
-                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_FOOT_JOIN_PARAM);
+                param = familyInstance.get_Parameter(BuiltInParameter.INSTANCE_HEAD_JOIN_PARAM);
                 if (param != null)
                 {
                     revitColumn.CutStyleOfUpper = (RevitColumn.CutStyle)Enum.ToObject(typeof(RevitColumn.CutStyle), param.AsInteger());

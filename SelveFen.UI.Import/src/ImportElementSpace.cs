@@ -105,8 +105,8 @@ namespace SelveFen.UI.Import
 						// midpoints between consecutive crossings are tried as points inside the
 						// profile.
 						var crosses = ps.GetCrossPointXY(true, point, point + v, 0.001, false);
-						crosses.Sort(v);
 						if (crosses == null || crosses.Count < 2) continue;
+						crosses.Sort(v);
 
 						for (var i = 0; i < crosses.Count - 1; i++)
 						{

@@ -30,12 +30,13 @@ namespace SelveFen.UI.Import
         }
         /// <summary>
         /// The plane contains the chord from PointS to PointE and a vector perpendicular to it, and
-        /// its normal is their cross product. If PointS and PointE are the same point, the
-        /// direction cannot be found.
+        /// its normal is their cross product. A closed spline, whose PointS and PointE are the
+        /// same point, takes the start direction instead of the chord.
         /// </summary>
         public override Element CreateGeometryElement(Document document, bool isSolid)
         {
             DotCAD.Math.Point point = (this.revitNurbSpline.PointE - this.revitNurbSpline.PointS).UnitVector();
+            if (point.IsEmpty()) point = this.revitNurbSpline.VectorS;
             DotCAD.Math.Point normal = DotCAD.Math.Point.Cross(point, point.Vertical());
             Plane plane = GeometryUtils.CreatePlane(normal, this.revitNurbSpline.PointS, true);
             SketchPlane sketchPlane = SketchPlane.Create(document, plane);

@@ -7,8 +7,8 @@ namespace SelveFen.UI.RfaExport
         public static bool IsMatch(string input, string wildCard)
         {
             string pattern = ConvertToRegex(wildCard);
-            // The pattern is unanchored, so a match anywhere in the input counts, and other regex
-            // characters such as "." keep their regex meaning.
+            // The pattern must match the whole input; other regex characters such as "." keep
+            // their regex meaning.
             return Regex.IsMatch(input, pattern);
         }
 
@@ -18,7 +18,7 @@ namespace SelveFen.UI.RfaExport
             if (string.IsNullOrEmpty(input)) return input;
             string pattern = input.Replace("?", ".");
             pattern = pattern.Replace("*", ".*");
-            return pattern;
+            return "^" + pattern + "$";
         }
     }
 }

@@ -263,6 +263,25 @@ namespace SelveFen.Tests
         }
 
         [Fact]
+        public void ASlantedColumnKeepsItsBottomJoinBelowAndItsTopJoinAbove()
+        {
+            string model = Path.Combine(folder, "slanted.rvt.xml");
+            File.WriteAllText(model, File.ReadAllText(Sample("sample.rvt.xml")).Replace(
+                "structuralType=\"Column\" />",
+                "structuralType=\"Column\" slanted=\"1\" />" +
+                "<P bip=\"INSTANCE_FOOT_JOIN_PARAM\" storage=\"Integer\" group=\"PG_CONSTRAINTS\">1</P>" +
+                "<P bip=\"INSTANCE_HEAD_JOIN_PARAM\" storage=\"Integer\" group=\"PG_CONSTRAINTS\">2</P>"));
+            string fileName = Path.Combine(folder, "column.SyrarioLinkFromRevit");
+            var timer = Answer(form => SaveAs(form, fileName));
+            Assert.Equal(Result.Succeeded, Run(new ExportSelect(), model, 730));
+            timer.Dispose();
+
+            var column = (SelveFen.Elements.RevitColumn)Load(fileName, Path.Combine(folder, "read")).Elements[730];
+            Assert.Equal(SelveFen.Elements.RevitColumn.CutStyle.Horizon, column.CutStyleOfLower);
+            Assert.Equal(SelveFen.Elements.RevitColumn.CutStyle.Vertical, column.CutStyleOfUpper);
+        }
+
+        [Fact]
         public void CategoriesSwitchedOffInTheSettingsAreNotExported()
         {
             Directory.CreateDirectory(SelveFen.Application.GetSettingsDirectory());

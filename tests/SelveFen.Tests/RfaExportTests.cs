@@ -174,11 +174,12 @@ namespace SelveFen.Tests
         }
 
         [Fact]
-        public void WildCardsMatchAnywhereInTheName()
+        public void WildCardsMatchTheWholeName()
         {
             Assert.True(StringWildCard.IsMatch("Insulation", "Insul*"));
-            Assert.True(StringWildCard.IsMatch("Pipe Insulation", "Insul*"));
-            Assert.True(StringWildCard.IsMatch("Bolt (2)", "B?lt"));
+            Assert.False(StringWildCard.IsMatch("Pipe Insulation", "Insul*"));
+            Assert.True(StringWildCard.IsMatch("Bolt", "B?lt"));
+            Assert.False(StringWildCard.IsMatch("Bolt (2)", "B?lt"));
             Assert.False(StringWildCard.IsMatch("Hidden Lines", "Insul*"));
         }
 
